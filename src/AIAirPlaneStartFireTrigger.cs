@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component, used only as a marker on objects.
+/// </summary>
+public class AIAirPlaneStartFireTrigger : MonoBehaviour {
+
+	
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Zenmetor.Plugins.AAds;
+
+
+/// <summary>
+/// Empty class with no members; nothing in these files uses it.
+/// </summary>
+public class ComponentsDebug
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IUseCamera
+{
+	void SetCamera();
+	void SetCamera(Camera c);
+	Camera RenderCamera { get; set; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IWeaponParameters
+{
+	Transform FireDummy { get; }
+
+	string BulletTrailName { get; }
+}

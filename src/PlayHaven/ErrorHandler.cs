@@ -1,0 +1,4 @@
+namespace PlayHaven
+{
+	public delegate void ErrorHandler(int requestId, Error error);
+}

@@ -1,0 +1,7 @@
+namespace PlayHaven
+{
+	/// <summary>
+	/// Unlike DismissHandler, this callback carries no request id or dismiss reason.
+	/// </summary>
+	public delegate void SimpleDismissHandler();
+}

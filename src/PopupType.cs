@@ -1,0 +1,5 @@
+public enum PopupType
+{
+	PopupDefault = 0,
+	PopupAirPlane = 1
+}

@@ -1,0 +1,5 @@
+public enum RecapLayout
+{
+	Default = 0,
+	AirPlaneRecapLayout = 1
+}

@@ -1,0 +1,6 @@
+public enum SpawnerDifficulty
+{
+	Easy = 0,
+	Medium = 1,
+	Hard = 2
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zenmetor.ABTesting
+{
+	public interface IABTestingResolver
+	{
+		ABTestingResolution Resolve();
+	}
+}

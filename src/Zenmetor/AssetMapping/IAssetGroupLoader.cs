@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zenmetor.AssetMapping
+{
+	public interface IAssetGroupLoader
+	{
+		AssetGroup Load();
+	}
+}

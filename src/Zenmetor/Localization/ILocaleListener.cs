@@ -1,0 +1,7 @@
+namespace Zenmetor.Localization
+{
+	public interface ILocaleListener
+	{
+		void HandleLocaleChanged(string locale);
+	}
+}

@@ -1,0 +1,9 @@
+using System.IO;
+
+namespace Zenmetor.Localization
+{
+	public interface IStreamGetter
+	{
+		Stream GetStream(string name);
+	}
+}
