@@ -1515,7 +1515,7 @@ public class AIAnimatedModel_Human : AIModel
                 break;
         }
     }
-    public void StartIdle(AIHuman_ShootPoseType pose, float angle)
+    public void StartIdle(AIHuman_ShootPoseType pose, float angle = 0.0f)
     {
         switch (pose)
         {
@@ -1655,7 +1655,7 @@ public class AIAnimatedModel_Human : AIModel
         _onEndDelegate = onEnd;
     }
 
-    public void DoReload(AIAnimationEndedDelegate onEnd)
+    public void DoReload(AIAnimationEndedDelegate onEnd = null)
     {
         // Reload plays on layer 1, mixed only from Spine1 downward, so the upper body reloads
         // while the lower-layer locomotion continues.
@@ -1666,24 +1666,24 @@ public class AIAnimatedModel_Human : AIModel
         _onEndDelegate = onEnd;
     }
 
-    public void DoGrenadeThrowStart(bool forThemself, bool longDistance, AIAnimationEndedDelegate onEnd)
+    public void DoGrenadeThrowStart(bool partOfMovementHuman, bool partOfMovementAllyHuman, AIAnimationEndedDelegate notifyDelegate)
     {
-        string grenAnim = longDistance ? GrenadeThrowLongStart : GrenadeThrowCloseStart; 
-        if (forThemself) 
+        string grenAnim = partOfMovementAllyHuman ? GrenadeThrowLongStart : GrenadeThrowCloseStart; 
+        if (partOfMovementHuman) 
             grenAnim = GrenadeThrowCloseStartThemself;
         _theAnimation.CrossFade(grenAnim);
         _waitAnimation = grenAnim;
-        _onEndDelegate = onEnd;
+        _onEndDelegate = notifyDelegate;
     }
 
-    public void DoGrenadeThrowEnd(bool forThemself, bool longDistance, AIAnimationEndedDelegate onEnd)
+    public void DoGrenadeThrowEnd(bool partOfMovementHuman, bool partOfMovementAllyHuman, AIAnimationEndedDelegate notifyDelegate)
     {
-        string grenAnim = longDistance ? GrenadeThrowLongEnd : GrenadeThrowCloseEnd; 
-        if (forThemself) 
+        string grenAnim = partOfMovementAllyHuman ? GrenadeThrowLongEnd : GrenadeThrowCloseEnd; 
+        if (partOfMovementHuman) 
             grenAnim = GrenadeThrowCloseEndThemself;
         _theAnimation.CrossFade(grenAnim);
         _waitAnimation = grenAnim;
-        _onEndDelegate = onEnd;
+        _onEndDelegate = notifyDelegate;
     }
 
     public void DoOfficerSpawning(AIAnimationEndedDelegate onEnd, AIHuman_ShootPoseType pose)

@@ -126,7 +126,7 @@ public class AIGroupAirPlaneSpawnerSurvival : AISpawner
     void OnSetTypeGamePlay()
     {
         // Ignores the "empty" gameplay type. Any other type queues a wave for the next Update.
-        if (GameplayRoot.GameplayType == eGameplayType.empty)
+        if (GameplayRoot.GameplayType == default(EGamePlayType))
             return;
 
         _needSpawnNewWave = true;

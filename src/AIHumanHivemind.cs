@@ -228,16 +228,16 @@ public class AIHumanHivemind : MonoBehaviour
     /// even when null is returned. A soldier without good protection gets no ticket and skips the
     /// ticket limit.
     /// </summary>
-    public AIHumanFirePoint_Base RetrieveAdvanceFirepoint(AIHumanBehaviour aiBeh, out EAdvanceType advanceType, bool withTicket)
+    public AIHumanFirePoint_Base RetrieveAdvanceFirepoint(AIHumanBehaviour aiBeh, out EAdvanceType advanceType, bool poorProtectionPriority)
     {
         if (!aiBeh.HasGoodProtection)
         {
-            withTicket = false;
+            poorProtectionPriority = false;
         }
 
         // The ticket limit is checked before any search, so a soldier turned away here still gets
         // an advance type.
-        if (withTicket && _advanceTicketsHolders.Count >= CurrentPeriod.AdvancementTickets)
+        if (poorProtectionPriority && _advanceTicketsHolders.Count >= CurrentPeriod.AdvancementTickets)
         {
             advanceType = SelectAdvancementType(aiBeh);
             return null;
@@ -382,7 +382,7 @@ public class AIHumanHivemind : MonoBehaviour
         // ReleaseFirepoint.
         firepointData.Occupier = aiBeh;
 
-        if (withTicket)
+        if (poorProtectionPriority)
         {
             _advanceTicketsHolders.Add(aiBeh);
         }
@@ -510,7 +510,7 @@ public class AIHumanHivemind : MonoBehaviour
     /// null when the soldier is not on an AIHumanFirePoint, the ticket limit is reached, or an ally
     /// has no visible enemy.
     /// </summary>
-    public Vector3[] RetrieveShootingPoints(AIHumanBehaviour aiBeh, bool withTicket, bool forceShootPlayer)
+    public Vector3[] RetrieveShootingPoints(AIHumanBehaviour aiBeh, bool fillInShootingPoints, bool shouldTryToHitPlayer)
     {
         var firepoint = aiBeh.CurrentFP as AIHumanFirePoint;
         if (firepoint == null)
@@ -518,7 +518,7 @@ public class AIHumanHivemind : MonoBehaviour
             return null;
         }
 
-        if (withTicket && _shootingTicketsHolders.Count >= CurrentPeriod.ShootingTickets)
+        if (fillInShootingPoints && _shootingTicketsHolders.Count >= CurrentPeriod.ShootingTickets)
         {
             return null;
         }
@@ -557,7 +557,7 @@ public class AIHumanHivemind : MonoBehaviour
         else
         {
             // Enemies fall back to the player whenever no other target is visible.
-            if (forceShootPlayer || UnityEngine.Random.value < aiBeh.Params.ShootingParameters.FirepointLoopParams.ChoosePlayerAsTargetProbability || enemiesInRage.Count == 0)
+            if (shouldTryToHitPlayer || UnityEngine.Random.value < aiBeh.Params.ShootingParameters.FirepointLoopParams.ChoosePlayerAsTargetProbability || enemiesInRage.Count == 0)
             {
                 avgShift = 0.5f;
                 aimingPoint = PlayerRoot.AimingTargetLocation;
@@ -614,7 +614,7 @@ public class AIHumanHivemind : MonoBehaviour
             }
         }
 
-        if (withTicket)
+        if (fillInShootingPoints)
         {
             _shootingTicketsHolders.Add(aiBeh);
         }
@@ -648,7 +648,7 @@ public class AIHumanHivemind : MonoBehaviour
     /// Returns a charge order at the player, or null. Charges are blocked on tank stages, during
     /// the cooldown, and while any grenade ticket is held.
     /// </summary>
-    public ChargeInfo RetrieveChargeDestination(AIHumanBehaviour aiBeh, bool withTicket)
+    public ChargeInfo RetrieveChargeDestination(AIHumanBehaviour aiBeh, bool prePosition)
     {
         if (LevelRoot.CurrentStage.ContainsTank)
         {
@@ -665,7 +665,7 @@ public class AIHumanHivemind : MonoBehaviour
             return null;
         }
 
-        if (withTicket && _chargeTicketHolders.Count >= CurrentPeriod.ChargeTickets)
+        if (prePosition && _chargeTicketHolders.Count >= CurrentPeriod.ChargeTickets)
         {
             return null;
         }
@@ -699,7 +699,7 @@ public class AIHumanHivemind : MonoBehaviour
         var retval = new ChargeInfo();
         retval.target_transform = PlayerRoot.RotationTransform;
 
-        if (withTicket)
+        if (prePosition)
         {
             _chargeTicketHolders.Add(aiBeh);
         }
@@ -720,7 +720,7 @@ public class AIHumanHivemind : MonoBehaviour
     /// player, a firepoint that supports standing, an elapsed cooldown, no active charge and a free
     /// ticket.
     /// </summary>
-    public GrenadeThrowInfo RetrieveGrenadeThrowDestination(AIHumanBehaviour aiBeh, bool withTicket)
+    public GrenadeThrowInfo RetrieveGrenadeThrowDestination(AIHumanBehaviour aiBeh, bool prePosition)
     {
         if (LevelRoot.CurrentStage == null
             || LevelRoot.CurrentStage.VantagePoints == null
@@ -751,14 +751,14 @@ public class AIHumanHivemind : MonoBehaviour
             return null;
         }
 
-        if (withTicket && _grenadeTicketHolders.Count >= CurrentPeriod.GrenadeTickets)
+        if (prePosition && _grenadeTicketHolders.Count >= CurrentPeriod.GrenadeTickets)
         {
             return null;
         }
 
         var retval = new GrenadeThrowInfo();
 
-        if (withTicket)
+        if (prePosition)
         {
             _grenadeTicketHolders.Add(aiBeh);
         }
@@ -842,7 +842,7 @@ public class AIHumanHivemind : MonoBehaviour
     /// Returns aim points for the stationary gun on the caller's firepoint. Allies never use
     /// stationary guns.
     /// </summary>
-    public Vector3[] RetrieveStationaryGunOnFP(AIHumanBehaviour aiBeh, bool withTicket)
+    public Vector3[] RetrieveStationaryGunOnFP(AIHumanBehaviour aiBeh, bool shoot)
     {
         var fp = aiBeh.CurrentFP as AIHumanFirePoint_StationaryGun;
         if (fp == null)
@@ -865,13 +865,13 @@ public class AIHumanHivemind : MonoBehaviour
             return null;
         }
 
-        if (withTicket && _stationaryGunTicketHolders.Count >= CurrentPeriod.StationaryGunTickets)
+        if (shoot && _stationaryGunTicketHolders.Count >= CurrentPeriod.StationaryGunTickets)
         {
             return null;
         }
 
         // The ticket is taken before the points are built; every return after this point keeps it.
-        if (withTicket)
+        if (shoot)
         {
             _stationaryGunTicketHolders.Add(aiBeh);
         }

@@ -181,7 +181,7 @@ public class AITankSpawner : AISpawnObject
 	            if( _initTank._tank.maxHealth != null )
 	                _twBeh.MaxHealth = ( float )_initTank._tank.maxHealth;
 				if( _initTank._tank.script != null )
-					_twBeh.TankScriptPath = _initTank._tank.script;
+					_twBeh.TankScriptPath = ( string )_initTank._tank.script;
 				if( _initTank._tank.speed != null )
 			    	_twBeh.Speed = ( float )_initTank._tank.speed;
 				if( _initTank._tank.speedYawMax != null )

@@ -60,7 +60,7 @@ public class BaseWeaponBehaviour : MonoBehaviour {
 
     #region functions - 함수
 	
-	public void PerformSingleShot(Ray shotRay, float damageMultiplier, string tag)
+	public void PerformSingleShot(Ray shotRay, float damageMultiplier, string tag = "")
 	{
 		// int.MaxValue sets every bit below the sign bit, so the layer mask covers all layers
 		// except layer 31.

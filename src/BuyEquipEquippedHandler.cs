@@ -91,7 +91,7 @@ public class BuyEquipEquippedHandler : MonoBehaviour
         }
     }
 
-    public void Init(InventoryShopItem item, InventoryStoreFrontItemPlate parent)
+    public void Init(InventoryShopItem item, InventoryStoreFrontItemPlate parent = null)
     {
         _parent = parent;
         _inventoryShopItem = item;
@@ -210,7 +210,7 @@ public class BuyEquipEquippedHandler : MonoBehaviour
                 // A mystery box whose popup state is GETPRIZE shows "GET IT!". Every other lottery
                 // item shows "PLAY".
                 if (!(item is MisteryBoxShopItem) ||
-                    PopupMisteryBox.GetState(item.id, out levelNumber) != MisteryBoxPopupState.GETPRIZE)
+                    PopupMisteryBox.GetState(item.id, ref levelNumber) != MisteryBoxPopupState.GETPRIZE)
                 {
                     loca.SetParticularString("LOTERY", "PLAY");
                 }
@@ -712,9 +712,9 @@ public class BuyEquipEquippedHandler : MonoBehaviour
 
                         if (_inventoryShopItem.isLotery)
                         {
-                            int levelNumber;
+                            int levelNumber = 0;
                             if (!(_inventoryShopItem is MisteryBoxShopItem) ||
-                                PopupMisteryBox.GetState(_inventoryShopItem.id, out levelNumber) != MisteryBoxPopupState.GETPRIZE)
+                                PopupMisteryBox.GetState(_inventoryShopItem.id, ref levelNumber) != MisteryBoxPopupState.GETPRIZE)
                             {
                                 loca.SetParticularString("LOTERY", "PLAY");
                             }

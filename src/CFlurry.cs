@@ -1,5 +1,5 @@
-using AJavaTools;
-using AStats;
+using static AJavaTools;
+using static AStats;
 using System.Collections.Generic;
 
 /// <summary>

@@ -20,7 +20,7 @@ public class EndlessManager
     
     public class EnemyBaseInfo
     {
-        public AIConfiguration.SquadData squadData = null;
+        public AIConfiguration.SquadData squadData = new AIConfiguration.SquadData();
         public string hivemind = "default";
         public string tierID = "default";
         public float damageMultiply = 1.0f;

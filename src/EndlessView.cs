@@ -6,7 +6,7 @@ using System;
 using Zenmetor.Localization;
 using System.Text;
 
-using Zenmetor.GameCenterExtensions;
+using static Zenmetor.GameCenterExtensions;
 
 
 public class EndlessView : MonoBehaviour

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AStats;
+using static AStats;
 
 /// <summary>
 /// Every event goes through FillAddInfo and FlurryCache.LogEvent, so all events share one parameter

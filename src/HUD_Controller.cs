@@ -1486,7 +1486,7 @@ public class HUD_Controller : MonoBehaviour
 		}
 	}
 
-	public static void SetSurvivalArcadeText(string text, float x, float y, Color color, float clearTime, bool up)
+	public static void SetSurvivalArcadeText(string text, float x, float y, Color color, float clearTime, bool up = true)
 	{
 		if ((Instance == null) || (_arcadeArray == null))
 			return;

@@ -110,7 +110,7 @@ public class HUD_SwitchButton : HUD_SimpleButton
 	/// Shows only the icon for state; wip forces a redraw when the state is unchanged, which
 	/// happens after a collection switch.
 	/// </summary>
-	public void SetState(int state, bool wip)
+	public void SetState(int state, bool wip = false)
 	{
 		if (state < 0 || state >= MaxStates)
 			return;

@@ -33,7 +33,7 @@ public class InventoryShopItem : ShopConfigItem, IDiscoverItem, ISaleItem
 
 	public string needScoreText = string.Empty;
 
-	private Encrypted<int> _encryptedSalePrice = new Encrypted<int>(0);
+	private Encrypted<int>? _encryptedSalePrice = new Encrypted<int>(0);
 
 	[XmlAttribute("currency")]
 	public string currency;

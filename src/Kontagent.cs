@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using AStats;
+using static AStats;
 
 /// <summary>
 /// Wrapper that logs events and sessions to Kontagent

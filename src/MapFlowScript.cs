@@ -406,7 +406,7 @@ public class MapFlowScript : MonoBehaviour {
 	/// param.ToString() throws on null. Store expects a value that bool.Parse accepts. Other views
 	/// ignore it.
 	/// </summary>
-	public IEnumerator GoToView(TypeView toType, object param) {
+	public IEnumerator GoToView(TypeView toType, object param = null) {
 		if(_isGoToView) {
 			yield break;
 		}

@@ -1,5 +1,6 @@
 public enum MisteryBoxPopupState
 {
+	Off = -1,
 	PRELOTERY = 0,
 	LOTERY = 1,
 	GETPRIZE = 2

@@ -41,6 +41,7 @@ public class PlayerAnimatedModel : MonoBehaviour
     public enum EDeathType
     {
         SimpleDeath = 0,
+        StayDeath = SimpleDeath,
         SitDeath = 1,
         RagdollDeath = 2,
     };

@@ -36,18 +36,21 @@ public abstract class PlayerData
 		Spy,
 		Crate,
 		InitialGrant,
+		InitialGrants = InitialGrant,
 		Cheats,
 		Other,
 		UpgradeBreakThrough,
 		EndlessReward,
 		MegaArmor,
 		BonusFromIAP,
-		EventReward
+		EventReward,
+		FromTutorial
 	}
 
 	public enum HCSource
 	{
 		IAP,
+		Purchase = IAP,
 		Tapjoy,
 		Cheats,
 		StarsReward,

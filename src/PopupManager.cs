@@ -33,7 +33,7 @@ public class PopupManager
 	//------------------------------------------------------------------------------------------
     #region Create
 
-    public static PopupWindow CreatePopupWindow(string title, string customText, bool large)
+    public static PopupWindow CreatePopupWindow(string title, string customText, bool large = false)
     {
         // Builds a window with no OK callback, then strips the OK button, so the result is a
         // message or content panel that closes only through other controls.
@@ -43,7 +43,7 @@ public class PopupManager
         return popupWindow;
     }
 
-    public static PopupWindow CreatePopupWindow(string title, GameObject content, bool large)
+    public static PopupWindow CreatePopupWindow(string title, GameObject content, bool large = false)
     {
         PopupWindow popupWindow = CreateOKPopupWindow(title, content, null, large);
         popupWindow.RemoveOKButton();
@@ -51,12 +51,12 @@ public class PopupManager
         return popupWindow;
     }
 
-    public static PopupWindow CreateOKPopupWindow(string title, string customText, GUIUtils.ButtonDelegate onOK, bool large)
+    public static PopupWindow CreateOKPopupWindow(string title, string customText, GUIUtils.ButtonDelegate onOK = null, bool large = false)
     {
         return CreatePopupWindow(title, customText, null, onOK, large);
     }
 
-    public static PopupWindow CreateOKPopupWindow(string title, GameObject content, GUIUtils.ButtonDelegate onOK, bool large)
+    public static PopupWindow CreateOKPopupWindow(string title, GameObject content, GUIUtils.ButtonDelegate onOK = null, bool large = false)
     {
         return CreatePopupWindow(title, string.Empty, content, onOK, large);
     }
@@ -306,7 +306,7 @@ public class PopupManager
         return popup;
     }
 
-    public static PopupMisteryBox CreateMisteryBoxWindow(MisteryBoxPopupState popupState, InventoryShopItem item, PopupMisteryBox parentPopup)
+    public static PopupMisteryBox CreateMisteryBoxWindow(MisteryBoxPopupState popupState, InventoryShopItem item, PopupMisteryBox parentPopup = null)
     {
         GameObject go = Utils.LoadAndInstantiateAssetByPath(@"Assets/Resources/GUI/Prefabs/Popups/PopupMisteryBox.prefab");
         PopupMisteryBox popup = go.GetComponent<PopupMisteryBox>();
@@ -452,7 +452,7 @@ public class PopupManager
         return window;
     }
 
-    public static YesNoPopupWindow CreateYesNoPopupWindow(string title, string text, GUIUtils.ButtonDelegate yesButtonDelegate, GUIUtils.ButtonDelegate noButtonDelegate)
+    public static YesNoPopupWindow CreateYesNoPopupWindow(string title, string text, GUIUtils.ButtonDelegate yesButtonDelegate, GUIUtils.ButtonDelegate noButtonDelegate = null)
     {
         GameObject go = Utils.LoadAndInstantiateAssetByPath(@"Assets/Resources/GUI/Prefabs/Popups/YesNoPopupWindow.prefab");
         YesNoPopupWindow window = go.GetComponent<YesNoPopupWindow>();

@@ -2104,7 +2104,7 @@ public class PopupMisteryBox : MonoBehaviour
             else
             {
                 // Every item that is not an inventory item is treated as currency.
-                countRecieveItem = (item as CurrencyShopItem).amount;
+                countRecieveItem = (int)(item as CurrencyShopItem).amount;
 
                 if (currencyItem.currency == "soft")
                 {

@@ -88,7 +88,7 @@ public class PopupUserInfo : MonoBehaviour
         {
             Utils.InitSpriteText(childOffset, nameObject.name, UserName);
         }
-        Utils.InitSpriteText(transform, "Score", Utils.GetMoneyString(scoreInfo.Score.value), false);
+        Utils.InitSpriteText(transform, "Score", Utils.GetMoneyString((int)scoreInfo.Score.value), false);
 
         _userImage = Utils.FindComponent<SimpleSpriteAutoSized>(transform, "UserImage");
         // Hidden until the photo or the no-photo placeholder is set in OnUserPictureLoaded.

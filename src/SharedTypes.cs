@@ -108,6 +108,7 @@ public delegate UnityEngine.Object AssetLoaderDelegate(string path, Type type);
 public enum AttemptPopupState
 {
 	START,
+	UPGRADE = START,
 	FAILED,
 	SUCCESS
 }
@@ -180,7 +181,10 @@ public enum EGamePlayType
 {
 	GAMEPLAY_NORMAL,
 	GAMEPLAY_ENDLESS,
-	GAMEPLAY_ARCADE
+	GAMEPLAY_ARCADE,
+	// Other names the code uses for the campaign mission type.
+	GAMEPLAY_CAMPAIGN = GAMEPLAY_NORMAL, GAMEPLAY_MAIN = GAMEPLAY_NORMAL, GAMEPLAY_STANDARD = GAMEPLAY_NORMAL,
+	GAMEPLAY_STANDART = GAMEPLAY_NORMAL, GAMEPLAY_STORY = GAMEPLAY_NORMAL, GAMEPLAY_TUTORIAL = GAMEPLAY_NORMAL
 }
 
 public enum EHUDElementState
@@ -243,6 +247,7 @@ public enum EHUDElementType
 public enum ERecoilAnimationType
 {
 	DEFAULT,
+	SIMPLE = DEFAULT,
 	NONE,
 	HARD_RECOIL,
 	CHARGE_RAIL

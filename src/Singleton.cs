@@ -393,7 +393,7 @@ public class Singleton : MonoBehaviour
 			// An open mystery box swallows the back key entirely. Returning here also skips the
 			// delta-time update at the end of this frame, so the next RealTimeDelta spans two
 			// frames.
-			if(mBox != null && mBox.MBPopupState != PopupMisteryBox.State.Off)
+			if(mBox != null && mBox.MBPopupState != MisteryBoxPopupState.Off)
 			{
 				return;
 			}

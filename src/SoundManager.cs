@@ -411,7 +411,7 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 	
-	public void PlaySound(AudioSourceWrapper source, string id, float fadein)
+	public void PlaySound(AudioSourceWrapper source, string id, float fadein = 0.0f)
 	{
 		SoundInformation soundInfo = GetSoundInformation(id);
 		if (soundInfo == null) return;

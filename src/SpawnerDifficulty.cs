@@ -2,5 +2,6 @@ public enum SpawnerDifficulty
 {
 	Easy = 0,
 	Medium = 1,
-	Hard = 2
+	Hard = 2,
+	NORMAL = Medium
 }

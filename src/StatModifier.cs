@@ -53,7 +53,7 @@ public class WeaponCategoryModifier
 
         _weaponType = (WeaponType)Enum.Parse(typeof(WeaponType), XmlHelper.GetStringAttribute(weaponCategoryModifierNode, "type"));
         // WeaponType.None is treated as no modifier and also leaves _modifierData null.
-        if(_weaponType == WeaponType.None)
+        if(_weaponType == WeaponType.NONE)
         {
             return;
         }

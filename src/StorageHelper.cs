@@ -18,7 +18,7 @@ public class StorageHelper
 		return ReadXml<bool>(fileName, defaultValue);
     }
 
-    public static int ReadInt(string fileName, int defaultValue)
+    public static int ReadInt(string fileName, int defaultValue = 0)
     {
 		return ReadXml<int>(fileName, defaultValue);
     }

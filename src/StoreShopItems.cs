@@ -666,7 +666,7 @@ public class UpgradesShopItem : ConsumableShopItem
 	/// Stores the extra cost for WithdrawFunds, which is protected and takes no arguments; the
 	/// value stays set for later calls.
 	/// </summary>
-	public bool WithDrawFunds(int additionalCost) {
+	public bool WithDrawFunds(int additionalCost = 0) {
 		_additionalCost = additionalCost;
 		return WithdrawFunds();
 	}

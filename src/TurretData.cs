@@ -90,13 +90,13 @@ public class TurretData : ShooterPlayerWeaponData
   {
     // The weapon type picks the behaviour. Browning-type and enemy stationary guns share one
     // behaviour, and any other type returns null, so callers must check the result.
-    if (this.Type == PlayerWeaponData.WeaponType.STATIONARY_MAXON)
+    if (this.Type == WeaponType.STATIONARY_MAXON)
     {
       StationaryGunMaxon stationaryGunMaxon = weaponModel.AddComponent<StationaryGunMaxon>();
       stationaryGunMaxon.Init((PlayerWeaponData) this);
       return (BaseWeaponBehaviour) stationaryGunMaxon;
     }
-    if (this.Type != PlayerWeaponData.WeaponType.STATIONARY_BROWING && this.Type != PlayerWeaponData.WeaponType.ENEMY_STATIONARY)
+    if (this.Type != WeaponType.STATIONARY_BROWING && this.Type != WeaponType.ENEMY_STATIONARY)
       return (BaseWeaponBehaviour) null;
     StationaryGunBrauning stationaryGunBrauning = weaponModel.AddComponent<StationaryGunBrauning>();
     stationaryGunBrauning.Init((PlayerWeaponData) this);

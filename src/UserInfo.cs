@@ -100,7 +100,7 @@ public class UserInfo : MonoBehaviour
         );
         InitText(
             "Score",
-            Utils.GetMoneyString(userScore),
+            Utils.GetMoneyString((int)userScore),
             color
         );
         if (SylerenQualityRenderSettings.UseDynamicFont)

@@ -55,7 +55,7 @@ public class WaveGroupInfo  : MonoBehaviour
         int waveGroupNumber,
         bool eventEnabled)
     {
-        long maxScore = Singleton.EndlessManager.GetWaveGroupMaxScore(waveGroupNumber);
+        long maxScore = (long)Singleton.EndlessManager.GetWaveGroupMaxScore(waveGroupNumber);
         Utils.InitSpriteText(
             _titleOffset,
             "Title",
@@ -94,7 +94,7 @@ public class WaveGroupInfo  : MonoBehaviour
             // Global wave index assumes every group has the same size. Example: group 2 with 5
             // waves per group, i = 1 gives wave 11, shown as WAVE 12.
             var waveNumber = waveGroupNumber * wavesInGroupCount + i;
-            long waveMaxScore = Singleton.EndlessManager.GetWaveMaxScore(waveNumber);
+            long waveMaxScore = (long)Singleton.EndlessManager.GetWaveMaxScore(waveNumber);
             string headerText = Zenmetor.Localization.Strings.GetStringFormat("WAVE {0}", waveNumber + 1);
 
             Utils.InitSpriteText(

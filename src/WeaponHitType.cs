@@ -66,5 +66,7 @@ public enum WeaponHitType
 	POISON_CLOUD = 10,
 	[ClassifierIgnore]
 	[Serialize("TESLA_STUN")]
-	TESLA_STUN = 11
+	TESLA_STUN = 11,
+	MACHINE = 12,
+	SNIPER_MACHINE = 13
 }

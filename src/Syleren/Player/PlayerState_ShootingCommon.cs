@@ -185,7 +185,7 @@ namespace Syleren.Player
 		/// Scope toggles on press and re-enters the caller's own state type with the same
 		/// parameter.
 		/// </summary>
-		protected bool CommonCheck_Scope<THIS_TYPE>(object param) where THIS_TYPE : PlayerState, new()
+		protected bool CommonCheck_Scope<THIS_TYPE>(object param = null) where THIS_TYPE : PlayerState, new()
 		{
 			if(GameInput.GetButtonDown(GameInput.Buttons.Scope))
 			{

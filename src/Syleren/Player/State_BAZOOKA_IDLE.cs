@@ -101,7 +101,7 @@ namespace Syleren.Player
 				}
 				// An empty clip either reloads at once or leaves the state; the reload messages
 				// are sent back to back with no animation.
-				if (base.PlayerWeaponRoot.GetBulletsInClipCurWeapon() <= 0f)
+				if (PlayerWeaponRoot.GetBulletsInClipCurWeapon() <= 0f)
 				{
 					if (this.CanReload())
 					{
@@ -137,7 +137,7 @@ namespace Syleren.Player
 						// only does so when its clip is already empty, otherwise it counts as a
 						// quadzooka consumable use.
 						bool flag3 = this.IsUsedQuadzooka();
-						bool flag4 = !flag3 || base.PlayerWeaponRoot.IsClipEmptyCurWeapon();
+						bool flag4 = !flag3 || PlayerWeaponRoot.IsClipEmptyCurWeapon();
 						if (flag4)
 						{
 							PlayerData playerData = Singleton.PlayerData;
@@ -240,7 +240,7 @@ namespace Syleren.Player
 
 		private bool Check_Death()
 		{
-			bool flag = !base.PlayerRoot.IsAlive;
+			bool flag = !PlayerRoot.IsAlive;
 			bool result;
 			if (flag)
 			{
@@ -377,12 +377,12 @@ namespace Syleren.Player
 
 		private bool IsUsedQuadzooka()
 		{
-			return (base.PlayerWeaponRoot.CurrentWeaponBehaviour.WeaponType != WeaponType.QUADZOOKA) ? false : true;
+			return (PlayerWeaponRoot.CurrentWeaponBehaviour.WeaponType != WeaponType.QUADZOOKA) ? false : true;
 		}
 
 		private bool IsUsedBazooka()
 		{
-			return (base.PlayerWeaponRoot.CurrentWeaponBehaviour.WeaponType != WeaponType.ROCKET_LAUNCHER) ? false : true;
+			return (PlayerWeaponRoot.CurrentWeaponBehaviour.WeaponType != WeaponType.ROCKET_LAUNCHER) ? false : true;
 		}
 
 		/// <summary>

@@ -105,7 +105,7 @@ namespace Syleren.Player
 				this._animFirstSequenceEnded = false;
 				// The quadzooka wins when one is owned or on trial and its clip is not empty;
 				// otherwise the plain bazooka weapon is built.
-				bool flag3 = (Singleton.PlayerData.QuadzookasAmount > 0 || base.PlayerWeaponRoot.IsUsingTrialWeaponQuadzooka) && !Singleton.PlayerData.QuadzookaWeapon.WeaponClip.IsClipEmpty;
+				bool flag3 = (Singleton.PlayerData.QuadzookasAmount > 0 || PlayerWeaponRoot.IsUsingTrialWeaponQuadzooka) && !Singleton.PlayerData.QuadzookaWeapon.WeaponClip.IsClipEmpty;
 				if (flag3)
 				{
 					this.weapon = (WeaponFactory.Create(Singleton.PlayerData.QuadzookaWeapon) as ShooterPlayerWeaponBehaviour);
@@ -119,7 +119,7 @@ namespace Syleren.Player
 				bool flag4 = this.weapon;
 				if (flag4)
 				{
-					base.PlayerWeaponRoot.InstallAdditionalWeapon(this.weapon, true);
+					PlayerWeaponRoot.InstallAdditionalWeapon(this.weapon, true);
 					this._haveBaszooka = true;
 				}
 				GameMessenger.Send(GameMessenger.Messages.PlayerStartUseBazooka);

@@ -50,7 +50,7 @@ namespace Syleren.Player
 		/// </summary>
 		private void EquipDefaultWeapon(bool fast)
 		{
-			base.PlayerWeaponRoot.InstallDefaultWeapon();
+			PlayerWeaponRoot.InstallDefaultWeapon();
 			GameMessenger.Send(GameMessenger.Messages.PlayerEndUseBazooka);
 			base.Beh._theModel.DoEndSwitchWeapon(delegate
 			{
@@ -160,7 +160,7 @@ namespace Syleren.Player
 
 		private bool Check_Death()
 		{
-			bool flag = !base.PlayerRoot.IsAlive;
+			bool flag = !PlayerRoot.IsAlive;
 			bool result;
 			if (flag)
 			{

@@ -161,7 +161,7 @@ namespace Syleren.Player
 				// grenade actually is.
 				direction = point - _grenadeBindTranform.position;
 				
-				Syleren.SerializableProjectileLaunchParameters par = new Syleren.SerializableProjectileLaunchParameters();
+				global::SerializableProjectileLaunchParameters par = new global::SerializableProjectileLaunchParameters();
 				par.StartPosition = _grenadeBindTranform.position;
 				par.EndPosition = _grenadeBindTranform.position + direction;
 				par.Damage1 = _grenade.Damage;
@@ -169,9 +169,9 @@ namespace Syleren.Player
 				par.DamageForTank = _grenade.TankDamage;
 				par.Range1 = _grenade.Range;
 				par.Range2 = _grenade.TankRange;
-				par.Owner = Syleren.WeaponOwner.Player;
+				par.Owner = global::WeaponOwner.Player;
 				par.PowerExplosion = 30000f;
-				par.WeaponType = Syleren.WeaponType.GRENADE;
+				par.WeaponType = global::WeaponType.GRENADE;
 				
 				_grenade.Fire(par);
 				

@@ -1,0 +1,5 @@
+/*Wrapper for Syleren.AIHuman namespaces in Unity*/
+public class AIHumanStateMachine_Wrapper : Syleren.AIHuman.AIHumanStateMachine
+{
+	
+}

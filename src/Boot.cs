@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// The boot scene's script: starts the session once, then goes on to the maps scene.
+/// </summary>
+public class Boot : MonoBehaviour
+{
+	void Start()
+	{
+		ComponentsSingleton.CreateOnceAndStartSession();
+		// No intro video plays here, so what waits for its end runs at once.
+		ComponentsSingleton.ExecuteOnceAfterVideo();
+		Loading.LoadScene("maps", false);
+	}
+}

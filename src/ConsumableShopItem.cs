@@ -1,0 +1,69 @@
+using System;
+using System.Xml.Serialization;
+
+/// <summary>
+/// A store item sold in packs of count; the kinds tell their listeners how many the player holds.
+/// </summary>
+public abstract class ConsumableShopItem : InventoryShopItem
+{
+	public delegate void OnAmountChangedDelegate(int amount);
+
+	[XmlAttribute("count")]
+	public int count;
+
+	[XmlIgnore]
+	protected OnAmountChangedDelegate AmountChangedDelegate;
+
+	public ConsumableShopItem()
+	{
+		count = 0;
+		AmountChangedDelegate = null;
+	}
+
+	public void AddAmountChangedDelegate(OnAmountChangedDelegate deleg)
+	{
+		AmountChangedDelegate = (OnAmountChangedDelegate)Delegate.Combine(AmountChangedDelegate, deleg);
+	}
+
+	public void RemoveAmountChangedDelegate(OnAmountChangedDelegate deleg)
+	{
+		AmountChangedDelegate = (OnAmountChangedDelegate)Delegate.Remove(AmountChangedDelegate, deleg);
+	}
+
+	/// <summary>
+	/// Bound to the player's amount change of the kind; passes the new amount on.
+	/// </summary>
+	protected abstract void OnAmountChanged();
+
+	/// <summary>
+	/// An unset count (0) leaves the destination's count.
+	/// </summary>
+	public override void Override(ShopConfigItem destShopConfigItem)
+	{
+		base.Override(destShopConfigItem);
+		ConsumableShopItem item = destShopConfigItem as ConsumableShopItem;
+		if (count != 0)
+		{
+			item.count = count;
+		}
+		if (AmountChangedDelegate != null)
+		{
+			item.AmountChangedDelegate = AmountChangedDelegate;
+		}
+	}
+
+	public override bool IsConsumable()
+	{
+		return true;
+	}
+
+	public override bool IsKontagentConsumable()
+	{
+		return true;
+	}
+
+	public override string GetDescription()
+	{
+		return base.GetDescription() + " count = " + count;
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// The debug popup: its GodModeButton toggles DebugRoot.GodMode.
+/// </summary>
+public class DebugMenu : MonoBehaviour
+{
+	private PopupWindow _mainPopup;
+
+	public void Init()
+	{
+		_mainPopup = PopupManager.CreatePopupWindow("DEBUG", gameObject, false);
+		GUIUtils.HookButton(Utils.FindComponent<UIButton>(transform, "GodModeButton"), delegate
+		{
+			DebugRoot.GodMode = !DebugRoot.GodMode;
+		});
+	}
+}

@@ -1,0 +1,158 @@
+// Stand-in for the sprite/button UI kit: its controls (AutoSpriteControlBase, UIButton, UISlider,
+// UIScrollKnob). A control keeps its input and value-changed delegates and the method it invokes
+// by name, and calls them when a pointer event reaches OnInput; a disabled or hidden control
+// ignores input.
+using System.Reflection;
+using UnityEngine;
+
+public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
+{
+	public MonoBehaviour scriptWithMethodToInvoke;
+	public string methodToInvoke = "";
+	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
+	[SerializeField] protected bool m_ctrlEnabled = true;
+	protected EZInputDelegate inputDelegate;
+	protected EZValueChangedDelegate changeDelegate;
+
+	public virtual bool controlIsEnabled
+	{
+		get { return m_ctrlEnabled; }
+		set { m_ctrlEnabled = value; }
+	}
+
+	public void SetInputDelegate(EZInputDelegate del) { inputDelegate = del; }
+	public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
+	public void RemoveInputDelegate(EZInputDelegate del) { inputDelegate -= del; }
+	public void SetValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate = del; }
+	public void AddValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate += del; }
+
+	public virtual void OnInput(ref POINTER_INFO ptr)
+	{
+		if (!controlIsEnabled || IsHidden()) return;
+		if (inputDelegate != null) inputDelegate(ref ptr);
+		if (ptr.evt == whenToInvoke) InvokeMethod();
+	}
+
+	protected void InvokeMethod()
+	{
+		if (scriptWithMethodToInvoke == null || string.IsNullOrEmpty(methodToInvoke)) return;
+		MethodInfo m = null;
+		for (System.Type t = scriptWithMethodToInvoke.GetType(); m == null && t != null; t = t.BaseType)
+			m = t.GetMethod(methodToInvoke, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
+		if (m == null) Debug.LogError("No method " + methodToInvoke + " on " + scriptWithMethodToInvoke.name);
+		else m.Invoke(scriptWithMethodToInvoke, null);
+	}
+
+	protected void FireValueChanged()
+	{
+		if (changeDelegate != null) changeDelegate(this);
+	}
+}
+
+public class UIButton : AutoSpriteControlBase
+{
+	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+
+	[SerializeField] CONTROL_STATE m_state = CONTROL_STATE.NORMAL;
+
+	public CONTROL_STATE controlState { get { return m_state; } }
+
+	public void SetControlState(CONTROL_STATE s)
+	{
+		m_state = s;
+		m_ctrlEnabled = s != CONTROL_STATE.DISABLED;
+	}
+
+	public override bool controlIsEnabled
+	{
+		get { return m_ctrlEnabled; }
+		set { SetControlState(value ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED); }
+	}
+
+	// The state follows the pointer: held while pressed, normal when released; a tap then reports
+	// the value change.
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		if (!controlIsEnabled || IsHidden()) return;
+		switch (ptr.evt)
+		{
+			case POINTER_INFO.INPUT_EVENT.PRESS:
+			case POINTER_INFO.INPUT_EVENT.DRAG:
+				m_state = CONTROL_STATE.ACTIVE;
+				break;
+			case POINTER_INFO.INPUT_EVENT.RELEASE:
+			case POINTER_INFO.INPUT_EVENT.TAP:
+			case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
+			case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
+				m_state = CONTROL_STATE.NORMAL;
+				break;
+		}
+		base.OnInput(ref ptr);
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) FireValueChanged();
+	}
+}
+
+// A slider: Value runs from 0 to 1 and its knob, a child object, sits along the slider's width at
+// that fraction. Events on the knob reach the slider's input delegate; a drag of the knob sets Value.
+public class UISlider : AutoSpriteControlBase
+{
+	[SerializeField] float m_value;
+	[SerializeField] UIScrollKnob m_knob;
+
+	public float Value
+	{
+		get { return m_value; }
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (v == m_value) return;
+			m_value = v;
+			PlaceKnob();
+			FireValueChanged();
+		}
+	}
+
+	public UIScrollKnob GetKnob() { return m_knob; }
+
+	// Finds or makes the knob; safe to call again (the engine calls it too).
+	public void Start()
+	{
+		if (m_knob != null) return;
+		m_knob = GetComponentInChildren<UIScrollKnob>();
+		if (m_knob == null)
+		{
+			GameObject go = new GameObject(name + " - Knob");
+			go.transform.parent = transform;
+			m_knob = go.AddComponent<UIScrollKnob>();
+		}
+		m_knob.slider = this;
+		PlaceKnob();
+	}
+
+	void PlaceKnob()
+	{
+		if (m_knob == null) return;
+		Vector3 p = m_knob.transform.localPosition;
+		m_knob.transform.localPosition = new Vector3((m_value - 0.5f) * width, p.y, p.z);
+	}
+
+	// Called by the knob when it has been dragged.
+	public void OnKnobMoved()
+	{
+		if (width > 0f) Value = m_knob.transform.localPosition.x / width + 0.5f;
+	}
+}
+
+public class UIScrollKnob : UIButton
+{
+	public UISlider slider;
+
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		if (!controlIsEnabled || IsHidden()) return;
+		base.OnInput(ref ptr);
+		if (slider == null) return;
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG) slider.OnKnobMoved();
+		slider.OnInput(ref ptr);
+	}
+}

@@ -1,0 +1,183 @@
+// Stands in for the sign-in, leaderboard and cloud-save services: Google Play Games (sign-in,
+// cloud save and load, leaderboard queries), Amazon's game services (leaderboards, cloud sync) and
+// the Game Center challenge extensions. Nothing leaves the machine. This device holds no Google
+// account, so nobody is signed in until a test puts one in DeviceAccount and the game signs in;
+// the cloud keeps what was saved to it while a player was signed in.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Zenmetor.Plugins.GASocial
+{
+    // Imported by InventoryShopItem.cs; nothing of it is used.
+}
+
+namespace Zenmetor.Plugins.ASocial
+{
+    public class CloudDataLoadedEventArgs : EventArgs
+    {
+        readonly byte[] _data;
+        public CloudDataLoadedEventArgs(byte[] data) { _data = data; }
+        public byte[] GetRawSaveData() { return _data; }
+    }
+
+    public class CloudConflictEventArgs : EventArgs
+    {
+        readonly string _cloudData;
+        public CloudConflictEventArgs(string cloudData) { _cloudData = cloudData; }
+        public string GetCloudData() { return _cloudData; }
+    }
+
+    public class WhispersyncConflictEventArgs : EventArgs
+    {
+        readonly string _descriptor;
+        public WhispersyncConflictEventArgs(string descriptor) { _descriptor = descriptor; }
+        public string GetCloudStringDescriptor() { return _descriptor; }
+    }
+
+    public class LeaderboardQueryArgs : EventArgs
+    {
+        public string LeaderboardId;
+        public long Score;
+        public int Rank;
+        public string GetLeaderboardId() { return LeaderboardId; }
+        public long GetLeaderboardScore() { return Score; }
+        public int GetLeaderboardRank() { return Rank; }
+    }
+
+    public class LeaderboardsQueryArgs : EventArgs
+    {
+        public string LeaderboardId;
+        public List<Amazon.LeaderboardData> mRetrievedLeaderboards = new List<Amazon.LeaderboardData>();
+        public string GetLeaderboardId() { return LeaderboardId; }
+    }
+
+    public class RetrievedLeaderboardScoresArgs : EventArgs
+    {
+        public List<PlayGameServices.RetrievedTopLeaderboard> mLeaderboards = new List<PlayGameServices.RetrievedTopLeaderboard>();
+    }
+
+    public static class PlayGameServices
+    {
+        public class RetrievedTopLeaderboard
+        {
+            public string LeaderboardID, PlayerID, PlayerName, Rank, Score;
+        }
+
+        /// <summary>The Google account on this device: none, unless a test puts one here.</summary>
+        public static string DeviceAccount;
+
+        static string _cloudDescriptor;
+        static byte[] _cloudData;
+
+        public static bool IsSignedIn { get; private set; }
+
+        public static event EventHandler onConnectedToPGSHandler;
+        public static event EventHandler onConnectionToPGSFailed;
+        public static event EventHandler<CloudDataLoadedEventArgs> onCloudLoadSuccessHandler;
+        public static event EventHandler onCloudLoadNoDataHandler;
+        public static event EventHandler onCloudLoadNetworkErrorHandler;
+        public static event EventHandler<CloudConflictEventArgs> onCloudConflictHandler;
+        public static event EventHandler<CloudDataLoadedEventArgs> onCloudLoadSuccessPostConflictResolutionHandler;
+        public static event EventHandler<RetrievedLeaderboardScoresArgs> onLeaderboardScoresRetrievalCompleteHandler;
+        public static event EventHandler<RetrievedLeaderboardScoresArgs> onLeaderboardScoresRetrievalCompleteNoDataHandler;
+        public static event EventHandler onLeaderboardScoresRetrievalFailedHandler;
+
+        public static void Init(bool autoSignIn, bool cloudSave, int cloudSlot) { Debug.Log("[PlayGames] Init"); }
+
+        public static bool IsPlayServicesSupportedOnDevice() { return DeviceAccount != null; }
+
+        public static void SignIn()
+        {
+            IsSignedIn = DeviceAccount != null;
+            Debug.Log("[PlayGames] sign-in " + (IsSignedIn ? "as " + DeviceAccount : "failed: no account on this device"));
+            EventHandler h = IsSignedIn ? onConnectedToPGSHandler : onConnectionToPGSFailed;
+            if (h != null) h(null, EventArgs.Empty);
+        }
+
+        public static void SaveToCloud(string descriptor, byte[] data)
+        {
+            if (!IsSignedIn) return;
+            _cloudDescriptor = descriptor;
+            _cloudData = (byte[])data.Clone();
+        }
+
+        public static void LoadFromCloud()
+        {
+            if (!IsSignedIn)
+            {
+                if (onCloudLoadNetworkErrorHandler != null) onCloudLoadNetworkErrorHandler(null, EventArgs.Empty);
+            }
+            else if (_cloudData == null)
+            {
+                if (onCloudLoadNoDataHandler != null) onCloudLoadNoDataHandler(null, EventArgs.Empty);
+            }
+            else if (onCloudLoadSuccessHandler != null)
+                onCloudLoadSuccessHandler(null, new CloudDataLoadedEventArgs((byte[])_cloudData.Clone()));
+        }
+
+        /// <summary>Keeping the cloud copy hands it over; keeping the local one leaves it in place.</summary>
+        public static void ResolveConflict(bool useCloud)
+        {
+            Debug.Log("[PlayGames] conflict resolved, keep " + (useCloud ? "cloud " + _cloudDescriptor : "local"));
+            if (useCloud && _cloudData != null && onCloudLoadSuccessPostConflictResolutionHandler != null)
+                onCloudLoadSuccessPostConflictResolutionHandler(null, new CloudDataLoadedEventArgs((byte[])_cloudData.Clone()));
+        }
+    }
+
+    public static class Amazon
+    {
+        public class LeaderboardData
+        {
+            public string mPlayerName;
+            public int mRank;
+            public long mScore;
+        }
+
+        static byte[] _cloudData;
+
+        public static event EventHandler<LeaderboardQueryArgs> LeaderboardQueryRankHandler;
+        public static event EventHandler<LeaderboardQueryArgs> LeaderboardQueryScoreHandler;
+        public static event EventHandler LeaderboardsRetrievalFailedHandler;
+        public static event EventHandler<LeaderboardsQueryArgs> LeaderboardsRetrievedSuccessfullyHandler;
+        public static event EventHandler<WhispersyncConflictEventArgs> WhispersyncConflictHandler;
+
+        public static void Sync(string descriptor, byte[] data) { _cloudData = (byte[])data.Clone(); Debug.Log("[Amazon] synced " + descriptor); }
+        public static byte[] GetServerData() { return _cloudData; }
+        public static void ShowLeaderBoards() { Debug.Log("[Amazon] leaderboards overlay not available here"); }
+    }
+}
+
+namespace Zenmetor
+{
+    public static class GameCenterExtensions
+    {
+        public class Challenge
+        {
+            public string issuingPlayerID;
+            public string receivingPlayerID;
+            public DateTime issueDate;
+            public bool Declined { get; private set; }
+            public void Decline() { Declined = true; }
+        }
+
+        public class ChallengeScore
+        {
+            public string leaderboardID;
+            public long value;
+        }
+
+        public class ScoreChallenge : Challenge
+        {
+            public ChallengeScore score;
+            public ulong scoreContext;
+        }
+
+        /// <summary>No Game Center player is signed in here, so the report fails and no challenge goes out.</summary>
+        public static void IssueChallengeToPlayersAndReportScore(string[] playerIDs, long score, ulong context, string leaderboardID, string message, Action<bool> callback)
+        {
+            Debug.Log("[GameCenter] not signed in: score " + score + " on " + leaderboardID + " not reported, challenge to " + string.Join(",", playerIDs) + " not sent");
+            if (callback != null) callback(false);
+        }
+    }
+}
