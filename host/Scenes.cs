@@ -3,23 +3,25 @@
 using System;
 using UnityEngine;
 
-public static class HostScenes
+public static partial class HostScenes
 {
 	public static void Register()
 	{
 		EngineLoop.Scenes["boot"] = () => Activate(Root("Boot", typeof(Boot)));
+		RegisterMaps();
+		RegisterMissions();
 	}
 
 	/// <summary>Wakes a scene's roots once all of them are built, so that every Awake runs before any Start, as
 	/// in a scene that the player loads.</summary>
-	static void Activate(params GameObject[] roots)
+	internal static void Activate(params GameObject[] roots)
 	{
 		foreach (GameObject root in roots)
 			root.SetActive(true);
 	}
 
 	/// <summary>A root object with the given components, asleep until the scene is activated.</summary>
-	static GameObject Root(string name, params Type[] components)
+	internal static GameObject Root(string name, params Type[] components)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
@@ -29,7 +31,7 @@ public static class HostScenes
 	}
 
 	/// <summary>An object under parent with the given components.</summary>
-	static GameObject Child(GameObject parent, string name, params Type[] components)
+	internal static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;

@@ -28,10 +28,10 @@ public static class Utils
 
 	#region Finding
 
-	public static Transform FindTransform(this Transform parent, string path, bool recursive = false)
+	public static Transform FindTransform(this Transform parent, string path, bool includeInactive = false)
 	{
 		Transform found = parent.Find(path);
-		return found != null || !recursive ? found : FindTransformRecursive(parent, path, true);
+		return found != null ? found : FindTransformRecursive(parent, path, includeInactive);
 	}
 
 	/// <summary>
@@ -57,15 +57,15 @@ public static class Utils
 		return null;
 	}
 
-	public static GameObject FindObject(GameObject parent, string path, bool recursive = false)
+	public static GameObject FindObject(GameObject parent, string path, bool includeInactive = false)
 	{
-		Transform found = FindTransform(parent.transform, path, recursive);
+		Transform found = FindTransform(parent.transform, path, includeInactive);
 		return found == null ? null : found.gameObject;
 	}
 
-	public static T FindComponent<T>(this Transform parent, string path, bool recursive = false) where T : Component
+	public static T FindComponent<T>(this Transform parent, string path, bool includeInactive = false) where T : Component
 	{
-		Transform found = FindTransform(parent, path, recursive);
+		Transform found = FindTransform(parent, path, includeInactive);
 		return found == null ? null : found.GetComponent<T>();
 	}
 
