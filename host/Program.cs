@@ -4,6 +4,7 @@
 //   press PATH      a tap on the control at that path (e.g. "MainMenu/StoreButton")
 //   back            the device's back key          pause / resume    the app goes to the background and back
 //   list            the active objects at the root  quit             the app quits
+//   debug           opens the debug menu (a developer's build opens it by hand)
 // The engine's log goes to standard output.
 using System;
 using UnityEngine;
@@ -50,6 +51,10 @@ public static class HostProgram
 				break;
 			case "quit":
 				EngineLoop.Quit();
+				break;
+			case "debug":
+				PopupManager.CreateDebugMenuPopup();
+				EngineLoop.Frame();
 				break;
 			default:
 				Console.WriteLine("unknown command: " + command);

@@ -10,6 +10,8 @@ public static partial class HostScenes
 		EngineLoop.Scenes["boot"] = () => Activate(Root("Boot", typeof(Boot)));
 		RegisterMaps();
 		RegisterMissions();
+		RegisterEndless();
+		RegisterDebug();
 	}
 
 	/// <summary>Wakes a scene's roots once all of them are built, so that every Awake runs before any Start, as

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// One playing slot: an AudioSource that remembers which sound id it plays, how long it has played
-/// (duration), and fades in, out to a stop, or out to a pause.
+/// (duration), and fades in, out to a stop, or out to a pause. What it plays is scaled by the
+/// player's volume setting: the music one for SoundManager's music slot, the sound one for the rest.
 /// </summary>
 public class AudioSourceWrapper : MonoBehaviour
 {
@@ -12,6 +13,7 @@ public class AudioSourceWrapper : MonoBehaviour
 	float _startTime;
 	float _fadeSpeed;
 	float _targetVolume;
+	float _volume;
 	bool _stopping;
 	bool _pausing;
 	bool _paused;
@@ -106,7 +108,7 @@ public class AudioSourceWrapper : MonoBehaviour
 		if (_paused || fadeTime <= 0f)
 			Finish();
 		else
-			_fadeSpeed = -Source.volume / fadeTime;
+			_fadeSpeed = -_volume / fadeTime;
 	}
 
 	public void Pause(float fadeout)
@@ -117,7 +119,7 @@ public class AudioSourceWrapper : MonoBehaviour
 		if (fadeout <= 0f)
 			Finish();
 		else
-			_fadeSpeed = -Source.volume / fadeout;
+			_fadeSpeed = -_volume / fadeout;
 	}
 
 	public void Resume(float fadein)
@@ -133,14 +135,21 @@ public class AudioSourceWrapper : MonoBehaviour
 	{
 		if (fadeTime > 0f)
 		{
-			Source.volume = from;
+			_volume = from;
 			_fadeSpeed = _targetVolume / fadeTime;
 		}
 		else
 		{
-			Source.volume = _targetVolume;
+			_volume = _targetVolume;
 			_fadeSpeed = 0f;
 		}
+		ApplyVolume();
+	}
+
+	// The music slot is the one SoundManager names MusicSource.
+	void ApplyVolume()
+	{
+		Source.volume = _volume * (gameObject.name == "MusicSource" ? SoundManager.MusicVolume : SoundManager.SoundVolume);
 	}
 
 	// A finished fade-out either pauses the source or stops it for good.
@@ -174,19 +183,19 @@ public class AudioSourceWrapper : MonoBehaviour
 			return;
 		if (_fadeSpeed != 0f)
 		{
-			float volume = Source.volume + _fadeSpeed * Time.unscaledDeltaTime;
-			if (_fadeSpeed < 0f && volume <= 0f)
+			_volume += _fadeSpeed * Time.unscaledDeltaTime;
+			if (_fadeSpeed < 0f && _volume <= 0f)
 			{
 				Finish();
 				return;
 			}
-			if (volume >= _targetVolume)
+			if (_volume >= _targetVolume)
 			{
-				volume = _targetVolume;
+				_volume = _targetVolume;
 				_fadeSpeed = 0f;
 			}
-			Source.volume = volume;
 		}
+		ApplyVolume();
 		if (!Source.isPlaying)
 			Finish();
 	}

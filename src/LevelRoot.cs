@@ -18,6 +18,7 @@ public class LevelRoot : MonoBehaviour
 
 	int _currentStageIndex;
 	VantagePoint[] _vantagePoints;
+	bool _readySent;
 	bool _completeSent;
 	bool _failedSent;
 	int _spyCounts;
@@ -68,6 +69,18 @@ public class LevelRoot : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
+		// Once every object of the level has started, the hiveminds read their periods, the loading screen may go
+		// and play begins.
+		if (!_readySent)
+		{
+			_readySent = true;
+			GameMessenger.Send(GameMessenger.Messages.Init_LevelRootReady);
+			if (GameplayRoot.Exists())
+			{
+				GameplayRoot.IsGameplayInitialized = true;
+				GameplayRoot.IsGameplayStarted = true;
+			}
+		}
 		StageRoot stage = CurrentStage;
 		if (stage == null)
 			return;

@@ -55,6 +55,17 @@ public class ShopConfig
 			XmlAttributes ignore = new XmlAttributes();
 			ignore.XmlIgnore = true;
 			overrides.Add(typeof(InventoryShopItem), "salePrice", ignore);
+			// Properties with a private setter (such as a bundle's Turret) are state, not config.
+			for (Type t = type; t != typeof(object); t = t.BaseType)
+			{
+				foreach (System.Reflection.PropertyInfo p in t.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (p.GetSetMethod() == null && p.GetSetMethod(true) != null)
+					{
+						overrides.Add(t, p.Name, ignore);
+					}
+				}
+			}
 			serializer = new XmlSerializer(type, overrides, new Type[0], new XmlRootAttribute(elementName), null);
 			_serializers[elementName] = serializer;
 		}

@@ -30,6 +30,12 @@ public class StageRoot : MonoBehaviour
 			DebugName = name;
 	}
 
+	// The spawners under the stage add their default conditions as they wake, after this root.
+	void Start()
+	{
+		_conditions = GetComponentsInChildren<StageCompleteFailedCondition>();
+	}
+
 	public VantagePoint[] VantagePoints { get { return _vantagePoints; } }
 
 	public List<AIHumanFirePoint_Base> FirePoints { get { return _firePoints; } }

@@ -30,6 +30,9 @@ public static class Utils
 
 	public static Transform FindTransform(this Transform parent, string path, bool includeInactive = false)
 	{
+		// A dummy that the data names no name of is not there.
+		if (string.IsNullOrEmpty(path))
+			return null;
 		Transform found = parent.Find(path);
 		return found != null ? found : FindTransformRecursive(parent, path, includeInactive);
 	}
@@ -99,6 +102,9 @@ public static class Utils
 	/// </summary>
 	public static Object LoadAssetByPath(string path)
 	{
+		// Data that names no asset loads none.
+		if (string.IsNullOrEmpty(path))
+			return null;
 		return Resources.LoadAssetAtPath(AssetMapper.Instance.Map(path), typeof(Object));
 	}
 

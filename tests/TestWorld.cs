@@ -20,6 +20,7 @@ public static class TestWorld
 	public static void Fresh(bool keepSave = false)
 	{
 		EngineLoop.Reset();
+		Singleton.Exists = false; // the next Singleton access builds the managers and loads the save again
 		if (!keepSave && Directory.Exists(SaveFolder))
 			Directory.Delete(SaveFolder, true);
 		StorageManagerCached.Reset();

@@ -2,7 +2,8 @@
 // cloud save and load, leaderboard queries), Amazon's game services (leaderboards, cloud sync) and
 // the Game Center challenge extensions. Nothing leaves the machine. This device holds no Google
 // account, so nobody is signed in until a test puts one in DeviceAccount and the game signs in;
-// the cloud keeps what was saved to it while a player was signed in.
+// the cloud keeps what was saved to it while a player was signed in. When a test has another device
+// save to the cloud, a save made here over that copy conflicts with it on the next load.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -69,6 +70,19 @@ namespace Zenmetor.Plugins.ASocial
 
         static string _cloudDescriptor;
         static byte[] _cloudData;
+        // A cloud copy that another device saved and this one has not loaded yet; a save made over it
+        // is held back as this device's side of a conflict.
+        static bool _cloudFromOtherDevice;
+        static string _localDescriptor;
+        static byte[] _localData;
+
+        /// <summary>A test's call: another device signed in to the same account saves to the cloud.</summary>
+        public static void SaveFromOtherDevice(string descriptor, byte[] data)
+        {
+            _cloudDescriptor = descriptor;
+            _cloudData = (byte[])data.Clone();
+            _cloudFromOtherDevice = true;
+        }
 
         public static bool IsSignedIn { get; private set; }
 
@@ -98,6 +112,12 @@ namespace Zenmetor.Plugins.ASocial
         public static void SaveToCloud(string descriptor, byte[] data)
         {
             if (!IsSignedIn) return;
+            if (_cloudFromOtherDevice)
+            {
+                _localDescriptor = descriptor;
+                _localData = (byte[])data.Clone();
+                return;
+            }
             _cloudDescriptor = descriptor;
             _cloudData = (byte[])data.Clone();
         }
@@ -112,14 +132,29 @@ namespace Zenmetor.Plugins.ASocial
             {
                 if (onCloudLoadNoDataHandler != null) onCloudLoadNoDataHandler(null, EventArgs.Empty);
             }
-            else if (onCloudLoadSuccessHandler != null)
-                onCloudLoadSuccessHandler(null, new CloudDataLoadedEventArgs((byte[])_cloudData.Clone()));
+            else if (_localData != null)
+            {
+                if (onCloudConflictHandler != null) onCloudConflictHandler(null, new CloudConflictEventArgs(_cloudDescriptor));
+            }
+            else
+            {
+                _cloudFromOtherDevice = false;
+                if (onCloudLoadSuccessHandler != null)
+                    onCloudLoadSuccessHandler(null, new CloudDataLoadedEventArgs((byte[])_cloudData.Clone()));
+            }
         }
 
-        /// <summary>Keeping the cloud copy hands it over; keeping the local one leaves it in place.</summary>
+        /// <summary>Keeping the cloud copy hands it over; keeping the local one puts it in the cloud.</summary>
         public static void ResolveConflict(bool useCloud)
         {
             Debug.Log("[PlayGames] conflict resolved, keep " + (useCloud ? "cloud " + _cloudDescriptor : "local"));
+            if (!useCloud && _localData != null)
+            {
+                _cloudDescriptor = _localDescriptor;
+                _cloudData = _localData;
+            }
+            _localData = null;
+            _cloudFromOtherDevice = false;
             if (useCloud && _cloudData != null && onCloudLoadSuccessPostConflictResolutionHandler != null)
                 onCloudLoadSuccessPostConflictResolutionHandler(null, new CloudDataLoadedEventArgs((byte[])_cloudData.Clone()));
         }

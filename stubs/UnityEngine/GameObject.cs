@@ -143,6 +143,12 @@ namespace UnityEngine
                         if (need != null && !need.IsAbstract && GetComponent(need) == null) AddComponent(need);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
+            // As the engine's serializer does, a serialized field of a [Serializable] class type is never null.
+            for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
+                foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (f.GetValue(c) == null && f.FieldType.IsClass && !f.FieldType.IsAbstract && f.FieldType.IsSerializable && !typeof(Object).IsAssignableFrom(f.FieldType)
+                        && !(f.FieldType.Namespace ?? "").StartsWith("System") && f.FieldType.GetConstructor(Type.EmptyTypes) != null && Instantiation.IsSerialized(f))
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
             m_Components.Add(c);
             if (c is MonoBehaviour mb && s_Suspend == 0 && activeInHierarchy) mb.Activate();
             return c;
