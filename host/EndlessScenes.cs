@@ -1,15 +1,26 @@
 // The endless and arcade mission scenes, as the host builds them: levels_descr.xml names them, and they are built
-// like a campaign level (see MissionScenes.cs) from their own description.
+// like a campaign level (see MissionScenes.cs) from their own description. The endless stage's spawner also
+// runs the waves (AIHumanSpawnerEndless, found by type); the arcade stage has a plane spawner, woken when play
+// starts, and the convoy condition that finds it among the stage's children.
 using UnityEngine;
 
 public static partial class HostScenes
 {
 	static void RegisterEndless()
 	{
-		foreach (string level in new[] { "mapEndless", "arcade1" })
+		EngineLoop.Scenes["mapEndless"] = () =>
 		{
-			string name = level;
-			EngineLoop.Scenes[name] = () => Mission(LevelBuilderUtility.GetLevelDescriptionByName(name));
-		}
+			Mission(LevelBuilderUtility.GetLevelDescriptionByName("mapEndless"));
+			GameObject.Find("Stage1").transform.Find("Spawner").gameObject.AddComponent<AIHumanSpawnerEndless>();
+		};
+		EngineLoop.Scenes["arcade1"] = () =>
+		{
+			Mission(LevelBuilderUtility.GetLevelDescriptionByName("arcade1"));
+			GameObject stage = GameObject.Find("Stage1");
+			GameObject planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(StageIndependentGameplayObject));
+			// The serialized wave list, empty in the scene as the engine keeps it: the config fills it.
+			planes.GetComponent<AIGroupAirPlaneSpawner>().Infos = new System.Collections.Generic.List<PlaneGroupsSpawnInfo>();
+			stage.AddComponent<AirPlaneConvoyCompleteCondition>();
+		};
 	}
 }

@@ -22,18 +22,37 @@ public static partial class HostScenes
 		for (int i = 0; i < level.stages.Count; i++)
 		{
 			GameObject stage = Root("Stage" + (i + 1), typeof(StageRoot));
-			stage.transform.position = new Vector3(0f, 0f, 20f * i);
 			Child(stage, "VantagePoint", typeof(VantagePoint));
 			GameObject hivemind = Child(stage, "Hivemind", typeof(AIHumanHivemind));
 			Child(hivemind, "FirePoint", typeof(AIHumanFirePoint)).transform.localPosition = new Vector3(0f, 0f, 12f);
 			GameObject spawner = Child(stage, "Spawner", typeof(AIHumanSpawner), typeof(AISpawnObjectStartStageLauncher));
 			spawner.transform.localPosition = new Vector3(0f, 0f, 15f);
 			spawner.GetComponent<AIHumanSpawner>().UseForDifficulty = level.stages[i].SpawnersDifficulty;
+			if (level.stages[i].TankID != null)
+			{
+				// The stage's tank, behind its squad; the spawner takes the tank id from the stage.
+				GameObject tanks = Child(stage, "TankSpawner", typeof(AITankSpawner), typeof(AISpawnObjectStartStageLauncher));
+				tanks.transform.localPosition = new Vector3(0f, 0f, 18f);
+				tanks.GetComponent<AITankSpawner>().UseForDifficulty = level.stages[i].SpawnersDifficulty;
+			}
+			if (level.stages[i].AckackDescrID != null && level.gamePlayDescription.type == EGamePlayType.GAMEPLAY_NORMAL)
+			{
+				// A campaign stage's planes (their waves named by the stage), woken with the stage, and the convoy
+				// condition that counts them and their paratroops.
+				GameObject planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(AISpawnObjectStartStageLauncher));
+				planes.GetComponent<AIGroupAirPlaneSpawner>().Infos = new System.Collections.Generic.List<PlaneGroupsSpawnInfo>();
+				stage.AddComponent<AirPlaneConvoyCompleteCondition>();
+			}
+			stage.transform.position = new Vector3(0f, 0f, 20f * i); // moves the stage with its children
 			roots.Add(stage);
 		}
 		roots.Add(Player());
 		// Last, so that it finds the stages awake.
-		roots.Add(Root("LevelRoot", typeof(LevelRoot)));
+		GameObject levelRoot = Root("LevelRoot", typeof(LevelRoot));
+		// The run path that the player follows from one stage's vantage point to the next.
+		Child(levelRoot, "RunPath", typeof(Trajectory)).GetComponent<Trajectory>().Points =
+			new[] { Vector3.zero, new Vector3(0f, 0f, 20f * level.stages.Count) };
+		roots.Add(levelRoot);
 		GameObject effects = Root("EffectsRoot", typeof(EffectsRoot));
 		EffectsRoot fx = effects.GetComponent<EffectsRoot>();
 		fx._anihilateEffectsPrespawn = new EffectsRoot.AnigaleteEffectsPrespawn[0];
@@ -44,9 +63,19 @@ public static partial class HostScenes
 		fx.RocketExplosionTemplate = Child(effects, "RocketExplosion", typeof(ParticleSystem));
 		fx.ParaBombExplosionTemplate = Child(effects, "ParaBombExplosion", typeof(ParticleSystem));
 		roots.Add(Root("PowerupRoot", typeof(PowerupRoot)));
+		roots.Add(Hud());
 		roots.Add(effects);
 		GameObject camera = Root("CameraRoot", typeof(CameraRoot));
-		Child(camera, "Camera", typeof(Camera), typeof(PostProcessProgram));
+		// The post effects first, as PostProcessProgram finds them on its own object when it starts.
+		Child(camera, "Camera", typeof(Camera), typeof(ContusionPostEffect), typeof(HitBlurPostEffect), typeof(LowHealthPostEffect),
+			typeof(FreezeHitPostEffect), typeof(FlameHitPostEffect), typeof(PoisonHitPostEffect), typeof(BloomPostEffect),
+			typeof(SunShaftPostEffect), typeof(ColorCorrectionPostEffect), typeof(DistortionPostEffect), typeof(RainPostEffect), typeof(PostProcessProgram));
+		GameObject lens = camera.transform.Find("Camera").gameObject;
+		lens.GetComponent<HitBlurPostEffect>().SeparableBlurMaterial = new Material((Shader)null);
+		lens.GetComponent<LowHealthPostEffect>().LowHealthMaterial = new Material((Shader)null);
+		lens.GetComponent<BloomPostEffect>().BrightnessMaterial = new Material((Shader)null);
+		lens.GetComponent<SunShaftPostEffect>().SkyBoxDifferenceMaterial = new Material((Shader)null);
+		lens.GetComponent<SunShaftPostEffect>().RadialBlurMaterial = new Material((Shader)null);
 		roots.Add(camera);
 		Activate(roots.ToArray());
 	}

@@ -9,9 +9,55 @@ public class AIHumanSpawnerEndless : MonoBehaviour
 {
 	public static int CurrentWaveIndex;
 
+	AIHumanSpawner _spawner;
+	bool _subWaveStarted;
+	float _delay;
+
 	void Start()
 	{
 		CurrentWaveIndex = Singleton.EndlessManager.CurrentWaveNumber;
+		GameStatistic.SetValue("wave_number", CurrentWaveIndex);
+		_spawner = GetComponent<AIHumanSpawner>();
+	}
+
+	/// <summary>
+	/// Once play starts, the spawner beside this one spawns the current sub-wave's enemy set. When all of it is
+	/// dead, a sub-wave marked nextWave ends a wave (the wave number goes up and is announced, with the reward
+	/// popup where the sub-wave shows one); the next sub-wave follows after its delay.
+	/// </summary>
+	void Update()
+	{
+		if (!GameplayRoot.IsGameplayStarted || _spawner == null)
+			return;
+		EndlessManager manager = Singleton.EndlessManager;
+		if (!_subWaveStarted)
+		{
+			_delay -= Time.deltaTime;
+			if (_delay > 0)
+				return;
+			_subWaveStarted = true;
+			EndlessManager.EnemySetInfo set = manager.EnemiesInfo.Find(e => e.id == manager.SubWaveInfos[CurrentWaveIndex].enemyID);
+			EndlessManager.EnemyBaseInfo enemy = set.enemyBaseInfos[UnityEngine.Random.Range(0, set.enemyBaseInfos.Count)];
+			System.Collections.Generic.List<int> all = new System.Collections.Generic.List<int>();
+			for (int i = 0; i < enemy.squadData.EnemySettings.Length; i++)
+				all.Add(i);
+			_spawner.ReinitilizeSpawning(enemy.tierID, enemy.squadData, all);
+			return;
+		}
+		if (!_spawner.DestroyedAllSpawned)
+			return;
+		EndlessManager.SubWaveInfo done = manager.SubWaveInfos[CurrentWaveIndex];
+		if (done.nextWave)
+		{
+			int wave = GameStatistic.GetValueInt("wave_number") + 1;
+			GameStatistic.SetValue("wave_number", wave);
+			GameMessenger.Send(GameMessenger.Messages.WaveNumberChange, wave);
+			if (done.showReward)
+				GameplayRoot.ShowEndlessReward();
+		}
+		CurrentWaveIndex = manager.GetNextSubWaveIndex(CurrentWaveIndex);
+		_delay = done.delayAfterWave;
+		_subWaveStarted = false;
 	}
 
 	public bool CheckNextWaveHasBoss()

@@ -71,7 +71,7 @@ public class AirPlaneConvoyCompleteCondition : StageCompleteFailedCondition
 		}
 	}
 
-	private void OnSurvivalFinishTime()
+	private void OnArcadeFinishTime()
 	{
 		_isFinishTime = true;
 	}

@@ -11,8 +11,19 @@ public abstract class ConsumableShopItem : InventoryShopItem
 	[XmlAttribute("count")]
 	public int count;
 
+	/// <summary>
+	/// The pack's picture, which the in-mission store shows on its offer.
+	/// </summary>
+	[XmlAttribute("fullPrefab")]
+	public string fullPrefab = string.Empty;
+
 	[XmlIgnore]
 	protected OnAmountChangedDelegate AmountChangedDelegate;
+
+	public override string FullPrefab
+	{
+		get { return fullPrefab; }
+	}
 
 	public ConsumableShopItem()
 	{
@@ -45,6 +56,10 @@ public abstract class ConsumableShopItem : InventoryShopItem
 		if (count != 0)
 		{
 			item.count = count;
+		}
+		if (!string.IsNullOrEmpty(fullPrefab))
+		{
+			item.fullPrefab = fullPrefab;
 		}
 		if (AmountChangedDelegate != null)
 		{

@@ -41,9 +41,9 @@ public static class GUIUtils
 	}
 
 	/// <summary>
-	/// A tap on the button switches from the TFrom screen to the TTo screen (given, or the one in
-	/// the scene): its Back leads back to the TFrom screen, restored by the backwarder made at the
-	/// tap, and adjust prepares it.
+	/// A tap on the button switches from the TFrom screen to the TTo screen (given, or a new one from
+	/// the store's view of that type's name, since the map destroys it on leaving): its Back leads
+	/// back to the TFrom screen, restored by the backwarder made at the tap, and adjust prepares it.
 	/// </summary>
 	public static void HookScreenSwitchButton<TFrom, TTo>(UIButton button, GameObject toScreen, Backwarder adjust, BackwarderGenerator backwarderGenerator)
 		where TFrom : Component
@@ -51,7 +51,7 @@ public static class GUIUtils
 	{
 		HookButton(button, delegate
 		{
-			GameObject to = toScreen != null ? toScreen : ((TTo)Object.FindObjectOfType(typeof(TTo))).gameObject;
+			GameObject to = toScreen != null ? toScreen : Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/" + typeof(TTo).Name + ".prefab");
 			Back back = to.GetComponent<Back>();
 			if (back != null)
 			{

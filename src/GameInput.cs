@@ -34,6 +34,7 @@ public class GameInput
 	private Dictionary<Buttons, int> _downFrame = new Dictionary<Buttons, int>();
 	private Dictionary<Buttons, int> _upFrame = new Dictionary<Buttons, int>();
 	private HashSet<Buttons> _pressed = new HashSet<Buttons>();
+	private int _lastFrame;
 
 	private GameInput()
 	{
@@ -67,25 +68,48 @@ public class GameInput
 		return SeenThisFrame(_instance._upFrame, button);
 	}
 
+	/// <summary>
+	/// Held from its press until its release; a tap (pressed and released between two frames) is held
+	/// for the frame its press is seen, as a finger holds it for at least that frame.
+	/// </summary>
 	public static bool GetButtonPressed(Buttons button)
 	{
-		return _instance._pressed.Contains(button);
+		_instance.Sync();
+		return _instance._pressed.Contains(button) || GetButtonDown(button);
 	}
 
 	private static bool SeenThisFrame(Dictionary<Buttons, int> frames, Buttons button)
 	{
+		_instance.Sync();
 		int frame;
 		return frames.TryGetValue(button, out frame) && frame == Time.frameCount;
 	}
 
+	/// <summary>
+	/// The frame count starts again only when the engine does (a new run in the same process): the input
+	/// of the earlier run is forgotten, so that none of it is seen again when the count comes back to it.
+	/// </summary>
+	private void Sync()
+	{
+		if (Time.frameCount < _lastFrame)
+		{
+			_downFrame.Clear();
+			_upFrame.Clear();
+			_pressed.Clear();
+		}
+		_lastFrame = Time.frameCount;
+	}
+
 	private void OnInputButtonDown(Buttons button)
 	{
+		Sync();
 		_downFrame[button] = Time.frameCount + 1;
 		_pressed.Add(button);
 	}
 
 	private void OnInputButtonUp(Buttons button)
 	{
+		Sync();
 		_upFrame[button] = Time.frameCount + 1;
 		_pressed.Remove(button);
 	}
@@ -93,6 +117,7 @@ public class GameInput
 	// The finger slid off the button: it is no longer held, but it was not released on it.
 	private void OnInputButtonOff(Buttons button)
 	{
+		Sync();
 		_pressed.Remove(button);
 	}
 }

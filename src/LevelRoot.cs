@@ -43,6 +43,11 @@ public class LevelRoot : MonoBehaviour
 		// Design-time markers drop what only the editor needs before play begins.
 		foreach (DesignDummy dummy in (DesignDummy[])FindObjectsOfType(typeof(DesignDummy)))
 			dummy.Process();
+
+		// The level's start cutscene, where the device allows one, goes under the first stage, whose start launches it.
+		if (_loadedLevelDescription != null && _loadedLevelDescription.levelStartInfo.CutscenePrefab != string.Empty
+			&& SylerenQualityRenderSettings.AllowedStartCutscenes && Stages.Length > 0)
+			Utils.LoadAndInstantiateAssetByPath(_loadedLevelDescription.levelStartInfo.CutscenePrefab).transform.parent = Stages[0].transform;
 	}
 
 	void Start()
@@ -53,12 +58,15 @@ public class LevelRoot : MonoBehaviour
 			GameplayRoot.GameplayType = gameplay.type;
 			GameplayRoot.AckAckMode = gameplay.ackackMode;
 			GameplayRoot.TankTutorial = gameplay.tankTutorial;
+			Singleton.SoundManager.PlayMusic(_loadedLevelDescription.musicTheme);
 		}
+		GameMessenger.Subscribe(GameMessenger.Messages.PlayerReachedVantagePoint, this);
 		GameMessenger.Subscribe(GameMessenger.Messages.PlayerOccupiedVantagePoint, this);
 	}
 
 	void OnDestroy()
 	{
+		GameMessenger.Unsubscribe(GameMessenger.Messages.PlayerReachedVantagePoint, this);
 		GameMessenger.Unsubscribe(GameMessenger.Messages.PlayerOccupiedVantagePoint, this);
 		if (_instance == this)
 			_instance = null;
@@ -99,8 +107,14 @@ public class LevelRoot : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Taking a vantage point of a later stage makes that stage the current one.
+	/// Reaching (as the run ends in a slide) or taking a vantage point of a later stage makes that stage the
+	/// current one, so that the player takes it to shoot.
 	/// </summary>
+	void OnPlayerReachedVantagePoint(VantagePoint vp)
+	{
+		OnPlayerOccupiedVantagePoint(vp);
+	}
+
 	void OnPlayerOccupiedVantagePoint(VantagePoint vp)
 	{
 		if (vp == null)

@@ -161,7 +161,7 @@ public class PopupOneTimePrize : MonoBehaviour
         // is recorded even if the app stops right after.
         if (unlock)
         {
-            StorageManagerCached.WriteCached(string.Format("SeasonStoreInfo.{0}.{1}", prize.eventId), numYears);
+            StorageManagerCached.WriteCached(string.Format("SeasonStoreInfo.{0}", prize.eventId), numYears);
             StorageManagerCached.Flush();
         }
         else

@@ -118,9 +118,9 @@ public class PopupStarsReward : MonoBehaviour
             }
             else if (_unlockedItem is CurrencyShopItem)
             {
-                // Replaced by a fresh item, so the amount set here never changes the shared shop
-                // config entry.
-                _unlockedItem = new CurrencyShopItem();
+                // Replaced by a fresh item of the same currency, so the amount set here never
+                // changes the shared shop config entry.
+                _unlockedItem = new CurrencyShopItem { currency = (_unlockedItem as CurrencyShopItem).currency };
                 _unlockedItem.id = _info.Reward;
                 (_unlockedItem as CurrencyShopItem).amount = _info.RewardNumber;
                 _textReward = (_unlockedItem as CurrencyShopItem).LocalizatedName;

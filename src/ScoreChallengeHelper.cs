@@ -94,13 +94,12 @@ public abstract class ScoreChallengeHelper
 	}
 
 	/// <summary>
-	/// The callback gets the loaded challenges as the subclass keeps them. No challenge service
-	/// reaches this device, so the load finds none, and fails while challenges are unsupported.
+	/// The callback gets the loaded challenges as the subclass keeps them.
 	/// </summary>
 	public void LoadReceivedChallenges(Action<List<ScoreChallengeInfo>> onChallengesLoaded)
 	{
 		_onChallengesLoaded = onChallengesLoaded;
-		OnChallengesLoaded(IsChallengesSupported(), new List<Challenge>());
+		Zenmetor.GameCenterExtensions.LoadReceivedChallenges(OnChallengesLoaded);
 	}
 
 	/// <summary>

@@ -35,6 +35,24 @@ public class EndlessTests
 		Assert.NotNull(PlayerRoot.Instance.GetComponent<SurvivalScore>());
 	}
 
+	// Job 10: the first visit to the endless view shows the wave prizes (grenades_3 from wave 5 in the first slot)
+	// once; its Play button loads the endless map.
+	[Fact]
+	public void EndlessFirstVisitShowsThePrizesAndPlays()
+	{
+		TestWorld.Start(30);
+		EndlessView view = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Maps/EndlessView.prefab").GetComponent<EndlessView>();
+		EngineLoop.Frames(2);
+		view.Init();
+		view.EnableView(true, true);
+		PopupEndlessPremissionPrizes popup = UnityEngine.Object.FindObjectOfType(typeof(PopupEndlessPremissionPrizes)) as PopupEndlessPremissionPrizes;
+		Assert.Equal(1, popup.transform.Find("Offset/Points/Point0").childCount);
+		Assert.False(StorageHelper.ReadBool("FirstOpenEndlessPremissionScreen", true));
+		UIManager.instance.SimulateTap(popup.transform.Find("PlayButton").GetComponent<UIButton>());
+		EngineLoop.Frames(200);
+		Assert.Equal("mapEndless", Application.loadedLevelName);
+	}
+
 	// Job 10: a wave's best score is saved and read back after a restart; only the gain counts.
 	[Fact]
 	public void EndlessHighScoresAreSavedAndReadBack()

@@ -1,0 +1,184 @@
+using System;
+using UnityEngine;
+using Xunit;
+using PGS = Zenmetor.Plugins.ASocial.PlayGameServices;
+
+/// <summary>Timed events and their prizes (job 19), spy missions (job 20), endless waves and arcade planes (jobs 10, 11).</summary>
+public class EventsTests
+{
+	/// <summary>Starts the program with a signed-in player online, as the event screens need.</summary>
+	static void StartOnline()
+	{
+		TestWorld.Start(30);
+		PGS.DeviceAccount = "player@example.com";
+		PGS.SignIn();
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+	}
+
+	static void SignOut()
+	{
+		PGS.DeviceAccount = null;
+		PGS.SignIn();
+	}
+
+	static EndlessView OpenEndlessView()
+	{
+		StorageManagerCached.WriteCached("FirstOpenEndlessPremissionScreen", false);
+		EndlessView view = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Maps/EndlessView.prefab").GetComponent<EndlessView>();
+		EngineLoop.Frames(2);
+		view.Init();
+		view.EnableView(true, true);
+		EngineLoop.Frames(5);
+		return view;
+	}
+
+	// Job 19: the endless screen shows the current event's prizes and starts the event; a beaten prize wave is
+	// paid by the win popup the next time the screen checks the event.
+	[Fact]
+	public void EndlessScreenStartsTheEventAndPaysAWonPrize()
+	{
+		StartOnline();
+		try
+		{
+			EndlessView view = OpenEndlessView();
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PopupEventPrizes)));
+			GameEventInfo info = EndlessEventHelper.GetCurrentEventInfo();
+			Assert.Equal("event_3", info.NameEvent);
+			Assert.True(info.IsStarted);
+
+			Assert.NotNull(EndlessEventHelper.CheckWaveForGivePrize(EndlessEventHelper.GetCurrentEvent(), 5));
+			int soft = Singleton.PlayerData.SoftCurrency;
+			view.EnableView(true, true);
+			EngineLoop.Frames(5);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PopupWinEventPrize)));
+			Assert.Equal(soft + 1000, Singleton.PlayerData.SoftCurrency);
+			Assert.Contains("1", EndlessEventHelper.GetCurrentEventInfo().GivedPrizesList);
+		}
+		finally
+		{
+			SignOut();
+		}
+	}
+
+	// Job 19: a wave prize needs exactly its wave, a score prize at least its score; a leader prize never comes
+	// from either, and nothing is won before the event is started.
+	[Theory]
+	[InlineData(true, "wave", 5, "1")]
+	[InlineData(true, "wave", 6, null)]
+	[InlineData(true, "score", 5000, "2")]
+	[InlineData(true, "score", 9000, "2")]
+	[InlineData(true, "score", 4999, null)]
+	[InlineData(false, "wave", 5, null)]
+	[InlineData(false, "score", 5000, null)]
+	public void EventPrizeConditions(bool started, string kind, int value, string prizeId)
+	{
+		StartOnline();
+		try
+		{
+			GameEvent current = EndlessEventHelper.GetCurrentEvent();
+			GameEventInfo info = new GameEventInfo(current.GameEventName);
+			info.IsStarted = started;
+			EndlessEventHelper.SaveEventInfo(info);
+			GameEvent.GameEventPrize prize = kind == "wave" ? EndlessEventHelper.CheckWaveForGivePrize(current, value)
+				: EndlessEventHelper.CheckScoreForGivePrize(current, value);
+			Assert.Equal(prizeId, prize == null ? null : prize.PrizeID);
+			Assert.Equal(prizeId == null ? new string[0] : new[] { prizeId }, EndlessEventHelper.GetCurrentEventInfo().NeedGivePrizesList.ToArray());
+		}
+		finally
+		{
+			SignOut();
+		}
+	}
+
+	/// <summary>Starts with the bureau unlocked and today's bonus taken, and goes from the main menu to the map.</summary>
+	static PopupSpySightings OpenMapWithBureau()
+	{
+		TestWorld.Start(0);
+		GameStatistic.SetValue("ShowBureau", 0); // the session's statistics outlive the test world; a new session has none
+		Singleton.ShopData.UnlockBureauGroup();
+		DailyBonusHelper.AcknowledgePendingDailyBonusReward();
+		EngineLoop.Frames(30);
+		HostProgram.Run("press MainMenu(Clone)/Buttons/CampaignButton");
+		EngineLoop.Frames(30);
+		return UnityEngine.Object.FindObjectOfType(typeof(PopupSpySightings)) as PopupSpySightings;
+	}
+
+	// Job 20: with no saved spy the map offers a sighting of countOfMaps missions; trying one loads it as a spy
+	// mission and counts today's try.
+	[Fact]
+	public void SpySightingOnTheMapLoadsTheSpyMission()
+	{
+		PopupSpySightings popup = OpenMapWithBureau();
+		Assert.NotNull(popup);
+		Assert.Equal(2, SpyMissionHelper.SpyInfo.ListAllMissionsKontagentIds.Count);
+		int first = SpyMissionHelper.SpyInfo.ListAllMissionsKontagentIds[0];
+		UIManager.instance.SimulateTap(popup.transform.Find("Offset/MissionsOffset/slot1/TryButton").GetComponent<UIButton>());
+		EngineLoop.Frames(300);
+		Assert.Equal(first, LevelRoot.LoadedLevelDescription.kontagentMissionID);
+		Assert.True(LevelRoot.LoadedLevelDescription.missionWithSpy);
+		Assert.Equal(1, StorageHelper.ReadXml<int>("Spy.CountToday", 0));
+	}
+
+	// Job 20: an informant marks the mission whose middle stage has the lowest hivemind level as the super spy's,
+	// and from then on the reward is the top one.
+	[Theory]
+	[InlineData(1, 2, 0)]
+	[InlineData(2, 1, 1)]
+	public void InformantPicksTheEasiestMissionAndTheTopReward(int id1, int id2, int superSpy)
+	{
+		OpenMapWithBureau();
+		SpyMissionHelper.SpyInfo.ListAllMissionsKontagentIds = new System.Collections.Generic.List<int> { id1, id2 };
+		SpyMissionHelper.SetCheckedMission(true, false);
+		SpyMissionHelper.CalculateSpyReward();
+		Assert.Equal(superSpy, SpyMissionHelper.SpyInfo.IdOfMisssionWithSuperSpy);
+		Assert.Equal(5, SpyMissionHelper.SpyInfo.RewardCount);
+	}
+
+	static void LoadLevel(string name)
+	{
+		TestWorld.Start(30);
+		Loading.LoadMission(MapFlowScript.LevelDescriptions.Find(l => l.levelName == name), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		EngineLoop.Frames(300);
+		Assert.Equal(name, Application.loadedLevelName);
+	}
+
+	static void KillAll<T>() where T : AIBehaviour
+	{
+		foreach (T ai in (T[])UnityEngine.Object.FindObjectsOfType(typeof(T)))
+			if (ai.IsAlive)
+				ai.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 100000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
+		EngineLoop.Frames(30);
+	}
+
+	// Job 10: in the endless level the first wave's enemy set is spawned once play starts; clearing it raises the
+	// wave number and, after the wave's delay, the next sub-wave's set comes.
+	[Fact]
+	public void EndlessClearedWaveStartsTheNext()
+	{
+		LoadLevel("mapEndless");
+		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType(typeof(AIHumanBehaviour_Wrapper)));
+		KillAll<AIHumanBehaviour_Wrapper>();
+		Assert.Equal(1, GameStatistic.GetValueInt("wave_number"));
+		Assert.Equal(1, AIHumanSpawnerEndless.CurrentWaveIndex);
+		EngineLoop.Frames(120);
+		Assert.Contains((AIBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(AIHumanBehaviour_Wrapper)), ai => ai.IsAlive);
+	}
+
+	// Job 11: in the arcade level the plane spawner sends planes once play starts; shot-down planes score, and when
+	// the arcade clock runs out the convoy condition fails the stage and the result menu records the high score.
+	[Fact]
+	public void ArcadePlanesScoreAndTimeUpEndsTheMission()
+	{
+		LoadLevel("arcade1");
+		int planes = UnityEngine.Object.FindObjectsOfType(typeof(AIAirPlaneBase)).Length;
+		Assert.NotEqual(0, planes);
+		KillAll<AIAirPlaneBase>();
+		Assert.Equal(planes, GameStatistic.GetValueInt("killed_airplanes"));
+		int score = PlayerRoot.Instance.GetComponent<ArcadeScore>().GetArcadeScore();
+		Assert.True(score > 0);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu)));
+		EngineLoop.Frames(30 * 120);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu)));
+		Assert.Equal(score, Singleton.PlayerData.ArcadeScore);
+	}
+}

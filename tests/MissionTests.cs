@@ -28,14 +28,14 @@ public class MissionTests
 		return list;
 	}
 
-	static void KillAll()
+	static void KillAll(System.Predicate<AIBehaviour> which = null, int frames = 30)
 	{
-		foreach (AIBehaviour ai in AliveEnemies())
+		foreach (AIBehaviour ai in AliveEnemies().FindAll(which ?? (ai => true)))
 		{
 			HitDescriptor hit = new HitDescriptor { damage = 1000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f };
 			ai.gameObject.SendMessage("OnHit", hit);
 		}
-		EngineLoop.Frames(30);
+		EngineLoop.Frames(frames);
 	}
 
 	[Fact]
@@ -82,5 +82,151 @@ public class MissionTests
 		EngineLoop.Frames(60);
 		Assert.True(GameplayRoot.IsLevelFinished);
 		Assert.NotNull(Singleton.LevelProgression.GetPassedByName("mission103"));
+	}
+
+	[Fact]
+	public void PlayerRunsToTheNextStageAndWinsAMultiStageMission()
+	{
+		LoadMission("mission101");
+		KillAll();
+		EngineLoop.Frames(300);
+		Assert.Equal(1, LevelRoot.CurrentStageIndex);
+		Assert.Equal(FlowTypes.ShootingFlow, PlayerRoot.CurrentFlowType);
+		Assert.Equal(LevelRoot.CurrentStage.GeneralVantagePoint.transform.position, PlayerRoot.Instance.transform.position);
+		KillAll();
+		EngineLoop.Frames(60);
+		Assert.True(GameplayRoot.IsLevelFinished);
+	}
+
+	/// <summary>mission103 pays xpscPerStar 70 in currency and XP, and a grenade, for each of its three stars on a
+	/// first pass, plus the kill rewards; the stars are saved.</summary>
+	[Fact]
+	public void WinRewardsEveryNewStarAndTheKillsAndSavesTheStars()
+	{
+		LoadMission("mission103");
+		int sc = Singleton.PlayerData.SoftCurrency, grenades = Singleton.PlayerData.GrenadesAmount;
+		KillAll();
+		EngineLoop.Frames(60);
+		int kills = GameStatistic.GetValueInt("killed_human_enemies"), heads = GameStatistic.GetValueInt("killed_human_enemies_headshots");
+		// Player.xml: a kill pays 10 currency and 10 XP, a headshot 15 more of each.
+		Assert.Equal(3 * 70 + kills * 10 + heads * 15, Singleton.PlayerData.SoftCurrency - sc);
+		Assert.Equal(3 * 70 + kills * 10 + heads * 15, Singleton.PlayerData.XP);
+		Assert.Equal(grenades + 3, Singleton.PlayerData.GrenadesAmount);
+		TestWorld.Fresh(keepSave: true);
+		Assert.Equal(3, Singleton.LevelProgression.GetPassedByName("mission103").StarsCount);
+	}
+
+	[Theory]
+	[InlineData("ContinueButton", "maps")]
+	[InlineData("RestartButton", "mapEndless")]
+	public void WinLoseMenuButtonsLeaveTheMission(string button, string scene)
+	{
+		LoadMission("mission103");
+		KillAll();
+		EngineLoop.Frames(60);
+		Assert.True(UIManager.instance.SimulateTap(button));
+		EngineLoop.Frames(60);
+		Assert.Equal(scene, Application.loadedLevelName);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void DeathOffersARevivePaidInHardCurrencyOrGivingUp(bool revive)
+	{
+		LoadMission("mission103");
+		int hc = Singleton.PlayerData.HardCurrency;
+		PlayerRoot.Instance.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 10000f, projectileOwner = WeaponOwner.EnemyHuman, hitType = WeaponHitType.COMMON });
+		EngineLoop.Frames(150);
+		Assert.False(PlayerRoot.IsAlive);
+		Assert.True(UIManager.instance.SimulateTap(revive ? "BuyButton/Regular" : "DieButton"));
+		EngineLoop.Frames(60);
+		Assert.Equal(revive, PlayerRoot.Exist && PlayerRoot.IsAlive);
+		Assert.Equal(revive ? hc - 10 : hc, Singleton.PlayerData.HardCurrency);
+		Assert.Equal(revive ? "mission103" : "maps", Application.loadedLevelName);
+	}
+
+	/// <summary>mission102 names a start cutscene (levels_descr.xml startCutscene, cutscenes_descr.xml): it holds the
+	/// player in the cutscene flow with its subtitles for two seconds, then play begins; a tap skips it.</summary>
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void StartCutscenePlaysThenShootingBegins(bool tap)
+	{
+		LoadMission("mission102", 10);
+		Assert.Equal(FlowTypes.CutsceneFlow, PlayerRoot.CurrentFlowType);
+		if (tap)
+			Press(GameInput.Buttons.TapAnywhere, 5);
+		else
+			EngineLoop.Frames(30);
+		Assert.Equal(tap ? FlowTypes.ShootingFlow : FlowTypes.CutsceneFlow, PlayerRoot.CurrentFlowType);
+		EngineLoop.Frames(60);
+		Assert.Equal(FlowTypes.ShootingFlow, PlayerRoot.CurrentFlowType);
+	}
+
+	/// <summary>mission102's first stage sends a plane that drops two paratroops (ackack_descr.xml: paratroop_drop);
+	/// only those shot as they fall count as killed, not those that land; with the plane and the squad shot down
+	/// the stage completes.</summary>
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void StagePlaneDropsParatroopsThatMustBeShotDown(bool shoot)
+	{
+		LoadMission("mission102");
+		for (int i = 0; i < 30 && (GameStatistic.GetValueInt("all_paratroops") < 2 || AliveEnemies().Exists(ai => ai is AIParatroop)); i++)
+			KillAll(ai => shoot && ai is AIParatroop, 10);
+		KillAll();
+		Assert.Equal(2, GameStatistic.GetValueInt("all_paratroops"));
+		Assert.Equal(shoot ? 2 : 0, GameStatistic.GetValueInt("killed_paratroops"));
+		Assert.Equal(1, GameStatistic.GetValueInt("killed_airplanes"));
+		Assert.True(LevelRoot.CurrentStage.CompleteCondition);
+	}
+
+	/// <summary>mission102's second stage sends its tank (tank_light) behind the squad; small arms leave it whole, a
+	/// bazooka rocket destroys it, and the stage completes.</summary>
+	[Fact]
+	public void StageTankSpawnsAndABazookaDestroysIt()
+	{
+		LoadMission("mission102");
+		KillAll();
+		EngineLoop.Frames(300);
+		Assert.Equal(1, LevelRoot.CurrentStageIndex);
+		AIBehaviour tank = AliveEnemies().Find(ai => ai.IsTank);
+		Assert.NotNull(tank);
+		KillAll(); // the squad falls; the tank takes no harm from bullets
+		Assert.True(tank.IsAlive);
+		Assert.False(LevelRoot.CurrentStage.CompleteCondition);
+		Singleton.PlayerData.BazookasAmount = 1;
+		Press(GameInput.Buttons.Bazooka, 60);
+		Press(GameInput.Buttons.Fire, 120);
+		Assert.False(tank.IsAlive);
+		EngineLoop.Frames(60);
+		Assert.True(GameplayRoot.IsLevelFinished);
+	}
+
+	static void Press(GameInput.Buttons button, int frames)
+	{
+		GameMessenger.Send(GameMessenger.Messages.InputButtonDown, button);
+		EngineLoop.Frames(2);
+		GameMessenger.Send(GameMessenger.Messages.InputButtonUp, button);
+		EngineLoop.Frames(frames);
+	}
+
+	/// <summary>The briefing of mission101 offers its recommended weapon (smg1, 500 soft currency) and starts the
+	/// mission.</summary>
+	[Fact]
+	public void BriefingBuysTheRecommendedWeaponAndStartsTheMission()
+	{
+		TestWorld.Start(5);
+		HostProgram.Run("press MapButton1");
+		HostProgram.Run("press MissionNodeBtn(Clone)");
+		EngineLoop.Frames(5);
+		int soft = Singleton.PlayerData.SoftCurrency;
+		Assert.True(UIManager.instance.SimulateTap("MissionBriefView(Clone)/Item/WeaponPlate(Clone)/Offsets/BuyButtonOffset/BuyButton/Regular"));
+		Assert.Equal(soft - 500, Singleton.PlayerData.SoftCurrency);
+		Assert.True(UIManager.instance.SimulateTap("MissionBriefView(Clone)/ButtonStart"));
+		EngineLoop.Frames(30);
+		Assert.Equal("mission101", Application.loadedLevelName);
+		Assert.True(GameplayRoot.IsGameplayStarted);
 	}
 }

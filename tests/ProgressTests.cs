@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using System.Collections.Generic;
+using Zenmetor.Localization;
 using Zenmetor.Plugins.ASocial;
 
 /// <summary>Progression rewards, achievements, tutorial, rate me, challenges and leaderboards.</summary>
@@ -153,12 +155,269 @@ public class ProgressTests
 		Assert.Equal(hard + player.LevelsHCReward.Find(r => r.Level == 2).HardReward, player.HardCurrency);
 	}
 
-	[Fact]
-	public void ChallengeSceneOpensTheChallengeScreen()
+	[Theory]
+	[InlineData("challenge", typeof(TestChallenge))]
+	[InlineData("survial_test", typeof(SurvialScript))]
+	public void DebugScenesOpenTheirScreens(string scene, Type screen)
 	{
 		TestWorld.Start(3);
-		Application.LoadLevel("challenge");
+		Application.LoadLevel(scene);
 		EngineLoop.Frames(5);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(TestChallenge)));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(screen));
 	}
+
+	[Fact]
+	public void MapShowsTheStarsRewardOnceAndPaysIt()
+	{
+		TestWorld.Start(3);
+		Singleton.LevelProgression.AddLevelToList("mission101", true, true, true);
+		StorageManagerCached.Flush();
+		TestWorld.Start(3, keepSave: true);
+		int soft = Singleton.PlayerData.SoftCurrency;
+		EngineLoop.Frames(200);
+		PopupStarsReward popup = UnityEngine.Object.FindObjectOfType(typeof(PopupStarsReward)) as PopupStarsReward;
+		Assert.NotNull(popup);
+		Assert.Equal(soft + 500, Singleton.PlayerData.SoftCurrency);
+		Tap(popup, "ContinueButton");
+		EngineLoop.Frames(200);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PopupStarsReward)));
+		TestWorld.Start(200, keepSave: true);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PopupStarsReward)));
+		Assert.Equal(soft + 500, Singleton.PlayerData.SoftCurrency);
+	}
+
+	[Theory]
+	[InlineData("dailybonus_sc_1", 500)]
+	[InlineData("dailybonus_hc_1", 10)]
+	[InlineData("smg2", 1)]
+	public void StarsRewardGivesItsItemOrCurrency(string reward, int number)
+	{
+		TestWorld.Start(3);
+		PlayerData player = Singleton.PlayerData;
+		Func<int> balance = reward == "dailybonus_sc_1" ? () => player.SoftCurrency : reward == "dailybonus_hc_1" ? () => player.HardCurrency : () => Singleton.ShopData.FindShopItemById("smg2").IsPurchaised() ? 1 : 0;
+		int before = balance();
+		PopupManager.CreateRewardWindow(new StarsRewardData.StarsRewardInfo { Stars = 3, Reward = reward, RewardNumber = number });
+		Assert.Equal(before + number, balance());
+	}
+
+	[Fact]
+	public void MapShowsTheOneTimePrizeOnceInItsSeason()
+	{
+		ServerTime.Now = new DateTime(2013, 12, 25, 12, 0, 0);
+		try
+		{
+			TestWorld.Start(3);
+			Singleton.LevelProgression.AddLevelToList("mission101", false, false, false);
+			Singleton.LevelProgression.AddLevelToList("mission102", false, false, false);
+			DailyBonusHelper.AcknowledgePendingDailyBonusReward();
+			Assert.Contains("CREDIT_IN_GAME_AWARD (One Time Prize)", Log(() => TestWorld.Start(200, keepSave: true)));
+			PopupOneTimePrize popup = UnityEngine.Object.FindObjectOfType(typeof(PopupOneTimePrize)) as PopupOneTimePrize;
+			Tap(popup, "ContinueButton");
+			Assert.DoesNotContain("One Time Prize", Log(() => TestWorld.Start(200, keepSave: true)));
+			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PopupOneTimePrize)));
+		}
+		finally
+		{
+			ServerTime.Now = null;
+		}
+	}
+
+	[Fact]
+	public void SeasonStorePrizeIsRecordedUnderTheKeyTheSeasonCheckReads()
+	{
+		TestWorld.Start(5);
+		OneTimePrizeInfo prize = new OneTimePrizeInfo { eventId = "christmas", anniversary = 2012, currentYear = 2013, weaponId = "smg2", prefab = "Assets/Resources/GUI/Prefabs/Store/Icons/Smg2.prefab" };
+		PopupOneTimePrize popup = PopupManager.CreateOneTimePrizeWindow(prize, true);
+		Assert.Equal(1, StorageHelper.ReadXml("SeasonStoreInfo.christmas", 0));
+		Tap(popup, "ContinueButton");
+		EngineLoop.Frames(10);
+		Assert.Equal(MapFlowScript.TypeView.Store, MapFlowScript.FirstView);
+	}
+
+	[Fact]
+	public void BureauUnlockPaysThePassedMissionsGrantOnce()
+	{
+		TestWorld.Start(0);
+		Singleton.LevelProgression.AddLevelToList("mission103", false, false, false);
+		int axis = Singleton.PlayerData.AxisCurrency;
+		EngineLoop.Frames(200);
+		PopupBureauUnlock popup = UnityEngine.Object.FindObjectOfType(typeof(PopupBureauUnlock)) as PopupBureauUnlock;
+		Assert.True(Singleton.ShopData.IsBureauGroupUnlocked());
+		Assert.Equal(axis + 20, Singleton.PlayerData.AxisCurrency);
+		Tap(popup, "BureauStore");
+		EngineLoop.Frames(10);
+		Assert.Equal(MapFlowScript.TypeView.Store, MapFlowScript.FirstView);
+		StorageManagerCached.Flush();
+		TestWorld.Start(200, keepSave: true);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PopupBureauUnlock)));
+		Assert.Equal(axis + 20, Singleton.PlayerData.AxisCurrency);
+	}
+
+	[Fact]
+	public void MainMenuIntelButtonShowsTheBureauInfo()
+	{
+		TestWorld.Start(5);
+		Singleton.ShopData.UnlockBureauGroup();
+		// A spy sighting that an earlier test left in SpyMissionHelper's static would take the button's place.
+		SpyMissionHelper.SpyInfo?.ListAllMissionsKontagentIds.Clear();
+		HostProgram.Run("press MainMenuButton");
+		EngineLoop.Frames(5);
+		HostProgram.Run("press MainMenu(Clone)/Buttons/IntellButton");
+		PopupBureauInfo popup = UnityEngine.Object.FindObjectOfType(typeof(PopupBureauInfo)) as PopupBureauInfo;
+		Assert.NotNull(popup);
+		Assert.StartsWith("Win axis plans ", popup.transform.Find("Offset/Section1/SubText").GetComponent<SpriteText>().Text);
+	}
+
+	/// <summary>Checks that the map tutorial's arrow points at target (it bounces within 50 units); returns the shown message.</summary>
+	static string Hint(Transform target)
+	{
+		TutorialMapView view = UnityEngine.Object.FindObjectOfType(typeof(TutorialMapView)) as TutorialMapView;
+		Transform arrow = view.transform.Find("tutorialArrow");
+		Assert.True(arrow.gameObject.activeSelf);
+		Vector3 gap = arrow.position - target.position;
+		gap.z = 0;
+		Assert.InRange(gap.magnitude, 0f, 50f);
+		return view.GetComponent<MapsScreen_HideableElement>().Visible ? view.GetComponentInChildren<SpriteText>().Text : null;
+	}
+
+	[Fact]
+	public void MapTutorialLeadsFromTheCampaignToTheMachineGunAndBack()
+	{
+		TestWorld.Start(3);
+		Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
+		Singleton.PlayerData.AddSoftCurrency(100000, "test", "CREDIT_SC");
+		StorageManagerCached.Flush();
+		TestWorld.Start(100, keepSave: true);
+		Transform campaign = (UnityEngine.Object.FindObjectOfType(typeof(MapView)) as MapView).MapChapterButtons[0];
+		Assert.Equal("Select a campaign", Hint(campaign));
+
+		Assert.True(UIManager.instance.SimulateTap(campaign.GetComponent<UIButton>()));
+		EngineLoop.Frames(100);
+		CampaignView campaignView = UnityEngine.Object.FindObjectOfType(typeof(CampaignView)) as CampaignView;
+		Assert.Equal("Select a new mission", Hint(Array.Find(campaignView.GetComponentsInChildren<ButtonItem>(true), b => b.MissionNumber == 102).transform));
+
+		HostProgram.Run("press StoreButton");
+		EngineLoop.Frames(100);
+		InventoryStoreFrontItemPlate smg = Array.Find(UnityEngine.Object.FindObjectsOfType(typeof(InventoryStoreFrontItemPlate)), p => ((InventoryStoreFrontItemPlate)p).GetItemId() == "smg1") as InventoryStoreFrontItemPlate;
+		Transform buy = smg.GetComponentInChildren<BuyEquipEquippedHandler>().transform;
+		Assert.Equal("PURCHASE A MACHINE GUN", Hint(buy));
+
+		Assert.True(UIManager.instance.SimulateTap(buy.GetComponentInChildren<UIButton>()));
+		EngineLoop.Frames(100);
+		Assert.False(TutorialHelper.IsForcingPurchase);
+		Assert.Null(Hint(GameObject.Find("BackIcon").transform));
+	}
+
+	/// <summary>Runs the test with the given player signed in, and nobody after it.</summary>
+	static void SignedIn(string account, Action test)
+	{
+		PlayGameServices.DeviceAccount = account;
+		try
+		{
+			SocialHelper.Login(null);
+			test();
+		}
+		finally
+		{
+			Zenmetor.GameCenterExtensions.ReceivedChallenges.Clear();
+			PlayGameServices.DeviceAccount = null;
+			PlayGameServices.SignIn();
+		}
+	}
+
+	static Zenmetor.GameCenterExtensions.ScoreChallenge ChallengeFrom(string friend, string player, long score)
+	{
+		return new Zenmetor.GameCenterExtensions.ScoreChallenge { issuingPlayerID = friend, receivingPlayerID = player, issueDate = DateTime.Today, score = new Zenmetor.GameCenterExtensions.ChallengeScore { leaderboardID = "FLCN_LAB_DEFENCE", value = score } };
+	}
+
+	[Fact]
+	public void EndlessLeaderboardRowOpensThePlayersInfo() => SignedIn("dan", () =>
+	{
+		TestWorld.Start(30);
+		SocialHelper.ReportLeaderboard("FLCN_LAB_DEFENCE", 1234, Utils.CreatePlayerLeaderboardContext(true));
+		StorageManagerCached.WriteCached("FirstOpenEndlessPremissionScreen", false);
+		EndlessView view = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Maps/EndlessView.prefab").GetComponent<EndlessView>();
+		EngineLoop.Frames(2);
+		view.Init();
+		view.EnableView(true, true);
+		EngineLoop.Frames(5);
+		Assert.True(UIManager.instance.SimulateTap("GlobalButton"));
+		EngineLoop.Frames(20);
+		UserInfo row = Array.Find(UnityEngine.Object.FindObjectsOfType(typeof(UserInfo)), u => ((UserInfo)u).transform.Find("Name").GetComponent<UILabel>().text == "dan") as UserInfo;
+		Assert.Equal("1,234", row.transform.Find("Score").GetComponent<SpriteText>().Text);
+		Assert.True(UIManager.instance.SimulateTap(row.ChangeButton));
+		PopupUserInfo info = UnityEngine.Object.FindObjectOfType(typeof(PopupUserInfo)) as PopupUserInfo;
+		Assert.Equal("1,234", info.transform.Find("Score").GetComponent<SpriteText>().Text);
+		Assert.Equal(Strings.GetString(Singleton.PlayerData.GetWeapon(0).NameId), info.transform.Find("Weapons/Weapon1/WeaponName").GetComponent<SpriteText>().Text);
+	});
+
+	[Fact]
+	public void ChallengeFromThePlayersInfoReportsTheScoreAndIsNotResentForTheSameScore() => SignedIn("eve", () =>
+	{
+		TestWorld.Start(3);
+		SocialHelper.ScoreInfo bob = new SocialHelper.ScoreInfo(new CustomUser("bob", "bob", null, true, UnityEngine.SocialPlatforms.UserState.Online), new CustomScore(DateTime.Now, "900", "FLCN_LAB_DEFENCE", 0, "bob", 900, 0), 2);
+		PopupUserInfo info = PopupManager.CreateUserInfoWindow(bob, 1500, "FLCN_LAB_DEFENCE", true, false, UnityEngine.SocialPlatforms.UserScope.FriendsOnly, 2);
+		Tap(info, "ChallengeButton");
+		List<SocialHelper.ScoreInfo> board = null;
+		SocialHelper.LoadGlobalScores("FLCN_LAB_DEFENCE", UnityEngine.SocialPlatforms.TimeScope.AllTime, scores => board = new List<SocialHelper.ScoreInfo>(scores));
+		Assert.Equal(1500, board.Find(s => s.User.id == "eve").Score.value);
+		StorageManagerCached.Flush();
+
+		TestWorld.Start(3, keepSave: true);
+		Assert.False(Singleton.EndlessChallengeHelper.CanSendScoreChallengeToPlayer("bob", 1500));
+		Assert.True(Singleton.EndlessChallengeHelper.CanSendScoreChallengeToPlayer("bob", 1501));
+		info = PopupManager.CreateUserInfoWindow(bob, 1500, "FLCN_LAB_DEFENCE", true, false, UnityEngine.SocialPlatforms.UserScope.FriendsOnly, 2);
+		Assert.False(Utils.FindTransform(info.transform, "ChallengeButton").gameObject.activeSelf);
+	});
+
+	[Theory]
+	[InlineData(701, 1, 0)]
+	[InlineData(700, 0, 1)]
+	[InlineData(300, 0, 1)]
+	public void MultiplayerChallengeAgainstAFriendsScoreIsWonOrLostAndSaved(long score, int wins, int loses) => SignedIn("fay", () =>
+	{
+		TestWorld.Start(3);
+		Zenmetor.GameCenterExtensions.ReceivedChallenges.Add(ChallengeFrom("bob", "fay", 700));
+		MultiplayerChallengeHelper helper = new MultiplayerChallengeHelper("FLCN_LAB_DEFENCE");
+		helper.Init();
+		helper.SendScoreChallengeToPlayer("bob", score, "", null);
+		helper.SaveChallenges();
+		StorageManagerCached.Flush();
+		Assert.True(Zenmetor.GameCenterExtensions.ReceivedChallenges[0].Declined);
+
+		TestWorld.Start(3, keepSave: true);
+		helper = new MultiplayerChallengeHelper("FLCN_LAB_DEFENCE");
+		helper.LoadChallenges(new List<UnityEngine.SocialPlatforms.IUserProfile> { new CustomUser("bob", "bob", null, true, UnityEngine.SocialPlatforms.UserState.Online) });
+		Assert.Equal(wins, helper.GetPlayerWinsCount("bob"));
+		Assert.Equal(loses, helper.GetPlayerLosesCount("bob"));
+		Assert.False(helper.IsWaitReplyFromFriend("bob"));
+	});
+
+	[Fact]
+	public void EndlessDebugScreenTakesTheSurvivalScoreUpToThePlayersLeaderboardBest() => SignedIn("gus", () =>
+	{
+		TestWorld.Start(3);
+		SocialHelper.ReportLeaderboard("FLCN_LAB_DEFENCE", 4321, 0);
+		Assert.Equal(0, Singleton.PlayerData.SurvivalScore);
+		new GameObject("EndlessViewTemp").AddComponent<EndlessViewTemp>();
+		EngineLoop.Frames(2);
+		Assert.Equal(4321, Singleton.PlayerData.SurvivalScore);
+	});
+
+	[Fact]
+	public void FriendsChallengeIsListedForItsLeaderboardUntilDeclined() => SignedIn("hal", () =>
+	{
+		TestWorld.Start(3);
+		Zenmetor.GameCenterExtensions.ScoreChallenge challenge = ChallengeFrom("bob", "hal", 800);
+		Zenmetor.GameCenterExtensions.ReceivedChallenges.Add(challenge);
+		EndlessChallengeHelper helper = Singleton.EndlessChallengeHelper;
+		List<ScoreChallengeHelper.ScoreChallengeInfo> loaded = null;
+		helper.LoadReceivedChallenges(list => loaded = list);
+		Assert.Equal("bob", Assert.Single(loaded).FriendID);
+		Singleton.EndlessChallengeHelperAlphaGroup.LoadReceivedChallenges(Assert.Empty);
+		helper.DeclineChallenge("bob", challenge);
+		Assert.False(helper.IsPlayerHasChallenges());
+		helper.LoadReceivedChallenges(list => loaded = list);
+		Assert.Empty(loaded);
+	});
 }

@@ -69,25 +69,23 @@ public class UIButton : AutoSpriteControlBase
 		set { SetControlState(value ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED); }
 	}
 
-	// The state follows the pointer: held while pressed, normal when released; a tap then reports
-	// the value change.
+	// The state follows the pointer: held from the press until the tap ends it. The input delegates
+	// of a tap still see the held state (the kit changes it after them); a tap then reports the
+	// value change.
 	public override void OnInput(ref POINTER_INFO ptr)
 	{
 		if (!controlIsEnabled || IsHidden()) return;
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.PRESS || ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG)
+			m_state = CONTROL_STATE.ACTIVE;
+		base.OnInput(ref ptr);
 		switch (ptr.evt)
 		{
-			case POINTER_INFO.INPUT_EVENT.PRESS:
-			case POINTER_INFO.INPUT_EVENT.DRAG:
-				m_state = CONTROL_STATE.ACTIVE;
-				break;
-			case POINTER_INFO.INPUT_EVENT.RELEASE:
 			case POINTER_INFO.INPUT_EVENT.TAP:
 			case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
 			case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
-				m_state = CONTROL_STATE.NORMAL;
+				if (m_state == CONTROL_STATE.ACTIVE) m_state = CONTROL_STATE.NORMAL;
 				break;
 		}
-		base.OnInput(ref ptr);
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) FireValueChanged();
 	}
 }

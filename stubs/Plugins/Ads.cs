@@ -119,8 +119,19 @@ namespace Zenmetor.Plugins.AAds
 
         void Raise(GrantedReward[] rewards)
         {
-            EventHandler<RewardsReceivedEventArgs> h = Received;
-            if (h != null) h(null, new RewardsReceivedEventArgs { Successful = true, Rewards = new List<IReward>(rewards) });
+            Listeners.Raise(Received, new RewardsReceivedEventArgs { Successful = true, Rewards = new List<IReward>(rewards) });
+        }
+    }
+
+    static class Listeners
+    {
+        /// <summary>Calls the listeners, skipping those on objects already destroyed (left by an engine world that was reset).</summary>
+        public static void Raise<T>(EventHandler<T> handlers, T args)
+        {
+            if (handlers == null) return;
+            foreach (EventHandler<T> h in handlers.GetInvocationList())
+                if (!(h.Target is UnityEngine.Object) || (UnityEngine.Object)h.Target != null)
+                    h(null, args);
         }
     }
 
@@ -172,8 +183,7 @@ namespace Zenmetor.Plugins.AAds
         {
             int sum = 0;
             foreach (VideoAdsReward r in rewards) sum += r.Amount;
-            EventHandler<VideoAdsAwardEventArgs> h = VideoAdsAwarded;
-            if (h != null) h(null, new VideoAdsAwardEventArgs { Sum = sum, Rewards = rewards });
+            Listeners.Raise(VideoAdsAwarded, new VideoAdsAwardEventArgs { Sum = sum, Rewards = rewards });
         }
     }
 

@@ -3,7 +3,9 @@
 // the Game Center challenge extensions. Nothing leaves the machine. This device holds no Google
 // account, so nobody is signed in until a test puts one in DeviceAccount and the game signs in;
 // the cloud keeps what was saved to it while a player was signed in. When a test has another device
-// save to the cloud, a save made here over that copy conflicts with it on the next load.
+// save to the cloud, a save made here over that copy conflicts with it on the next load. Game Center
+// challenges: a friend's challenge arrives only when a test puts it in ReceivedChallenges, and none is
+// sent from here; the score that goes with a challenge reaches the leaderboard while a player is signed in.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -208,11 +210,24 @@ namespace Zenmetor
             public ulong scoreContext;
         }
 
-        /// <summary>No Game Center player is signed in here, so the report fails and no challenge goes out.</summary>
+        /// <summary>The challenges that friends have sent to the signed-in player: none, unless a test puts one here.</summary>
+        public static readonly List<Challenge> ReceivedChallenges = new List<Challenge>();
+
+        /// <summary>Answers the received challenges not yet declined; fails while nobody is signed in.</summary>
+        public static void LoadReceivedChallenges(Action<bool, List<Challenge>> callback)
+        {
+            bool signedIn = Plugins.ASocial.PlayGameServices.IsSignedIn;
+            callback(signedIn, signedIn ? ReceivedChallenges.FindAll(c => !c.Declined) : new List<Challenge>());
+        }
+
+        /// <summary>The score goes to the leaderboard while a player is signed in; the challenge itself is refused here.</summary>
         public static void IssueChallengeToPlayersAndReportScore(string[] playerIDs, long score, ulong context, string leaderboardID, string message, Action<bool> callback)
         {
-            Debug.Log("[GameCenter] not signed in: score " + score + " on " + leaderboardID + " not reported, challenge to " + string.Join(",", playerIDs) + " not sent");
-            if (callback != null) callback(false);
+            bool signedIn = Plugins.ASocial.PlayGameServices.IsSignedIn;
+            if (signedIn)
+                SocialHelper.ReportLeaderboard(leaderboardID, score, context);
+            Debug.Log("[GameCenter] score " + score + " on " + leaderboardID + (signedIn ? " reported" : " not reported: not signed in") + ", challenge to " + string.Join(",", playerIDs) + " not sent");
+            if (callback != null) callback(signedIn);
         }
     }
 }

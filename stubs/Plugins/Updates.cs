@@ -22,7 +22,9 @@ public static class ServerTime
 
     /// <summary>DateTime.MinValue until Init, as when no time has been fetched yet.</summary>
     public static DateTime GetCurrentUTCTime() { return _client == null ? DateTime.MinValue : DateTime.UtcNow; }
-    public static DateTime GetCurrentLocalTime() { return DateTime.Now; }
+    /// <summary>The time server's local time: this machine's clock, unless a test sets Now.</summary>
+    public static DateTime? Now;
+    public static DateTime GetCurrentLocalTime() { return Now ?? DateTime.Now; }
 }
 
 public static class ForcedUpdate

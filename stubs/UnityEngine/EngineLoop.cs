@@ -195,8 +195,11 @@ namespace UnityEngine
         // Destroys every object and puts the engine's static state back to its start (for tests).
         public static void Reset()
         {
-            foreach (GameObject go in s_Objects.ToArray())
-                if (!go.m_Destroyed && go.transform.m_Parent == null) go.DestroyNow();
+            // A destroy message may make new objects (a popup opened from OnDestroy): those are destroyed too, so that
+            // nothing of this world is left alive once the list is cleared.
+            for (int pass = 0; pass < 10 && s_Objects.Exists(go => !go.m_Destroyed); pass++)
+                foreach (GameObject go in s_Objects.ToArray())
+                    if (!go.m_Destroyed && (go.transform.m_Parent == null || pass > 0)) go.DestroyNow();
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_PendingStart.Clear();

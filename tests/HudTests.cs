@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The mission's HUD, pause menu, in-mission store and power-ups, as a player reaches them: by tapping the
+/// HUD's buttons in a loaded mission.</summary>
+public class HudTests
+{
+	static void LoadMission(string name = "mission103", int frames = 30)
+	{
+		TestWorld.Start(3);
+		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName(name), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		EngineLoop.Frames(frames);
+	}
+
+	static bool Tap(string path)
+	{
+		bool tapped = UIManager.instance.SimulateTap(path);
+		EngineLoop.Frames(2);
+		return tapped;
+	}
+
+	static bool Tap<T>(string button) where T : Component
+	{
+		T popup = (T)Object.FindObjectOfType(typeof(T));
+		bool tapped = popup != null && UIManager.instance.SimulateTap(Utils.FindComponent<UIButton>(popup.transform, button));
+		EngineLoop.Frames(2);
+		return tapped;
+	}
+
+	static List<AIBehaviour> AliveEnemies()
+	{
+		List<AIBehaviour> list = new List<AIBehaviour>();
+		foreach (AIBehaviour ai in (AIBehaviour[])Object.FindObjectsOfType(typeof(AIBehaviour)))
+			if (ai.IsAlive) list.Add(ai);
+		return list;
+	}
+
+	[Fact]
+	public void TappingTheHudFireButtonShootsAnEnemy()
+	{
+		LoadMission();
+		for (int i = 0; i < 10; i++)
+			Assert.True(Tap("HUD/HUD_Common/FireButton"));
+		EngineLoop.Frames(20);
+		Assert.Contains(AliveEnemies(), ai => ai.Health < ai.MaxHealth * ai.HealthMultiply);
+	}
+
+	[Fact]
+	public void HealthBarAndAmmoShowThePlayersValues()
+	{
+		LoadMission();
+		for (int i = 0; i < 3; i++)
+			PlayerRoot.DebugDecreaseHealth();
+		EngineLoop.Frames(2);
+		Assert.Equal(0.7f, GameObject.Find("HUD/HUD_Common/PlayerHealthBar/health").transform.localScale.x, 3);
+		Tap("HUD/HUD_Common/FireButton");
+		EngineLoop.Frames(20);
+		string ammo = GameObject.Find("HUD/HUD_Common/ReloadButton/ammoLabel").GetComponent<SpriteText>().Text;
+		Assert.Equal(PlayerWeaponRoot.CurrentWeaponBehaviour.CommonAmmoType
+			? PlayerWeaponRoot.GetBulletsInClipCurWeapon() + "/" + PlayerWeaponRoot.GetClipSizeCurWeapon()
+			: Mathf.RoundToInt(100 * PlayerWeaponRoot.GetBulletsInClipCurWeapon() / PlayerWeaponRoot.GetClipSizeCurWeapon()) + "%", ammo);
+		Assert.True(PlayerWeaponRoot.GetBulletsInClipCurWeapon() < PlayerWeaponRoot.GetClipSizeCurWeapon());
+	}
+
+	[Fact]
+	public void PauseButtonOpensThePauseMenuAndContinueResumes()
+	{
+		LoadMission();
+		Assert.True(Tap("HUD/HUD_Common/PauseButton"));
+		Assert.True(GameplayRoot.IsGamePaused);
+		Assert.Equal(0f, Time.timeScale, 3);
+		Assert.True(Tap<PauseMenu>("ContinueButton"));
+		EngineLoop.Frames(2);
+		Assert.False(GameplayRoot.IsGamePaused);
+		Assert.Equal(1f, Time.timeScale, 3);
+		Assert.Null(Object.FindObjectOfType(typeof(PauseMenu)));
+	}
+
+	[Theory]
+	[InlineData(3, 1)]
+	[InlineData(0, 0)]
+	public void MedkitButtonHealsAndTakesOneMedkit(int hits, int used)
+	{
+		LoadMission();
+		for (int i = 0; i < hits; i++)
+			PlayerRoot.DebugDecreaseHealth();
+		int medkits = Singleton.PlayerData.MedkitsAmount;
+		float health = PlayerRoot.HealthPercentage;
+		Assert.True(Tap("HUD/HUD_Common/MedkitButton"));
+		Assert.Equal(medkits - used, Singleton.PlayerData.MedkitsAmount);
+		Assert.Equal(used > 0 ? Mathf.Min(1f, health + Singleton.PlayerData.HealthInMedkit / Singleton.PlayerData.MaxHealth) : 1f, PlayerRoot.HealthPercentage, 3);
+	}
+
+	[Fact]
+	public void WithNoMedkitsTheButtonOpensTheStoreAndABoughtPackIsUsed()
+	{
+		LoadMission();
+		for (int i = 0; i < 3; i++)
+			PlayerRoot.DebugDecreaseHealth();
+		Singleton.PlayerData.MedkitsAmount = 0;
+		int cash = Singleton.PlayerData.SoftCurrency;
+		Assert.True(Tap("HUD/HUD_Common/MedkitButton"));
+		Assert.True(GameplayRoot.IsGamePaused);
+		Assert.True(Tap<InMissionStore>("Offer1/BuyButton/Regular"));
+		EngineLoop.Frames(2);
+		Assert.Null(Object.FindObjectOfType(typeof(InMissionStore)));
+		Assert.False(GameplayRoot.IsGamePaused);
+		Assert.Equal(cash - 200, Singleton.PlayerData.SoftCurrency);
+		Assert.Equal(2, Singleton.PlayerData.MedkitsAmount);
+		Assert.Equal(1f, PlayerRoot.HealthPercentage, 3);
+	}
+
+	[Theory]
+	[InlineData("mission103", "maps")]
+	[InlineData("mission101", "mission101")]
+	public void ForfeitLeavesForTheMapsButRestartsTheFirstMission(string mission, string next)
+	{
+		LoadMission(mission);
+		Assert.True(Tap("HUD/HUD_Common/PauseButton"));
+		Assert.True(Tap<PauseMenu>("ForfeitButton"));
+		EngineLoop.Frames(60);
+		Assert.Equal(next, Application.loadedLevelName);
+		Assert.Equal(1f, Time.timeScale, 3);
+	}
+
+	[Fact]
+	public void PauseMenuSettingsOpensTheSettingsWindow()
+	{
+		LoadMission();
+		Assert.True(Tap("HUD/HUD_Common/PauseButton"));
+		Assert.True(Tap<PauseMenu>("SettingsButton"));
+		Assert.Null(Object.FindObjectOfType(typeof(PauseMenu)));
+		Assert.NotNull(Object.FindObjectOfType(typeof(PopupSettingsMenu)));
+		Assert.True(GameplayRoot.IsGamePaused);
+	}
+
+	[Fact]
+	public void MissionPlaysItsLevelsMusic()
+	{
+		LoadMission();
+		Assert.Contains((AudioSource[])Object.FindObjectsOfType(typeof(AudioSource)), a => a.isPlaying && a.clip != null && a.clip.name == "music_mission");
+	}
+
+	[Fact]
+	public void AirStrikeButtonSpendsAStrikeThatHitsTheStagesEnemies()
+	{
+		LoadMission();
+		int strikes = Singleton.PlayerData.AirStrikeAmount;
+		Assert.True(Tap("HUD/HUD_Common/AirStrikeButton"));
+		Assert.Equal(strikes - 1, Singleton.PlayerData.AirStrikeAmount);
+		Assert.NotNull(PowerupRoot.GetActivePowerup<PowerupAirStrike>());
+		EngineLoop.Frames(200);
+		Assert.Null(PowerupRoot.GetActivePowerup<PowerupAirStrike>());
+		Assert.Contains((AIBehaviour[])Object.FindObjectsOfType(typeof(AIBehaviour)), ai => ai.Health < ai.MaxHealth * ai.HealthMultiply);
+	}
+
+	[Fact]
+	public void ExtraDamageButtonMakesTheBoostActiveForItsTime()
+	{
+		LoadMission();
+		Singleton.PlayerData.ChangeDamageBoostCount(new PowerupExtraDamage(2, 3), 1);
+		Assert.True(Tap("HUD/HUD_Common/ExtraDamageButton"));
+		Assert.Equal(0, Singleton.PlayerData.DamageBoostAmount);
+		Assert.Equal(2, PowerupRoot.GetActivePowerup<PowerupExtraDamage>().MultiplierDamage);
+		EngineLoop.Frames(200);
+		Assert.Null(PowerupRoot.GetActivePowerup<PowerupExtraDamage>());
+	}
+}
