@@ -11,7 +11,7 @@ public static partial class HostScenes
 		EngineLoop.Scenes["mapEndless"] = () =>
 		{
 			Mission(LevelBuilderUtility.GetLevelDescriptionByName("mapEndless"));
-			GameObject.Find("Stage1").transform.Find("Spawner").gameObject.AddComponent<AIHumanSpawnerEndless>();
+			GameObject.Find("Stage1").transform.Find("Hivemind/Spawner").gameObject.AddComponent<AIHumanSpawnerEndless>();
 		};
 		EngineLoop.Scenes["arcade1"] = () =>
 		{

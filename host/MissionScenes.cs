@@ -18,16 +18,28 @@ public static partial class HostScenes
 	internal static void Mission(LevelBuilderUtility.LevelDescription level)
 	{
 		System.Collections.Generic.List<GameObject> roots = new System.Collections.Generic.List<GameObject>();
-		roots.Add(Root("GameplayRoot", typeof(GameplayRoot), typeof(AIFactory), typeof(WinLoseProcessor)));
+		roots.Add(Root("GameplayRoot", typeof(GameplayRoot), typeof(AIFactory), typeof(WinLoseProcessor), typeof(AIAllySpawnSystem)));
 		for (int i = 0; i < level.stages.Count; i++)
 		{
 			GameObject stage = Root("Stage" + (i + 1), typeof(StageRoot));
 			Child(stage, "VantagePoint", typeof(VantagePoint));
 			GameObject hivemind = Child(stage, "Hivemind", typeof(AIHumanHivemind));
 			Child(hivemind, "FirePoint", typeof(AIHumanFirePoint)).transform.localPosition = new Vector3(0f, 0f, 12f);
-			GameObject spawner = Child(stage, "Spawner", typeof(AIHumanSpawner), typeof(AISpawnObjectStartStageLauncher));
+			// The squad spawner under the hivemind, which counts the humans of its spawners; the first stage's
+			// spawner marks a spy in a spy mission.
+			GameObject spawner = Child(hivemind, "Spawner", typeof(AIHumanSpawner), typeof(AISpawnObjectStartStageLauncher));
 			spawner.transform.localPosition = new Vector3(0f, 0f, 15f);
 			spawner.GetComponent<AIHumanSpawner>().UseForDifficulty = level.stages[i].SpawnersDifficulty;
+			spawner.GetComponent<AIHumanSpawner>().AddSpy = i == 0;
+			if (i == 0 && level.levelName == "mission101")
+			{
+				// mission101 starts with an ally beside the player: his fire point, and the joint where the stage
+				// starts, behind which he comes in.
+				GameObject allyPoint = Child(hivemind, "AllyFirePoint", typeof(AIHumanFirePoint));
+				allyPoint.GetComponent<AIHumanFirePoint>().Ally = true;
+				allyPoint.transform.localPosition = new Vector3(3f, 0f, 2f);
+				stage.GetComponent<StageRoot>().StageJointStart = Child(stage, "StageJointStart").transform;
+			}
 			if (level.stages[i].TankID != null)
 			{
 				// The stage's tank, behind its squad; the spawner takes the tank id from the stage.

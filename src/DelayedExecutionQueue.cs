@@ -4,12 +4,13 @@ using UnityEngine;
 /// <summary>
 /// Spreads costly work over frames: each frame runs queued actions in order until one reports
 /// that it did its work (true); an action with nothing left to do (false) lets the next run at once.
+/// The queue belongs to the queue's object, so work still queued when it is destroyed goes with it.
 /// </summary>
 public class DelayedExecutionQueue : MonoBehaviour
 {
 	public delegate bool QueuedAction();
 
-	private static Queue<QueuedAction> _actions = new Queue<QueuedAction>();
+	private readonly Queue<QueuedAction> _actions = new Queue<QueuedAction>();
 	private static DelayedExecutionQueue _instance;
 
 	public static void Queue(QueuedAction action)
@@ -20,7 +21,7 @@ public class DelayedExecutionQueue : MonoBehaviour
 			DontDestroyOnLoad(go);
 			_instance = go.AddComponent<DelayedExecutionQueue>();
 		}
-		_actions.Enqueue(action);
+		_instance._actions.Enqueue(action);
 	}
 
 	private void Update()

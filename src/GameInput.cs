@@ -34,7 +34,8 @@ public class GameInput
 	private Dictionary<Buttons, int> _downFrame = new Dictionary<Buttons, int>();
 	private Dictionary<Buttons, int> _upFrame = new Dictionary<Buttons, int>();
 	private HashSet<Buttons> _pressed = new HashSet<Buttons>();
-	private int _lastFrame;
+	// Lives as long as the engine world the input was given in (as the app's run, it is kept on level loads).
+	private GameObject _world;
 
 	private GameInput()
 	{
@@ -86,18 +87,20 @@ public class GameInput
 	}
 
 	/// <summary>
-	/// The frame count starts again only when the engine does (a new run in the same process): the input
-	/// of the earlier run is forgotten, so that none of it is seen again when the count comes back to it.
+	/// The input belongs to the engine world it was given in: once that world is gone (a new run of the app
+	/// in the same process, whose frame count starts again), the input of the earlier run is forgotten, so
+	/// that none of it is seen again when the count comes back to its frames.
 	/// </summary>
 	private void Sync()
 	{
-		if (Time.frameCount < _lastFrame)
+		if (_world == null)
 		{
 			_downFrame.Clear();
 			_upFrame.Clear();
 			_pressed.Clear();
+			_world = new GameObject("GameInput");
+			Object.DontDestroyOnLoad(_world);
 		}
-		_lastFrame = Time.frameCount;
 	}
 
 	private void OnInputButtonDown(Buttons button)

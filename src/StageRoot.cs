@@ -31,9 +31,13 @@ public class StageRoot : MonoBehaviour
 	}
 
 	// The spawners under the stage add their default conditions as they wake, after this root.
+	// The fire points learn which fire points of the other side they see, and the stage's allies are readied.
 	void Start()
 	{
 		_conditions = GetComponentsInChildren<StageCompleteFailedCondition>();
+		foreach (AIHumanFirePoint_Base fp in _firePoints)
+			fp.CalculateShootingFirePoint();
+		AIAllySpawnSystem.PrefetchForStage(this);
 	}
 
 	public VantagePoint[] VantagePoints { get { return _vantagePoints; } }

@@ -24,7 +24,6 @@ public class CoreTests
 	/// <summary>Starts the program again on the save left on disk, as a relaunch does.</summary>
 	static void Relaunch()
 	{
-		Singleton.Exists = false;
 		TestWorld.Start(5, keepSave: true);
 	}
 
@@ -32,7 +31,6 @@ public class CoreTests
 	[Fact]
 	public void ProgressSurvivesRelaunch()
 	{
-		Singleton.Exists = false;
 		TestWorld.Start(5);
 		int coins = Singleton.PlayerData.SoftCurrency;
 		Singleton.LevelProgression.AddLevelToList("mission101", true, true, false);
@@ -83,7 +81,6 @@ public class CoreTests
 	[Fact]
 	public void CloudSaveIsLoadedOnAnotherDevice()
 	{
-		Singleton.Exists = false;
 		TestWorld.Start(5);
 		PGS.DeviceAccount = "player@example.com";
 		try
@@ -93,7 +90,6 @@ public class CoreTests
 			StorageManagerCached.Flush();
 			PGS.DeviceAccount = null;
 			PGS.SignIn();
-			Singleton.Exists = false;
 			TestWorld.Start(5);
 			Assert.Equal(0, Singleton.LevelProgression.GetStarsCount());
 			PGS.DeviceAccount = "player@example.com";
@@ -120,7 +116,6 @@ public class CoreTests
 	[InlineData("-2", 1)]
 	public void CloudConflictKeepsThePlayersChoice(string answer, int stars)
 	{
-		Singleton.Exists = false;
 		TestWorld.Start(5);
 		PGS.DeviceAccount = "player@example.com";
 		try
@@ -129,7 +124,6 @@ public class CoreTests
 			Singleton.LevelProgression.AddLevelToList("mission102", true, true, true);
 			StorageManagerCached.Flush();
 			PGS.SaveFromOtherDevice("1|3", StorageManagerCached.getByteArray());
-			Singleton.Exists = false;
 			TestWorld.Start(5);
 			Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
 			StorageManagerCached.Flush();
@@ -155,7 +149,6 @@ public class CoreTests
 	[Fact]
 	public void MessageReachesSubscriberUntilUnsubscribed()
 	{
-		Singleton.Exists = false;
 		TestWorld.Start(5);
 		Application.LoadLevel("mission101");
 		EngineLoop.Frames(5);
@@ -173,7 +166,6 @@ public class CoreTests
 	[Fact]
 	public void MusicPlaysWithItsSettingsAndFollowsTheMusicSetting()
 	{
-		Singleton.Exists = false;
 		TestWorld.Start(5);
 		SoundManager.MusicVolume = 1f;
 		Singleton.SoundManager.PlayMusic("music_menu");
@@ -208,7 +200,6 @@ public class CoreTests
 	[Fact]
 	public void PostEffectsSetUpOnTheCameraPerQuality()
 	{
-		Singleton.Exists = false;
 		TestWorld.Start(3);
 		GameObject camera = new GameObject("MainCamera", typeof(Camera), typeof(RenderHook), typeof(PostProcessProgram),
 			typeof(ContusionPostEffect), typeof(HitBlurPostEffect), typeof(LowHealthPostEffect), typeof(FreezeHitPostEffect),
@@ -230,7 +221,6 @@ public class CoreTests
 	[Fact]
 	public void DebugMenuTogglesGodMode()
 	{
-		Singleton.Exists = false;
 		TestWorld.Start(5);
 		bool before = DebugRoot.GodMode;
 		HostProgram.Run("debug");

@@ -119,6 +119,33 @@ public class EventsTests
 		Assert.Equal(1, StorageHelper.ReadXml<int>("Spy.CountToday", 0));
 	}
 
+	// Job 20: in the spy mission (mission101) the first stage's spawner marks a soldier as the spy; the HUD's spy
+	// marker blinks over him until he is killed, and the won mission pays the spy reward in axis plans.
+	[Fact]
+	public void SpyIsMarkedOnTheHudAndTheWonSpyMissionPaysTheReward()
+	{
+		PopupSpySightings popup = OpenMapWithBureau();
+		int slot = SpyMissionHelper.SpyInfo.ListAllMissionsKontagentIds.IndexOf(1) + 1;
+		UIManager.instance.SimulateTap(popup.transform.Find("Offset/MissionsOffset/slot" + slot + "/TryButton").GetComponent<UIButton>());
+		EngineLoop.Frames(300);
+		AIHumanBehaviour_Wrapper spy = Array.Find((AIHumanBehaviour_Wrapper[])UnityEngine.Object.FindObjectsOfType(typeof(AIHumanBehaviour_Wrapper)), ai => ai.IsSpy);
+		Assert.NotNull(spy);
+		Transform marker = GameObject.Find("HUD/HUD_Common/SpyMarker").transform;
+		Func<int> shown = () => (marker.Find("Point1").gameObject.activeSelf ? 1 : 0) + (marker.Find("Point2").gameObject.activeSelf ? 1 : 0);
+		Assert.Equal(1, shown());
+		int axis = Singleton.PlayerData.AxisCurrency, reward = SpyMissionHelper.SpyInfo.RewardCount;
+		spy.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 100000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
+		EngineLoop.Frames(2);
+		Assert.Equal(0, shown());
+		KillAll<AIHumanBehaviour_Wrapper>();
+		EngineLoop.Frames(300);
+		KillAll<AIHumanBehaviour_Wrapper>();
+		EngineLoop.Frames(60);
+		Assert.True(GameplayRoot.IsLevelFinished);
+		Assert.True(reward > 0);
+		Assert.Equal(axis + reward, Singleton.PlayerData.AxisCurrency);
+	}
+
 	// Job 20: an informant marks the mission whose middle stage has the lowest hivemind level as the super spy's,
 	// and from then on the reward is the top one.
 	[Theory]

@@ -166,4 +166,45 @@ public class HudTests
 		EngineLoop.Frames(200);
 		Assert.Null(PowerupRoot.GetActivePowerup<PowerupExtraDamage>());
 	}
+
+	/// <summary>mission101's upsells (levels_descr.xml): giving up after death (on a replay, as its first play can't be
+	/// lost) offers the helmet on sale for 150 soft currency, bought at once, and then the maps load; a win offers
+	/// the assault SMG for 20 gold, more than the player has, so its buy button offers a gold pack for real money,
+	/// which the billing stand-in leaves unpaid: nothing is bought, and the offer holds back the result menu.</summary>
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void UpsellAfterTheMissionSellsItsItemOrEndsInBilling(bool win)
+	{
+		TestWorld.Start(3);
+		if (!win)
+			Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
+		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName("mission101"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		EngineLoop.Frames(30);
+		for (int i = 0; win && i < 2; i++)
+		{
+			foreach (AIBehaviour ai in AliveEnemies())
+				ai.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 1000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
+			EngineLoop.Frames(300);
+		}
+		if (!win)
+		{
+			PlayerRoot.Instance.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 10000f, projectileOwner = WeaponOwner.EnemyHuman, hitType = WeaponHitType.COMMON });
+			EngineLoop.Frames(150);
+			Assert.True(Tap("DieButton"));
+		}
+		Assert.True(InMissionUpsell.Exist);
+		int soft = Singleton.PlayerData.SoftCurrency, hard = Singleton.PlayerData.HardCurrency;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; // the store needs the network
+		Assert.True(Tap<InMissionUpsell>("Offer/BuyButton/Sale"));
+		if (win)
+			Assert.True(Tap<InsufficientFunds>("Offset/Offer/BuyButtonOffset/BuyButton/Regular"));
+		EngineLoop.Frames(120);
+		Assert.Equal(win, InMissionUpsell.Exist);
+		Assert.Equal(!win, Singleton.ShopData.FindShopItemById(win ? "smg2" : "armor_helmet").IsPurchaised());
+		Assert.Equal(win ? soft : soft - 150, Singleton.PlayerData.SoftCurrency);
+		Assert.Equal(hard, Singleton.PlayerData.HardCurrency);
+		Assert.Null(Object.FindObjectOfType(typeof(WinLoseMenu)));
+		Assert.Equal(win ? "mission101" : "maps", Application.loadedLevelName);
+	}
 }

@@ -24,7 +24,7 @@ public class MissionTests
 	{
 		List<AIBehaviour> list = new List<AIBehaviour>();
 		foreach (AIBehaviour ai in (AIBehaviour[])Object.FindObjectsOfType(typeof(AIBehaviour)))
-			if (ai.IsAlive) list.Add(ai);
+			if (ai.IsAlive && !ai.Ally) list.Add(ai);
 		return list;
 	}
 
@@ -57,6 +57,19 @@ public class MissionTests
 		EngineLoop.Frames(30);
 		GameMessenger.Send(GameMessenger.Messages.InputButtonUp, GameInput.Buttons.Fire);
 		Assert.Contains(AliveEnemies(), ai => ai.Health < ai.MaxHealth * ai.HealthMultiply);
+	}
+
+	/// <summary>mission101's first stage has an ally fire point: once play starts an ally comes in behind the player,
+	/// runs to it and trades fire with the squad, whose shots hit him.</summary>
+	[Fact]
+	public void AllyTakesHisFirePointAndTheEnemysFire()
+	{
+		LoadMission("mission101");
+		AIBehaviour ally = System.Array.Find((AIBehaviour[])Object.FindObjectsOfType(typeof(AIBehaviour)), ai => ai.Ally);
+		Assert.NotNull(ally);
+		EngineLoop.Frames(300);
+		Assert.Equal(GameObject.Find("Stage1/Hivemind/AllyFirePoint").transform.position, ally.transform.position);
+		Assert.True(ally.Health < ally.MaxHealth * ally.HealthMultiply);
 	}
 
 	[Fact]

@@ -30,11 +30,27 @@ public static class TestWorld
 		typeof(TimeManager).GetField("_exists", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		MapFlowScript.StartView = MapFlowScript.TypeView.MainMenu; // a new run opens the maps on their first view
 		// and starts with no session statistics (kills, planes, tanks) and no mission description handed over
-		typeof(GameStatistic).GetField("_values", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Collections.Generic.Dictionary<string, object>());
+		GameStatistic.Clear();
 		LevelRoot.LoadedLevelDescription = null;
+		// The project's other statics that last as long as the app's process, as a new process starts them:
+		MapFlowScript.StoreStart = "bank";                 // the store group that a pause menu or revive asked the maps to open
+		SetStatic(typeof(StoreScreen), "_lastGroupName", null); // the store opens on the group last shown in this run
+		WinLoseProcessor.ReviveCount = -1;                   // the revives left in the run's endless mission
+		WinLoseProcessor.LastLevelProgression = null;        // the last mission's result that the maps show
+		Singleton.OnFriendsOrGlobalScoresLoaded = null;      // set by the endless screen: else a destroyed screen's handler
+		SetStatic(typeof(SpyMissionHelper), "_spy", null);   // the spy mission state read once from the run's save
+		TapjoyManager.mapHasBeenShowed = false;              // offer points are polled only once the run has shown its map
 		if (!keepSave && Directory.Exists(SaveFolder))
 			Directory.Delete(SaveFolder, true);
 		StorageManagerCached.Reset();
+	}
+
+	/// <summary>Puts a private static of the project back to its initial value (one that only a new process would reset).</summary>
+	static void SetStatic(Type type, string field, object value)
+	{
+		FieldInfo f = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
+		if (f == null) throw new MissingFieldException(type.Name, field);
+		f.SetValue(null, value);
 	}
 
 	/// <summary>Starts the program as the host example does and runs the given number of frames.</summary>

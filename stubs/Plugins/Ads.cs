@@ -119,19 +119,9 @@ namespace Zenmetor.Plugins.AAds
 
         void Raise(GrantedReward[] rewards)
         {
-            Listeners.Raise(Received, new RewardsReceivedEventArgs { Successful = true, Rewards = new List<IReward>(rewards) });
-        }
-    }
-
-    static class Listeners
-    {
-        /// <summary>Calls the listeners, skipping those on objects already destroyed (left by an engine world that was reset).</summary>
-        public static void Raise<T>(EventHandler<T> handlers, T args)
-        {
-            if (handlers == null) return;
-            foreach (EventHandler<T> h in handlers.GetInvocationList())
-                if (!(h.Target is UnityEngine.Object) || (UnityEngine.Object)h.Target != null)
-                    h(null, args);
+            // Listeners on objects already destroyed (left by an engine world that was reset) are dropped.
+            EventHandler<RewardsReceivedEventArgs> h = SdkEvents.Live(ref Received);
+            if (h != null) h(null, new RewardsReceivedEventArgs { Successful = true, Rewards = new List<IReward>(rewards) });
         }
     }
 
@@ -183,7 +173,8 @@ namespace Zenmetor.Plugins.AAds
         {
             int sum = 0;
             foreach (VideoAdsReward r in rewards) sum += r.Amount;
-            Listeners.Raise(VideoAdsAwarded, new VideoAdsAwardEventArgs { Sum = sum, Rewards = rewards });
+            EventHandler<VideoAdsAwardEventArgs> h = SdkEvents.Live(ref VideoAdsAwarded);
+            if (h != null) h(null, new VideoAdsAwardEventArgs { Sum = sum, Rewards = rewards });
         }
     }
 

@@ -45,12 +45,12 @@ namespace Zenmetor.Plugins.AInAppPurchase
             if (_paid.Remove(productId))
             {
                 Debug.Log("[IAP] purchase paid: " + productId);
-                if (PurchaseSucceeded != null) PurchaseSucceeded(productId);
+                if (SdkEvents.Live(ref PurchaseSucceeded) != null) PurchaseSucceeded(productId);
             }
             else
             {
                 Debug.Log("[IAP] purchase cancelled, unpaid: " + productId);
-                if (PurchaseFailed != null) PurchaseFailed(productId, "cancelled");
+                if (SdkEvents.Live(ref PurchaseFailed) != null) PurchaseFailed(productId, "cancelled");
             }
         }
     }

@@ -107,7 +107,7 @@ namespace Zenmetor.Plugins.ASocial
         {
             IsSignedIn = DeviceAccount != null;
             Debug.Log("[PlayGames] sign-in " + (IsSignedIn ? "as " + DeviceAccount : "failed: no account on this device"));
-            EventHandler h = IsSignedIn ? onConnectedToPGSHandler : onConnectionToPGSFailed;
+            EventHandler h = IsSignedIn ? SdkEvents.Live(ref onConnectedToPGSHandler) : SdkEvents.Live(ref onConnectionToPGSFailed);
             if (h != null) h(null, EventArgs.Empty);
         }
 
@@ -128,20 +128,20 @@ namespace Zenmetor.Plugins.ASocial
         {
             if (!IsSignedIn)
             {
-                if (onCloudLoadNetworkErrorHandler != null) onCloudLoadNetworkErrorHandler(null, EventArgs.Empty);
+                if (SdkEvents.Live(ref onCloudLoadNetworkErrorHandler) != null) onCloudLoadNetworkErrorHandler(null, EventArgs.Empty);
             }
             else if (_cloudData == null)
             {
-                if (onCloudLoadNoDataHandler != null) onCloudLoadNoDataHandler(null, EventArgs.Empty);
+                if (SdkEvents.Live(ref onCloudLoadNoDataHandler) != null) onCloudLoadNoDataHandler(null, EventArgs.Empty);
             }
             else if (_localData != null)
             {
-                if (onCloudConflictHandler != null) onCloudConflictHandler(null, new CloudConflictEventArgs(_cloudDescriptor));
+                if (SdkEvents.Live(ref onCloudConflictHandler) != null) onCloudConflictHandler(null, new CloudConflictEventArgs(_cloudDescriptor));
             }
             else
             {
                 _cloudFromOtherDevice = false;
-                if (onCloudLoadSuccessHandler != null)
+                if (SdkEvents.Live(ref onCloudLoadSuccessHandler) != null)
                     onCloudLoadSuccessHandler(null, new CloudDataLoadedEventArgs((byte[])_cloudData.Clone()));
             }
         }
@@ -157,7 +157,7 @@ namespace Zenmetor.Plugins.ASocial
             }
             _localData = null;
             _cloudFromOtherDevice = false;
-            if (useCloud && _cloudData != null && onCloudLoadSuccessPostConflictResolutionHandler != null)
+            if (useCloud && _cloudData != null && SdkEvents.Live(ref onCloudLoadSuccessPostConflictResolutionHandler) != null)
                 onCloudLoadSuccessPostConflictResolutionHandler(null, new CloudDataLoadedEventArgs((byte[])_cloudData.Clone()));
         }
     }

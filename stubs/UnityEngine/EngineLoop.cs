@@ -213,6 +213,15 @@ namespace UnityEngine
             Input.Reset();
             Application.Reset();
             Resources.s_Cache.Clear();
+            // The rest of the engine's global state, as a new run of the player starts it.
+            Shader.Reset();
+            PhysicsStep.Reset();
+            Physics.gravity = new Vector3(0f, -9.81f, 0f);
+            RenderSettings.fog = false;
+            RenderSettings.skybox = null;
+            RenderTexture.active = null;
+            Gizmos.color = Color.white;
+            Screen.orientation = ScreenOrientation.LandscapeLeft;
         }
 
         // Engine messages, found by name at any access level and cached per type.

@@ -25,6 +25,15 @@ namespace UnityEngine
         public static void SetGlobalFloat(string propertyName, float value) { Globals[propertyName] = value; }
         public static void SetGlobalTexture(string propertyName, Texture tex) { Globals[propertyName] = tex; }
         public static void SetGlobalVector(string propertyName, Vector4 vec) { Globals[propertyName] = vec; }
+
+        // The global shader state of a new run: no keyword, no global property, no LOD limit.
+        internal static void Reset()
+        {
+            Found.Clear();
+            Keywords.Clear();
+            Globals.Clear();
+            globalMaximumLOD = int.MaxValue;
+        }
     }
 
     public class Material : Object

@@ -73,6 +73,8 @@ namespace UnityEngine
     {
         private static HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
 
+        internal static void Reset() { _touching.Clear(); }
+
         // One fixed step: bodies move, then each trigger that starts or stops overlapping another collider
         // (one of the two carrying a Rigidbody) tells both objects.
         internal static void Run(float dt)
