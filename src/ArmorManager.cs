@@ -29,8 +29,9 @@ public class ArmorManager
 	/// </summary>
 	public void LoadConfig()
 	{
-		_playerArmors = LoadArmors("Assets/Configs/XML/Armor.xml", "armors/playerArmors/armor", true);
-		_enemyArmors = LoadArmors("Assets/Configs/XML/Armor.xml", "armors/enemyArmors/armor", false);
+		XmlDocument armorConfig = Utils.LoadXMLConfig("Assets/Configs/XML/Armor.xml");
+		_playerArmors = LoadArmors(armorConfig, "armors/playerArmors/armor", true);
+		_enemyArmors = LoadArmors(armorConfig, "armors/enemyArmors/armor", false);
 		_seasonalArmors = new List<ArmorData>();
 		_upgrades = new List<UpgradeData>();
 		foreach (XmlNode node in Utils.LoadXMLConfig("Assets/Configs/XML/Upgrades.xml")["upgrades"].SelectNodes("armor"))
@@ -56,10 +57,10 @@ public class ArmorManager
 		}
 	}
 
-	private List<ArmorData> LoadArmors(string path, string xpath, bool isPlayerArmor)
+	private List<ArmorData> LoadArmors(XmlDocument config, string xpath, bool isPlayerArmor)
 	{
 		List<ArmorData> armors = new List<ArmorData>();
-		foreach (XmlNode node in Utils.LoadXMLConfig(path).SelectNodes(xpath))
+		foreach (XmlNode node in config.SelectNodes(xpath))
 		{
 			ArmorData armor = new ArmorData();
 			armor.Init(node);
@@ -86,7 +87,7 @@ public class ArmorManager
 	public void SeasonalContentReload(bool allowedSeasonableContent)
 	{
 		_playerArmors.RemoveAll(armor => _seasonalArmors.Contains(armor));
-		_seasonalArmors = allowedSeasonableContent ? LoadArmors("Assets/Configs/XML/seasonal_armor.xml", "armors/playerArmors/armor", true) : new List<ArmorData>();
+		_seasonalArmors = allowedSeasonableContent ? LoadArmors(Utils.LoadXMLConfig("Assets/Configs/XML/seasonal_armor.xml"), "armors/playerArmors/armor", true) : new List<ArmorData>();
 		_playerArmors.AddRange(_seasonalArmors);
 	}
 

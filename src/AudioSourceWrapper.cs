@@ -70,7 +70,7 @@ public class AudioSourceWrapper : MonoBehaviour
 		source.minDistance = info.minDistance;
 		source.maxDistance = info.maxDistance;
 		_targetVolume = info.volume;
-		SetFade(fadein, 0f);
+		SetFade(fadein);
 		_stopping = _pausing = _paused = false;
 		_startTime = Time.realtimeSinceStartup;
 		source.Play();
@@ -127,15 +127,16 @@ public class AudioSourceWrapper : MonoBehaviour
 		if (!_paused)
 			return;
 		_paused = false;
-		SetFade(fadein, 0f);
+		SetFade(fadein);
 		Source.Play();
 	}
 
-	void SetFade(float fadeTime, float from)
+	// A fade-in starts from silence.
+	void SetFade(float fadeTime)
 	{
 		if (fadeTime > 0f)
 		{
-			_volume = from;
+			_volume = 0f;
 			_fadeSpeed = _targetVolume / fadeTime;
 		}
 		else

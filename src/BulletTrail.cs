@@ -9,14 +9,12 @@ public class BulletTrail : MonoBehaviour
 	public float TimeLife = 0.1f;
 
 	protected Vector3 _startPoint;
-	protected Vector3 _middlePoint;
 	protected Vector3 _endPoint;
 	protected float _time;
 
 	public virtual void Init(BulletTrailFactory.BulletTrailRequest request)
 	{
 		_startPoint = request.StartPoint;
-		_middlePoint = request.MiddlePoint;
 		_endPoint = request.EndPoint;
 		_time = 0;
 

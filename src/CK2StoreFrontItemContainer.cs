@@ -65,7 +65,7 @@ public class CK2StoreFrontItemContainer : MonoBehaviour
 		}
 		foreach (ShopConfigGroup.Reference r in _curGroup.itemRefs)
 		{
-			if ((r.visible.HasValue && !r.visible.Value) || !r.item.readyToShow)
+			if (!r.shown)
 			{
 				continue;
 			}

@@ -173,7 +173,7 @@ public class CameraRoot : MonoBehaviour
 			Quaternion rotation = _binding.bindTargetTransform != null
 				? Quaternion.LookRotation(_binding.bindTargetTransform.position - position)
 				: _binding.bindPositionTransform.rotation;
-			if (NeedBounce(_binding) && _binding.bindTargetTransform != null)
+			if (NeedBounce(_binding.bordersBounceForced, _binding.bordersBounce) && _binding.bindTargetTransform != null)
 				position = KeepOutOfDecorations(_binding.bindTargetTransform.position, position);
 			t.position = Vector3.Lerp(_fromPosition, position, k);
 			t.rotation = Quaternion.Slerp(_fromRotation, rotation, k);
@@ -186,16 +186,20 @@ public class CameraRoot : MonoBehaviour
 		}
 	}
 
-	static bool NeedBounce(CameraParameters p)
+	/// <summary>
+	/// Whether the camera keeps out of decorations under a collision mode: always, never, or, when
+	/// binding based, as wanted.
+	/// </summary>
+	public static bool NeedBounce(CameraCollisionModeEnum mode, bool wanted)
 	{
-		switch (p.bordersBounceForced)
+		switch (mode)
 		{
 			case CameraCollisionModeEnum.Allways:
 				return true;
 			case CameraCollisionModeEnum.Never:
 				return false;
 		}
-		return p.bordersBounce;
+		return wanted;
 	}
 
 	// Pulls the camera in front of the first decoration between the target and the camera.

@@ -8,12 +8,9 @@ public class ComboStoreFrontGroupButton : MonoBehaviour
 {
 	public ShopConfigGroup shopConfigGroup;
 
-	protected StoreFrontGroupContainer _container;
-
 	public virtual void Init(ShopConfigGroup shopConfigGroup, StoreFrontGroupContainer container)
 	{
 		this.shopConfigGroup = shopConfigGroup;
-		_container = container;
 		name = shopConfigGroup.id;
 	}
 

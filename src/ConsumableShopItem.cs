@@ -76,9 +76,4 @@ public abstract class ConsumableShopItem : InventoryShopItem
 	{
 		return true;
 	}
-
-	public override string GetDescription()
-	{
-		return base.GetDescription() + " count = " + count;
-	}
 }

@@ -5,11 +5,9 @@ using UnityEngine;
 /// </summary>
 public class DebugMenu : MonoBehaviour
 {
-	private PopupWindow _mainPopup;
-
 	public void Init()
 	{
-		_mainPopup = PopupManager.CreatePopupWindow("DEBUG", gameObject, false);
+		PopupManager.CreatePopupWindow("DEBUG", gameObject, false);
 		GUIUtils.HookButton(Utils.FindComponent<UIButton>(transform, "GodModeButton"), delegate
 		{
 			DebugRoot.GodMode = !DebugRoot.GodMode;

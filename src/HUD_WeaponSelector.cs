@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -14,12 +15,11 @@ public class HUD_WeaponSelector : HUD_Element
 	protected override void Create()
 	{
 		_type = EHUDElementType.WEAPON_SELECTOR;
-		int count = 0;
-		while (transform.Find("slot" + (count + 1)) != null)
-			count++;
-		_slots = new Transform[count];
-		for (int i = 0; i < count; i++)
-			_slots[i] = transform.Find("slot" + (i + 1));
+		List<Transform> slots = new List<Transform>();
+		Transform slot;
+		while ((slot = transform.Find("slot" + (slots.Count + 1))) != null)
+			slots.Add(slot);
+		_slots = slots.ToArray();
 		_selection = transform.Find("selection");
 		base.Create();
 	}
@@ -40,8 +40,7 @@ public class HUD_WeaponSelector : HUD_Element
 
 	public void Show()
 	{
-		_selected = _lastSelected;
-		MarkSelected();
+		SetLastSelectedWeapon();
 	}
 
 	/// <summary>

@@ -9,7 +9,13 @@ using Zenmetor.Plugins.AInAppPurchase;
 /// </summary>
 public class IAPLoading : MonoBehaviour
 {
-	public LoadingState State = LoadingState.Idle;
+	/// <summary>
+	/// Purchasing while a purchase waits for its answer.
+	/// </summary>
+	public LoadingState State
+	{
+		get { return _pendingItem == null ? LoadingState.Idle : LoadingState.Purchasing; }
+	}
 
 	public Dictionary<string, ItemDescription> ItemsRecieved = new Dictionary<string, ItemDescription>();
 
@@ -44,7 +50,7 @@ public class IAPLoading : MonoBehaviour
 			IAPShopConfigItem iapItem = item as IAPShopConfigItem;
 			if (iapItem != null && !string.IsNullOrEmpty(iapItem.productId))
 			{
-				ItemsRecieved[iapItem.productId] = new ItemDescription(iapItem.productId, ((int)(iapItem.GetPrice() * 100m)).ToString());
+				ItemsRecieved[iapItem.productId] = new ItemDescription(((int)(iapItem.GetPrice() * 100m)).ToString());
 			}
 		}
 	}
@@ -60,7 +66,6 @@ public class IAPLoading : MonoBehaviour
 		}
 		_pendingItem = item;
 		item.state = IAPShopConfigItem.State.Purchasing;
-		State = LoadingState.Purchasing;
 		AInAppPurchase.RequestPurchase(item.productId, ItemType.consumable, item.id);
 	}
 
@@ -91,7 +96,6 @@ public class IAPLoading : MonoBehaviour
 		}
 		_pendingItem = null;
 		item.state = IAPShopConfigItem.State.AvailableForPurchase;
-		State = LoadingState.Idle;
 		return item;
 	}
 

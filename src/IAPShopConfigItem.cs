@@ -81,9 +81,4 @@ public abstract class IAPShopConfigItem : ShopConfigItem
 		}
 		item.defaultIsOnSale = defaultIsOnSale;
 	}
-
-	public override string GetDescription()
-	{
-		return base.GetDescription() + " product id = " + productId + " price = " + defaultPriceStr;
-	}
 }

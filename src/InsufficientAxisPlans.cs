@@ -6,14 +6,12 @@ using UnityEngine;
 /// </summary>
 public class InsufficientAxisPlans : MonoBehaviour
 {
-	private PopupWindow _mainPopup;
-
 	public void Init(InventoryShopItem item, bool currencyAxis, int requiredAmountMoney)
 	{
 		int lack = requiredAmountMoney - Singleton.PlayerData.AxisCurrency;
 		string currencyName = Zenmetor.Localization.Strings.GetParticularString("SIMPLE_STRING", "AXIS PLANS");
 		string youNeed = string.Format(Zenmetor.Localization.Strings.GetString("YOU NEED {0} MORE {1}"), Utils.GetMoneyString(lack), currencyName);
-		_mainPopup = PopupManager.CreatePopupWindow(item.LocalizatedName, gameObject, false);
+		PopupWindow mainPopup = PopupManager.CreatePopupWindow(item.LocalizatedName, gameObject, false);
 		SpriteText youNeedText = Utils.FindComponent<SpriteText>(transform, "YouNeed");
 		if (youNeedText != null)
 		{
@@ -21,7 +19,7 @@ public class InsufficientAxisPlans : MonoBehaviour
 		}
 		else
 		{
-			_mainPopup.SetCustomText(youNeed);
+			mainPopup.SetCustomText(youNeed);
 		}
 	}
 }

@@ -3,13 +3,10 @@
 /// </summary>
 public class ItemDescription
 {
-	public string ProductId;
-
 	public string Price;
 
-	public ItemDescription(string productId, string price)
+	public ItemDescription(string price)
 	{
-		ProductId = productId;
 		Price = price;
 	}
 }

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -24,12 +23,10 @@ public class LandmineBehaviour : MonoBehaviour
 		XmlDocument doc = Utils.LoadXMLConfig(LANDMINE_DESCR_PATH);
 		foreach (XmlNode node in doc.SelectNodes("landmines/landmine"))
 		{
-			if (node.Attributes["id"] == null || node.Attributes["id"].Value != level.landmineID)
+			if (XmlHelper.GetStringAttribute(node, "id") != level.landmineID)
 				continue;
-			if (node.Attributes["radius"] != null)
-				Radius = float.Parse(node.Attributes["radius"].Value, CultureInfo.InvariantCulture);
-			if (node.Attributes["damage"] != null)
-				Damage = float.Parse(node.Attributes["damage"].Value, CultureInfo.InvariantCulture);
+			Radius = XmlHelper.GetFloatAttribute(node, "radius", Radius);
+			Damage = XmlHelper.GetFloatAttribute(node, "damage", Damage);
 		}
 	}
 

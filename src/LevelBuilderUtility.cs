@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -117,9 +116,9 @@ public class LevelBuilderUtility
 	static LevelDescription ParseLevel(XmlNode node)
 	{
 		LevelDescription d = new LevelDescription();
-		d.levelName = Str(node, "name", null);
-		d.scenePath = Str(node, "scene", d.levelName);
-		d.kontagentMissionID = (int)Num(node, "kontagentId", 0);
+		d.levelName = XmlHelper.GetStringAttribute(node, "name", null);
+		d.scenePath = XmlHelper.GetStringAttribute(node, "scene", d.levelName);
+		d.kontagentMissionID = XmlHelper.GetIntAttribute(node, "kontagentId", 0);
 		d.isReference = Flag(node, "reference");
 		d.endlessDoctor = Flag(node, "endlessDoctor");
 		d.gamePlayDescription.type = Enum(node, "gameplay", EGamePlayType.GAMEPLAY_NORMAL);
@@ -127,45 +126,45 @@ public class LevelBuilderUtility
 		d.gamePlayDescription.tankTutorial = Enum(node, "tankTutorial", ETankTutorial.NONE_TANK_TUTORIAL);
 		d.recapLayout = Enum(node, "recapLayout", RecapLayout.Default);
 		d.cameraCollisionMode = Enum(node, "cameraCollision", CameraCollisionModeEnum.BindingBased);
-		d.musicTheme = Str(node, "music", string.Empty);
-		d.ambientTheme = Str(node, "ambient", string.Empty);
-		d.lightmapPreset = Str(node, "lightmap", string.Empty);
-		d.landmineID = Str(node, "landmine", string.Empty);
-		d.completeCutsceneID = Str(node, "completeCutscene", string.Empty);
-		d.failCutsceneID = Str(node, "failCutscene", string.Empty);
-		d.levelStartInfo.CutscenePrefab = Str(node, "startCutscene", string.Empty);
+		d.musicTheme = XmlHelper.GetStringAttribute(node, "music", string.Empty);
+		d.ambientTheme = XmlHelper.GetStringAttribute(node, "ambient", string.Empty);
+		d.lightmapPreset = XmlHelper.GetStringAttribute(node, "lightmap", string.Empty);
+		d.landmineID = XmlHelper.GetStringAttribute(node, "landmine", string.Empty);
+		d.completeCutsceneID = XmlHelper.GetStringAttribute(node, "completeCutscene", string.Empty);
+		d.failCutsceneID = XmlHelper.GetStringAttribute(node, "failCutscene", string.Empty);
+		d.levelStartInfo.CutscenePrefab = XmlHelper.GetStringAttribute(node, "startCutscene", string.Empty);
 
 		XmlNode info = node.SelectSingleNode("info");
 		if (info != null)
 		{
 			LevelInfo li = d.levelInfo;
-			li.TitleName = Str(info, "title", d.levelName);
-			li.TitleDateTime = Str(info, "date", string.Empty);
+			li.TitleName = XmlHelper.GetStringAttribute(info, "title", d.levelName);
+			li.TitleDateTime = XmlHelper.GetStringAttribute(info, "date", string.Empty);
 			if (info.Attributes["position"] != null)
-				li.TreePosition = new TreePositionInfo { CampaignNumber = (int)Num(info, "campaign", 1), Position = Str(info, "position", null) };
-			li.XPSCPerStar = Num(info, "xpscPerStar", 0);
+				li.TreePosition = new TreePositionInfo { CampaignNumber = XmlHelper.GetIntAttribute(info, "campaign", 1), Position = XmlHelper.GetStringAttribute(info, "position", null) };
+			li.XPSCPerStar = XmlHelper.GetFloatAttribute(info, "xpscPerStar", 0);
 			li.SndStar = Enum(info, "sndStar", SecondStar.Fake);
-			li.ValueForSndStar = Str(info, "sndStarValue", string.Empty);
-			li.MaxTimeForThirdStar = Num(info, "thirdStarTime", 0);
-			li.MinGrenades = (int)Num(info, "minGrenades", 0);
-			li.MinBazookas = (int)Num(info, "minBazookas", 0);
-			li.IdTrialWeapon = Str(info, "trialWeapon", null);
-			li.IdTopSecretWeapon = Str(info, "topSecretWeapon", null);
-			li.IdRecommended = Str(info, "recommended", null);
-			li.RewardWarCach = Str(info, "warCach", null);
+			li.ValueForSndStar = XmlHelper.GetStringAttribute(info, "sndStarValue", string.Empty);
+			li.MaxTimeForThirdStar = XmlHelper.GetFloatAttribute(info, "thirdStarTime", 0);
+			li.MinGrenades = XmlHelper.GetIntAttribute(info, "minGrenades", 0);
+			li.MinBazookas = XmlHelper.GetIntAttribute(info, "minBazookas", 0);
+			li.IdTrialWeapon = XmlHelper.GetStringAttribute(info, "trialWeapon", null);
+			li.IdTopSecretWeapon = XmlHelper.GetStringAttribute(info, "topSecretWeapon", null);
+			li.IdRecommended = XmlHelper.GetStringAttribute(info, "recommended", null);
+			li.RewardWarCach = XmlHelper.GetStringAttribute(info, "warCach", null);
 			li.ExploisionMission = Flag(info, "explosion");
-			li.MissionIconLocked = Str(info, "iconLocked", null);
-			li.MissionIconNotPassed = Str(info, "iconNotPassed", null);
-			li.MissionIconPassed = Str(info, "iconPassed", null);
+			li.MissionIconLocked = XmlHelper.GetStringAttribute(info, "iconLocked", null);
+			li.MissionIconNotPassed = XmlHelper.GetStringAttribute(info, "iconNotPassed", null);
+			li.MissionIconPassed = XmlHelper.GetStringAttribute(info, "iconPassed", null);
 		}
 		foreach (XmlNode u in node.SelectNodes("upsell"))
 		{
 			d.levelInfo.UpsellsInfo.Add(new UpsellInfo
 			{
-				ItemID = Str(u, "item", null),
-				Discount = (int)Num(u, "discount", 0),
-				NewPrice = (int)Num(u, "price", 0),
-				TitleText = Str(u, "title", string.Empty),
+				ItemID = XmlHelper.GetStringAttribute(u, "item", null),
+				Discount = XmlHelper.GetIntAttribute(u, "discount", 0),
+				NewPrice = XmlHelper.GetIntAttribute(u, "price", 0),
+				TitleText = XmlHelper.GetStringAttribute(u, "title", string.Empty),
 				VictoryDeath = Flag(u, "victory")
 			});
 		}
@@ -173,27 +172,15 @@ public class LevelBuilderUtility
 		{
 			d.stages.Add(new StageInfo
 			{
-				Hivemind = Str(s, "hivemind", null),
-				TankID = Str(s, "tank", null),
-				AckackDescrID = Str(s, "ackack", null),
-				HumanEnemyTier = Str(s, "tier", null),
-				Squad = Str(s, "squad", "default"),
+				Hivemind = XmlHelper.GetStringAttribute(s, "hivemind", null),
+				TankID = XmlHelper.GetStringAttribute(s, "tank", null),
+				AckackDescrID = XmlHelper.GetStringAttribute(s, "ackack", null),
+				HumanEnemyTier = XmlHelper.GetStringAttribute(s, "tier", null),
+				Squad = XmlHelper.GetStringAttribute(s, "squad", "default"),
 				SpawnersDifficulty = Enum(s, "difficulty", SpawnerDifficulty.Easy)
 			});
 		}
 		return d;
-	}
-
-	static string Str(XmlNode node, string name, string def)
-	{
-		XmlAttribute a = node.Attributes[name];
-		return a == null ? def : a.Value;
-	}
-
-	static float Num(XmlNode node, string name, float def)
-	{
-		XmlAttribute a = node.Attributes[name];
-		return a == null ? def : float.Parse(a.Value, CultureInfo.InvariantCulture);
 	}
 
 	static bool Flag(XmlNode node, string name)

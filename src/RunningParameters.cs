@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// How the player runs between stages: forward speeds, strafe speed, how fast the model turns,
+/// How the player runs between stages: forward speeds (the lower one while strafing), how fast the model turns,
 /// at what distances an obstacle ahead warns and starts the jump animation, and how far
 /// from the run path the player may stray.
 /// </summary>
@@ -11,7 +11,6 @@ public class RunningParameters
 	public float MinSpeedForward = 3f;
 	public float MaxSpeedForward = 6f;
 	public float Acceleration = 2f;
-	public float StrafeSpeedFactor = 0.5f;
 	public float ModelRotationLag = 0.1f;
 	public float ShowDodgeTipDistance = 8f;
 	public float PrepareAnimationDistance = 3f;

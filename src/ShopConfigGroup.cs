@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 
 /// <summary>
@@ -19,6 +20,14 @@ public class ShopConfigGroup
 		public bool? visible;
 
 		public ShopConfigItem item;
+
+		/// <summary>
+		/// The store lists the item: the config does not hide it and the item is ready to show.
+		/// </summary>
+		public bool shown
+		{
+			get { return (!visible.HasValue || visible.Value) && item.readyToShow; }
+		}
 	}
 
 	public string id;
@@ -55,14 +64,8 @@ public class ShopConfigGroup
 	{
 		get
 		{
-			List<Reference> refs = rawItemRefs.FindAll(r => r.item != null);
-			List<Reference> sorted = new List<Reference>();
-			foreach (Reference r in refs)
-			{
-				int i = sorted.FindLastIndex(s => s.order <= r.order);
-				sorted.Insert(i + 1, r);
-			}
-			return sorted;
+			// OrderBy is a stable sort.
+			return rawItemRefs.Where(r => r.item != null).OrderBy(r => r.order).ToList();
 		}
 	}
 }

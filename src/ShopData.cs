@@ -139,7 +139,7 @@ public class ShopData : MonoBehaviour, IShopConfigProvider
 			foreach (ShopConfigGroup.Reference r in group.itemRefs)
 			{
 				InventoryShopItem item = r.item as InventoryShopItem;
-				if (item != null && (!r.visible.HasValue || r.visible.Value) && item.readyToShow && check(item) && !found.Contains(item))
+				if (item != null && r.shown && check(item) && !found.Contains(item))
 				{
 					found.Add(item);
 				}

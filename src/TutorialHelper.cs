@@ -37,7 +37,7 @@ public static class TutorialHelper
 
 	private static bool IsOnMap
 	{
-		get { return !GameplayRoot.Exists(); }
+		get { return !Utils.IsInMission; }
 	}
 
 	public static bool IsFirstMission

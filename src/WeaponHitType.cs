@@ -67,6 +67,7 @@ public enum WeaponHitType
 	[ClassifierIgnore]
 	[Serialize("TESLA_STUN")]
 	TESLA_STUN = 11,
-	MACHINE = 12,
-	SNIPER_MACHINE = 13
+	// The names the instant bullets use: a plain bullet hits as COMMON, an anti-tank one as ANTI_TANK.
+	MACHINE = COMMON,
+	SNIPER_MACHINE = ANTI_TANK
 }

@@ -10,17 +10,6 @@ public class CoreTests
 {
 	static string SavePath(string name) { return Path.Combine(Application.persistentDataPath, name); }
 
-	/// <summary>Runs the action and returns what the engine logged meanwhile.</summary>
-	static string Log(Action action)
-	{
-		TextWriter old = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(old); }
-		return log.ToString();
-	}
-
 	/// <summary>Starts the program again on the save left on disk, as a relaunch does.</summary>
 	static void Relaunch()
 	{
@@ -72,7 +61,7 @@ public class CoreTests
 			File.SetLastWriteTimeUtc(SavePath("save_backup1"), DateTime.UtcNow.AddSeconds(-200));
 		File.WriteAllText(SavePath("save"), "<broken");
 
-		string log = Log(StorageManagerCached.Reset);
+		string log = TestWorld.Log(StorageManagerCached.Reset);
 		Assert.Equal(expected, StorageHelper.ReadInt("Player.Level", 0));
 		Assert.Contains("[Kontagent] save st1=SAVE_FILE_LOAD_FAIL", log);
 	}
@@ -154,12 +143,12 @@ public class CoreTests
 		EngineLoop.Frames(5);
 		GameStatistic.SetValue("mission_name", "mission101");
 
-		string log = Log(() => GameMessenger.Send(GameMessenger.Messages.StageComplete));
+		string log = TestWorld.Log(() => GameMessenger.Send(GameMessenger.Messages.StageComplete));
 		Assert.Contains("[Flurry] TUTORIAL_STAGE_COMPLETE", log);
 		Assert.Contains("info1=" + LevelRoot.CurrentStageIndex, log);
 
 		GameMessenger.Unsubscribe(GameMessenger.Messages.StageComplete, UnityEngine.Object.FindObjectOfType(typeof(GameplayRoot)));
-		Assert.DoesNotContain("STAGE_COMPLETE", Log(() => GameMessenger.Send(GameMessenger.Messages.StageComplete)));
+		Assert.DoesNotContain("STAGE_COMPLETE", TestWorld.Log(() => GameMessenger.Send(GameMessenger.Messages.StageComplete)));
 	}
 
 	// Job 23: music is found by id and played with its settings, at the player's music volume.

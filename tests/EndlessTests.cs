@@ -23,12 +23,7 @@ public class EndlessTests
 	public void EndlessViewPlayLoadsTheEndlessMap()
 	{
 		TestWorld.Start(30);
-		StorageManagerCached.WriteCached("FirstOpenEndlessPremissionScreen", false);
-		EndlessView view = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Maps/EndlessView.prefab").GetComponent<EndlessView>();
-		EngineLoop.Frames(2);
-		view.Init();
-		view.EnableView(true, true);
-		EngineLoop.Frames(5);
+		TestWorld.OpenEndlessView();
 		UIManager.instance.SimulateTap("PlayButton");
 		EngineLoop.Frames(200);
 		Assert.Equal("mapEndless", Application.loadedLevelName);

@@ -21,17 +21,6 @@ public class EventsTests
 		PGS.SignIn();
 	}
 
-	static EndlessView OpenEndlessView()
-	{
-		StorageManagerCached.WriteCached("FirstOpenEndlessPremissionScreen", false);
-		EndlessView view = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Maps/EndlessView.prefab").GetComponent<EndlessView>();
-		EngineLoop.Frames(2);
-		view.Init();
-		view.EnableView(true, true);
-		EngineLoop.Frames(5);
-		return view;
-	}
-
 	// Job 19: the endless screen shows the current event's prizes and starts the event; a beaten prize wave is
 	// paid by the win popup the next time the screen checks the event.
 	[Fact]
@@ -40,7 +29,7 @@ public class EventsTests
 		StartOnline();
 		try
 		{
-			EndlessView view = OpenEndlessView();
+			EndlessView view = TestWorld.OpenEndlessView();
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PopupEventPrizes)));
 			GameEventInfo info = EndlessEventHelper.GetCurrentEventInfo();
 			Assert.Equal("event_3", info.NameEvent);

@@ -6,13 +6,6 @@ using Xunit;
 /// HUD's buttons in a loaded mission.</summary>
 public class HudTests
 {
-	static void LoadMission(string name = "mission103", int frames = 30)
-	{
-		TestWorld.Start(3);
-		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName(name), "LoadingScreenBrief", true, HintMessageType.Factoid);
-		EngineLoop.Frames(frames);
-	}
-
 	static bool Tap(string path)
 	{
 		bool tapped = UIManager.instance.SimulateTap(path);
@@ -39,7 +32,7 @@ public class HudTests
 	[Fact]
 	public void TappingTheHudFireButtonShootsAnEnemy()
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		for (int i = 0; i < 10; i++)
 			Assert.True(Tap("HUD/HUD_Common/FireButton"));
 		EngineLoop.Frames(20);
@@ -49,7 +42,7 @@ public class HudTests
 	[Fact]
 	public void HealthBarAndAmmoShowThePlayersValues()
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		for (int i = 0; i < 3; i++)
 			PlayerRoot.DebugDecreaseHealth();
 		EngineLoop.Frames(2);
@@ -66,7 +59,7 @@ public class HudTests
 	[Fact]
 	public void PauseButtonOpensThePauseMenuAndContinueResumes()
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		Assert.True(Tap("HUD/HUD_Common/PauseButton"));
 		Assert.True(GameplayRoot.IsGamePaused);
 		Assert.Equal(0f, Time.timeScale, 3);
@@ -82,7 +75,7 @@ public class HudTests
 	[InlineData(0, 0)]
 	public void MedkitButtonHealsAndTakesOneMedkit(int hits, int used)
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		for (int i = 0; i < hits; i++)
 			PlayerRoot.DebugDecreaseHealth();
 		int medkits = Singleton.PlayerData.MedkitsAmount;
@@ -95,7 +88,7 @@ public class HudTests
 	[Fact]
 	public void WithNoMedkitsTheButtonOpensTheStoreAndABoughtPackIsUsed()
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		for (int i = 0; i < 3; i++)
 			PlayerRoot.DebugDecreaseHealth();
 		Singleton.PlayerData.MedkitsAmount = 0;
@@ -116,7 +109,7 @@ public class HudTests
 	[InlineData("mission101", "mission101")]
 	public void ForfeitLeavesForTheMapsButRestartsTheFirstMission(string mission, string next)
 	{
-		LoadMission(mission);
+		TestWorld.LoadMission(mission);
 		Assert.True(Tap("HUD/HUD_Common/PauseButton"));
 		Assert.True(Tap<PauseMenu>("ForfeitButton"));
 		EngineLoop.Frames(60);
@@ -127,7 +120,7 @@ public class HudTests
 	[Fact]
 	public void PauseMenuSettingsOpensTheSettingsWindow()
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		Assert.True(Tap("HUD/HUD_Common/PauseButton"));
 		Assert.True(Tap<PauseMenu>("SettingsButton"));
 		Assert.Null(Object.FindObjectOfType(typeof(PauseMenu)));
@@ -138,14 +131,14 @@ public class HudTests
 	[Fact]
 	public void MissionPlaysItsLevelsMusic()
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		Assert.Contains((AudioSource[])Object.FindObjectsOfType(typeof(AudioSource)), a => a.isPlaying && a.clip != null && a.clip.name == "music_mission");
 	}
 
 	[Fact]
 	public void AirStrikeButtonSpendsAStrikeThatHitsTheStagesEnemies()
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		int strikes = Singleton.PlayerData.AirStrikeAmount;
 		Assert.True(Tap("HUD/HUD_Common/AirStrikeButton"));
 		Assert.Equal(strikes - 1, Singleton.PlayerData.AirStrikeAmount);
@@ -158,7 +151,7 @@ public class HudTests
 	[Fact]
 	public void ExtraDamageButtonMakesTheBoostActiveForItsTime()
 	{
-		LoadMission();
+		TestWorld.LoadMission("mission103");
 		Singleton.PlayerData.ChangeDamageBoostCount(new PowerupExtraDamage(2, 3), 1);
 		Assert.True(Tap("HUD/HUD_Common/ExtraDamageButton"));
 		Assert.Equal(0, Singleton.PlayerData.DamageBoostAmount);

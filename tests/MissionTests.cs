@@ -13,13 +13,6 @@ public class MissionTests
 		void OnAIDied(AIBehaviour ai) { Died++; }
 	}
 
-	static void LoadMission(string name, int frames = 30)
-	{
-		TestWorld.Start(3);
-		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName(name), "LoadingScreenBrief", true, HintMessageType.Factoid);
-		EngineLoop.Frames(frames);
-	}
-
 	static List<AIBehaviour> AliveEnemies()
 	{
 		List<AIBehaviour> list = new List<AIBehaviour>();
@@ -41,7 +34,7 @@ public class MissionTests
 	[Fact]
 	public void MissionLoadsAndItsSpawnersSendEnemies()
 	{
-		LoadMission("mission101");
+		TestWorld.LoadMission("mission101");
 		Assert.False(Loading.Exist);
 		Assert.True(GameplayRoot.IsGameplayStarted);
 		Assert.Equal(0, LevelRoot.CurrentStageIndex);
@@ -49,14 +42,31 @@ public class MissionTests
 		Assert.NotEmpty(AliveEnemies());
 	}
 
-	[Fact]
-	public void FireButtonShotTakesHealthFromAnEnemy()
+	/// <summary>One bullet from the player's weapon (the rifle) takes from a soldier what its Weapons.xml data gives:
+	/// damage1 up to range1, falling linearly to damage2 at range2, times headShotCoef on the head collider. The path's
+	/// other factors (a damage powerup, the player armor's DamageBonus, an event modifier, the soldier's
+	/// VulnerabilityWeaponDamageMultiply and DamageBuff) are neutral in a fresh game; difficulty only picks spawners.</summary>
+	[Theory]
+	[InlineData(false, 10f)]
+	[InlineData(true, 10f)]
+	[InlineData(false, 50f)]
+	[InlineData(true, 50f)]
+	public void OneBulletTakesTheDamageOfTheWeaponsData(bool head, float distance)
 	{
-		LoadMission("mission101");
-		GameMessenger.Send(GameMessenger.Messages.InputButtonDown, GameInput.Buttons.Fire);
-		EngineLoop.Frames(30);
-		GameMessenger.Send(GameMessenger.Messages.InputButtonUp, GameInput.Buttons.Fire);
-		Assert.Contains(AliveEnemies(), ai => ai.Health < ai.MaxHealth * ai.HealthMultiply);
+		TestWorld.LoadMission("mission101");
+		PlayerWeaponBehaviour weapon = PlayerWeaponRoot.CurrentWeaponBehaviour;
+		ShooterPlayerWeaponData data = (ShooterPlayerWeaponData)weapon.BaseWeaponData;
+		AIHumanBehaviour_Wrapper ai = (AIHumanBehaviour_Wrapper)AliveEnemies().Find(e => e.gameObject.activeInHierarchy);
+		ai.transform.position = weapon.FireDummy.position + Vector3.right * distance;
+		// The stand-in skeleton keeps every bone at the soldier's origin: the head collider goes above the chest's.
+		Utils.FindTransform(ai.transform, ai.Model.ColliderHeadName).localPosition = Vector3.up * 0.6f;
+		Collider target = Utils.FindTransform(ai.transform, head ? ai.Model.ColliderHeadName : ai.Model.ColliderBodyName).GetComponent<Collider>();
+		Ray ray = new Ray(weapon.FireDummy.position, target.bounds.center - weapon.FireDummy.position);
+		Assert.True(target.Raycast(ray, out RaycastHit hit, float.PositiveInfinity));
+		float health = ai.Health;
+		weapon.PerformSingleShot(ray, 1f); // 1: SingleShootByRay's multiplier without a damage powerup
+		float expected = Mathf.Lerp(data.Damage1, data.Damage2, (hit.distance - data.Range1) / (data.Range2 - data.Range1));
+		Assert.Equal(expected * (head ? data.HeadShotCoef : 1f), health - ai.Health, 3);
 	}
 
 	/// <summary>mission101's first stage has an ally fire point: once play starts an ally comes in behind the player,
@@ -64,7 +74,7 @@ public class MissionTests
 	[Fact]
 	public void AllyTakesHisFirePointAndTheEnemysFire()
 	{
-		LoadMission("mission101");
+		TestWorld.LoadMission("mission101");
 		AIBehaviour ally = System.Array.Find((AIBehaviour[])Object.FindObjectsOfType(typeof(AIBehaviour)), ai => ai.Ally);
 		Assert.NotNull(ally);
 		EngineLoop.Frames(300);
@@ -75,7 +85,7 @@ public class MissionTests
 	[Fact]
 	public void KillsSendAIDiedAndAClearedStageCompletes()
 	{
-		LoadMission("mission101");
+		TestWorld.LoadMission("mission101");
 		DeathListener listener = new DeathListener();
 		GameMessenger.Subscribe(GameMessenger.Messages.AIDied, listener);
 		int enemies = AliveEnemies().Count;
@@ -90,7 +100,7 @@ public class MissionTests
 	[Fact]
 	public void LastStageClearedWinsTheMission()
 	{
-		LoadMission("mission103");
+		TestWorld.LoadMission("mission103");
 		KillAll();
 		EngineLoop.Frames(60);
 		Assert.True(GameplayRoot.IsLevelFinished);
@@ -100,7 +110,7 @@ public class MissionTests
 	[Fact]
 	public void PlayerRunsToTheNextStageAndWinsAMultiStageMission()
 	{
-		LoadMission("mission101");
+		TestWorld.LoadMission("mission101");
 		KillAll();
 		EngineLoop.Frames(300);
 		Assert.Equal(1, LevelRoot.CurrentStageIndex);
@@ -116,7 +126,7 @@ public class MissionTests
 	[Fact]
 	public void WinRewardsEveryNewStarAndTheKillsAndSavesTheStars()
 	{
-		LoadMission("mission103");
+		TestWorld.LoadMission("mission103");
 		int sc = Singleton.PlayerData.SoftCurrency, grenades = Singleton.PlayerData.GrenadesAmount;
 		KillAll();
 		EngineLoop.Frames(60);
@@ -134,7 +144,7 @@ public class MissionTests
 	[InlineData("RestartButton", "mapEndless")]
 	public void WinLoseMenuButtonsLeaveTheMission(string button, string scene)
 	{
-		LoadMission("mission103");
+		TestWorld.LoadMission("mission103");
 		KillAll();
 		EngineLoop.Frames(60);
 		Assert.True(UIManager.instance.SimulateTap(button));
@@ -147,7 +157,7 @@ public class MissionTests
 	[InlineData(false)]
 	public void DeathOffersARevivePaidInHardCurrencyOrGivingUp(bool revive)
 	{
-		LoadMission("mission103");
+		TestWorld.LoadMission("mission103");
 		int hc = Singleton.PlayerData.HardCurrency;
 		PlayerRoot.Instance.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 10000f, projectileOwner = WeaponOwner.EnemyHuman, hitType = WeaponHitType.COMMON });
 		EngineLoop.Frames(150);
@@ -166,7 +176,7 @@ public class MissionTests
 	[InlineData(true)]
 	public void StartCutscenePlaysThenShootingBegins(bool tap)
 	{
-		LoadMission("mission102", 10);
+		TestWorld.LoadMission("mission102", 10);
 		Assert.Equal(FlowTypes.CutsceneFlow, PlayerRoot.CurrentFlowType);
 		if (tap)
 			Press(GameInput.Buttons.TapAnywhere, 5);
@@ -185,7 +195,7 @@ public class MissionTests
 	[InlineData(false)]
 	public void StagePlaneDropsParatroopsThatMustBeShotDown(bool shoot)
 	{
-		LoadMission("mission102");
+		TestWorld.LoadMission("mission102");
 		for (int i = 0; i < 30 && (GameStatistic.GetValueInt("all_paratroops") < 2 || AliveEnemies().Exists(ai => ai is AIParatroop)); i++)
 			KillAll(ai => shoot && ai is AIParatroop, 10);
 		KillAll();
@@ -200,7 +210,7 @@ public class MissionTests
 	[Fact]
 	public void StageTankSpawnsAndABazookaDestroysIt()
 	{
-		LoadMission("mission102");
+		TestWorld.LoadMission("mission102");
 		KillAll();
 		EngineLoop.Frames(300);
 		Assert.Equal(1, LevelRoot.CurrentStageIndex);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using System.Collections.Generic;
@@ -13,17 +12,6 @@ public class ProgressTests
 	{
 		Assert.True(UIManager.instance.SimulateTap(Utils.FindComponent<UIButton>(root.gameObject, name)));
 		EngineLoop.Frames(2);
-	}
-
-	/// <summary>Runs the action and returns what it logged.</summary>
-	static string Log(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return log.ToString();
 	}
 
 	[Fact]
@@ -62,14 +50,14 @@ public class ProgressTests
 			AchievementsManager achievements = Singleton.AchievementsManager;
 			achievements.EnemyKilled(WeaponType.MACHINE_GUN, false);
 			achievements.AcumulatePerLevelStatistics();
-			Assert.Contains("achievement FLCN_ACHIEVE_FIRST_BLOOD at 100%", Log(achievements.Aquire));
-			Assert.DoesNotContain("FLCN_ACHIEVE_FIRST_BLOOD", Log(achievements.Aquire));
+			Assert.Contains("achievement FLCN_ACHIEVE_FIRST_BLOOD at 100%", TestWorld.Log(achievements.Aquire));
+			Assert.DoesNotContain("FLCN_ACHIEVE_FIRST_BLOOD", TestWorld.Log(achievements.Aquire));
 			StorageManagerCached.Flush();
 
 			TestWorld.Start(3, keepSave: true);
 			Singleton.AchievementsManager.EnemyKilled(WeaponType.MACHINE_GUN, false);
 			Singleton.AchievementsManager.AcumulatePerLevelStatistics();
-			Assert.Contains("achievement FLCN_ACHIEVE_ACHIEVE_ROOKIE at 2%", Log(Singleton.AchievementsManager.Aquire));
+			Assert.Contains("achievement FLCN_ACHIEVE_ACHIEVE_ROOKIE at 2%", TestWorld.Log(Singleton.AchievementsManager.Aquire));
 		}
 		finally
 		{
@@ -210,10 +198,10 @@ public class ProgressTests
 			Singleton.LevelProgression.AddLevelToList("mission101", false, false, false);
 			Singleton.LevelProgression.AddLevelToList("mission102", false, false, false);
 			DailyBonusHelper.AcknowledgePendingDailyBonusReward();
-			Assert.Contains("CREDIT_IN_GAME_AWARD (One Time Prize)", Log(() => TestWorld.Start(200, keepSave: true)));
+			Assert.Contains("CREDIT_IN_GAME_AWARD (One Time Prize)", TestWorld.Log(() => TestWorld.Start(200, keepSave: true)));
 			PopupOneTimePrize popup = UnityEngine.Object.FindObjectOfType(typeof(PopupOneTimePrize)) as PopupOneTimePrize;
 			Tap(popup, "ContinueButton");
-			Assert.DoesNotContain("One Time Prize", Log(() => TestWorld.Start(200, keepSave: true)));
+			Assert.DoesNotContain("One Time Prize", TestWorld.Log(() => TestWorld.Start(200, keepSave: true)));
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PopupOneTimePrize)));
 		}
 		finally
@@ -335,12 +323,7 @@ public class ProgressTests
 	{
 		TestWorld.Start(30);
 		SocialHelper.ReportLeaderboard("FLCN_LAB_DEFENCE", 1234, Utils.CreatePlayerLeaderboardContext(true));
-		StorageManagerCached.WriteCached("FirstOpenEndlessPremissionScreen", false);
-		EndlessView view = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Maps/EndlessView.prefab").GetComponent<EndlessView>();
-		EngineLoop.Frames(2);
-		view.Init();
-		view.EnableView(true, true);
-		EngineLoop.Frames(5);
+		TestWorld.OpenEndlessView();
 		Assert.True(UIManager.instance.SimulateTap("GlobalButton"));
 		EngineLoop.Frames(20);
 		UserInfo row = Array.Find(UnityEngine.Object.FindObjectsOfType(typeof(UserInfo)), u => ((UserInfo)u).transform.Find("Name").GetComponent<UILabel>().text == "dan") as UserInfo;

@@ -6,17 +6,6 @@ using Xunit;
 /// <summary>The program's start, the maps scene and its main menu, as the host example runs them.</summary>
 public class StartTests
 {
-	/// <summary>Runs the action with the engine's log captured.</summary>
-	static string Log(Action action)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter old = Console.Out;
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(old); }
-		return log.ToString();
-	}
-
 	static T Find<T>(string name) where T : Component
 	{
 		return GameObject.Find(name).GetComponent<T>();
@@ -25,7 +14,7 @@ public class StartTests
 	[Fact]
 	public void StartShowsTheMapWithThePlayersValues()
 	{
-		string log = Log(() => TestWorld.Start(30));
+		string log = TestWorld.Log(() => TestWorld.Start(30));
 		Assert.Contains("[Flurry] session start", log);
 		Assert.DoesNotContain("\nException: ", log);
 		Assert.Equal("maps", Application.loadedLevelName);

@@ -60,4 +60,35 @@ public static class TestWorld
 		HostProgram.Start();
 		EngineLoop.Frames(frames);
 	}
+
+	/// <summary>Starts the program and loads the mission as its briefing does, then runs the given number of frames.</summary>
+	public static void LoadMission(string name, int frames = 30)
+	{
+		Start(3);
+		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName(name), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		EngineLoop.Frames(frames);
+	}
+
+	/// <summary>Opens the endless screen past its first-visit prizes popup, as the maps open it.</summary>
+	public static EndlessView OpenEndlessView()
+	{
+		StorageManagerCached.WriteCached("FirstOpenEndlessPremissionScreen", false);
+		EndlessView view = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Maps/EndlessView.prefab").GetComponent<EndlessView>();
+		EngineLoop.Frames(2);
+		view.Init();
+		view.EnableView(true, true);
+		EngineLoop.Frames(5);
+		return view;
+	}
+
+	/// <summary>Runs the action and returns what the engine logged meanwhile.</summary>
+	public static string Log(Action action)
+	{
+		TextWriter old = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(old); }
+		return log.ToString();
+	}
 }

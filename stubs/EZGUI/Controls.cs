@@ -1,15 +1,10 @@
 // Stand-in for the sprite/button UI kit: its controls (AutoSpriteControlBase, UIButton, UISlider,
-// UIScrollKnob). A control keeps its input and value-changed delegates and the method it invokes
-// by name, and calls them when a pointer event reaches OnInput; a disabled or hidden control
-// ignores input.
-using System.Reflection;
+// UIScrollKnob). A control keeps its input and value-changed delegates and calls them when a
+// pointer event reaches OnInput; a disabled or hidden control ignores input.
 using UnityEngine;
 
 public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 {
-	public MonoBehaviour scriptWithMethodToInvoke;
-	public string methodToInvoke = "";
-	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
 	[SerializeField] protected bool m_ctrlEnabled = true;
 	protected EZInputDelegate inputDelegate;
 	protected EZValueChangedDelegate changeDelegate;
@@ -22,7 +17,6 @@ public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 
 	public void SetInputDelegate(EZInputDelegate del) { inputDelegate = del; }
 	public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
-	public void RemoveInputDelegate(EZInputDelegate del) { inputDelegate -= del; }
 	public void SetValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate = del; }
 	public void AddValueChangedDelegate(EZValueChangedDelegate del) { changeDelegate += del; }
 
@@ -30,17 +24,6 @@ public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	{
 		if (!controlIsEnabled || IsHidden()) return;
 		if (inputDelegate != null) inputDelegate(ref ptr);
-		if (ptr.evt == whenToInvoke) InvokeMethod();
-	}
-
-	protected void InvokeMethod()
-	{
-		if (scriptWithMethodToInvoke == null || string.IsNullOrEmpty(methodToInvoke)) return;
-		MethodInfo m = null;
-		for (System.Type t = scriptWithMethodToInvoke.GetType(); m == null && t != null; t = t.BaseType)
-			m = t.GetMethod(methodToInvoke, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
-		if (m == null) Debug.LogError("No method " + methodToInvoke + " on " + scriptWithMethodToInvoke.name);
-		else m.Invoke(scriptWithMethodToInvoke, null);
 	}
 
 	protected void FireValueChanged()

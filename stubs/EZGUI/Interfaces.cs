@@ -35,7 +35,6 @@ public interface IUIListObject
 public class EZDragDropParams
 {
 	public EZDragDropEvent evt;
-	public IUIObject dragObj;
 }
 
 // One frame of a sprite sheet: its UV rectangle in the atlas.

@@ -113,7 +113,6 @@ public static class GWalletHelper
 
     static void SetBalance(int balance, string type, string desc)
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
         File.WriteAllText(BalanceFile, balance.ToString());
         Debug.Log("[GWallet] " + type + " (" + desc + "): balance " + balance);
     }

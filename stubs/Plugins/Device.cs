@@ -104,7 +104,7 @@ public static class PushNotificationsManager
         set
         {
             if (value) { if (File.Exists(OffFile)) File.Delete(OffFile); }
-            else { Directory.CreateDirectory(Application.persistentDataPath); File.WriteAllText(OffFile, string.Empty); }
+            else File.WriteAllText(OffFile, string.Empty);
         }
     }
 }

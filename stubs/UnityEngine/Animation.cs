@@ -151,8 +151,6 @@ namespace UnityEngine
             }
         }
 
-        public Animation() { EngineParts.Ensure(); }
-
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
@@ -236,7 +234,7 @@ namespace UnityEngine
                 if (s.enabled && s.clip != null) s.clip.Apply(transform, s.SampleTime);
         }
 
-        // Run by EngineParts after the scripts' Update: the first time, a playAutomatically clip starts.
+        // Run by EngineLoop.Frame after the scripts' Update: the first time, a playAutomatically clip starts.
         internal void Tick()
         {
             _ = _states;

@@ -53,8 +53,6 @@ namespace UnityEngine
             return index;
         }
 
-        public void RemoveKey(int index) { _keys.RemoveAt(index); }
-
         // Clamped outside the keys; between two keys the cubic Hermite of their values and tangents.
         public float Evaluate(float time)
         {

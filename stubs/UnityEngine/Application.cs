@@ -7,7 +7,6 @@ namespace UnityEngine
     public static class Application
     {
         public static string loadedLevelName { get; internal set; } = "";
-        public static int loadedLevel { get; internal set; } = -1;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
@@ -34,7 +33,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             loadedLevelName = "";
-            loadedLevel = -1;
             targetFrameRate = -1;
             internetReachability = NetworkReachability.NotReachable;
         }

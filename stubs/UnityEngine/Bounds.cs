@@ -31,31 +31,6 @@ namespace UnityEngine
         }
         public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
 
-        // Slab test; distance along the ray to the box (0 when the origin is inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            Vector3 a = min, b = max, o = ray.origin, d = ray.direction;
-            distance = 0f;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Mathf.Abs(d[i]) < 1E-09f)
-                {
-                    if (o[i] < a[i] || o[i] > b[i]) return false;
-                    continue;
-                }
-                float t1 = (a[i] - o[i]) / d[i], t2 = (b[i] - o[i]) / d[i];
-                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                tmin = Mathf.Max(tmin, t1);
-                tmax = Mathf.Min(tmax, t2);
-                if (tmin > tmax) return false;
-            }
-            if (tmax < 0f) return false;
-            distance = Mathf.Max(tmin, 0f);
-            return true;
-        }
-        public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
-
         public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
     }
 }

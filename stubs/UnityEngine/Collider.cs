@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public Collider() { EngineParts.Ensure(); }
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
@@ -20,7 +19,7 @@ namespace UnityEngine
         // The world axis-aligned box of the shape; a bare Collider is a unit box.
         public virtual Bounds bounds => BoxBounds(Vector3.zero, Vector3.one);
 
-        public Vector3 ClosestPointOnBounds(Vector3 position) { return ClosestPoint(bounds, position); }
+        public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
@@ -38,7 +37,7 @@ namespace UnityEngine
             return RayBox(b, origin, dir, out distance, out normal);
         }
 
-        internal virtual float SqrDistance(Vector3 point) { return (ClosestPoint(bounds, point) - point).sqrMagnitude; }
+        internal virtual float SqrDistance(Vector3 point) { return (bounds.ClosestPoint(point) - point).sqrMagnitude; }
 
         internal Bounds BoxBounds(Vector3 center, Vector3 size)
         {
@@ -51,12 +50,6 @@ namespace UnityEngine
         }
 
         internal static float MaxAbs(Vector3 v) { return Mathf.Max(Mathf.Abs(v.x), Mathf.Max(Mathf.Abs(v.y), Mathf.Abs(v.z))); }
-
-        internal static Vector3 ClosestPoint(Bounds b, Vector3 p)
-        {
-            Vector3 mn = b.min, mx = b.max;
-            return new Vector3(Mathf.Clamp(p.x, mn.x, mx.x), Mathf.Clamp(p.y, mn.y, mx.y), Mathf.Clamp(p.z, mn.z, mx.z));
-        }
 
         // Slab test; the normal is that of the face the ray enters through.
         internal static bool RayBox(Bounds b, Vector3 o, Vector3 d, out float distance, out Vector3 normal)

@@ -47,12 +47,16 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.s_InFixedStep = true;
                 SendAll("FixedUpdate");
+                PhysicsStep.Run(Time.fixedDeltaTime);
                 RunCoroutines(PhaseFixed);
                 Time.s_InFixedStep = false;
             }
             SendAll("Update");
             RunCoroutines(PhaseUpdate);
             RunInvokes();
+            // The engine's own work between the scripts' Update and LateUpdate: the agents walk, the animations play.
+            foreach (Object o in Object.FindObjectsOfType(typeof(NavMeshAgent))) ((NavMeshAgent)o).Tick(Time.deltaTime);
+            foreach (Object o in Object.FindObjectsOfType(typeof(Animation))) ((Animation)o).Tick();
             SendAll("LateUpdate");
             RunCoroutines(PhaseEndOfFrame);
             RunDestroys();
@@ -175,7 +179,6 @@ namespace UnityEngine
                 if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_KeepOnLoad) go.DestroyNow();
             s_Behaviours.RemoveAll(b => b.m_Destroyed);
             Application.loadedLevelName = level;
-            Application.loadedLevel = new List<string>(Scenes.Keys).IndexOf(level);
             Scenes[level]();
         }
 

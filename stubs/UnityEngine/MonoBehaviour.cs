@@ -90,8 +90,5 @@ namespace UnityEngine
             EngineLoop.s_Invokes.Add(new EngineLoop.Invocation { m_Owner = this, m_Method = methodName, m_At = Time.time + time, m_Rate = repeatRate });
         }
         public void CancelInvoke() { EngineLoop.s_Invokes.RemoveAll(i => i.m_Owner == (object)this); }
-        public void CancelInvoke(string methodName) { EngineLoop.s_Invokes.RemoveAll(i => i.m_Owner == (object)this && i.m_Method == methodName); }
-        public bool IsInvoking() { return EngineLoop.s_Invokes.Exists(i => i.m_Owner == (object)this); }
-        public bool IsInvoking(string methodName) { return EngineLoop.s_Invokes.Exists(i => i.m_Owner == (object)this && i.m_Method == methodName); }
     }
 }

@@ -37,8 +37,6 @@ namespace UnityEngine
         private Vector3 _destination;
         private bool _hasPath, _stopped;
 
-        public NavMeshAgent() { EngineParts.Ensure(); }
-
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
         public float radius { get; set; } = 0.5f;
@@ -73,7 +71,6 @@ namespace UnityEngine
         }
 
         public Vector3 steeringTarget => destination;
-        public float remainingDistance => _hasPath ? (_destination - transform.position).magnitude : 0f;
 
         public void Stop() { _stopped = true; }
         public void Resume() { _stopped = false; }

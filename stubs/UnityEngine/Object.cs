@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_Name ?? ""; } set { m_Name = value; } }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return m_InstanceID; }
 
         static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.m_Destroyed; }
         public static implicit operator bool(Object exists) { return Alive(exists); }

@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public bool isPlaying { get { Advance(); return _playing && !_paused; } }
         public bool isStopped { get { Advance(); return !_playing && !_paused; } }
-        public int particleCount { get { Advance(); return _deaths.Length; } }
 
         public bool IsAlive() { Advance(); return _playing || _deaths.Length > 0; }
 
@@ -66,7 +65,6 @@ namespace UnityEngine
         public bool emit { get; set; } = true;
         public float minSize { get; set; } = 0.1f;
         public float maxSize { get; set; } = 0.1f;
-        public float minEnergy { get; set; } = 3f;
         public float maxEnergy { get; set; } = 3f;
         public Vector3 worldVelocity { get; set; }
         public Vector3 localVelocity { get; set; }

@@ -64,9 +64,6 @@ namespace UnityEngine
         }
 
         internal virtual Mesh LocalMesh { get { MeshFilter f = GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; } }
-
-        // Nothing is drawn: "visible" means it would be drawn (enabled on an active object).
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public class MeshRenderer : Renderer { }
@@ -110,7 +107,6 @@ namespace UnityEngine
         public Color[] colors { get; set; } = new Color[0];
         public int[] triangles { get; set; } = new int[0];
         public Bounds bounds { get; set; }
-        public int vertexCount => _vertices.Length;
 
         public void Clear()
         {

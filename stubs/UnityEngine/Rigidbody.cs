@@ -8,7 +8,6 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Rigidbody() { EngineParts.Ensure(); }
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;

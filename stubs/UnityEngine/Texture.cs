@@ -30,7 +30,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
-        public int updateCount { get; private set; }
 
         public void SetPixel(int x, int y, Color color)
         {
@@ -38,9 +37,9 @@ namespace UnityEngine
         }
         public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
 
-        // Nothing is uploaded; the count of uploads is kept.
+        // Nothing is uploaded.
         public void Apply() { Apply(true, false); }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { updateCount++; }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
     }
 
     public class RenderTexture : Texture
@@ -57,7 +56,6 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public bool useMipMap { get; set; }
-        public int discardCount { get; private set; }
 
         public RenderBuffer colorBuffer => new RenderBuffer { owner = this };
         public RenderBuffer depthBuffer => new RenderBuffer { owner = this, depth = true };
@@ -65,6 +63,6 @@ namespace UnityEngine
         public bool Create() { _created = true; return true; }
         public void Release() { _created = false; if (active == this) active = null; }
         public bool IsCreated() { return _created; }
-        public void DiscardContents() { discardCount++; }
+        public void DiscardContents() { }
     }
 }

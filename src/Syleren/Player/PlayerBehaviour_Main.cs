@@ -31,6 +31,8 @@ namespace Syleren.Player
 		float _dodgeRealTime;
 		float _smoothStrafe;
 		ObstacleTrigger[] _obstacles;
+		Trajectory _runPathTrajectory;
+		ITrajectoryMover _runPath;
 		protected bool _needChangeWeapon;
 
 		public VantagePoint CurrentVP { get; protected set; }
@@ -230,8 +232,7 @@ namespace Syleren.Player
 		public bool CameraBorderBounce(bool wanted)
 		{
 			LevelBuilderUtility.LevelDescription level = LevelRoot.LoadedLevelDescription;
-			CameraCollisionModeEnum mode = level == null ? CameraCollisionModeEnum.BindingBased : level.cameraCollisionMode;
-			return mode == CameraCollisionModeEnum.Allways || (mode == CameraCollisionModeEnum.BindingBased && wanted);
+			return CameraRoot.NeedBounce(level == null ? CameraCollisionModeEnum.BindingBased : level.cameraCollisionMode, wanted);
 		}
 
 		public void EnableScope(bool enable)
@@ -267,9 +268,19 @@ namespace Syleren.Player
 
 		#region Running
 
-		static ITrajectoryMover RunPath
+		// The running states ask for the run path every frame, so its mover is made once per path.
+		ITrajectoryMover RunPath
 		{
-			get { return LevelRoot.RunDirection != null ? LevelRoot.RunDirection.GetTrajectoryMovier() : null; }
+			get
+			{
+				Trajectory trajectory = LevelRoot.RunDirection;
+				if (!ReferenceEquals(trajectory, _runPathTrajectory))
+				{
+					_runPathTrajectory = trajectory;
+					_runPath = trajectory != null ? trajectory.GetTrajectoryMovier() : null;
+				}
+				return _runPath;
+			}
 		}
 
 		public Vector3 CalculateForwardMoveDirection()
@@ -343,16 +354,13 @@ namespace Syleren.Player
 
 		public ObstacleTrigger DetectObstacleAtDistance(float distance, Vector3 direction)
 		{
-			return FindObstacleOnSegment(transform.position, transform.position + direction.normalized * distance);
+			return DetectObstacleCollision(transform.position, transform.position + direction.normalized * distance);
 		}
 
+		/// <summary>
+		/// The first obstacle whose collider bounds, seen from above, hold a point of the segment.
+		/// </summary>
 		public ObstacleTrigger DetectObstacleCollision(Vector3 from, Vector3 to)
-		{
-			return FindObstacleOnSegment(from, to);
-		}
-
-		// The first obstacle whose collider bounds, seen from above, hold a point of the segment.
-		ObstacleTrigger FindObstacleOnSegment(Vector3 from, Vector3 to)
 		{
 			if (_obstacles == null)
 				return null;
