@@ -85,9 +85,9 @@ public class ShopConfig
 			{
 				ShopConfigItem item = (ShopConfigItem)GetSerializer(node.Name, type).Deserialize(new XmlNodeReader(node));
 				InventoryShopItem inventoryItem = item as InventoryShopItem;
-				if (inventoryItem != null && node.Attributes["salePrice"] != null)
+				if (inventoryItem != null)
 				{
-					inventoryItem.salePrice = XmlHelper.GetIntAttribute(node, "salePrice");
+					inventoryItem.salePrice = XmlHelper.GetNullableIntAttribute(node, "salePrice");
 				}
 				list.Add(item);
 			}

@@ -77,9 +77,9 @@ public class UpgradePoint
 		Position = ParsePosition(StringPosition);
 		ParentPosition = ParsePosition(StringParentPosition);
 		Price = XmlHelper.GetIntAttribute(node, "price");
-		SalePrice = GetNullableInt(node, "salePrice");
-		AdditionalPrice = GetNullableInt(node, "additionalPrice");
-		SaleAdditionalPrice = GetNullableInt(node, "saleAdditionalPrice");
+		SalePrice = XmlHelper.GetNullableIntAttribute(node, "salePrice");
+		AdditionalPrice = XmlHelper.GetNullableIntAttribute(node, "additionalPrice");
+		SaleAdditionalPrice = XmlHelper.GetNullableIntAttribute(node, "saleAdditionalPrice");
 		OnSale = XmlHelper.GetBoolAttribute(node, "onSale");
 		Currency = XmlHelper.GetStringAttribute(node, "currency", string.Empty);
 		RewardCurrency = XmlHelper.GetStringAttribute(node, "rewardCurrency", string.Empty);
@@ -94,11 +94,6 @@ public class UpgradePoint
 		{
 			UpgradeableParameters.Add(new UpgradeableParams(XmlHelper.GetStringAttribute(paramNode, "name"), XmlHelper.GetStringAttribute(paramNode, "value")));
 		}
-	}
-
-	private static int? GetNullableInt(XmlNode node, string name)
-	{
-		return (node.Attributes[name] != null) ? (int?)XmlHelper.GetIntAttribute(node, name) : null;
 	}
 
 	/// <summary>

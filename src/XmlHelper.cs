@@ -23,6 +23,15 @@ public static class XmlHelper
 		return value == null ? defaultValue : int.Parse(value, CultureInfo.InvariantCulture);
 	}
 
+	/// <summary>
+	/// Null when the attribute is missing, for values where "not set" differs from any number.
+	/// </summary>
+	public static int? GetNullableIntAttribute(XmlNode node, string name)
+	{
+		string value = GetStringAttribute(node, name);
+		return value == null ? (int?)null : int.Parse(value, CultureInfo.InvariantCulture);
+	}
+
 	public static float GetFloatAttribute(XmlNode node, string name, float defaultValue = 0f)
 	{
 		string value = GetStringAttribute(node, name);
