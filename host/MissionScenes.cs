@@ -74,6 +74,18 @@ public static partial class HostScenes
 		fx.GrenadeExplosionTemplate = Child(effects, "GrenadeExplosion", typeof(ParticleSystem));
 		fx.RocketExplosionTemplate = Child(effects, "RocketExplosion", typeof(ParticleSystem));
 		fx.ParaBombExplosionTemplate = Child(effects, "ParaBombExplosion", typeof(ParticleSystem));
+		// The level's light, which the effects and the weather find by type, with its color correction and rain
+		// material; mission102's light names its dynamic weather and the sky that the weather blends.
+		GameObject light = Root("LightmapPreset", typeof(LightmapPreset));
+		LightmapPreset preset = light.GetComponent<LightmapPreset>();
+		preset.levelColorCorrection = ColorCorrection(0f);
+		preset.RainMaterial = new Material((Shader)null);
+		if (level.levelName == "mission102")
+		{
+			preset.DynamicZeus = DynamicZeus();
+			preset.proceduralSkybox = (GameObject)Utils.LoadAssetByPath("Assets/Resources/Prefabs/Weather/ProceduralSkybox.prefab");
+		}
+		roots.Add(light);
 		roots.Add(Root("PowerupRoot", typeof(PowerupRoot)));
 		roots.Add(Hud());
 		roots.Add(effects);
@@ -90,6 +102,33 @@ public static partial class HostScenes
 		lens.GetComponent<SunShaftPostEffect>().RadialBlurMaterial = new Material((Shader)null);
 		roots.Add(camera);
 		Activate(roots.ToArray());
+	}
+
+	/// <summary>A color correction with identity channel curves and the given rain amount.</summary>
+	static PostProcessSettings ColorCorrection(float rain)
+	{
+		return new PostProcessSettings { RainAmount = rain, RedChannelCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)),
+			GreenChannelCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)), BlueChannelCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) };
+	}
+
+	/// <summary>The dynamic weather prefab: 3 s clear, 2 s to rain, 10 s of rain with a thunder flash 1 s in and
+	/// every 3 s (a 0.5 s white flash), 2 s back to clear.</summary>
+	static GameObject DynamicZeus()
+	{
+		GameObject prefab = (GameObject)Utils.LoadAssetByPath("Assets/Resources/Prefabs/Weather/DynamicZeus.prefab");
+		Zeus zeus = prefab.GetComponent<Zeus>();
+		zeus.MainColorCorrection = ColorCorrection(0f);
+		zeus.SecondColorCorrection = ColorCorrection(1f);
+		zeus.MainSkyCloudMaterial = new Material((Shader)null);
+		zeus.SecondSkyCloudMaterial = new Material((Shader)null);
+		WeatherSystem.ThunderCurve flash = new WeatherSystem.ThunderCurve { StartTimeMinValue = 1f, StartTimeMaxValue = 1f,
+			PeriodMinValue = 3f, PeriodMaxValue = 3f, ThunderColor = Color.white,
+			Curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 1f), new Keyframe(0.5f, 0f)) };
+		zeus.WeatherSettings = new WeatherSystem { UseDynamicWeather = true, MinTimeForFirstWeather = 3f, MaxTimeForFirstWeather = 3f,
+			MinCrossTimeFirstToSecond = 2f, MaxCrossTimeFirstToSecond = 2f, MinTimeForSecondWeather = 10f, MaxTimeForSecondWeather = 10f,
+			MinCrossTimeSecondToFirst = 2f, MaxCrossTimeSecondToFirst = 2f, RainSpray = new WeatherSystem.RandomRainSpray(),
+			ThunderSettings = new WeatherSystem.Thunder { Curves = new[] { flash } } };
+		return prefab;
 	}
 
 	static GameObject Player()

@@ -8,6 +8,8 @@ public class Boot : MonoBehaviour
 	void Start()
 	{
 		ComponentsSingleton.CreateOnceAndStartSession();
+		// The played-time tracker lasts for the whole run, from the boot on.
+		MobileAppTrackingManager.Init();
 		// No intro video plays here, so what waits for its end runs at once.
 		ComponentsSingleton.ExecuteOnceAfterVideo();
 		Loading.LoadScene("maps", false);

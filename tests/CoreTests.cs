@@ -151,6 +151,32 @@ public class CoreTests
 		Assert.DoesNotContain("STAGE_COMPLETE", TestWorld.Log(() => GameMessenger.Send(GameMessenger.Messages.StageComplete)));
 	}
 
+	// Job 26: the tracker started at boot adds this run's time to the saved play time (899 s) and sends the 15-minute
+	// event, not the 30-minute one; a win that makes two passed levels reports the tutorial complete on the maps.
+	[Fact]
+	public void MobileAppTrackingSendsPlayedTimeAndTutorialComplete()
+	{
+		TestWorld.Fresh();
+		StorageManagerCached.WriteCached("Player.TotalPlayedTime", 899f);
+		StorageManagerCached.Flush();
+		TestWorld.Start(3, keepSave: true);
+		Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
+		string log = TestWorld.Log(() =>
+		{
+			Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName("mission103"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+			EngineLoop.Frames(30);
+			foreach (AIBehaviour ai in (AIBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(AIBehaviour)))
+				if (ai.IsAlive && !ai.Ally)
+					ai.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 1000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
+			EngineLoop.Frames(90);
+			Assert.True(UIManager.instance.SimulateTap("ContinueButton"));
+			EngineLoop.Frames(120);
+		});
+		Assert.Contains("[MobileAppTracking] event_15", log);
+		Assert.DoesNotContain("event_30", log);
+		Assert.Contains("[MobileAppTracking] tutorial_complete", log);
+	}
+
 	// Job 23: music is found by id and played with its settings, at the player's music volume.
 	[Fact]
 	public void MusicPlaysWithItsSettingsAndFollowsTheMusicSetting()
@@ -204,6 +230,47 @@ public class CoreTests
 		program.EnableCustomSpecialEffect(PostProcessProgram.PostEffectEnum.Contusion);
 		Assert.True(camera.GetComponent<ContusionPostEffect>().IsVisible);
 		EngineLoop.Frames(3);
+	}
+
+	// Job 30: mission102's light names its dynamic weather: 3 s clear, a 2 s blend to rain (the level's color
+	// correction takes the rain's rain amount, the rain sound starts), 10 s of rain in which the thunder flashes crack,
+	// and a 2 s blend back to clear.
+	[Fact]
+	public void LevelWeatherTurnsToRainWithThunderAndBack()
+	{
+		TestWorld.LoadMission("mission102", 1);
+		AudioSourceWrapper rain = GameObject.Find("AmbientRainSource").GetComponent<AudioSourceWrapper>();
+		Assert.Equal(0f, ColorCorrectionManager.RainAmount);
+		EngineLoop.Frames(160);
+		Assert.Equal(1f, ColorCorrectionManager.RainAmount, 3);
+		Assert.True(rain.Playing(SoundManager.SOUND_AMBIENT_RAIN));
+		bool thunder = false;
+		for (int i = 0; i < 280; i++)
+		{
+			EngineLoop.Frame();
+			foreach (AudioSourceWrapper source in (AudioSourceWrapper[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSourceWrapper)))
+				thunder |= source.Playing(SoundManager.SOUND_THUNDER_CRACK);
+		}
+		Assert.True(thunder);
+		EngineLoop.Frames(100);
+		Assert.Equal(0f, ColorCorrectionManager.RainAmount);
+		Assert.False(rain.Playing(SoundManager.SOUND_AMBIENT_RAIN));
+	}
+
+	// Job 30: a rifle bullet that hits a soldier at his fire point shows the blood hit effect at the hit.
+	[Fact]
+	public void BulletHitShowsTheHitEffectAtTheHit()
+	{
+		TestWorld.LoadMission("mission101", 300);
+		AIBehaviour soldier = Array.Find((AIBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(AIBehaviour)), ai => ai.IsAlive && !ai.Ally);
+		PlayerWeaponBehaviour weapon = PlayerWeaponRoot.CurrentWeaponBehaviour;
+		Collider body = Utils.FindTransform(soldier.transform, ((AIHumanBehaviour_Wrapper)soldier).Model.ColliderBodyName).GetComponent<Collider>();
+		Ray ray = new Ray(weapon.FireDummy.position, body.bounds.center - weapon.FireDummy.position);
+		Assert.True(body.Raycast(ray, out RaycastHit hit, float.PositiveInfinity));
+		weapon.PerformSingleShot(ray, 1f);
+		GameObject blood = GameObject.Find("BulletBlood(Clone)");
+		Assert.True(blood.activeSelf);
+		Assert.Equal(hit.point, blood.transform.position);
 	}
 
 	// Job 33: the debug menu opens as a popup and its button toggles god mode.
