@@ -9,12 +9,6 @@ public static class GameStatistic
 {
 	private static Dictionary<string, object> _values = new Dictionary<string, object>();
 
-	/// <summary>Forgets every value, as a new session starts with none.</summary>
-	public static void Clear()
-	{
-		_values.Clear();
-	}
-
 	public static void SetValue(string name, object value)
 	{
 		_values[name] = value;

@@ -30,7 +30,7 @@ public static class TestWorld
 		typeof(TimeManager).GetField("_exists", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		MapFlowScript.StartView = MapFlowScript.TypeView.MainMenu; // a new run opens the maps on their first view
 		// and starts with no session statistics (kills, planes, tanks) and no mission description handed over
-		GameStatistic.Clear();
+		SetStatic(typeof(GameStatistic), "_values", new System.Collections.Generic.Dictionary<string, object>());
 		LevelRoot.LoadedLevelDescription = null;
 		// The project's other statics that last as long as the app's process, as a new process starts them:
 		MapFlowScript.StoreStart = "bank";                 // the store group that a pause menu or revive asked the maps to open
