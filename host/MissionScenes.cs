@@ -22,7 +22,9 @@ public static partial class HostScenes
 		for (int i = 0; i < level.stages.Count; i++)
 		{
 			GameObject stage = Root("Stage" + (i + 1), typeof(StageRoot));
-			Child(stage, "VantagePoint", typeof(VantagePoint));
+			GameObject vp = Child(stage, "VantagePoint", typeof(VantagePoint));
+			if (level.levelName == "mission101")
+				vp.GetComponent<VantagePoint>().CoverType = VantagePoint.CoverTypeEnum.CoverSitting; // its tutorial starts in cover
 			GameObject hivemind = Child(stage, "Hivemind", typeof(AIHumanHivemind));
 			Child(hivemind, "FirePoint", typeof(AIHumanFirePoint)).transform.localPosition = new Vector3(0f, 0f, 12f);
 			// The squad spawner under the hivemind, which counts the humans of its spawners; the first stage's

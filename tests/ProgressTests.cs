@@ -296,6 +296,61 @@ public class ProgressTests
 		Assert.Null(Hint(GameObject.Find("BackIcon").transform));
 	}
 
+	static EHUDElementState Hud(string element)
+	{
+		return GameObject.Find("HUD/HUD_Common/" + element).GetComponent<HUD_Element>().Visibility;
+	}
+
+	/// <summary>The hint's text while it shows, else null.</summary>
+	static string MissionHint()
+	{
+		return Hud("TutorialHint") == EHUDElementState.Active ? GameObject.Find("HUD/HUD_Common/TutorialHint/text").GetComponent<SpriteText>().Text : null;
+	}
+
+	/// <summary>mission101's first play opens in cover on the tutorial: each step shows its hint and arrow and leaves
+	/// only its own button to tap (later ones hidden, earlier ones greyed out); the tap moves on to the next step, and
+	/// the first shot ends the hints.</summary>
+	[Fact]
+	public void MissionTutorialLeadsFromCoverToScopeToFire()
+	{
+		TestWorld.LoadMission("mission101", 90);
+		foreach ((string tap, string hint, string disabled, string hidden) in new[] {
+			("CoverButton", "TAP THE COVER BUTTON TO STAND UP", "", "ScopeButton FireButton MedkitButton"),
+			("ScopeButton", "TAP THE SCOPE BUTTON", "CoverButton", "FireButton MedkitButton"),
+			("FireButton", "DRAG YOUR FINGER TO AIM AND TAP THE FIRE BUTTON TO FIRE", "CoverButton ScopeButton", "MedkitButton") })
+		{
+			Assert.Equal(hint, MissionHint());
+			Assert.Equal(EHUDElementState.Active, Hud("TutorialArrow"));
+			Assert.Equal(EHUDElementState.Active, Hud(tap));
+			foreach (string element in disabled.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+				Assert.Equal(EHUDElementState.Disabled, Hud(element));
+			foreach (string element in hidden.Split(' '))
+				Assert.Equal(EHUDElementState.Hidden, Hud(element));
+			Assert.True(UIManager.instance.SimulateTap("HUD/HUD_Common/" + tap));
+			EngineLoop.Frames(40);
+		}
+		Assert.Null(MissionHint());
+		Assert.Equal(EHUDElementState.Hidden, Hud("TutorialArrow"));
+		Assert.Equal(EHUDElementState.Active, Hud("CoverButton"));
+		Assert.Equal(EHUDElementState.Active, Hud("ScopeButton"));
+	}
+
+	/// <summary>Once mission101 is passed, its replay shows no tutorial step: no hint, no arrow, the fire button free.</summary>
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void MissionTutorialShowsOnlyOnTheFirstPlay(bool passed)
+	{
+		TestWorld.Start(3);
+		if (passed)
+			Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
+		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName("mission101"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		EngineLoop.Frames(90);
+		Assert.Equal(passed ? null : "TAP THE COVER BUTTON TO STAND UP", MissionHint());
+		Assert.Equal(passed ? EHUDElementState.Hidden : EHUDElementState.Active, Hud("TutorialArrow"));
+		Assert.Equal(passed ? EHUDElementState.Active : EHUDElementState.Hidden, Hud("FireButton"));
+	}
+
 	/// <summary>Runs the test with the given player signed in, and nobody after it.</summary>
 	static void SignedIn(string account, Action test)
 	{
