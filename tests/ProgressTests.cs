@@ -351,6 +351,31 @@ public class ProgressTests
 		Assert.Equal(passed ? EHUDElementState.Active : EHUDElementState.Hidden, Hud("FireButton"));
 	}
 
+	/// <summary>Outside the two tutorial missions, the first time the player falls to a quarter of his health with a
+	/// medkit in stock, time stops on "USE MEDKIT" with the arrow on the medkit button and every other control greyed
+	/// out; the medkit heals, time runs on and the hint is not shown again.</summary>
+	[Fact]
+	public void MissionTutorialPointsAtTheMedkitWhenHurt()
+	{
+		TestWorld.LoadMission("mission103");
+		Singleton.PlayerData.MedkitsAmount = 1;
+		PlayerRoot.Instance.gameObject.SendMessage("OnHit", new HitDescriptor { damage = Singleton.PlayerData.MaxHealth * 0.8f, projectileOwner = WeaponOwner.EnemyHuman, hitType = WeaponHitType.COMMON });
+		EngineLoop.Frames(5);
+		Assert.Equal("USE MEDKIT", MissionHint());
+		Assert.Equal(EHUDElementState.Active, Hud("TutorialArrow"));
+		Assert.Equal(EHUDElementState.Active, Hud("MedkitButton"));
+		foreach (string element in new[] { "FireButton", "ScopeButton", "CoverButton", "ReloadButton", "AirStrikeButton" })
+			Assert.Equal(EHUDElementState.Disabled, Hud(element));
+		Assert.Equal(0f, TimeManager.TimeScale);
+
+		Assert.True(UIManager.instance.SimulateTap("HUD/HUD_Common/MedkitButton"));
+		EngineLoop.Frames(5);
+		Assert.Null(MissionHint());
+		Assert.Equal(1f, TimeManager.TimeScale);
+		Assert.Equal(0, Singleton.PlayerData.MedkitsAmount);
+		Assert.True(Singleton.PlayerData.ShowedHintUseMedKit);
+	}
+
 	/// <summary>Runs the test with the given player signed in, and nobody after it.</summary>
 	static void SignedIn(string account, Action test)
 	{
