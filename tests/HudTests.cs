@@ -57,6 +57,24 @@ public class HudTests
 	}
 
 	[Fact]
+	public void WeaponSwitchButtonSwitchesToTheOtherWeaponAndBack()
+	{
+		TestWorld.LoadMission("mission103");
+		foreach (PlayerWeaponData weapon in new[] { Singleton.PlayerData.SecondaryWeapon, Singleton.PlayerData.PrimaryWeapon })
+		{
+			Assert.True(Tap("HUD/HUD_Common/WeaponSwitchButton"));
+			EngineLoop.Frames(60);
+			Assert.Same(weapon, Singleton.PlayerData.CurrentWeapon);
+			Assert.True(PlayerWeaponRoot.IsCurrentWeapon(weapon));
+			float bullets = weapon.WeaponClip.BulletsInClip;
+			Tap("HUD/HUD_Common/FireButton");
+			EngineLoop.Frames(20);
+			Assert.True(weapon.WeaponClip.BulletsInClip < bullets);
+		}
+		Assert.Equal(2, GameStatistic.GetValueInt("tut_weapon_switch_count"));
+	}
+
+	[Fact]
 	public void PauseButtonOpensThePauseMenuAndContinueResumes()
 	{
 		TestWorld.LoadMission("mission103");
