@@ -1,7 +1,7 @@
 // The host example: it does the engine player's part. It starts the program at the boot scene, runs frames at a
 // fixed step, and feeds the input a device would, from lines typed on standard input:
 //   (empty line)    one frame          frames N    N frames
-//   press PATH      a tap on the control at that path (e.g. "MainMenu/StoreButton")
+//   press PATH      a tap on the control at that path (e.g. "MainMenu/StoreButton"); PATH#N taps the N-th where several share it
 //   back            the device's back key          pause / resume    the app goes to the background and back
 //   list            the active objects at the root  quit             the app quits
 //   debug           opens the debug menu (a developer's build opens it by hand)

@@ -64,11 +64,24 @@ public class UIManager : MonoBehaviour
 	}
 
 	// Stand-in helper: taps the control on the object at path ("Root/Child/Button", as
-	// GameObject.Find takes it). Returns false when there is no such active control.
+	// GameObject.Find takes it); "PATH#N" taps the N-th active control at that path, where several
+	// share it. Returns false when there is no such active control.
 	public bool SimulateTap(string path)
 	{
-		GameObject go = GameObject.Find(path);
-		AutoSpriteControlBase control = go != null ? go.GetComponent<AutoSpriteControlBase>() : null;
-		return control != null && SimulateTap(control);
+		int hash = path.LastIndexOf('#');
+		int n = hash < 0 ? 1 : int.Parse(path.Substring(hash + 1));
+		if (hash >= 0) path = path.Substring(0, hash);
+		string[] parts = path.TrimStart('/').Split('/');
+		foreach (GameObject go in EngineLoop.s_Objects)
+		{
+			AutoSpriteControlBase control = go.activeInHierarchy ? go.GetComponent<AutoSpriteControlBase>() : null;
+			if (control == null) continue;
+			Transform t = go.transform;
+			int i = parts.Length - 1;
+			while (i > 0 && t.parent != null && t.name == parts[i]) { t = t.parent; i--; }
+			if (i != 0 || t.name != parts[0] || (path.StartsWith("/") && t.parent != null)) continue;
+			if (--n == 0) return SimulateTap(control);
+		}
+		return false;
 	}
 }
