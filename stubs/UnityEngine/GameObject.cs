@@ -142,11 +142,17 @@ namespace UnityEngine
                         if (need != null && !need.IsAbstract && GetComponent(need) == null) AddComponent(need);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
-            // As the engine's serializer does, a serialized field of a [Serializable] class type is never null.
+            // As the engine's serializer does, a serialized field of a [Serializable] class type is never null, and a
+            // serialized array or List is empty.
             for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
                 foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                    if (f.GetValue(c) == null && f.FieldType.IsClass && !f.FieldType.IsAbstract && f.FieldType.IsSerializable && !typeof(Object).IsAssignableFrom(f.FieldType)
-                        && !(f.FieldType.Namespace ?? "").StartsWith("System") && f.FieldType.GetConstructor(Type.EmptyTypes) != null && Instantiation.IsSerialized(f))
+                    if (f.GetValue(c) != null || !Instantiation.IsSerialized(f)) continue;
+                    else if (f.FieldType.IsArray && f.FieldType.GetArrayRank() == 1)
+                        f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                    else if (f.FieldType.IsClass && !f.FieldType.IsAbstract && f.FieldType.IsSerializable && !typeof(Object).IsAssignableFrom(f.FieldType)
+                        && !(f.FieldType.Namespace ?? "").StartsWith("System") && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
                         f.SetValue(c, Activator.CreateInstance(f.FieldType));
             m_Components.Add(c);
             if (c is MonoBehaviour mb && s_Suspend == 0 && activeInHierarchy) mb.Activate();

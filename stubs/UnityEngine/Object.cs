@@ -79,8 +79,11 @@ namespace UnityEngine
         }
         public static Object FindObjectOfType(Type type)
         {
-            Object[] all = FindObjectsOfType(type);
-            return all.Length > 0 ? all[0] : null;
+            // The engine finds the most recently created one.
+            Object found = null;
+            foreach (Object o in FindObjectsOfType(type))
+                if (found == null || o.m_InstanceID > found.m_InstanceID) found = o;
+            return found;
         }
         public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
     }
