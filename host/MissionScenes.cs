@@ -1,16 +1,17 @@
-// The mission scenes (campaign levels), as the host builds them: the gameplay root, the level root, one root per
-// stage (its spawner, hivemind and vantage point) and the player.
+// The mission scenes (each campaign level that levels_descr.xml lists), as the host builds them: the gameplay root,
+// the level root, one root per stage (its spawner, hivemind and vantage point) and the player.
 using UnityEngine;
 
 public static partial class HostScenes
 {
 	static void RegisterMissions()
 	{
-		foreach (string level in new[] { "mission101", "mission102", "mission103" })
-		{
-			string name = level;
-			EngineLoop.Scenes[name] = () => Mission(LevelBuilderUtility.GetLevelDescriptionByName(name));
-		}
+		foreach (LevelBuilderUtility.LevelDescription level in LevelBuilderUtility.GetLevelDescriptions())
+			if (level.gamePlayDescription.type == EGamePlayType.GAMEPLAY_NORMAL)
+			{
+				string name = level.levelName;
+				EngineLoop.Scenes[level.scenePath] = () => Mission(LevelBuilderUtility.GetLevelDescriptionByName(name));
+			}
 	}
 
 	/// <summary>A campaign level: one stage root per stage of its description, each with a squad spawner set for the
