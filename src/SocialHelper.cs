@@ -5,9 +5,9 @@ using UnityEngine.SocialPlatforms;
 using Zenmetor.Plugins.ASocial;
 
 /// <summary>
-/// Sign-in, leaderboards, friends and achievements through Google Play Games. What is reported
-/// while nobody is signed in waits here and goes out with ReportLeaderboards/ReportAchievements
-/// after a sign-in; the boards keep each player's best score.
+/// Sign-in, leaderboards, friends and achievements through Google Play Games, whose service keeps
+/// what was reported and answers on a later frame. What is reported while nobody is signed in waits
+/// here and goes out with ReportLeaderboards/ReportAchievements after a sign-in.
 /// </summary>
 public static class SocialHelper
 {
@@ -31,21 +31,34 @@ public static class SocialHelper
 	private static CustomUser _localUser = new CustomUser(string.Empty, string.Empty, null, false, UserState.Offline);
 	private static List<IUserProfile> _friends = new List<IUserProfile>();
 
-	/// <summary>
-	/// Board id to the reported scores on it, one (the best) per player.
-	/// </summary>
-	private static Dictionary<string, List<CustomScore>> _leaderboards = new Dictionary<string, List<CustomScore>>();
 	private static List<CustomScore> _pendingScores = new List<CustomScore>();
-
-	private static Dictionary<string, float> _achievements = new Dictionary<string, float>();
 	private static Dictionary<string, float> _pendingAchievements = new Dictionary<string, float>();
 
 	/// <summary>
-	/// Until a sign-in this is a nameless user with an empty id.
+	/// The logins (success, fail) waiting for the sign-in service's answer.
+	/// </summary>
+	private static List<KeyValuePair<Action, Action>> _logins = new List<KeyValuePair<Action, Action>>();
+
+	static SocialHelper()
+	{
+		PlayGameServices.onConnectedToPGSHandler += OnSignInAnswered;
+		PlayGameServices.onConnectionToPGSFailed += OnSignInAnswered;
+	}
+
+	/// <summary>
+	/// The signed-in account; while nobody is signed in, a nameless user with an empty id.
 	/// </summary>
 	public static IUserProfile LocalUser
 	{
-		get { return _localUser; }
+		get
+		{
+			string account = IsPlayerAuthenticated() ? PlayGameServices.DeviceAccount : string.Empty;
+			if (_localUser.id != account)
+			{
+				_localUser = new CustomUser(account, account, null, false, IsPlayerAuthenticated() ? UserState.Online : UserState.Offline);
+			}
+			return _localUser;
+		}
 	}
 
 	public static IEnumerable<IUserProfile> Friends
@@ -64,32 +77,43 @@ public static class SocialHelper
 	}
 
 	/// <summary>
-	/// Signs in if needed; on success the local user becomes the signed-in account.
+	/// Signs in if needed: then onSuccess or onFail runs when the service answers, on a later frame.
 	/// </summary>
 	public static void Login(Action onSuccess, Action onFail = null)
 	{
-		if (!PlayGameServices.IsSignedIn)
-		{
-			PlayGameServices.SignIn();
-		}
-
 		if (PlayGameServices.IsSignedIn)
 		{
-			string account = PlayGameServices.DeviceAccount;
-			if (_localUser.id != account)
-			{
-				_localUser = new CustomUser(account, account, null, false, UserState.Online);
-			}
 			ReportLeaderboards();
 			ReportAchievements();
 			if (onSuccess != null)
 			{
 				onSuccess();
 			}
+			return;
 		}
-		else if (onFail != null)
+		_logins.Add(new KeyValuePair<Action, Action>(onSuccess, onFail));
+		PlayGameServices.SignIn();
+	}
+
+	/// <summary>
+	/// A sign-in, whoever started it, sends what waits here; then every waiting login gets the answer.
+	/// </summary>
+	private static void OnSignInAnswered(object sender, EventArgs args)
+	{
+		List<KeyValuePair<Action, Action>> logins = _logins;
+		_logins = new List<KeyValuePair<Action, Action>>();
+		if (IsPlayerAuthenticated())
 		{
-			onFail();
+			ReportLeaderboards();
+			ReportAchievements();
+		}
+		foreach (KeyValuePair<Action, Action> login in logins)
+		{
+			Action answer = IsPlayerAuthenticated() ? login.Key : login.Value;
+			if (answer != null)
+			{
+				answer();
+			}
 		}
 	}
 
@@ -117,7 +141,7 @@ public static class SocialHelper
 	}
 
 	/// <summary>
-	/// Sends the progress kept while signed out; progress never goes back.
+	/// Sends the progress kept while signed out; the service keeps the best.
 	/// </summary>
 	public static void ReportAchievements()
 	{
@@ -128,12 +152,7 @@ public static class SocialHelper
 
 		foreach (KeyValuePair<string, float> pending in _pendingAchievements)
 		{
-			float known;
-			if (!_achievements.TryGetValue(pending.Key, out known) || known < pending.Value)
-			{
-				_achievements[pending.Key] = pending.Value;
-				Debug.Log("SocialHelper: achievement " + pending.Key + " at " + (pending.Value * 100f) + "%");
-			}
+			PlayGameServices.ReportAchievement(pending.Key, pending.Value);
 		}
 		_pendingAchievements.Clear();
 	}
@@ -145,8 +164,7 @@ public static class SocialHelper
 	}
 
 	/// <summary>
-	/// Puts the scores kept while signed out on their boards under the signed-in player, keeping
-	/// each player's best, then ranks every touched board by score.
+	/// Sends the scores kept while signed out, under the signed-in player.
 	/// </summary>
 	public static void ReportLeaderboards()
 	{
@@ -157,64 +175,41 @@ public static class SocialHelper
 
 		foreach (CustomScore pending in _pendingScores)
 		{
-			List<CustomScore> board;
-			if (!_leaderboards.TryGetValue(pending.leaderboardID, out board))
-			{
-				board = new List<CustomScore>();
-				_leaderboards.Add(pending.leaderboardID, board);
-			}
-
-			CustomScore own = board.Find(s => s.userID == _localUser.id);
-			if (own != null && own.value >= pending.value)
-			{
-				continue;
-			}
-			board.Remove(own);
-			pending.userID = _localUser.id;
-			board.Add(pending);
-			board.Sort((a, b) => b.value.CompareTo(a.value));
-			for (int i = 0; i < board.Count; i++)
-			{
-				board[i].rank = i + 1;
-			}
-			Debug.Log("SocialHelper: score " + pending.value + " on " + pending.leaderboardID + ", rank " + pending.rank);
+			PlayGameServices.SubmitScore(pending.leaderboardID, pending.value, pending.context);
 		}
 		_pendingScores.Clear();
 	}
 
 	public static void LoadGlobalScores(string leaderboardID, TimeScope timeScope, Action<IEnumerable<ScoreInfo>> onLoaded)
 	{
-		onLoaded(LoadScores(leaderboardID, timeScope, false));
+		LoadScores(leaderboardID, timeScope, false, onLoaded);
 	}
 
 	public static void LoadFriendsScores(string leaderboardID, TimeScope timeScope, Action<IEnumerable<ScoreInfo>> onLoaded)
 	{
-		onLoaded(LoadScores(leaderboardID, timeScope, true));
+		LoadScores(leaderboardID, timeScope, true, onLoaded);
 	}
 
 	/// <summary>
 	/// The board's rows reported within the time scope, for everyone or for the local player and
-	/// friends; empty while signed out.
+	/// friends, ranked by score over the whole board; empty while signed out.
 	/// </summary>
-	private static List<ScoreInfo> LoadScores(string leaderboardID, TimeScope timeScope, bool friendsOnly)
+	private static void LoadScores(string leaderboardID, TimeScope timeScope, bool friendsOnly, Action<IEnumerable<ScoreInfo>> onLoaded)
 	{
-		List<ScoreInfo> scores = new List<ScoreInfo>();
-		List<CustomScore> board;
-		if (!IsPlayerAuthenticated() || !_leaderboards.TryGetValue(leaderboardID, out board))
-		{
-			return scores;
-		}
-
 		DateTime from = timeScope == TimeScope.Today ? DateTime.Today : timeScope == TimeScope.Week ? DateTime.Now.AddDays(-7) : DateTime.MinValue;
-		foreach (CustomScore score in board)
+		PlayGameServices.LoadScores(leaderboardID, delegate(List<PlayGameServices.LeaderboardScore> board)
 		{
-			IUserProfile user = FindUser(score.userID);
-			if (score.date >= from && (!friendsOnly || user == _localUser || user.isFriend))
+			List<ScoreInfo> scores = new List<ScoreInfo>();
+			for (int i = 0; i < board.Count; i++)
 			{
-				scores.Add(new ScoreInfo(user, score, board.Count));
+				IUserProfile user = FindUser(board[i].PlayerID);
+				if (board[i].Date >= from && (!friendsOnly || user == LocalUser || user.isFriend))
+				{
+					scores.Add(new ScoreInfo(user, new CustomScore(board[i].Date, board[i].Value.ToString(), leaderboardID, i + 1, user.id, board[i].Value, board[i].Context), board.Count));
+				}
 			}
-		}
-		return scores;
+			onLoaded(scores);
+		});
 	}
 
 	/// <summary>
@@ -223,17 +218,11 @@ public static class SocialHelper
 	/// </summary>
 	public static void CheckPercentOnLeaderboard(string leaderboardID, Action<float> onChecked)
 	{
-		float percent = 0f;
-		List<CustomScore> board;
-		if (IsPlayerAuthenticated() && _leaderboards.TryGetValue(leaderboardID, out board))
+		PlayGameServices.LoadScores(leaderboardID, delegate(List<PlayGameServices.LeaderboardScore> board)
 		{
-			CustomScore own = board.Find(s => s.userID == _localUser.id);
-			if (own != null)
-			{
-				percent = 100f * own.rank / board.Count;
-			}
-		}
-		onChecked(percent);
+			int rank = board.FindIndex(s => s.PlayerID == LocalUser.id) + 1;
+			onChecked(rank > 0 ? 100f * rank / board.Count : 0f);
+		});
 	}
 
 	/// <summary>
@@ -268,9 +257,9 @@ public static class SocialHelper
 
 	private static IUserProfile FindUser(string userID)
 	{
-		if (userID == _localUser.id)
+		if (userID == LocalUser.id)
 		{
-			return _localUser;
+			return LocalUser;
 		}
 		IUserProfile friend = _friends.Find(f => f.id == userID);
 		return friend ?? new CustomUser(userID, userID, null, false, UserState.Offline);

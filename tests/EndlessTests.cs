@@ -193,4 +193,35 @@ public class EndlessTests
 		EngineLoop.Frames(1);
 		Assert.Equal("Soldier", soldier.shader.name);
 	}
+
+	// Job 10: with nobody signed in, a leaderboard tab shows the spinner while signing in, and the sign-in's failure,
+	// answered on a later frame, hides it again.
+	[Fact]
+	public void FailedSignInHidesTheLeaderboardSpinner()
+	{
+		TestWorld.Start(30);
+		EndlessView view = TestWorld.OpenEndlessView();
+		Assert.True(UIManager.instance.SimulateTap(Utils.FindComponent<UIButton>(view.gameObject, "GlobalButton")));
+		GameObject spinner = view.transform.Find("LoadingIconOffset/Loading(Clone)").gameObject;
+		Assert.True(spinner.activeSelf);
+		EngineLoop.Frame();
+		Assert.False(spinner.activeSelf);
+	}
+
+	// Job 19: the network time picks the timed event: on the zombies event's dates, that event is the current one.
+	[Fact]
+	public void NetworkTimeOnTheZombiesEventsDatesMakesItCurrent()
+	{
+		ServerTime.Now = new DateTime(2030, 1, 12, 12, 0, 0);
+		try
+		{
+			TestWorld.Start(3);
+			EndlessEventHelper.GetCurrentEvent();
+			Assert.True(Singleton.GameEventsManager.IsZombieModifier());
+		}
+		finally
+		{
+			ServerTime.Now = null;
+		}
+	}
 }

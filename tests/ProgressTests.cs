@@ -50,7 +50,7 @@ public class ProgressTests
 			AchievementsManager achievements = Singleton.AchievementsManager;
 			achievements.EnemyKilled(WeaponType.MACHINE_GUN, false);
 			achievements.AcumulatePerLevelStatistics();
-			Assert.Contains("achievement FLCN_ACHIEVE_FIRST_BLOOD at 100%", TestWorld.Log(achievements.Aquire));
+			Assert.Contains("achievement FLCN_ACHIEVE_FIRST_BLOOD at 100%", TestWorld.Log(() => { achievements.Aquire(); EngineLoop.Frame(); }));
 			Assert.DoesNotContain("FLCN_ACHIEVE_FIRST_BLOOD", TestWorld.Log(achievements.Aquire));
 			StorageManagerCached.Flush();
 
@@ -423,6 +423,7 @@ public class ProgressTests
 		Tap(info, "ChallengeButton");
 		List<SocialHelper.ScoreInfo> board = null;
 		SocialHelper.LoadGlobalScores("FLCN_LAB_DEFENCE", UnityEngine.SocialPlatforms.TimeScope.AllTime, scores => board = new List<SocialHelper.ScoreInfo>(scores));
+		EngineLoop.Frame();
 		Assert.Equal(1500, board.Find(s => s.User.id == "eve").Score.value);
 		StorageManagerCached.Flush();
 

@@ -1,6 +1,9 @@
 // Stands in for the ad and offer SDKs: the offer wall with its points, banners, interstitial
 // placements, video ads, invites, gifting and the achievements portal. Nothing leaves the machine
-// and no ad is shown; a reward arrives only when a test calls Send, Award or AwardPoints.
+// and no offer is there. With the VIDEO_AD setting `complete`, the free-credits offers play a video ad
+// to its end, and the video network awards it on a later frame (1 hard currency, from "flurry": the
+// amount the game's Player.xml names for a Flurry video); else a reward arrives only when a test
+// calls Send, Award or AwardPoints.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -54,7 +57,16 @@ public static class AAds
 
 public static class Advertising
 {
-    public static void LaunchGetFreeCredits() { Debug.Log("[Advertising] free credits offers not shown: no ad network here"); }
+    public static void LaunchGetFreeCredits()
+    {
+        if (Environment.GetEnvironmentVariable("VIDEO_AD") != "complete")
+        {
+            Debug.Log("[Advertising] free credits: no offer is there");
+            return;
+        }
+        Debug.Log("[Advertising] free credits: a video ad plays to its end");
+        SdkEvents.Later(() => Zenmetor.Plugins.AAds.VideoAds.Award(new Zenmetor.Plugins.AAds.VideoAdsReward { Network = "flurry", Currency = "HC", Amount = 1 }));
+    }
 }
 
 /// <summary>PlayHaven placements: each one asks for content, and there is none on this machine.</summary>

@@ -1,13 +1,18 @@
 // Stands in for the sign-in, leaderboard and cloud-save services: Google Play Games (sign-in,
-// cloud save and load, leaderboard queries), Amazon's game services (leaderboards, cloud sync) and
-// the Game Center challenge extensions. Nothing leaves the machine. This device holds no Google
-// account, so nobody is signed in until a test puts one in DeviceAccount and the game signs in;
-// the cloud keeps what was saved to it while a player was signed in. When a test has another device
-// save to the cloud, a save made here over that copy conflicts with it on the next load. Game Center
-// challenges: a friend's challenge arrives only when a test puts it in ReceivedChallenges, and none is
-// sent from here; the score that goes with a challenge reaches the leaderboard while a player is signed in.
+// achievements, leaderboards, cloud save and load), Amazon's game services (leaderboards, cloud sync)
+// and the Game Center challenge extensions. Nothing leaves the machine. The Google account on this
+// device is the DEVICE_ACCOUNT setting (none when unset), or one a test puts in DeviceAccount; the
+// game signs it in, and the service answers on a later frame. The service keeps the achievements and
+// scores that signed-in players report in a small file beside the save, and answers leaderboard
+// queries with those only. The cloud keeps what was saved to it while a player was signed in. When a
+// test has another device save to the cloud, a save made here over that copy conflicts with it on the
+// next load. Game Center challenges: a friend's challenge arrives only when a test puts it in
+// ReceivedChallenges, and none is sent from here; the score that goes with a challenge reaches the
+// leaderboard while a player is signed in.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace Zenmetor.Plugins.GASocial
@@ -67,8 +72,17 @@ namespace Zenmetor.Plugins.ASocial
             public string LeaderboardID, PlayerID, PlayerName, Rank, Score;
         }
 
-        /// <summary>The Google account on this device: none, unless a test puts one here.</summary>
-        public static string DeviceAccount;
+        /// <summary>A score on a leaderboard, as the service keeps it.</summary>
+        public class LeaderboardScore
+        {
+            public string PlayerID;
+            public long Value;
+            public ulong Context;
+            public DateTime Date;
+        }
+
+        /// <summary>The Google account on this device: DEVICE_ACCOUNT (none when unset), or one a test puts here.</summary>
+        public static string DeviceAccount = Environment.GetEnvironmentVariable("DEVICE_ACCOUNT");
 
         static string _cloudDescriptor;
         static byte[] _cloudData;
@@ -103,12 +117,64 @@ namespace Zenmetor.Plugins.ASocial
 
         public static bool IsPlayServicesSupportedOnDevice() { return DeviceAccount != null; }
 
+        /// <summary>Signs the device's account in; the connected or failed event comes on a later frame.</summary>
         public static void SignIn()
         {
-            IsSignedIn = DeviceAccount != null;
+            bool signedIn = IsSignedIn = DeviceAccount != null;
             Debug.Log("[PlayGames] sign-in " + (IsSignedIn ? "as " + DeviceAccount : "failed: no account on this device"));
-            EventHandler h = IsSignedIn ? SdkEvents.Live(ref onConnectedToPGSHandler) : SdkEvents.Live(ref onConnectionToPGSFailed);
-            if (h != null) h(null, EventArgs.Empty);
+            SdkEvents.Later(delegate
+            {
+                EventHandler h = signedIn ? SdkEvents.Live(ref onConnectedToPGSHandler) : SdkEvents.Live(ref onConnectionToPGSFailed);
+                if (h != null) h(null, EventArgs.Empty);
+            });
+        }
+
+        // One line per report: kind, player, achievement or board id, value (percent or score), then a score's
+        // context and date ticks.
+        static string ReportsFile { get { return Path.Combine(Application.persistentDataPath, "play_games.txt"); } }
+
+        static List<string[]> Reports()
+        {
+            return File.Exists(ReportsFile) ? new List<string>(File.ReadAllLines(ReportsFile)).ConvertAll(l => l.Split('\t')) : new List<string[]>();
+        }
+
+        /// <summary>Keeps the signed-in player's report unless the one kept is as high; true when kept.</summary>
+        static bool Keep(string kind, string id, double value, params string[] more)
+        {
+            if (!IsSignedIn) return false;
+            List<string[]> reports = Reports();
+            string[] kept = reports.Find(r => r[0] == kind && r[1] == DeviceAccount && r[2] == id);
+            if (kept != null && double.Parse(kept[3]) >= value) return false;
+            reports.Remove(kept);
+            string[] report = { kind, DeviceAccount, id, value.ToString() };
+            reports.Add(report.Concat(more).ToArray());
+            File.WriteAllLines(ReportsFile, reports.ConvertAll(r => string.Join("\t", r)));
+            return true;
+        }
+
+        /// <summary>The signed-in player's progress (0..1) on an achievement; it starts at none and never goes back.</summary>
+        public static void ReportAchievement(string id, float progress)
+        {
+            if (progress > 0f && Keep("achievement", id, progress))
+                Debug.Log("[PlayGames] achievement " + id + " at " + (progress * 100f) + "%");
+        }
+
+        /// <summary>The signed-in player's score; the board keeps each player's best.</summary>
+        public static void SubmitScore(string leaderboardId, long score, ulong context)
+        {
+            if (Keep("score", leaderboardId, score, context.ToString(), DateTime.Now.Ticks.ToString()))
+                Debug.Log("[PlayGames] score " + score + " on " + leaderboardId);
+        }
+
+        /// <summary>Answers on a later frame with the board's scores, best first; none while signed out.</summary>
+        public static void LoadScores(string leaderboardId, Action<List<LeaderboardScore>> onLoaded)
+        {
+            List<LeaderboardScore> scores = new List<LeaderboardScore>();
+            if (IsSignedIn)
+                foreach (string[] r in Reports().FindAll(r => r[0] == "score" && r[2] == leaderboardId))
+                    scores.Add(new LeaderboardScore { PlayerID = r[1], Value = long.Parse(r[3]), Context = ulong.Parse(r[4]), Date = new DateTime(long.Parse(r[5])) });
+            scores.Sort((a, b) => b.Value.CompareTo(a.Value));
+            SdkEvents.Later(() => onLoaded(scores));
         }
 
         public static void SaveToCloud(string descriptor, byte[] data)

@@ -10,8 +10,12 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
-        // Settable by the host; this machine has no network for the game.
-        public static NetworkReachability internetReachability { get; set; }
+        // The device's network: one (a local network) when the NETWORK setting is 1, else none; settable by the host.
+        public static NetworkReachability internetReachability { get; set; } = DeviceNetwork();
+        static NetworkReachability DeviceNetwork()
+        {
+            return Environment.GetEnvironmentVariable("NETWORK") == "1" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+        }
 
         // UNITY_PERSISTENT_DATA_PATH, else ~/.local/share/unity-game; created on first use.
         public static string persistentDataPath
@@ -34,7 +38,7 @@ namespace UnityEngine
         {
             loadedLevelName = "";
             targetFrameRate = -1;
-            internetReachability = NetworkReachability.NotReachable;
+            internetReachability = DeviceNetwork();
         }
     }
 }
