@@ -1661,6 +1661,7 @@ public class PlayerDataImpl : PlayerData
                 _hardCurrency = 0;
             }
         }
+        StorageManagerCached.WriteCached("Player.HardCurrency", (int)_hardCurrency);
         _arcadeScore = StorageHelper.ReadInt("Player.ArcadeScore", 0);
         _survivalScore = StorageHelper.ReadInt("Player.SurvivalScore", 0);
         _survivalScoreForSession = StorageHelper.ReadInt("Player.SurvivalScoreForSession", 0);

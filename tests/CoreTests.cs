@@ -286,4 +286,14 @@ public class CoreTests
 		Assert.NotEqual(before, DebugRoot.GodMode);
 		DebugRoot.GodMode = before;
 	}
+
+	// Job 24: the starting gold moves into the wallet once; a second launch leaves it as it was.
+	[Fact]
+	public void StartingGoldIsCarriedIntoTheWalletOnce()
+	{
+		TestWorld.Start(5);
+		int gold = Singleton.PlayerData.HardCurrency;
+		Relaunch();
+		Assert.Equal(gold, Singleton.PlayerData.HardCurrency);
+	}
 }
