@@ -12,7 +12,7 @@ public abstract class ConsumableShopItem : InventoryShopItem
 	public int count;
 
 	/// <summary>
-	/// The pack's picture, which the in-mission store shows on its offer.
+	/// The pack's picture: the store's plates, the in-mission store's offer and the prize views show it.
 	/// </summary>
 	[XmlAttribute("fullPrefab")]
 	public string fullPrefab = string.Empty;
@@ -21,6 +21,16 @@ public abstract class ConsumableShopItem : InventoryShopItem
 	protected OnAmountChangedDelegate AmountChangedDelegate;
 
 	public override string FullPrefab
+	{
+		get { return fullPrefab; }
+	}
+
+	public override string ReducedPrefab
+	{
+		get { return fullPrefab; }
+	}
+
+	public override string StorePrefab
 	{
 		get { return fullPrefab; }
 	}
