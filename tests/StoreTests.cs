@@ -253,12 +253,12 @@ public class StoreTests
 		return Array.Find((PopupMisteryBox[])UnityEngine.Object.FindObjectsOfType(typeof(PopupMisteryBox)), p => p.MBPopupState == state);
 	}
 
-	/// <summary>Job 16: opening a crate takes its price and draws one prize by mistery_box.xml's weights (grenades 0.4, medkits 0.3, cash 0.15, gold 0.05, then the chase smg2 0.1); the prize is given once, on GET IT.</summary>
+	/// <summary>Job 16: opening a crate takes its price and draws one prize by mistery_box.xml's weights (grenades 0.4, medkits 0.3, cash 0.15, gold 0.05, bazookas 0.1, revive 0.05, medkits pack 0.05, plans 0.1, jackpot 0.02, then the chase smg2 0.1, of 1.32); the prize is given once, on GET IT.</summary>
 	[Theory]
-	[InlineData(19, "grenades_3")] // draws 0.39 (the click sound takes the first number)
+	[InlineData(1, "grenades_3")] // draws 0.11 (the click sound takes the first number)
 	[InlineData(2, "medkits_3")] // draws 0.40
-	[InlineData(17, "dailybonus_sc_1")] // draws 0.81
-	[InlineData(14, "smg2")] // draws 0.93
+	[InlineData(6, "dailybonus_sc_1")] // draws 0.58
+	[InlineData(4, "smg2")] // draws 0.99
 	public void CrateGivesOnePrizeByWeight(int seed, string prize)
 	{
 		TestWorld.Start(30);
@@ -269,7 +269,7 @@ public class StoreTests
 		int[] before = stocks();
 		Singleton.ShopData.FindShopItemById("crate").Purchase(); // the store's entry opens the crate screen
 		UnityEngine.Random.seed = seed;
-		Assert.True(UIManager.instance.SimulateTap(Find("Regular", CratePopup(MisteryBoxPopupState.PRELOTERY).transform)));
+		Assert.True(UIManager.instance.SimulateTap(Find("Regular", Utils.FindTransform(CratePopup(MisteryBoxPopupState.PRELOTERY).transform, "BuyButton"))));
 		Assert.Equal(hard - 30, pd.HardCurrency);
 		for (int i = 0; i < 1000 && CratePopup(MisteryBoxPopupState.GETPRIZE) == null; i++)
 			EngineLoop.Frames(1);
