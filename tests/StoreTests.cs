@@ -307,4 +307,22 @@ public class StoreTests
 		Zenmetor.Plugins.AAds.SponsorPay.QueryRewards();
 		Assert.Equal(hard + 50, Singleton.PlayerData.HardCurrency);
 	}
+
+	/// <summary>Job 12: a consumable's store plate bought with too little gold takes nothing and shows the shortfall popup with the pack's picture.</summary>
+	[Fact]
+	public void ConsumableWithTooLittleShowsInsufficientFundsWithItsPicture()
+	{
+		TestWorld.Start(30);
+		Singleton.PlayerData.ReduceHardCurrency(Singleton.PlayerData.HardCurrency, "test", "DEBIT_GC");
+		HostProgram.Run("press AdditionalStoreButton");
+		HostProgram.Run("press consumables");
+		EngineLoop.Frames(10);
+		int bazookas = Singleton.PlayerData.BazookasAmount;
+		InventoryStoreFrontItemPlate plate = Array.Find((InventoryStoreFrontItemPlate[])UnityEngine.Object.FindObjectsOfType(typeof(InventoryStoreFrontItemPlate)), p => p.GetItemId() == "bazookas_2");
+		Assert.True(UIManager.instance.SimulateTap(Find("Regular", plate.transform)));
+		Assert.Equal(0, Singleton.PlayerData.HardCurrency);
+		Assert.Equal(bazookas, Singleton.PlayerData.BazookasAmount);
+		InsufficientFunds popup = (InsufficientFunds)UnityEngine.Object.FindObjectOfType(typeof(InsufficientFunds));
+		Assert.NotNull(Utils.FindTransform(popup.transform, "Bazookas(Clone)"));
+	}
 }
