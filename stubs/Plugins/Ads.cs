@@ -1,8 +1,8 @@
 // Stands in for the ad and offer SDKs: the offer wall with its points, banners, interstitial
 // placements, video ads, invites, gifting and the achievements portal. Nothing leaves the machine
 // and no offer is there. With the VIDEO_AD setting `complete`, the free-credits offers play a video ad
-// to its end, and the video network awards it on a later frame (1 hard currency, from "flurry": the
-// amount the game's Player.xml names for a Flurry video); else a reward arrives only when a test
+// to its end, and the video network awards it on a later frame (hard currency from "flurry", the
+// amount that the game's data names for a Flurry video); else a reward arrives only when a test
 // calls Send, Award or AwardPoints.
 using System;
 using System.Collections.Generic;
@@ -65,7 +65,7 @@ public static class Advertising
             return;
         }
         Debug.Log("[Advertising] free credits: a video ad plays to its end");
-        SdkEvents.Later(() => Zenmetor.Plugins.AAds.VideoAds.Award(new Zenmetor.Plugins.AAds.VideoAdsReward { Network = "flurry", Currency = "HC", Amount = 1 }));
+        SdkEvents.Later(() => Zenmetor.Plugins.AAds.VideoAds.Award(new Zenmetor.Plugins.AAds.VideoAdsReward { Network = "flurry", Currency = "HC", Amount = (int)Singleton.PlayerData.FlurryVideoRewardAmount }));
     }
 }
 
