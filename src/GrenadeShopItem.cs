@@ -34,6 +34,12 @@ public class GrenadeShopItem : ConsumableShopItem
 		return item;
 	}
 
+	public override string LocalizatedName
+	{
+		// The name is a format string that takes the pack count.
+		get { return Zenmetor.Localization.Strings.GetStringFormat(NameId, count); }
+	}
+
 	public override string ShortClassName
 	{
 		get { return "Grenades"; }

@@ -307,4 +307,12 @@ public class StoreTests
 		Zenmetor.Plugins.AAds.SponsorPay.QueryRewards();
 		Assert.Equal(hard + 50, Singleton.PlayerData.HardCurrency);
 	}
+
+	/// <summary>Job 12: a grenade pack is named with its count, as the store and the prizes show it.</summary>
+	[Fact]
+	public void GrenadePackIsNamedWithItsCount()
+	{
+		TestWorld.Fresh();
+		Assert.Equal("3 GRENADES", Singleton.ShopData.FindShopItemById("grenades_3").LocalizatedName);
+	}
 }
