@@ -122,13 +122,15 @@ public class AudioSourceWrapper : MonoBehaviour
 			_fadeSpeed = -_volume / fadeout;
 	}
 
+	// A resume during the fade-out to a pause cancels that pause; the source still plays.
 	public void Resume(float fadein)
 	{
-		if (!_paused)
+		if (!_paused && !_pausing)
 			return;
-		_paused = false;
+		if (_paused)
+			Source.Play();
+		_paused = _pausing = false;
 		SetFade(fadein);
-		Source.Play();
 	}
 
 	// A fade-in starts from silence.

@@ -286,4 +286,19 @@ public class CoreTests
 		Assert.NotEqual(before, DebugRoot.GodMode);
 		DebugRoot.GodMode = before;
 	}
+
+	// Job 23: a pause that is continued within its one-second fade-out keeps the mission's music playing.
+	[Fact]
+	public void ShortPauseInAMissionKeepsTheMusic()
+	{
+		TestWorld.LoadMission("mission103");
+		AudioSourceWrapper music = GameObject.Find("MusicSource").GetComponent<AudioSourceWrapper>();
+		Assert.True(music.Playing("music_mission"));
+		GameplayRoot.PauseGame();
+		EngineLoop.Frames(10);
+		GameplayRoot.ResumeGame();
+		EngineLoop.Frames(60);
+		Assert.False(music.Paused());
+		Assert.True(music.GetComponent<AudioSource>().isPlaying);
+	}
 }
