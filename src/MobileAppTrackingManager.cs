@@ -84,7 +84,7 @@ public class MobileAppTrackingManager : MonoBehaviour
 
 	private void OnApplicationQuit()
 	{
-        StorageManagerCached.WriteCached("Player.TotalPlayedTime", Time.time);
+        StorageManagerCached.WriteCached("Player.TotalPlayedTime", _lastSavedTime + Time.time);
         StorageManagerCached.Flush();
     }
 
