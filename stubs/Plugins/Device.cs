@@ -32,8 +32,8 @@ public static class AJavaTools
     {
         static string _listener, _callback;
 
-        /// <summary>There are no Android string resources here; the resource name is what we have.</summary>
-        public static string GetString(string name) { return name; }
+        /// <summary>The app's string resources are the game's strings table: the resource's text by its name.</summary>
+        public static string GetString(string name) { return Zenmetor.Localization.Strings.GetString(name); }
 
         /// <summary>Logs the alert and waits for an answer; the listener's callback gets the button.</summary>
         public static void ShowAlert(string listener, string callback, string title, string message, string positive, string negative, string neutral)
