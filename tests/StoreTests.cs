@@ -325,4 +325,12 @@ public class StoreTests
 		InsufficientFunds popup = (InsufficientFunds)UnityEngine.Object.FindObjectOfType(typeof(InsufficientFunds));
 		Assert.NotNull(Utils.FindTransform(popup.transform, "Bazookas(Clone)"));
 	}
+
+	/// <summary>Job 12: a grenade pack is named with its count, as the store and the prizes show it.</summary>
+	[Fact]
+	public void GrenadePackIsNamedWithItsCount()
+	{
+		TestWorld.Fresh();
+		Assert.Equal("3 GRENADES", Singleton.ShopData.FindShopItemById("grenades_3").LocalizatedName);
+	}
 }
