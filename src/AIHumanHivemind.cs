@@ -510,7 +510,7 @@ public class AIHumanHivemind : MonoBehaviour
     /// null when the soldier is not on an AIHumanFirePoint, the ticket limit is reached, or an ally
     /// has no visible enemy.
     /// </summary>
-    public Vector3[] RetrieveShootingPoints(AIHumanBehaviour aiBeh, bool fillInShootingPoints, bool shouldTryToHitPlayer)
+    public Vector3[] RetrieveShootingPoints(AIHumanBehaviour aiBeh, bool withTicket, bool forceShootPlayer)
     {
         var firepoint = aiBeh.CurrentFP as AIHumanFirePoint;
         if (firepoint == null)
@@ -518,7 +518,7 @@ public class AIHumanHivemind : MonoBehaviour
             return null;
         }
 
-        if (fillInShootingPoints && _shootingTicketsHolders.Count >= CurrentPeriod.ShootingTickets)
+        if (withTicket && _shootingTicketsHolders.Count >= CurrentPeriod.ShootingTickets)
         {
             return null;
         }
@@ -557,7 +557,7 @@ public class AIHumanHivemind : MonoBehaviour
         else
         {
             // Enemies fall back to the player whenever no other target is visible.
-            if (shouldTryToHitPlayer || UnityEngine.Random.value < aiBeh.Params.ShootingParameters.FirepointLoopParams.ChoosePlayerAsTargetProbability || enemiesInRage.Count == 0)
+            if (forceShootPlayer || UnityEngine.Random.value < aiBeh.Params.ShootingParameters.FirepointLoopParams.ChoosePlayerAsTargetProbability || enemiesInRage.Count == 0)
             {
                 avgShift = 0.5f;
                 aimingPoint = PlayerRoot.AimingTargetLocation;
@@ -614,7 +614,7 @@ public class AIHumanHivemind : MonoBehaviour
             }
         }
 
-        if (fillInShootingPoints)
+        if (withTicket)
         {
             _shootingTicketsHolders.Add(aiBeh);
         }

@@ -252,4 +252,30 @@ public class MissionTests
 		Assert.Equal("mission101", Application.loadedLevelName);
 		Assert.True(GameplayRoot.IsGameplayStarted);
 	}
+
+	/// <summary>A charging soldier (mission103's hivemind allows charges) walks at the player, shooting as he goes
+	/// and taking no shooting ticket, and 3 m away ends his charge with a grenade (EnemyGrenadeForCharge.prefab) that
+	/// lands 0.4 m short of the player's vantage point and blows up; he then goes back to his fire point. The debug
+	/// menu's god mode keeps the player alive through the charge.</summary>
+	[Fact]
+	public void ChargeEndsWithAGrenadeAtThePlayer()
+	{
+		TestWorld.LoadMission("mission103");
+		DebugRoot.GodMode = true;
+		ControlledGrenade grenade = null;
+		string log = TestWorld.Log(() =>
+		{
+			for (int i = 0; i < 3000 && (grenade == null || grenade.transform.parent != null); i++) // until it leaves his hand
+			{
+				EngineLoop.Frames(1);
+				grenade = (ControlledGrenade)Object.FindObjectOfType(typeof(ControlledGrenade));
+			}
+			EngineLoop.Frames(30);
+			Assert.Equal(0.4f, Vector3.Distance(grenade.transform.position, PlayerRoot.CurrentVP.transform.position), 2);
+			EngineLoop.Frames(200);
+		});
+		Assert.DoesNotContain("Exception", log);
+		Assert.True(grenade == null);
+		Assert.NotEmpty(AliveEnemies().FindAll(ai => ai.transform.position == GameObject.Find("Stage1/Hivemind/FirePoint").transform.position));
+	}
 }

@@ -40,6 +40,7 @@ public static class TestWorld
 		Singleton.OnFriendsOrGlobalScoresLoaded = null;      // set by the endless screen: else a destroyed screen's handler
 		SetStatic(typeof(SpyMissionHelper), "_spy", null);   // the spy mission state read once from the run's save
 		TapjoyManager.mapHasBeenShowed = false;              // offer points are polled only once the run has shown its map
+		DebugRoot.GodMode = false;                           // the debug menu's god mode
 		if (!keepSave && Directory.Exists(SaveFolder))
 			Directory.Delete(SaveFolder, true);
 		StorageManagerCached.Reset();

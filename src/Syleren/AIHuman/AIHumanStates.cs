@@ -537,7 +537,7 @@ namespace Syleren.AIHuman
 				_shootSessionsCountSinceReload++;
 				
 				_shootPoints.Clear();
-				_shootPoints.AddRange(Beh.Hivemind.RetrieveShootingPoints(Beh, shouldTryToHitPlayer:false, fillInShootingPoints:true));
+				_shootPoints.AddRange(Beh.Hivemind.RetrieveShootingPoints(Beh, withTicket:false, forceShootPlayer:false));
 				// With no points from the hivemind, the burst is a single shot at the target's
 				// head bone.
 				if(_shootPoints.Count == 0)
