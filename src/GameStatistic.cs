@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Named values counted and noted during the session (kills, the cause of death, tutorial
 /// counters), read back by analytics, achievements and the tutorial. A value never set reads
-/// as null, 0, false or null.
+/// as null, 0, false or an empty string.
 /// </summary>
 public static class GameStatistic
 {
@@ -40,6 +40,6 @@ public static class GameStatistic
 	public static string GetValueString(string name)
 	{
 		object value = GetValue(name);
-		return value == null ? null : value.ToString();
+		return value == null ? string.Empty : value.ToString();
 	}
 }

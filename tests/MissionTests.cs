@@ -278,4 +278,16 @@ public class MissionTests
 		Assert.True(grenade == null);
 		Assert.NotEmpty(AliveEnemies().FindAll(ai => ai.transform.position == GameObject.Find("Stage1/Hivemind/FirePoint").transform.position));
 	}
+
+	/// <summary>mission102's first stage fails by its own condition, not a death: its plane flies off with too few of
+	/// its paratroops shot. The mission ends on the result screen's MISSION FAILED.</summary>
+	[Fact]
+	public void StageFailureShowsMissionFailed()
+	{
+		TestWorld.LoadMission("mission102");
+		EngineLoop.Frames(600);
+		Assert.True(PlayerRoot.IsAlive);
+		WinLoseMenu menu = (WinLoseMenu)Object.FindObjectOfType(typeof(WinLoseMenu));
+		Assert.Contains(menu.GetComponentsInChildren<SpriteText>(), text => text.Text == "MISSION FAILED");
+	}
 }
