@@ -218,4 +218,20 @@ public class HudTests
 		Assert.Null(Object.FindObjectOfType(typeof(WinLoseMenu)));
 		Assert.Equal(win ? "mission101" : "maps", Application.loadedLevelName);
 	}
+
+	/// <summary>The HUD's grenade button throws a grenade (Grenade.prefab) from the player's hand; one grenade is
+	/// spent, and the button shows the count left.</summary>
+	[Fact]
+	public void GrenadeButtonThrowsAGrenadeAndSpendsOne()
+	{
+		TestWorld.LoadMission("mission103");
+		int grenades = Singleton.PlayerData.GrenadesAmount;
+		Assert.True(Tap("HUD/HUD_Common/GrenadeButton"));
+		EngineLoop.Frames(60);
+		Grenade grenade = (Grenade)Object.FindObjectOfType(typeof(Grenade));
+		Assert.Null(grenade.transform.parent);
+		Assert.NotEqual(Vector3.zero, grenade.rigidbody.velocity);
+		Assert.Equal(grenades - 1, Singleton.PlayerData.GrenadesAmount);
+		Assert.Equal((grenades - 1).ToString(), GameObject.Find("HUD/HUD_Common/GrenadeButton/firstText").GetComponent<SpriteText>().Text);
+	}
 }
