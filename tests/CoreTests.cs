@@ -239,6 +239,8 @@ public class CoreTests
 	public void LevelWeatherTurnsToRainWithThunderAndBack()
 	{
 		TestWorld.LoadMission("mission102", 1);
+		// Its stage fails once its plane flies off undowned, and the result screen would pause the weather: here it needs none downed.
+		GameObject.Find("Stage1").GetComponent<AirPlaneConvoyCompleteCondition>().PercentDestroyAirPlane = 0f;
 		AudioSourceWrapper rain = GameObject.Find("AmbientRainSource").GetComponent<AudioSourceWrapper>();
 		Assert.Equal(0f, ColorCorrectionManager.RainAmount);
 		EngineLoop.Frames(160);
