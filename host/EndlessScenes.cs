@@ -12,6 +12,8 @@ public static partial class HostScenes
 		{
 			Mission(LevelBuilderUtility.GetLevelDescriptionByName("mapEndless"));
 			GameObject.Find("Stage1").transform.Find("Hivemind/Spawner").gameObject.AddComponent<AIHumanSpawnerEndless>();
+			if (Singleton.GameEventsManager.IsZombieModifier()) // during a zombies event the scene holds its look
+				Root("ZombieModifier", typeof(ZombieModifier)).SetActive(true);
 		};
 		EngineLoop.Scenes["arcade1"] = () =>
 		{
