@@ -27,12 +27,15 @@ public static class TutorialHelper
 
 	/// <summary>
 	/// The mission last loaded is played for the first time: it is not passed yet, or it has just
-	/// been won and stays loaded through its win screen.
+	/// been won for the first time (the result's copy of its progression, taken before the win was
+	/// saved, has no star) and stays loaded through its win screen.
 	/// </summary>
 	private static bool IsFirstPlayOf(string levelName)
 	{
+		LevelProgressionInformation before = WinLoseProcessor.LastLevelProgression;
 		return LevelRoot.LoadedLevelDescription != null && LevelRoot.LoadedLevelDescription.levelName == levelName
-			&& (Singleton.LevelProgression.GetPassedByName(levelName) == null || GameplayRoot.IsLevelFinished);
+			&& (Singleton.LevelProgression.GetPassedByName(levelName) == null
+				|| GameplayRoot.IsLevelFinished && before != null && before.SceneName == levelName && before.StarsCount == 0);
 	}
 
 	private static bool IsOnMap

@@ -126,7 +126,7 @@ public class EventsTests
 		spy.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 100000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
 		EngineLoop.Frames(2);
 		Assert.Equal(0, shown());
-		KillAll<AIHumanBehaviour_Wrapper>();
+		KillAll<AIBehaviour>(); // the squad and the tutorial's tank
 		EngineLoop.Frames(300);
 		KillAll<AIHumanBehaviour_Wrapper>();
 		EngineLoop.Frames(60);
@@ -162,7 +162,7 @@ public class EventsTests
 	{
 		foreach (T ai in (T[])UnityEngine.Object.FindObjectsOfType(typeof(T)))
 			if (ai.IsAlive)
-				ai.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 100000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
+				ai.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 100000f, damageForTank = 100000f, explosion = ai.IsTank, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
 		EngineLoop.Frames(30);
 	}
 
@@ -196,5 +196,23 @@ public class EventsTests
 		EngineLoop.Frames(30 * 120);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu)));
 		Assert.Equal(score, Singleton.PlayerData.ArcadeScore);
+	}
+
+	// Job 11 from job 19: the arcade event (event_4, 1 to 8 February 2030) names arcade1, the map that the endless
+	// screen's Play loads during it; the run ends on time with the recap headed by ArcadeScore's score.
+	[Fact]
+	public void ArcadeEventsRunEndsWithTheRecapOfItsArcadeScore()
+	{
+		TestWorld.Start(30);
+		GameEvent arcade = Singleton.GameEventsManager.GetGameEventForName("event_4");
+		Assert.True(arcade.IsInTimingRange(new DateTime(2030, 2, 3, 12, 0, 0)));
+		Loading.LoadMission(MapFlowScript.LevelDescriptions.Find(l => l.levelName == arcade.GameEventMap), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		EngineLoop.Frames(300);
+		KillAll<AIAirPlaneBase>();
+		int score = PlayerRoot.Instance.GetComponent<ArcadeScore>().GetArcadeScore();
+		EngineLoop.Frames(30 * 120);
+		Transform title = ((WinLoseMenu)UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu))).transform.Find("Offset/Survival/TitleMainSurvival");
+		Assert.Equal("NEW HIGH SCORE", title.Find("Text").GetComponent<SpriteText>().Text);
+		Assert.Equal(Utils.GetMoneyString(score), title.Find("Value").GetComponent<SpriteText>().Text);
 	}
 }

@@ -195,7 +195,7 @@ public class HudTests
 		for (int i = 0; win && i < 2; i++)
 		{
 			foreach (AIBehaviour ai in AliveEnemies())
-				ai.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 1000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
+				ai.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 1000f, damageForTank = 1000f, explosion = ai.IsTank, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f });
 			EngineLoop.Frames(300);
 		}
 		if (!win)
@@ -217,5 +217,22 @@ public class HudTests
 		Assert.Equal(hard, Singleton.PlayerData.HardCurrency);
 		Assert.Null(Object.FindObjectOfType(typeof(WinLoseMenu)));
 		Assert.Equal(win ? "mission101" : "maps", Application.loadedLevelName);
+	}
+
+	/// <summary>With no damage boost, the HUD's boost button opens the in-mission store (two packs, Stores.xml); the
+	/// bought pack's boost is used at once: double damage for its 10 seconds.</summary>
+	[Fact]
+	public void WithNoBoostTheButtonOpensTheStoreAndABoughtBoostIsUsed()
+	{
+		TestWorld.LoadMission("mission103");
+		int cash = Singleton.PlayerData.SoftCurrency;
+		Assert.True(Tap("HUD/HUD_Common/ExtraDamageButton"));
+		Assert.True(Tap<InMissionStore>("Offer1/BuyButton/Regular"));
+		EngineLoop.Frames(2);
+		Assert.Equal(cash - 300, Singleton.PlayerData.SoftCurrency);
+		Assert.Equal(0, Singleton.PlayerData.DamageBoostAmount);
+		PowerupExtraDamage boost = PowerupRoot.GetActivePowerup<PowerupExtraDamage>();
+		Assert.Equal(2, boost.MultiplierDamage);
+		Assert.Equal(10, boost.ActionTime);
 	}
 }

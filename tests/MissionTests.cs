@@ -25,7 +25,8 @@ public class MissionTests
 	{
 		foreach (AIBehaviour ai in AliveEnemies().FindAll(which ?? (ai => true)))
 		{
-			HitDescriptor hit = new HitDescriptor { damage = 1000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f };
+			// a tank (mission101's first stage holds the tutorial's) falls to a rocket's blast
+			HitDescriptor hit = new HitDescriptor { damage = 1000f, damageForTank = 1000f, explosion = ai.IsTank, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON, headShotKoef = 1f };
 			ai.gameObject.SendMessage("OnHit", hit);
 		}
 		EngineLoop.Frames(frames);
@@ -216,7 +217,8 @@ public class MissionTests
 		Assert.Equal(1, LevelRoot.CurrentStageIndex);
 		AIBehaviour tank = AliveEnemies().Find(ai => ai.IsTank);
 		Assert.NotNull(tank);
-		KillAll(); // the squad falls; the tank takes no harm from bullets
+		KillAll(ai => !ai.IsTank); // the squad falls; the tank takes no harm from bullets
+		tank.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 1000f, damageForTank = 1000f, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON });
 		Assert.True(tank.IsAlive);
 		Assert.False(LevelRoot.CurrentStage.CompleteCondition);
 		Singleton.PlayerData.BazookasAmount = 1;

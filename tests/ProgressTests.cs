@@ -483,4 +483,34 @@ public class ProgressTests
 		helper.LoadReceivedChallenges(list => loaded = list);
 		Assert.Empty(loaded);
 	});
+
+	/// <summary>mission101's first win logs the tutorial's first-mission step on its win screen; a replay's win, once
+	/// the mission is passed, logs no first-play step.</summary>
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void MissionTutorialLogsTheFirstWinOnlyOnce(bool passed)
+	{
+		TestWorld.Start(3);
+		if (passed)
+			Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
+		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName("mission101"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		EngineLoop.Frames(30);
+		string log = TestWorld.Log(() =>
+		{
+			for (int stage = 0; stage < 2; stage++)
+			{
+				foreach (AIBehaviour ai in (AIBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(AIBehaviour)))
+					if (ai.IsAlive && !ai.Ally) // the squad, and the stage's tank to a rocket's blast
+						ai.gameObject.SendMessage("OnHit", new HitDescriptor { damage = 1000f, damageForTank = 1000f, explosion = ai.IsTank, projectileOwner = WeaponOwner.Player, hitType = WeaponHitType.COMMON });
+				EngineLoop.Frames(300);
+			}
+			InMissionUpsell upsell = (InMissionUpsell)UnityEngine.Object.FindObjectOfType(typeof(InMissionUpsell));
+			if (upsell != null) // the won mission's offer holds back its result
+				Tap(upsell, "CloseButton");
+			EngineLoop.Frames(100);
+		});
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu)));
+		Assert.Equal(!passed, log.Contains("06_First_Mission_Completed"));
+	}
 }
