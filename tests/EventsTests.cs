@@ -128,7 +128,7 @@ public class EventsTests
 		Assert.Equal(0, shown());
 		KillAll<AIBehaviour>(); // the squad and the tutorial's tank
 		EngineLoop.Frames(300);
-		KillAll<AIHumanBehaviour_Wrapper>();
+		KillAll<AIBehaviour>();
 		EngineLoop.Frames(60);
 		Assert.True(GameplayRoot.IsLevelFinished);
 		Assert.True(reward > 0);
