@@ -43,6 +43,8 @@ public static partial class HostScenes
 				allyPoint.transform.localPosition = new Vector3(3f, 0f, 2f);
 				stage.GetComponent<StageRoot>().StageJointStart = Child(stage, "StageJointStart").transform;
 			}
+			if (i == 1 && level.levelName == "mission101") // a mine on the run path to the second stage (the mines step)
+				Child(stage, "Landmine", typeof(LandmineBehaviour)).transform.localPosition = new Vector3(0f, 0f, -10f);
 			if (level.stages[i].TankID != null)
 			{
 				// The stage's tank, behind its squad; the spawner takes the tank id from the stage.
