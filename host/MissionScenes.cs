@@ -54,8 +54,7 @@ public static partial class HostScenes
 			{
 				// A campaign stage's planes (their waves named by the stage), woken with the stage, and the convoy
 				// condition that counts them and their paratroops.
-				GameObject planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(AISpawnObjectStartStageLauncher));
-				planes.GetComponent<AIGroupAirPlaneSpawner>().Infos = new System.Collections.Generic.List<PlaneGroupsSpawnInfo>();
+				Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(AISpawnObjectStartStageLauncher));
 				stage.AddComponent<AirPlaneConvoyCompleteCondition>();
 			}
 			stage.transform.position = new Vector3(0f, 0f, 20f * i); // moves the stage with its children
@@ -77,6 +76,7 @@ public static partial class HostScenes
 		fx.GrenadeExplosionTemplate = Child(effects, "GrenadeExplosion", typeof(ParticleSystem));
 		fx.RocketExplosionTemplate = Child(effects, "RocketExplosion", typeof(ParticleSystem));
 		fx.ParaBombExplosionTemplate = Child(effects, "ParaBombExplosion", typeof(ParticleSystem));
+		fx.AirStrikeExplosion = Child(effects, "AirStrikeExplosion", typeof(ParticleSystem));
 		// The level's light, which the effects and the weather find by type, with its color correction and rain
 		// material; mission102's light names its dynamic weather and the sky that the weather blends.
 		GameObject light = Root("LightmapPreset", typeof(LightmapPreset));
@@ -93,10 +93,11 @@ public static partial class HostScenes
 		roots.Add(Hud());
 		roots.Add(effects);
 		GameObject camera = Root("CameraRoot", typeof(CameraRoot));
-		// The post effects first, as PostProcessProgram finds them on its own object when it starts.
+		// The post effects (the first one brings the PostProcessProgram that they require, which finds them when it
+		// starts), then the render hook that hands the camera's picture to the program's compose pass.
 		Child(camera, "Camera", typeof(Camera), typeof(ContusionPostEffect), typeof(HitBlurPostEffect), typeof(LowHealthPostEffect),
 			typeof(FreezeHitPostEffect), typeof(FlameHitPostEffect), typeof(PoisonHitPostEffect), typeof(BloomPostEffect),
-			typeof(SunShaftPostEffect), typeof(ColorCorrectionPostEffect), typeof(DistortionPostEffect), typeof(RainPostEffect), typeof(PostProcessProgram));
+			typeof(SunShaftPostEffect), typeof(ColorCorrectionPostEffect), typeof(DistortionPostEffect), typeof(RainPostEffect), typeof(RenderHook));
 		GameObject lens = camera.transform.Find("Camera").gameObject;
 		lens.GetComponent<HitBlurPostEffect>().SeparableBlurMaterial = new Material((Shader)null);
 		lens.GetComponent<LowHealthPostEffect>().LowHealthMaterial = new Material((Shader)null);

@@ -58,6 +58,7 @@ namespace UnityEngine
             foreach (Object o in Object.FindObjectsOfType(typeof(NavMeshAgent))) ((NavMeshAgent)o).Tick(Time.deltaTime);
             foreach (Object o in Object.FindObjectsOfType(typeof(Animation))) ((Animation)o).Tick();
             SendAll("LateUpdate");
+            foreach (Camera camera in Camera.allCameras) Render(camera);
             RunCoroutines(PhaseEndOfFrame);
             RunDestroys();
             s_InFrame = false;
@@ -88,6 +89,17 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
                 if (mb.m_Started && Runs(mb)) Send(mb, message);
+        }
+
+        // A camera draws (by depth, after LateUpdate): the scripts on its object get OnPreRender before and
+        // OnPostRender after.
+        static void Render(Camera camera)
+        {
+            foreach (MonoBehaviour mb in camera.GetComponents<MonoBehaviour>())
+                if (mb.m_Started && Runs(mb)) Send(mb, "OnPreRender");
+            camera.Render();
+            foreach (MonoBehaviour mb in camera.GetComponents<MonoBehaviour>())
+                if (mb.m_Started && Runs(mb)) Send(mb, "OnPostRender");
         }
 
         static void RunCoroutines(int phase)
