@@ -13,10 +13,19 @@ public static partial class HostScenes
 	{
 		GameObject camera = Root("BackgroundCamera", typeof(Camera));
 		GameObject flowMap = Root("FlowMap", typeof(MapFlowScript), typeof(MapsScreen_HideableElement));
+		// The map's screens and the store take turns in the UI camera's view: the map hides 1000 units up, out of
+		// it; the store's screen lies 1000 units above its root (StoreFlowScript places it in view when it wakes,
+		// and shows it by moving the root 1000 down), so that it starts out of view at its hidden place.
+		MapsScreen_HideableElement mapPlace = flowMap.GetComponent<MapsScreen_HideableElement>();
+		mapPlace.HiddenPosition = 1000f * Vector3.up;
+		mapPlace.IsInstant = true;
 		Child(flowMap, "FirstShadow", typeof(MapsScreen_HAlpha), typeof(UIButton));
 		GameObject buttons = Root("ButtonsFlow", typeof(ButtonFlowCreate));
 		flowMap.GetComponent<MapFlowScript>().ButtonsFlow = buttons.GetComponent<ButtonFlowCreate>();
-		Activate(camera, flowMap, buttons, CommonGui(), Root("Store", typeof(StoreFlowScript)));
+		GameObject store = Root("Store", typeof(StoreFlowScript));
+		store.transform.position = 1000f * Vector3.down;
+		Activate(camera, flowMap, buttons, CommonGui(), store);
+		store.transform.position = Vector3.zero;
 	}
 
 	/// <summary>The top bar: currency counters, level and rank, XP bar and the get-free button.</summary>

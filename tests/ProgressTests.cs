@@ -76,6 +76,7 @@ public class ProgressTests
 			PlayerData player = Singleton.PlayerData;
 			while (player.Level < 3)
 				player.XP += 10;
+			EngineLoop.Frames(2); // the level-up screen shows first
 			Assert.True(RateMePopupWindow.ShouldShow());
 			RateMePopupWindow window = PopupManager.CreateRateMeWindow();
 			EngineLoop.Frames(2);
@@ -100,6 +101,7 @@ public class ProgressTests
 		PlayerData player = Singleton.PlayerData;
 		while (player.Level < 3)
 			player.XP += 10;
+		EngineLoop.Frames(2); // the level-up screen shows first
 		int shown = 0;
 		while (RateMePopupWindow.ShouldShow() && shown < 5)
 		{
@@ -284,7 +286,7 @@ public class ProgressTests
 		CampaignView campaignView = UnityEngine.Object.FindObjectOfType(typeof(CampaignView)) as CampaignView;
 		Assert.Equal("Select a new mission", Hint(Array.Find(campaignView.GetComponentsInChildren<ButtonItem>(true), b => b.MissionNumber == 102).transform));
 
-		HostProgram.Run("press StoreButton");
+		HostProgram.Run("press MainStoreButton");
 		EngineLoop.Frames(100);
 		InventoryStoreFrontItemPlate smg = Array.Find(UnityEngine.Object.FindObjectsOfType(typeof(InventoryStoreFrontItemPlate)), p => ((InventoryStoreFrontItemPlate)p).GetItemId() == "smg1") as InventoryStoreFrontItemPlate;
 		Transform buy = smg.GetComponentInChildren<BuyEquipEquippedHandler>().transform;

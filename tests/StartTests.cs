@@ -243,4 +243,19 @@ public class StartTests
 		Assert.True(PushNotificationsManager.NotificationsEnable);
 		Assert.True(menu.transform.FindTransform("ON").gameObject.activeSelf);
 	}
+
+	/// <summary>The back key closes the settings popup open over the map, and asks nothing; the next one asks once
+	/// before quitting.</summary>
+	[Fact]
+	public void BackKeyClosesThePopupOverTheMapFirst()
+	{
+		OpenSettings();
+		HostProgram.Run("back");
+		EngineLoop.Frames(2);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PopupSettingsMenu)));
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(YesNoPopupWindow)));
+		HostProgram.Run("back");
+		EngineLoop.Frames(2);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(YesNoPopupWindow)));
+	}
 }

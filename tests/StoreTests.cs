@@ -97,6 +97,9 @@ public class StoreTests
 	public void StoreFromMainMenuBuysAWeapon()
 	{
 		TestWorld.Start(30);
+		Singleton.ShopData.UnlockBureauGroup(); // the main menu opens from the map once the bureau is unlocked
+		Assert.True(UIManager.instance.SimulateTap("MainMenuButton"));
+		EngineLoop.Frames(30);
 		MainMenu menu = (MainMenu)UnityEngine.Object.FindObjectOfType(typeof(MainMenu));
 		Assert.True(UIManager.instance.SimulateTap(Find("StoreButton", menu.transform)));
 		EngineLoop.Frames(10);
@@ -146,8 +149,7 @@ public class StoreTests
 
 	static void OpenStore()
 	{
-		MainMenu menu = (MainMenu)UnityEngine.Object.FindObjectOfType(typeof(MainMenu));
-		Assert.True(UIManager.instance.SimulateTap(Find("StoreButton", menu.transform)));
+		Assert.True(UIManager.instance.SimulateTap("AdditionalStoreButton")); // the map's store button
 		EngineLoop.Frames(10);
 	}
 
@@ -199,6 +201,8 @@ public class StoreTests
 		TestWorld.Start(30);
 		Singleton.ShopData.UnlockBureauGroup();
 		Singleton.ShopData.FindShopItemById(id).Purchase();
+		Assert.True(UIManager.instance.SimulateTap("WeaponEquipScreen(Clone)/EquipButton")); // the bought weapon asks for its slot
+		EngineLoop.Frames(2);
 		Give("axis", 100);
 		OpenStore();
 		Assert.True(UIManager.instance.SimulateTap(Find("Button", Utils.FindTransform(Plate(id).transform, "UpgradeButton"))));

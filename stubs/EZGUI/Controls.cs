@@ -74,7 +74,8 @@ public class UIButton : AutoSpriteControlBase
 }
 
 // A slider: Value runs from 0 to 1 and its knob, a child object, sits along the slider's width at
-// that fraction. Events on the knob reach the slider's input delegate; a drag of the knob sets Value.
+// that fraction. Events on the knob reach the slider's input delegate; a drag moves the knob with the
+// finger and sets Value.
 public class UISlider : AutoSpriteControlBase
 {
 	[SerializeField] float m_value;
@@ -104,6 +105,7 @@ public class UISlider : AutoSpriteControlBase
 		{
 			GameObject go = new GameObject(name + " - Knob");
 			go.transform.parent = transform;
+			go.transform.localPosition = Vector3.zero;
 			m_knob = go.AddComponent<UIScrollKnob>();
 		}
 		m_knob.slider = this;
@@ -133,7 +135,18 @@ public class UIScrollKnob : UIButton
 		if (!controlIsEnabled || IsHidden()) return;
 		base.OnInput(ref ptr);
 		if (slider == null) return;
-		if (ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG) slider.OnKnobMoved();
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG)
+		{
+			// The knob follows the finger along the slider, within its ends.
+			if (ptr.camera != null)
+			{
+				Vector3 from = ptr.camera.ScreenToWorldPoint(ptr.devicePos - ptr.inputDelta), to = ptr.camera.ScreenToWorldPoint(ptr.devicePos);
+				Vector3 p = transform.localPosition;
+				float x = p.x + slider.transform.InverseTransformPoint(to).x - slider.transform.InverseTransformPoint(from).x;
+				transform.localPosition = new Vector3(Mathf.Clamp(x, -slider.width / 2f, slider.width / 2f), p.y, p.z);
+			}
+			slider.OnKnobMoved();
+		}
 		slider.OnInput(ref ptr);
 	}
 }

@@ -9,6 +9,9 @@ public struct POINTER_INFO
 	public IUIObject targetObj;
 	public Vector3 devicePos;
 	public Vector3 origPos;
+	// Movement of the pointer since its last event, in pixels, and the camera that it is cast from.
+	public Vector3 inputDelta;
+	public Camera camera;
 	public int actionID;
 	// True while the pointer has not moved far enough since PRESS to count as a drag.
 	public bool isTap;
