@@ -53,8 +53,11 @@ public static partial class HostScenes
 			if (level.stages[i].AckackDescrID != null && level.gamePlayDescription.type == EGamePlayType.GAMEPLAY_NORMAL)
 			{
 				// A campaign stage's planes (their waves named by the stage), woken with the stage, and the convoy
-				// condition that counts them and their paratroops.
-				Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(AISpawnObjectStartStageLauncher));
+				// condition that counts them and their paratroops. They come in far to the right, 75 units ahead, and
+				// fly across the player's aim (at their 40 units' height, within its 30 degrees up).
+				AIGroupAirPlaneSpawner planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(AISpawnObjectStartStageLauncher)).GetComponent<AIGroupAirPlaneSpawner>();
+				planes.MinDistanceSpawn = planes.MaxDistanceSpawn = 275f;
+				planes.YawSpawn = 74f;
 				stage.AddComponent<AirPlaneConvoyCompleteCondition>();
 			}
 			stage.transform.position = new Vector3(0f, 0f, 20f * i); // moves the stage with its children
@@ -143,6 +146,13 @@ public static partial class HostScenes
 		root.DustStepParticleSystem = Child(player, "DustStep", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		root.WaterStepParticleSystem = Child(player, "WaterStep", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		root.AnimatedModel = (GameObject)Utils.LoadAssetByPath("Assets/Resources/Prefabs/Player/PlayerModel.prefab");
+		// His eyes ("Looking", which his aim turns): the camera sits there in every pose, so it looks where he aims.
+		Transform eyes = Child(player, "Looking").transform;
+		eyes.localPosition = 1.5f * Vector3.up;
+		PlayerBehaviour_Parameters pose = player.GetComponent<PlayerBehaviour_Parameters>();
+		foreach (CameraBinding binding in new[] { pose.RunningCameraBinding, pose.ChangeVPCameraBinding, pose.ShootingCameraBinding,
+			pose.ShootingLeftCameraBinding, pose.CoverCameraBinding, pose.CoverLeftCameraBinding, pose.ScopeShootingCameraBinding, pose.ScopeShootingLeftCameraBinding })
+			binding.Positioning.bindPositionTransform = eyes;
 		return player;
 	}
 }
