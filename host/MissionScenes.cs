@@ -55,9 +55,11 @@ public static partial class HostScenes
 			if (level.stages[i].AckackDescrID != null && level.gamePlayDescription.type == EGamePlayType.GAMEPLAY_NORMAL)
 			{
 				// A campaign stage's planes (their waves named by the stage), woken with the stage, and the convoy
-				// condition that counts them and their paratroops.
-				GameObject planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(AISpawnObjectStartStageLauncher));
-				planes.GetComponent<AIGroupAirPlaneSpawner>().Infos = new System.Collections.Generic.List<PlaneGroupsSpawnInfo>();
+				// condition that counts them and their paratroops. They come in far to the right, 75 units ahead, and
+				// fly across the player's aim (at their 40 units' height, within its 30 degrees up).
+				AIGroupAirPlaneSpawner planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(AISpawnObjectStartStageLauncher)).GetComponent<AIGroupAirPlaneSpawner>();
+				planes.MinDistanceSpawn = planes.MaxDistanceSpawn = 275f;
+				planes.YawSpawn = 74f;
 				stage.AddComponent<AirPlaneConvoyCompleteCondition>();
 			}
 			stage.transform.position = new Vector3(0f, 0f, 20f * i); // moves the stage with its children
@@ -79,6 +81,7 @@ public static partial class HostScenes
 		fx.GrenadeExplosionTemplate = Child(effects, "GrenadeExplosion", typeof(ParticleSystem));
 		fx.RocketExplosionTemplate = Child(effects, "RocketExplosion", typeof(ParticleSystem));
 		fx.ParaBombExplosionTemplate = Child(effects, "ParaBombExplosion", typeof(ParticleSystem));
+		fx.AirStrikeExplosion = Child(effects, "AirStrikeExplosion", typeof(ParticleSystem));
 		// The level's light, which the effects and the weather find by type, with its color correction and rain
 		// material; mission102's light names its dynamic weather and the sky that the weather blends.
 		GameObject light = Root("LightmapPreset", typeof(LightmapPreset));
@@ -95,10 +98,11 @@ public static partial class HostScenes
 		roots.Add(Hud());
 		roots.Add(effects);
 		GameObject camera = Root("CameraRoot", typeof(CameraRoot));
-		// The post effects first, as PostProcessProgram finds them on its own object when it starts.
+		// The post effects (the first one brings the PostProcessProgram that they require, which finds them when it
+		// starts), then the render hook that hands the camera's picture to the program's compose pass.
 		Child(camera, "Camera", typeof(Camera), typeof(ContusionPostEffect), typeof(HitBlurPostEffect), typeof(LowHealthPostEffect),
 			typeof(FreezeHitPostEffect), typeof(FlameHitPostEffect), typeof(PoisonHitPostEffect), typeof(BloomPostEffect),
-			typeof(SunShaftPostEffect), typeof(ColorCorrectionPostEffect), typeof(DistortionPostEffect), typeof(RainPostEffect), typeof(PostProcessProgram));
+			typeof(SunShaftPostEffect), typeof(ColorCorrectionPostEffect), typeof(DistortionPostEffect), typeof(RainPostEffect), typeof(RenderHook));
 		GameObject lens = camera.transform.Find("Camera").gameObject;
 		lens.GetComponent<HitBlurPostEffect>().SeparableBlurMaterial = new Material((Shader)null);
 		lens.GetComponent<LowHealthPostEffect>().LowHealthMaterial = new Material((Shader)null);
@@ -144,6 +148,13 @@ public static partial class HostScenes
 		root.DustStepParticleSystem = Child(player, "DustStep", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		root.WaterStepParticleSystem = Child(player, "WaterStep", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		root.AnimatedModel = (GameObject)Utils.LoadAssetByPath("Assets/Resources/Prefabs/Player/PlayerModel.prefab");
+		// His eyes ("Looking", which his aim turns): the camera sits there in every pose, so it looks where he aims.
+		Transform eyes = Child(player, "Looking").transform;
+		eyes.localPosition = 1.5f * Vector3.up;
+		PlayerBehaviour_Parameters pose = player.GetComponent<PlayerBehaviour_Parameters>();
+		foreach (CameraBinding binding in new[] { pose.RunningCameraBinding, pose.ChangeVPCameraBinding, pose.ShootingCameraBinding,
+			pose.ShootingLeftCameraBinding, pose.CoverCameraBinding, pose.CoverLeftCameraBinding, pose.ScopeShootingCameraBinding, pose.ScopeShootingLeftCameraBinding })
+			binding.Positioning.bindPositionTransform = eyes;
 		return player;
 	}
 }
