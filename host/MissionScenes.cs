@@ -45,6 +45,8 @@ public static partial class HostScenes
 			}
 			if (i == 1 && level.levelName == "mission101") // a mine on the run path to the second stage (the mines step)
 				Child(stage, "Landmine", typeof(LandmineBehaviour)).transform.localPosition = new Vector3(0f, 0f, -10f);
+			if (i == 1 && level.levelName == "mission102") // a wall on the run path to its second stage (the dodge step)
+				Child(stage, "Obstacle", typeof(ObstacleTrigger), typeof(BoxCollider)).transform.localPosition = new Vector3(0f, 0f, -3f);
 			if (level.stages[i].TankID != null)
 			{
 				// The stage's tank, behind its squad; the spawner takes the tank id from the stage.
@@ -113,6 +115,14 @@ public static partial class HostScenes
 		Activate(roots.ToArray());
 	}
 
+	/// <summary>A clip that moves the "motion" bone forward by distance over its length.</summary>
+	static AnimationClip RootMotion(float distance, float length)
+	{
+		AnimationClip clip = new AnimationClip();
+		clip.SetCurve("motion", typeof(Transform), "localPosition.z", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(length, distance)));
+		return clip;
+	}
+
 	/// <summary>A color correction with identity channel curves and the given rain amount.</summary>
 	static PostProcessSettings ColorCorrection(float rain)
 	{
@@ -148,6 +158,12 @@ public static partial class HostScenes
 		root.DustStepParticleSystem = Child(player, "DustStep", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		root.WaterStepParticleSystem = Child(player, "WaterStep", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		root.AnimatedModel = (GameObject)Utils.LoadAssetByPath("Assets/Resources/Prefabs/Player/PlayerModel.prefab");
+		// The wall jump's clips carry him forward by their root motion (the "motion" bone): the run up to the wall,
+		// then over it, whether the jump succeeds or fails.
+		Animation clips = root.AnimatedModel.GetComponent<Animation>();
+		clips.AddClip(RootMotion(3f, 0.5f), "prepare_jump_wall");
+		clips.AddClip(RootMotion(2f, 0.5f), "success_jump_wall");
+		clips.AddClip(RootMotion(2f, 0.8f), "fail_jump_wall");
 		// His eyes ("Looking", which his aim turns): the camera sits there in every pose, so it looks where he aims.
 		Transform eyes = Child(player, "Looking").transform;
 		eyes.localPosition = 1.5f * Vector3.up;
