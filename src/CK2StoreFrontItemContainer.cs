@@ -77,6 +77,7 @@ public class CK2StoreFrontItemContainer : MonoBehaviour
 			{
 				listItem = plateGO.AddComponent<UIListItemContainer>();
 			}
+			listItem.ScanChildren();
 			List.AddItem(listItem);
 			_plates.Add(plate);
 		}
