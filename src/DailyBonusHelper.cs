@@ -10,11 +10,14 @@ public static class DailyBonusHelper
 
 	private const string LAST_DAY_KEY = "DailyBonus.LastDay";
 
+	/// <summary>
+	/// The network time's date, as the game's other timed offers go by.
+	/// </summary>
 	private static DateTime Today
 	{
 		get
 		{
-			return DateTime.UtcNow.ToLocalTime().Date;
+			return ServerTime.GetCurrentLocalTime().Date;
 		}
 	}
 
