@@ -55,11 +55,12 @@ public static partial class HostScenes
 			if (level.stages[i].AckackDescrID != null && level.gamePlayDescription.type == EGamePlayType.GAMEPLAY_NORMAL)
 			{
 				// A campaign stage's planes (their waves named by the stage), woken with the stage, and the convoy
-				// condition that counts them and their paratroops. They come in far to the right, 75 units ahead, and
-				// fly across the player's aim (at their 40 units' height, within its 30 degrees up).
+				// condition that counts them and their paratroops. They come in at the right edge of the player's aim, 70
+				// units ahead, and fly across it (at their 40 units' height, within its 30 degrees up), dropping their
+				// paratroops in front of him.
 				AIGroupAirPlaneSpawner planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(AISpawnObjectStartStageLauncher)).GetComponent<AIGroupAirPlaneSpawner>();
-				planes.MinDistanceSpawn = planes.MaxDistanceSpawn = 275f;
-				planes.YawSpawn = 74f;
+				planes.MinDistanceSpawn = planes.MaxDistanceSpawn = 165f;
+				planes.YawSpawn = 65f;
 				stage.AddComponent<AirPlaneConvoyCompleteCondition>();
 			}
 			stage.transform.position = new Vector3(0f, 0f, 20f * i); // moves the stage with its children
