@@ -50,9 +50,9 @@ public class AirPlaneConvoyCompleteCondition : StageCompleteFailedCondition
 	{
 		get
         {
-            // With no units spawned at all this is true, because the ratio is only checked when
-            // _countAlivePlane is above zero, which never holds here.
-            return _allSpawnersFinished && _countAlivePlane <= 0 && (_countAlivePlane <= 0 || (_countSpwnedPlane > 0 && (float)_countDestroyedPlane / (float)_countSpwnedPlane >= PercentDestroyAirPlane));
+            // With no units spawned at all this is true; otherwise the destroyed share must reach
+            // PercentDestroyAirPlane.
+            return _allSpawnersFinished && _countAlivePlane <= 0 && (_countSpwnedPlane <= 0 || (_countSpwnedPlane > 0 && (float)_countDestroyedPlane / (float)_countSpwnedPlane >= PercentDestroyAirPlane));
         }
 	}
 	
