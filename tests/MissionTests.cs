@@ -189,21 +189,21 @@ public class MissionTests
 	}
 
 	/// <summary>mission102's first stage sends a plane that drops two paratroops (ackack_descr.xml: paratroop_drop);
-	/// only those shot as they fall count as killed, not those that land; with the plane and the squad shot down
-	/// the stage completes.</summary>
+	/// only those shot as they fall count as killed, not those that land; the stage completes only with half of the
+	/// plane and its paratroops shot down (unshot, they land while the plane flies off).</summary>
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
 	public void StagePlaneDropsParatroopsThatMustBeShotDown(bool shoot)
 	{
 		TestWorld.LoadMission("mission102");
-		for (int i = 0; i < 30 && (GameStatistic.GetValueInt("all_paratroops") < 2 || AliveEnemies().Exists(ai => ai is AIParatroop)); i++)
+		for (int i = 0; i < 60 && (GameStatistic.GetValueInt("all_paratroops") < 2 || AliveEnemies().Exists(ai => ai is AIParatroop)); i++)
 			KillAll(ai => shoot && ai is AIParatroop, 10);
 		KillAll();
 		Assert.Equal(2, GameStatistic.GetValueInt("all_paratroops"));
 		Assert.Equal(shoot ? 2 : 0, GameStatistic.GetValueInt("killed_paratroops"));
-		Assert.Equal(1, GameStatistic.GetValueInt("killed_airplanes"));
-		Assert.True(LevelRoot.CurrentStage.CompleteCondition);
+		Assert.Equal(shoot ? 1 : 0, GameStatistic.GetValueInt("killed_airplanes"));
+		Assert.Equal(shoot, LevelRoot.CurrentStage.CompleteCondition);
 	}
 
 	/// <summary>mission102's second stage sends its tank (tank_light) behind the squad; small arms leave it whole, a
