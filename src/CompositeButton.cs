@@ -142,7 +142,7 @@ public class CompositeButton : MonoBehaviour
         _button.AddInputDelegate(press);
 
         // presumably, if a button is clicked it won't be blinking
-        GUIUtils.HookButton(_button, () => _blinking = false);
+        GUIUtils.HookButton(_button, () => _blinking = false, false);
         
         // Start in untapped state
         ShowTappedState(false);
