@@ -93,13 +93,13 @@ public class TurretData : ShooterPlayerWeaponData
     if (this.Type == WeaponType.STATIONARY_MAXON)
     {
       StationaryGunMaxon stationaryGunMaxon = weaponModel.AddComponent<StationaryGunMaxon>();
-      stationaryGunMaxon.Init((PlayerWeaponData) this);
+      stationaryGunMaxon.Init(this);
       return (BaseWeaponBehaviour) stationaryGunMaxon;
     }
     if (this.Type != WeaponType.STATIONARY_BROWING && this.Type != WeaponType.ENEMY_STATIONARY)
       return (BaseWeaponBehaviour) null;
     StationaryGunBrauning stationaryGunBrauning = weaponModel.AddComponent<StationaryGunBrauning>();
-    stationaryGunBrauning.Init((PlayerWeaponData) this);
+    stationaryGunBrauning.Init(this);
     return (BaseWeaponBehaviour) stationaryGunBrauning;
   }
 }
