@@ -45,19 +45,8 @@ public static partial class HostScenes
 			}
 			if (i == 1 && level.levelName == "mission101") // a mine on the run path to the second stage (the mines step)
 				Child(stage, "Landmine", typeof(LandmineBehaviour)).transform.localPosition = new Vector3(0f, 0f, -10f);
-			if (i == 0 && level.levelName == "mission102")
-			{
-				// The first stage's vantage point has a stationary gun (the tutorial's stationary-gun step): its
-				// place, where the vantage point builds the player's primary turret, and the camera's place behind it.
-				StationaryGunWhiteBox gun = Child(vp, "StationaryGun", typeof(StationaryGunWhiteBox)).GetComponent<StationaryGunWhiteBox>();
-				gun.IsStationaryGunPrimaryTurret = true;
-				gun.BindingCamera = new CameraBinding();
-				gun.BindingCamera.Positioning.bindPositionTransform = Child(gun.gameObject, "CameraPosition").transform;
-				gun.BindingCamera.Positioning.bindPositionTransform.localPosition = new Vector3(0f, 1.5f, -1f);
-				gun.BindingCamera.Positioning.bindTargetTransform = Child(gun.gameObject, "CameraTarget").transform;
-				gun.BindingCamera.Positioning.bindTargetTransform.localPosition = new Vector3(0f, 1.5f, 10f);
-				vp.GetComponent<VantagePoint>().StationaryGunParent = gun.transform;
-			}
+			if (i == 0 && level.levelName == "mission102") // a stationary gun at the first vantage point (the stationary-gun step)
+				StationaryGun(vp, null);
 			if (level.stages[i].TankID != null)
 			{
 				// The stage's tank, behind its squad; the spawner takes the tank id from the stage.
@@ -124,6 +113,22 @@ public static partial class HostScenes
 		lens.GetComponent<SunShaftPostEffect>().RadialBlurMaterial = new Material((Shader)null);
 		roots.Add(camera);
 		Activate(roots.ToArray());
+	}
+
+	/// <summary>A stationary gun's place at a vantage point, where the vantage point builds the player's primary
+	/// turret, with the camera's place behind it and, if given, the place's own aiming limits.</summary>
+	internal static void StationaryGun(GameObject vp, AimingParameters aiming)
+	{
+		StationaryGunWhiteBox gun = Child(vp, "StationaryGun", typeof(StationaryGunWhiteBox)).GetComponent<StationaryGunWhiteBox>();
+		gun.IsStationaryGunPrimaryTurret = true;
+		gun.AimingParamsOverride = aiming != null;
+		gun.OverridedAimingParams = aiming;
+		gun.BindingCamera = new CameraBinding();
+		gun.BindingCamera.Positioning.bindPositionTransform = Child(gun.gameObject, "CameraPosition").transform;
+		gun.BindingCamera.Positioning.bindPositionTransform.localPosition = new Vector3(0f, 1.5f, -1f);
+		gun.BindingCamera.Positioning.bindTargetTransform = Child(gun.gameObject, "CameraTarget").transform;
+		gun.BindingCamera.Positioning.bindTargetTransform.localPosition = new Vector3(0f, 1.5f, 10f);
+		vp.GetComponent<VantagePoint>().StationaryGunParent = gun.transform;
 	}
 
 	/// <summary>A color correction with identity channel curves and the given rain amount.</summary>
