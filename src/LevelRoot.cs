@@ -96,7 +96,8 @@ public class LevelRoot : MonoBehaviour
 		{
 			_completeSent = true;
 			GameMessenger.Send(GameMessenger.Messages.StageComplete);
-			if (IsEndStage)
+			// The endless mode's waves go on after its stage is cleared: its end is the player's death, not this stage.
+			if (IsEndStage && GameplayRoot.GameplayType != EGamePlayType.GAMEPLAY_ENDLESS)
 				GameMessenger.Send(GameMessenger.Messages.LastStageComplete);
 		}
 		else if (!_failedSent && !_completeSent && stage.CompleteFailed)
