@@ -47,6 +47,8 @@ public static partial class HostScenes
 				Child(stage, "Landmine", typeof(LandmineBehaviour)).transform.localPosition = new Vector3(0f, 0f, -10f);
 			if (i == 1 && level.levelName == "mission102") // a wall on the run path to its second stage (the dodge step)
 				Child(stage, "Obstacle", typeof(ObstacleTrigger), typeof(BoxCollider)).transform.localPosition = new Vector3(0f, 0f, -3f);
+			if (i == 0 && level.levelName == "mission102") // a stationary gun at the first vantage point (the stationary-gun step)
+				StationaryGun(vp, null);
 			if (level.stages[i].TankID != null)
 			{
 				// The stage's tank, behind its squad; the spawner takes the tank id from the stage.
@@ -122,6 +124,22 @@ public static partial class HostScenes
 		AnimationClip clip = new AnimationClip();
 		clip.SetCurve("motion", typeof(Transform), "localPosition.z", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(length, distance)));
 		return clip;
+	}
+
+	/// <summary>A stationary gun's place at a vantage point, where the vantage point builds the player's primary
+	/// turret, with the camera's place behind it and, if given, the place's own aiming limits.</summary>
+	internal static void StationaryGun(GameObject vp, AimingParameters aiming)
+	{
+		StationaryGunWhiteBox gun = Child(vp, "StationaryGun", typeof(StationaryGunWhiteBox)).GetComponent<StationaryGunWhiteBox>();
+		gun.IsStationaryGunPrimaryTurret = true;
+		gun.AimingParamsOverride = aiming != null;
+		gun.OverridedAimingParams = aiming;
+		gun.BindingCamera = new CameraBinding();
+		gun.BindingCamera.Positioning.bindPositionTransform = Child(gun.gameObject, "CameraPosition").transform;
+		gun.BindingCamera.Positioning.bindPositionTransform.localPosition = new Vector3(0f, 1.5f, -1f);
+		gun.BindingCamera.Positioning.bindTargetTransform = Child(gun.gameObject, "CameraTarget").transform;
+		gun.BindingCamera.Positioning.bindTargetTransform.localPosition = new Vector3(0f, 1.5f, 10f);
+		vp.GetComponent<VantagePoint>().StationaryGunParent = gun.transform;
 	}
 
 	/// <summary>A color correction with identity channel curves and the given rain amount.</summary>
