@@ -215,4 +215,30 @@ public class EventsTests
 		Assert.Equal("NEW HIGH SCORE", title.Find("Text").GetComponent<SpriteText>().Text);
 		Assert.Equal(Utils.GetMoneyString(score), title.Find("Value").GetComponent<SpriteText>().Text);
 	}
+
+	// Job 10 from job 19: clearing wave 5, the wave that shows its reward (endless_common.xml show_reward), opens the
+	// rewards popup; the started event's wave prize (condition_complete_wave 5) is then paid by the win popup.
+	[Fact]
+	public void FifthWaveClearedShowsTheRewardsAndPaysTheEventsWavePrize()
+	{
+		StartOnline();
+		try
+		{
+			TestWorld.OpenEndlessView();
+			Singleton.EndlessManager.CurrentWaveNumber = 4;
+			Loading.LoadMission(MapFlowScript.LevelDescriptions.Find(l => l.levelName == "mapEndless"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+			EngineLoop.Frames(300);
+			int soft = Singleton.PlayerData.SoftCurrency;
+			KillAll<AIHumanBehaviour_Wrapper>();
+			EngineLoop.Frames(60);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PopupGuaranteedRewards)));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PopupWinEventPrize)));
+			Assert.Contains("1", EndlessEventHelper.GetCurrentEventInfo().GivedPrizesList);
+			Assert.True(Singleton.PlayerData.SoftCurrency >= soft + 1000);
+		}
+		finally
+		{
+			SignOut();
+		}
+	}
 }
