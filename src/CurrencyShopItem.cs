@@ -53,9 +53,10 @@ public class CurrencyShopItem : IAPShopConfigItem
 
 	public string LocalizatedName
 	{
+		// The name is a format string that takes the amount, which a prize may set (PopupWinEventPrize).
 		get
 		{
-			return Zenmetor.Localization.Strings.GetString(nameId);
+			return Zenmetor.Localization.Strings.GetStringFormat(nameId, amount);
 		}
 	}
 
