@@ -78,7 +78,11 @@ namespace Syleren.Player
 		protected virtual void Update()
 		{
 			if (GameInput.GetButtonDown(GameInput.Buttons.TapAnywhere))
+			{
 				DodgeTapTime = Mathf.Max(0.001f, Time.realtimeSinceStartup - _dodgeRealTime);
+				// The dodge tutorial step waits for a dodge to raise this count.
+				GameStatistic.AddValue("tut_need_jump_counter", 1);
+			}
 			if (_returnSpeed > 0f)
 			{
 				float step = _returnSpeed * Mathf.Rad2Deg * Time.deltaTime;
