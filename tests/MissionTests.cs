@@ -212,8 +212,8 @@ public class MissionTests
 	public void StageTankSpawnsAndABazookaDestroysIt()
 	{
 		TestWorld.LoadMission("mission102");
-		KillAll();
-		EngineLoop.Frames(300);
+		KillAll(null, 3000);
+		Press(GameInput.Buttons.TapAnywhere, 300); // the dodge step holds the run at the wall on its way until a tap
 		Assert.Equal(1, LevelRoot.CurrentStageIndex);
 		AIBehaviour tank = AliveEnemies().Find(ai => ai.IsTank);
 		Assert.NotNull(tank);
@@ -291,5 +291,22 @@ public class MissionTests
 		Assert.True(PlayerRoot.IsAlive);
 		WinLoseMenu menu = (WinLoseMenu)Object.FindObjectOfType(typeof(WinLoseMenu));
 		Assert.Contains(menu.GetComponentsInChildren<SpriteText>(), text => text.Text == "MISSION FAILED");
+	}
+
+	/// <summary>mission102's run to its second stage meets a wall: the tutorial's dodge step (the HUD's dodge element
+	/// shown) holds the run at the wall until a tap, and the tapped dodge takes the player over it to the stage.</summary>
+	[Fact]
+	public void DodgeStepHoldsTheRunUntilATapThenThePlayerJumpsTheWall()
+	{
+		TestWorld.LoadMission("mission102");
+		for (int i = 0; i < 60 && (GameStatistic.GetValueInt("all_paratroops") < 2 || AliveEnemies().Exists(ai => ai is AIParatroop)); i++)
+			KillAll(ai => ai is AIParatroop, 10);
+		KillAll(null, 3000); // the step slows the run, and at the wall the run waits
+		Assert.Equal(0f, TimeManager.TimeScale);
+		Assert.True(HUD_Controller.IsActiveHUDElement(EHUDElementType.DODGE_BUTTON));
+		Press(GameInput.Buttons.TapAnywhere, 300);
+		Assert.Equal(1f, TimeManager.TimeScale);
+		Assert.Equal(1, LevelRoot.CurrentStageIndex);
+		Assert.Equal(FlowTypes.ShootingFlow, PlayerRoot.CurrentFlowType);
 	}
 }
