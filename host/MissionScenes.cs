@@ -20,6 +20,14 @@ public static partial class HostScenes
 	{
 		System.Collections.Generic.List<GameObject> roots = new System.Collections.Generic.List<GameObject>();
 		roots.Add(Root("GameplayRoot", typeof(GameplayRoot), typeof(AIFactory), typeof(WinLoseProcessor), typeof(AIAllySpawnSystem)));
+		// The ground, found by its name (the fire points, the effects), that thrown grenades land on, under every
+		// stage: its top 1 unit down, below the soldiers' colliders and muzzles, which the models keep at their feet.
+		GameObject ground = Root("Ground", typeof(Ground), typeof(MeshRenderer), typeof(BoxCollider));
+		ground.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Syleren/Unlit_LM_LayerShader_Fog"));
+		ground.transform.position = Vector3.down;
+		ground.GetComponent<BoxCollider>().center = new Vector3(0f, -0.5f, 0f);
+		ground.GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
+		roots.Add(ground);
 		for (int i = 0; i < level.stages.Count; i++)
 		{
 			GameObject stage = Root("Stage" + (i + 1), typeof(StageRoot));

@@ -220,19 +220,26 @@ public class HudTests
 	}
 
 	/// <summary>The HUD's grenade button throws a grenade (Grenade.prefab) from the player's hand; one grenade is
-	/// spent, and the button shows the count left.</summary>
+	/// spent, and the button shows the count left. Thrown with the aim slid down to the ground, it lands on it by the
+	/// soldiers, and its blast kills one.</summary>
 	[Fact]
 	public void GrenadeButtonThrowsAGrenadeAndSpendsOne()
 	{
 		TestWorld.LoadMission("mission103");
+		HostProgram.Run("slide 0 5000");
 		int grenades = Singleton.PlayerData.GrenadesAmount;
 		Assert.True(Tap("HUD/HUD_Common/GrenadeButton"));
-		EngineLoop.Frames(60);
+		EngineLoop.Frames(40);
 		Grenade grenade = (Grenade)Object.FindObjectOfType(typeof(Grenade));
 		Assert.Null(grenade.transform.parent);
 		Assert.NotEqual(Vector3.zero, grenade.rigidbody.velocity);
 		Assert.Equal(grenades - 1, Singleton.PlayerData.GrenadesAmount);
 		Assert.Equal((grenades - 1).ToString(), GameObject.Find("HUD/HUD_Common/GrenadeButton/firstText").GetComponent<SpriteText>().Text);
+		EngineLoop.Frames(60);
+		Assert.Equal(Vector3.zero, grenade.rigidbody.velocity);
+		int alive = AliveEnemies().Count;
+		EngineLoop.Frames(120);
+		Assert.True(AliveEnemies().Count < alive);
 	}
 
 	/// <summary>With no damage boost, the HUD's boost button opens the in-mission store (two packs, Stores.xml); the

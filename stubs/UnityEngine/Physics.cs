@@ -18,12 +18,12 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        // The engine's built-in layers and the names the project asks for; other layers are unnamed.
+        // The engine's built-in layers and the names the project asks for (Player to HUD as Const numbers them); other layers are unnamed.
         private static readonly string[] Names = new string[32];
         static LayerMask()
         {
             string[] named = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
-                "Ground", "Player", "Ally", "Enemy", "EnemyTank", "GUI", "HUD", "NoEnemyCollision",
+                "Player", "Enemy", "Ally", "EnemyTank", "GUI", "HUD", "Ground", "NoEnemyCollision",
                 "medium_decoration", "medium_decoration_water_reflection", "small_decoration_water_reflection",
                 "big_decoration_water_reflection", "distortion", "ProceduralSkybox", "RainPlane" };
             Array.Copy(named, Names, named.Length);
