@@ -242,14 +242,15 @@ public class HudTests
 		Assert.True(AliveEnemies().Count < alive);
 	}
 
-	/// <summary>With no damage boost, the HUD's boost button opens the in-mission store (two packs, Stores.xml); the
-	/// bought pack's boost is used at once: double damage for its 10 seconds.</summary>
+	/// <summary>With no damage boost, the HUD's boost button opens the in-mission store (two packs, Stores.xml), whose
+	/// popup covers the HUD; the bought pack's boost is used at once: double damage for its 10 seconds.</summary>
 	[Fact]
 	public void WithNoBoostTheButtonOpensTheStoreAndABoughtBoostIsUsed()
 	{
 		TestWorld.LoadMission("mission103");
 		int cash = Singleton.PlayerData.SoftCurrency;
 		Assert.True(Tap("HUD/HUD_Common/ExtraDamageButton"));
+		Assert.False(Tap("HUD/HUD_Common/ExtraDamageButton"));
 		Assert.True(Tap<InMissionStore>("Offer1/BuyButton/Regular"));
 		EngineLoop.Frames(2);
 		Assert.Equal(cash - 300, Singleton.PlayerData.SoftCurrency);
