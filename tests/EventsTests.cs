@@ -198,22 +198,30 @@ public class EventsTests
 		Assert.Equal(score, Singleton.PlayerData.ArcadeScore);
 	}
 
-	// Job 11 from job 19: the arcade event (event_4, 1 to 8 February 2030) names arcade1, the map that the endless
-	// screen's Play loads during it; the run ends on time with the recap headed by ArcadeScore's score.
+	// Job 11 from job 19: during the arcade event (event_4, 1 to 8 February 2030 by the network time) the endless
+	// screen's Play loads arcade1; the run ends on time with the recap headed by ArcadeScore's score.
 	[Fact]
 	public void ArcadeEventsRunEndsWithTheRecapOfItsArcadeScore()
 	{
-		TestWorld.Start(30);
-		GameEvent arcade = Singleton.GameEventsManager.GetGameEventForName("event_4");
-		Assert.True(arcade.IsInTimingRange(new DateTime(2030, 2, 3, 12, 0, 0)));
-		Loading.LoadMission(MapFlowScript.LevelDescriptions.Find(l => l.levelName == arcade.GameEventMap), "LoadingScreenBrief", true, HintMessageType.Factoid);
-		EngineLoop.Frames(300);
-		KillAll<AIAirPlaneBase>();
-		int score = PlayerRoot.Instance.GetComponent<ArcadeScore>().GetArcadeScore();
-		EngineLoop.Frames(30 * 120);
-		Transform title = ((WinLoseMenu)UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu))).transform.Find("Offset/Survival/TitleMainSurvival");
-		Assert.Equal("NEW HIGH SCORE", title.Find("Text").GetComponent<SpriteText>().Text);
-		Assert.Equal(Utils.GetMoneyString(score), title.Find("Value").GetComponent<SpriteText>().Text);
+		ServerTime.Now = new DateTime(2030, 2, 3, 12, 0, 0);
+		try
+		{
+			TestWorld.Start(30);
+			TestWorld.OpenEndlessView();
+			Assert.True(UIManager.instance.SimulateTap("PlayButton"));
+			EngineLoop.Frames(300);
+			Assert.Equal("arcade1", Application.loadedLevelName);
+			KillAll<AIAirPlaneBase>();
+			int score = PlayerRoot.Instance.GetComponent<ArcadeScore>().GetArcadeScore();
+			EngineLoop.Frames(30 * 120);
+			Transform title = ((WinLoseMenu)UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu))).transform.Find("Offset/Survival/TitleMainSurvival");
+			Assert.Equal("NEW HIGH SCORE", title.Find("Text").GetComponent<SpriteText>().Text);
+			Assert.Equal(Utils.GetMoneyString(score), title.Find("Value").GetComponent<SpriteText>().Text);
+		}
+		finally
+		{
+			ServerTime.Now = null;
+		}
 	}
 
 	// Job 10 from job 19: clearing wave 5, the wave that shows its reward (endless_common.xml show_reward), opens the
