@@ -19,15 +19,13 @@ public static partial class HostScenes
 		{
 			Mission(LevelBuilderUtility.GetLevelDescriptionByName("arcade1"));
 			GameObject stage = GameObject.Find("Stage1");
-			GameObject planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(StageIndependentGameplayObject));
-			// The serialized wave list, empty in the scene as the engine keeps it: the config fills it.
-			planes.GetComponent<AIGroupAirPlaneSpawner>().Infos = new System.Collections.Generic.List<PlaneGroupsSpawnInfo>();
+			AIGroupAirPlaneSpawner planes = Child(stage, "AirPlanes", typeof(AIGroupAirPlaneSpawner), typeof(StageIndependentGameplayObject)).GetComponent<AIGroupAirPlaneSpawner>();
 			stage.AddComponent<AirPlaneConvoyCompleteCondition>();
 			// The player's anti-aircraft turret at the vantage point, whose aim reaches the planes' heights; the
 			// planes come in far to the right and fly across it, as a campaign stage's do.
 			StationaryGun(stage.transform.Find("VantagePoint").gameObject, new AimingParameters { CameraHorizontalAngle = 60f, CameraVerticalUpAngle = 45f, CameraVerticalDownAngle = 10f });
-			planes.GetComponent<AIGroupAirPlaneSpawner>().MinDistanceSpawn = planes.GetComponent<AIGroupAirPlaneSpawner>().MaxDistanceSpawn = 275f;
-			planes.GetComponent<AIGroupAirPlaneSpawner>().YawSpawn = 74f;
+			planes.MinDistanceSpawn = planes.MaxDistanceSpawn = 275f;
+			planes.YawSpawn = 74f;
 		};
 	}
 }

@@ -212,16 +212,11 @@ public class EndlessTests
 	[Fact]
 	public void NetworkTimeOnTheZombiesEventsDatesMakesItCurrent()
 	{
-		ServerTime.Now = new DateTime(2030, 1, 12, 12, 0, 0);
-		try
+		TestWorld.AtNetworkTime(new DateTime(2030, 1, 12, 12, 0, 0), () =>
 		{
 			TestWorld.Start(3);
 			EndlessEventHelper.GetCurrentEvent();
 			Assert.True(Singleton.GameEventsManager.IsZombieModifier());
-		}
-		finally
-		{
-			ServerTime.Now = null;
-		}
+		});
 	}
 }

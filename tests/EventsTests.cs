@@ -203,8 +203,7 @@ public class EventsTests
 	[Fact]
 	public void ArcadeEventsRunEndsWithTheRecapOfItsArcadeScore()
 	{
-		ServerTime.Now = new DateTime(2030, 2, 3, 12, 0, 0);
-		try
+		TestWorld.AtNetworkTime(new DateTime(2030, 2, 3, 12, 0, 0), () =>
 		{
 			TestWorld.Start(30);
 			TestWorld.OpenEndlessView();
@@ -217,11 +216,7 @@ public class EventsTests
 			Transform title = ((WinLoseMenu)UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu))).transform.Find("Offset/Survival/TitleMainSurvival");
 			Assert.Equal("NEW HIGH SCORE", title.Find("Text").GetComponent<SpriteText>().Text);
 			Assert.Equal(Utils.GetMoneyString(score), title.Find("Value").GetComponent<SpriteText>().Text);
-		}
-		finally
-		{
-			ServerTime.Now = null;
-		}
+		});
 	}
 
 	// Job 10 from job 19: clearing wave 5, the wave that shows its reward (endless_common.xml show_reward), opens the

@@ -193,8 +193,7 @@ public class ProgressTests
 	[Fact]
 	public void MapShowsTheOneTimePrizeOnceInItsSeason()
 	{
-		ServerTime.Now = new DateTime(2013, 12, 25, 12, 0, 0);
-		try
+		TestWorld.AtNetworkTime(new DateTime(2013, 12, 25, 12, 0, 0), () =>
 		{
 			TestWorld.Start(3);
 			Singleton.LevelProgression.AddLevelToList("mission101", false, false, false);
@@ -205,11 +204,7 @@ public class ProgressTests
 			Tap(popup, "ContinueButton");
 			Assert.DoesNotContain("One Time Prize", TestWorld.Log(() => TestWorld.Start(200, keepSave: true)));
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PopupOneTimePrize)));
-		}
-		finally
-		{
-			ServerTime.Now = null;
-		}
+		});
 	}
 
 	[Fact]
@@ -337,16 +332,23 @@ public class ProgressTests
 		Assert.Equal(EHUDElementState.Active, Hud("ScopeButton"));
 	}
 
+	/// <summary>Starts the program and loads mission101, the tutorial mission, as its briefing does: passed already
+	/// (a replay) or not (the first play).</summary>
+	static void LoadTutorialMission(bool passed)
+	{
+		TestWorld.Start(3);
+		if (passed)
+			Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
+		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName("mission101"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+	}
+
 	/// <summary>Once mission101 is passed, its replay shows no tutorial step: no hint, no arrow, the fire button free.</summary>
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
 	public void MissionTutorialShowsOnlyOnTheFirstPlay(bool passed)
 	{
-		TestWorld.Start(3);
-		if (passed)
-			Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
-		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName("mission101"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		LoadTutorialMission(passed);
 		EngineLoop.Frames(90);
 		Assert.Equal(passed ? null : "TAP THE COVER BUTTON TO STAND UP", MissionHint());
 		Assert.Equal(passed ? EHUDElementState.Hidden : EHUDElementState.Active, Hud("TutorialArrow"));
@@ -494,10 +496,7 @@ public class ProgressTests
 	[InlineData(true)]
 	public void MissionTutorialLogsTheFirstWinOnlyOnce(bool passed)
 	{
-		TestWorld.Start(3);
-		if (passed)
-			Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
-		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName("mission101"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		LoadTutorialMission(passed);
 		EngineLoop.Frames(30);
 		string log = TestWorld.Log(() =>
 		{

@@ -83,6 +83,14 @@ public static class TestWorld
 		return view;
 	}
 
+	/// <summary>Runs the test with the network time set to the given local time, then back to this machine's clock.</summary>
+	public static void AtNetworkTime(DateTime time, Action test)
+	{
+		ServerTime.Now = time;
+		try { test(); }
+		finally { ServerTime.Now = null; }
+	}
+
 	/// <summary>Runs the action and returns what the engine logged meanwhile.</summary>
 	public static string Log(Action action)
 	{
