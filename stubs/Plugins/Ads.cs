@@ -69,14 +69,14 @@ public static class Advertising
     }
 }
 
-/// <summary>PlayHaven placements: each one asks for content, and there is none on this machine.</summary>
+/// <summary>PlayHaven placements, there while the device has a network: each one asks for content, and there is none on this machine.</summary>
 public static class PlayHavenHelper
 {
     static void Placement(string name) { Debug.Log("[PlayHaven] placement " + name + ": no content"); }
 
     public static void Init() { Placement("init"); }
     public static void Destroy() { Debug.Log("[PlayHaven] destroyed"); }
-    public static bool IsAvailable() { return false; }
+    public static bool IsAvailable() { return Application.internetReachability != NetworkReachability.NotReachable; }
     public static void Abort() { Debug.Log("[PlayHaven] abort"); }
     public static void GameLaunch() { Placement("game_launch"); }
     public static void StoreLaunch() { Placement("store_launch"); }
