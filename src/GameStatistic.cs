@@ -9,6 +9,16 @@ public static class GameStatistic
 {
 	private static Dictionary<string, object> _values = new Dictionary<string, object>();
 
+	/// <summary>A new mission counts its kills, deaths and combos from zero; the session's flags stay.</summary>
+	public static void ClearMissionCounts()
+	{
+		foreach (string name in new List<string>(_values.Keys))
+			if (name.StartsWith("killed_") || name.StartsWith("all_") || System.Array.IndexOf(MissionCounts, name) >= 0)
+				_values.Remove(name);
+	}
+
+	private static readonly string[] MissionCounts = { "surrendered_human_enemies", "mine_explosion", "multi_kill", "count_combo", "max_level_combo", "dead" };
+
 	public static void SetValue(string name, object value)
 	{
 		_values[name] = value;

@@ -40,6 +40,7 @@ public class Loading : MonoBehaviour
 	public static Loading LoadMission(LevelBuilderUtility.LevelDescription levelDescription, string loadingScreenName, bool showHint, HintMessageType hintType)
 	{
 		LevelRoot.LoadedLevelDescription = levelDescription;
+		GameStatistic.ClearMissionCounts();
 		GameStatistic.SetValue("mission_name", levelDescription.levelName);
 		StorageManagerCached.WriteCached("Player.LastPlayedMissionID", levelDescription.levelName);
 		return Create(levelDescription.levelName, loadingScreenName, showHint, hintType, true);

@@ -140,6 +140,22 @@ public class MissionTests
 		Assert.Equal(3, Singleton.LevelProgression.GetPassedByName("mission103").StarsCount);
 	}
 
+	/// <summary>A mission played after another in the same run counts its own kills only: mission101's tank and
+	/// soldiers are not paid again by mission103's win.</summary>
+	[Fact]
+	public void NextMissionCountsOnlyItsOwnKills()
+	{
+		TestWorld.LoadMission("mission101");
+		KillAll();
+		Loading.LoadMission(LevelBuilderUtility.GetLevelDescriptionByName("mission103"), "LoadingScreenBrief", true, HintMessageType.Factoid);
+		EngineLoop.Frames(30);
+		KillAll();
+		EngineLoop.Frames(60);
+		Assert.True(GameplayRoot.IsLevelFinished);
+		Assert.Equal(0, GameStatistic.GetValueInt("killed_tanks"));
+		Assert.Equal(3, GameStatistic.GetValueInt("killed_human_enemies"));
+	}
+
 	[Theory]
 	[InlineData("ContinueButton", "maps")]
 	[InlineData("RestartButton", "mapEndless")]
