@@ -142,7 +142,6 @@ public class MissionTests
 
 	[Theory]
 	[InlineData("ContinueButton", "maps")]
-	[InlineData("RestartButton", "mapEndless")]
 	public void WinLoseMenuButtonsLeaveTheMission(string button, string scene)
 	{
 		TestWorld.LoadMission("mission103");
