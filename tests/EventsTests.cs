@@ -135,6 +135,24 @@ public class EventsTests
 		Assert.Equal(axis + reward, Singleton.PlayerData.AxisCurrency);
 	}
 
+	// Job 20: the won spy mission's result shows the spy's message and the axis plans won, in place of its stars.
+	[Fact]
+	public void WonSpyMissionsResultShowsTheSpyMessageAndThePlansWon()
+	{
+		PopupSpySightings popup = OpenMapWithBureau();
+		int slot = SpyMissionHelper.SpyInfo.ListAllMissionsKontagentIds.IndexOf(1) + 1;
+		UIManager.instance.SimulateTap(popup.transform.Find("Offset/MissionsOffset/slot" + slot + "/TryButton").GetComponent<UIButton>());
+		EngineLoop.Frames(300);
+		int reward = SpyMissionHelper.SpyInfo.RewardCount;
+		KillAll<AIBehaviour>(); // mission101's two stages
+		EngineLoop.Frames(300);
+		KillAll<AIBehaviour>();
+		EngineLoop.Frames(60);
+		Transform spy = ((WinLoseMenu)UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu))).transform.Find("Offset/Default/Spy");
+		Assert.Equal("Axis SPY Is Down! Next time find that SUPER SPY!", spy.Find("SpyText").GetComponent<SpriteText>().Text);
+		Assert.Equal(reward.ToString(), spy.Find("Rewards/AxText").GetComponent<SpriteText>().Text);
+	}
+
 	// Job 20: an informant marks the mission whose middle stage has the lowest hivemind level as the super spy's,
 	// and from then on the reward is the top one.
 	[Theory]
