@@ -26,15 +26,16 @@ public static class TutorialHelper
 	}
 
 	/// <summary>
-	/// The mission last loaded is played for the first time: it is not passed yet, or it has just
-	/// been won for the first time (the result's copy of its progression, taken before the win was
-	/// saved, has no star) and stays loaded through its win screen.
+	/// The mission last loaded is played for the first time: it is not passed yet and its play is
+	/// not lost (a failed stage ends it on the result screen), or it has just been won for the first
+	/// time (the result's copy of its progression, taken before the win was saved, has no star) and
+	/// stays loaded through its win screen.
 	/// </summary>
 	private static bool IsFirstPlayOf(string levelName)
 	{
 		LevelProgressionInformation before = WinLoseProcessor.LastLevelProgression;
 		return LevelRoot.LoadedLevelDescription != null && LevelRoot.LoadedLevelDescription.levelName == levelName
-			&& (Singleton.LevelProgression.GetPassedByName(levelName) == null
+			&& (Singleton.LevelProgression.GetPassedByName(levelName) == null && !(LevelRoot.CurrentStage != null && LevelRoot.CurrentStage.CompleteFailed)
 				|| GameplayRoot.IsLevelFinished && before != null && before.SceneName == levelName && before.StarsCount == 0);
 	}
 

@@ -12,6 +12,7 @@ public static class TutorialSteps
 		"Tap_to_zoom_in",
 		"Tap_to_Fire",
 		"Equip_the_Bazooka",
+		"Fire_the_Bazooka",
 		"Smash_the_Cannon",
 		"First_Mission_Completed",
 		"Leave_First_Victory",

@@ -513,6 +513,6 @@ public class ProgressTests
 			EngineLoop.Frames(100);
 		});
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu)));
-		Assert.Equal(!passed, log.Contains("06_First_Mission_Completed"));
+		Assert.Equal(!passed, log.Contains("07_First_Mission_Completed"));
 	}
 }
