@@ -159,6 +159,23 @@ public class StoreTests
 		return Array.Find(plates, p => p.GetItemId() == id);
 	}
 
+	/// <summary>Job 12: the starter bundle's buy button takes its price, gives and equips its weapon, and the bundle leaves the store.</summary>
+	[Fact]
+	public void BundlePurchaseEquipsItsWeaponAndLeavesTheStore()
+	{
+		TestWorld.Start(30);
+		Give("hard", 60);
+		int hard = Singleton.PlayerData.HardCurrency;
+		OpenStore();
+		HostProgram.Run("press machine_guns");
+		EngineLoop.Frames(10);
+		Assert.True(UIManager.instance.SimulateTap(Find("Regular", Plate("starter_bundle").transform)));
+		EngineLoop.Frames(2);
+		Assert.Equal(hard - 60, Singleton.PlayerData.HardCurrency);
+		Assert.True(Singleton.ShopData.FindShopItemById("smg2").IsEquipped());
+		Assert.Null(Plate("starter_bundle", ((Component)UnityEngine.Object.FindObjectOfType(typeof(CK2StoreFrontItemContainer))).transform));
+	}
+
 	/// <summary>Job 13: a weapon's stats button opens the compare screen beside the equipped weapon of its group; its Back closes it.</summary>
 	[Fact]
 	public void StatsButtonComparesWithTheEquippedWeapon()
