@@ -17,6 +17,7 @@ public class AIHumanSpawnerEndless : MonoBehaviour
 	{
 		CurrentWaveIndex = Singleton.EndlessManager.CurrentWaveNumber;
 		GameStatistic.SetValue("wave_number", CurrentWaveIndex);
+		GameStatistic.SetValue("wave_count", 0);
 		_spawner = GetComponent<AIHumanSpawner>();
 	}
 
@@ -51,6 +52,7 @@ public class AIHumanSpawnerEndless : MonoBehaviour
 		{
 			int wave = GameStatistic.GetValueInt("wave_number") + 1;
 			GameStatistic.SetValue("wave_number", wave);
+			GameStatistic.AddValue("wave_count", 1);
 			GameMessenger.Send(GameMessenger.Messages.WaveNumberChange, wave);
 			if (done.showReward)
 				GameplayRoot.ShowEndlessReward();

@@ -180,6 +180,20 @@ public class EventsTests
 		Assert.Contains((AIBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(AIHumanBehaviour_Wrapper)), ai => ai.IsAlive);
 	}
 
+	// Job 10: a run from the first wave counts each cleared wave as beaten, so wave 5's rewards popup reads 5 waves beaten.
+	[Fact]
+	public void RewardsPopupReadsTheWavesBeatenInTheRun()
+	{
+		LoadLevel("mapEndless");
+		for (int wave = 0; wave < 5; wave++)
+		{
+			KillAll<AIHumanBehaviour_Wrapper>();
+			EngineLoop.Frames(120);
+		}
+		PopupGuaranteedRewards popup = (PopupGuaranteedRewards)UnityEngine.Object.FindObjectOfType(typeof(PopupGuaranteedRewards));
+		Assert.Equal("5", popup.transform.Find("Offset/RecapOffset/WavesBeat/Count").GetComponent<SpriteText>().Text);
+	}
+
 	// Job 11: in the arcade level the plane spawner sends planes once play starts; shot-down planes score, and when
 	// the arcade clock runs out the convoy condition fails the stage and the result menu records the high score.
 	[Fact]
