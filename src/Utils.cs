@@ -339,13 +339,14 @@ public static class Utils
 	#region Texts
 
 	/// <summary>
-	/// Sets the text of the SpriteText at the path, and shows or hides it.
+	/// Sets the text of the SpriteText at the path, and with scale fits it by its TextScale.
 	/// </summary>
-	public static void InitSpriteText(Transform parent, string path, string text, bool active = true)
+	public static void InitSpriteText(Transform parent, string path, string text, bool scale = false)
 	{
 		SpriteText spriteText = FindComponent<SpriteText>(parent, path);
 		spriteText.Text = text;
-		spriteText.gameObject.SetActive(active);
+		if (scale && spriteText.GetComponent<TextScale>() != null)
+			spriteText.GetComponent<TextScale>().Scale();
 	}
 
 	public static void InitSpriteTextColor(Transform parent, string path, Color color)
