@@ -213,15 +213,15 @@ public static class SocialHelper
 	}
 
 	/// <summary>
-	/// Answers the local player's place as a percent of the board (lower is better), or 0 when
-	/// the player has no score there.
+	/// Answers the local player's place as a share of the board (0.1 is the top tenth; lower is better), as the
+	/// events' leader prizes give it, or 0 when the player has no score there.
 	/// </summary>
 	public static void CheckPercentOnLeaderboard(string leaderboardID, Action<float> onChecked)
 	{
 		PlayGameServices.LoadScores(leaderboardID, delegate(List<PlayGameServices.LeaderboardScore> board)
 		{
 			int rank = board.FindIndex(s => s.PlayerID == LocalUser.id) + 1;
-			onChecked(rank > 0 ? 100f * rank / board.Count : 0f);
+			onChecked(rank > 0 ? (float)rank / board.Count : 0f);
 		});
 	}
 
