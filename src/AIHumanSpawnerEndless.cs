@@ -19,6 +19,7 @@ public class AIHumanSpawnerEndless : MonoBehaviour
 		GameStatistic.SetValue("wave_number", CurrentWaveIndex);
 		GameStatistic.SetValue("wave_count", 0);
 		_spawner = GetComponent<AIHumanSpawner>();
+		GameMessenger.Send(GameMessenger.Messages.WaveNumberChange, CurrentWaveIndex);
 	}
 
 	/// <summary>
