@@ -46,11 +46,10 @@ public class LevelUpScreen : MonoBehaviour
         InitUnlockedItem();
         InitButton();
 
-        // Matches on the current Level, not OldLevel, so with several levels gained each screen
-        // pays the current level's reward again. With no entry for this level, Find returns null
-        // and the call below throws.
+        // Each screen pays the reward of its own level, so with several levels gained each one is
+        // paid once. With no entry for this level, Find returns null and the call below throws.
         PlayerData.LevelUPReward reward =
-           Singleton.PlayerData.LevelsHCReward.Find(rew => rew.Level == Singleton.PlayerData.Level);
+           Singleton.PlayerData.LevelsHCReward.Find(rew => rew.Level == _numberOfLevelReward);
 
         // Get the level up reward
         Singleton.PlayerData.AddHardCurrency((int)reward.HardReward, PlayerData.HCSource.LevelUpReward, "LevelUp Reward", "CREDIT_IN_GAME_AWARD");

@@ -129,18 +129,18 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void LevelUpScreenPaysTheLevelRewardOnce()
+	public void LevelUpScreenPaysItsOwnLevelsRewardOnce()
 	{
 		TestWorld.Start(3);
 		PlayerData player = Singleton.PlayerData;
 		int hard = player.HardCurrency;
-		while (player.Level < 2)
+		while (player.Level < 3) // two levels at once: the first screen is level 2's
 			player.XP += 10;
 		EngineLoop.Frames(60);
 		LevelUpScreen screen = UnityEngine.Object.FindObjectOfType(typeof(LevelUpScreen)) as LevelUpScreen;
 		Assert.NotNull(screen);
 		Assert.Equal(hard + player.LevelsHCReward.Find(r => r.Level == 2).HardReward, player.HardCurrency);
-		Assert.False(GUIUtils.ShouldShowLevelUpScreen());
+		Assert.True(GUIUtils.ShouldShowLevelUpScreen()); // level 3's screen waits for the map
 		EngineLoop.Frames(60);
 		Assert.Equal(hard + player.LevelsHCReward.Find(r => r.Level == 2).HardReward, player.HardCurrency);
 	}
