@@ -43,6 +43,8 @@ public class Loading : MonoBehaviour
 		GameStatistic.ClearMissionCounts();
 		GameStatistic.SetValue("mission_name", levelDescription.levelName);
 		StorageManagerCached.WriteCached("Player.LastPlayedMissionID", levelDescription.levelName);
+		GameStatistic.SetValue("kontagent_mission_id", levelDescription.kontagentMissionID);
+		StorageManagerCached.WriteCached("Player.LastPlayedKontagentMissionID", levelDescription.kontagentMissionID);
 		return Create(levelDescription.levelName, loadingScreenName, showHint, hintType, true);
 	}
 
