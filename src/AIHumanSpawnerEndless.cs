@@ -11,6 +11,7 @@ public class AIHumanSpawnerEndless : MonoBehaviour
 
 	AIHumanSpawner _spawner;
 	bool _subWaveStarted;
+	bool _subWaveCleared;
 	float _delay;
 
 	void Start()
@@ -25,7 +26,7 @@ public class AIHumanSpawnerEndless : MonoBehaviour
 	/// <summary>
 	/// Once play starts, the spawner beside this one spawns the current sub-wave's enemy set. When all of it is
 	/// dead, a sub-wave marked nextWave ends a wave (the wave number goes up and is announced, with the reward
-	/// popup where the sub-wave shows one); the next sub-wave follows after its delay.
+	/// popup where the sub-wave shows one); the next sub-wave follows after its delay, and becomes current then.
 	/// </summary>
 	void Update()
 	{
@@ -38,6 +39,9 @@ public class AIHumanSpawnerEndless : MonoBehaviour
 			if (_delay > 0)
 				return;
 			_subWaveStarted = true;
+			if (_subWaveCleared) // the cleared sub-wave stayed current through its delay, for its reward popup
+				CurrentWaveIndex = manager.GetNextSubWaveIndex(CurrentWaveIndex);
+			_subWaveCleared = false;
 			EndlessManager.EnemySetInfo set = manager.EnemiesInfo.Find(e => e.id == manager.SubWaveInfos[CurrentWaveIndex].enemyID);
 			EndlessManager.EnemyBaseInfo enemy = set.enemyBaseInfos[UnityEngine.Random.Range(0, set.enemyBaseInfos.Count)];
 			System.Collections.Generic.List<int> all = new System.Collections.Generic.List<int>();
@@ -58,7 +62,7 @@ public class AIHumanSpawnerEndless : MonoBehaviour
 			if (done.showReward)
 				GameplayRoot.ShowEndlessReward();
 		}
-		CurrentWaveIndex = manager.GetNextSubWaveIndex(CurrentWaveIndex);
+		_subWaveCleared = true;
 		_delay = done.delayAfterWave;
 		_subWaveStarted = false;
 	}

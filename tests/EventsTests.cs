@@ -185,7 +185,7 @@ public class EventsTests
 	}
 
 	// Job 10: in the endless level the first wave's enemy set is spawned once play starts; clearing it raises the
-	// wave number and, after the wave's delay, the next sub-wave's set comes.
+	// wave number and, after the wave's delay, the next sub-wave becomes current and its set comes.
 	[Fact]
 	public void EndlessClearedWaveStartsTheNext()
 	{
@@ -193,16 +193,18 @@ public class EventsTests
 		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType(typeof(AIHumanBehaviour_Wrapper)));
 		KillAll<AIHumanBehaviour_Wrapper>();
 		Assert.Equal(1, GameStatistic.GetValueInt("wave_number"));
-		Assert.Equal(1, AIHumanSpawnerEndless.CurrentWaveIndex);
 		EngineLoop.Frames(120);
+		Assert.Equal(1, AIHumanSpawnerEndless.CurrentWaveIndex);
 		Assert.Contains((AIBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(AIHumanBehaviour_Wrapper)), ai => ai.IsAlive);
 	}
 
-	// Job 10: a run from the first wave counts each cleared wave as beaten, so wave 5's rewards popup reads 5 waves beaten.
+	// Job 10: a run from the first wave counts each cleared wave as beaten, so wave 5's rewards popup reads 5 waves beaten
+	// and gives that wave's item.
 	[Fact]
-	public void RewardsPopupReadsTheWavesBeatenInTheRun()
+	public void RewardsPopupReadsTheWavesBeatenAndGivesTheWavesItem()
 	{
 		LoadLevel("mapEndless");
+		int grenades = Singleton.PlayerData.GrenadesAmount;
 		for (int wave = 0; wave < 5; wave++)
 		{
 			KillAll<AIHumanBehaviour_Wrapper>();
@@ -210,6 +212,7 @@ public class EventsTests
 		}
 		PopupGuaranteedRewards popup = (PopupGuaranteedRewards)UnityEngine.Object.FindObjectOfType(typeof(PopupGuaranteedRewards));
 		Assert.Equal("5", popup.transform.Find("Offset/RecapOffset/WavesBeat/Count").GetComponent<SpriteText>().Text);
+		Assert.Equal(grenades + 3, Singleton.PlayerData.GrenadesAmount); // endless_common.xml: wave 5 gives grenades_3
 	}
 
 	// Job 11: in the arcade level the plane spawner sends planes once play starts; shot-down planes score, and when
