@@ -252,12 +252,13 @@ public class MissionTests
 		EngineLoop.Frames(frames);
 	}
 
-	/// <summary>The briefing of mission101 offers its recommended weapon (smg1, 500 soft currency) and starts the
-	/// mission.</summary>
+	/// <summary>The briefing of mission101 offers its recommended weapon (smg1, 500 soft currency, from level 2) and
+	/// starts the mission.</summary>
 	[Fact]
 	public void BriefingBuysTheRecommendedWeaponAndStartsTheMission()
 	{
 		TestWorld.Start(5);
+		Singleton.PlayerData.XP = 100; Singleton.PlayerData.OldLevel = 2; // level 2, where smg1 unlocks; its level-up screen seen
 		HostProgram.Run("press MapButton1");
 		HostProgram.Run("press MissionNodeBtn(Clone)");
 		EngineLoop.Frames(5);

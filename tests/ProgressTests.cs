@@ -270,6 +270,7 @@ public class ProgressTests
 	{
 		TestWorld.Start(3);
 		Singleton.LevelProgression.AddLevelToList("mission101", true, false, false);
+		Singleton.PlayerData.XP = 100; Singleton.PlayerData.OldLevel = 2; // mission101's level 2, where smg1 unlocks; its level-up screen seen
 		Singleton.PlayerData.AddSoftCurrency(100000, "test", "CREDIT_SC");
 		StorageManagerCached.Flush();
 		TestWorld.Start(100, keepSave: true);

@@ -96,7 +96,10 @@ public class StoreTests
 	[Fact]
 	public void StoreFromMainMenuBuysAWeapon()
 	{
-		TestWorld.Start(30);
+		TestWorld.Fresh();
+		Singleton.PlayerData.XP = 100; Singleton.PlayerData.OldLevel = 2; // level 2, where smg1 unlocks; its level-up screen seen
+		StorageManagerCached.Flush();
+		TestWorld.Start(30, keepSave: true);
 		Singleton.ShopData.UnlockBureauGroup(); // the main menu opens from the map once the bureau is unlocked
 		Assert.True(UIManager.instance.SimulateTap("MainMenuButton"));
 		EngineLoop.Frames(30);
