@@ -345,8 +345,9 @@ public static class Utils
 	{
 		SpriteText spriteText = FindComponent<SpriteText>(parent, path);
 		spriteText.Text = text;
-		if (scale && spriteText.GetComponent<TextScale>() != null)
-			spriteText.GetComponent<TextScale>().Scale();
+		TextScale textScale = spriteText.GetComponent<TextScale>();
+		if (scale && textScale != null)
+			textScale.Scale();
 	}
 
 	public static void InitSpriteTextColor(Transform parent, string path, Color color)

@@ -92,6 +92,15 @@ public class EventsTests
 		return UnityEngine.Object.FindObjectOfType(typeof(PopupSpySightings)) as PopupSpySightings;
 	}
 
+	/// <summary>Opens the sightings popup and tries the slot that holds mission101, which loads it as a spy mission.</summary>
+	static void TrySpyMission101()
+	{
+		PopupSpySightings popup = OpenMapWithBureau();
+		int slot = SpyMissionHelper.SpyInfo.ListAllMissionsKontagentIds.IndexOf(1) + 1;
+		UIManager.instance.SimulateTap(popup.transform.Find("Offset/MissionsOffset/slot" + slot + "/TryButton").GetComponent<UIButton>());
+		EngineLoop.Frames(300);
+	}
+
 	// Job 20: with no saved spy the map offers a sighting of countOfMaps missions; trying one loads it as a spy
 	// mission and counts today's try.
 	[Fact]
@@ -113,10 +122,7 @@ public class EventsTests
 	[Fact]
 	public void SpyIsMarkedOnTheHudAndTheWonSpyMissionPaysTheReward()
 	{
-		PopupSpySightings popup = OpenMapWithBureau();
-		int slot = SpyMissionHelper.SpyInfo.ListAllMissionsKontagentIds.IndexOf(1) + 1;
-		UIManager.instance.SimulateTap(popup.transform.Find("Offset/MissionsOffset/slot" + slot + "/TryButton").GetComponent<UIButton>());
-		EngineLoop.Frames(300);
+		TrySpyMission101();
 		AIHumanBehaviour_Wrapper spy = Array.Find((AIHumanBehaviour_Wrapper[])UnityEngine.Object.FindObjectsOfType(typeof(AIHumanBehaviour_Wrapper)), ai => ai.IsSpy);
 		Assert.NotNull(spy);
 		Transform marker = GameObject.Find("HUD/HUD_Common/SpyMarker").transform;
@@ -139,10 +145,7 @@ public class EventsTests
 	[Fact]
 	public void WonSpyMissionsResultShowsTheSpyMessageAndThePlansWon()
 	{
-		PopupSpySightings popup = OpenMapWithBureau();
-		int slot = SpyMissionHelper.SpyInfo.ListAllMissionsKontagentIds.IndexOf(1) + 1;
-		UIManager.instance.SimulateTap(popup.transform.Find("Offset/MissionsOffset/slot" + slot + "/TryButton").GetComponent<UIButton>());
-		EngineLoop.Frames(300);
+		TrySpyMission101();
 		int reward = SpyMissionHelper.SpyInfo.RewardCount;
 		KillAll<AIBehaviour>(); // mission101's two stages
 		EngineLoop.Frames(300);
