@@ -27,15 +27,16 @@ public static class TutorialHelper
 
 	/// <summary>
 	/// The mission last loaded is played for the first time: it is not passed yet and its play is
-	/// not lost (a failed stage ends it on the result screen), or it has just been won for the first
-	/// time (the result's copy of its progression, taken before the win was saved, has no star) and
-	/// stays loaded through its win screen.
+	/// not lost (a failed stage ends it on the result screen; until that screen shows, the play
+	/// keeps its tutorial), or it has just been won for the first time (the result's copy of its
+	/// progression, taken before the win was saved, has no star) and stays loaded through its win
+	/// screen.
 	/// </summary>
 	private static bool IsFirstPlayOf(string levelName)
 	{
 		LevelProgressionInformation before = WinLoseProcessor.LastLevelProgression;
 		return LevelRoot.LoadedLevelDescription != null && LevelRoot.LoadedLevelDescription.levelName == levelName
-			&& (Singleton.LevelProgression.GetPassedByName(levelName) == null && !(LevelRoot.CurrentStage != null && LevelRoot.CurrentStage.CompleteFailed)
+			&& (Singleton.LevelProgression.GetPassedByName(levelName) == null && !(LevelRoot.CurrentStage != null && LevelRoot.CurrentStage.CompleteFailed && UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu)) != null)
 				|| GameplayRoot.IsLevelFinished && before != null && before.SceneName == levelName && before.StarsCount == 0);
 	}
 

@@ -298,15 +298,24 @@ public class MissionTests
 	}
 
 	/// <summary>mission102's first stage fails by its own condition, not a death: its plane flies off with too few of
-	/// its paratroops shot. The mission ends on the result screen's MISSION FAILED.</summary>
+	/// its paratroops shot. The mission ends on the result screen's MISSION FAILED, also when a hit as the stage fails
+	/// would leave the player a fifth of his health (until its result the first play keeps its tutorial: the health
+	/// floor, and no medkit hint freezing play), and the lost first play logs no Second_Mission_Completed.</summary>
 	[Fact]
 	public void StageFailureShowsMissionFailed()
 	{
 		TestWorld.LoadMission("mission102");
-		EngineLoop.Frames(600);
+		string log = TestWorld.Log(() =>
+		{
+			for (int i = 0; i < 600 && !LevelRoot.CurrentStage.CompleteFailed; i++)
+				EngineLoop.Frames(1);
+			PlayerRoot.Instance.gameObject.SendMessage("OnHit", new HitDescriptor { damage = GameStatistic.GetValueInt("hp_player") - Singleton.PlayerData.MaxHealth / 5f, projectileOwner = WeaponOwner.EnemyHuman, hitType = WeaponHitType.COMMON });
+			EngineLoop.Frames(100);
+		});
 		Assert.True(PlayerRoot.IsAlive);
 		WinLoseMenu menu = (WinLoseMenu)Object.FindObjectOfType(typeof(WinLoseMenu));
 		Assert.Contains(menu.GetComponentsInChildren<SpriteText>(), text => text.Text == "MISSION FAILED");
+		Assert.DoesNotContain("Second_Mission_Completed", log);
 	}
 
 	/// <summary>mission102's run to its second stage meets a wall: the tutorial's dodge step (the HUD's dodge element
