@@ -240,8 +240,7 @@ public class MissionTests
 		Press(GameInput.Buttons.Bazooka, 60);
 		Press(GameInput.Buttons.Fire, 120);
 		Assert.False(tank.IsAlive);
-		EngineLoop.Frames(60);
-		Assert.True(GameplayRoot.IsLevelFinished);
+		Assert.True(LevelRoot.CurrentStage.CompleteCondition);
 	}
 
 	static void Press(GameInput.Buttons button, int frames)
