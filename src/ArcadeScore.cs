@@ -279,7 +279,7 @@ public class ArcadeScore : MonoBehaviour
 
 			// Truncated to int after the multiplier: score 2.7 with multiplier 2 adds 5.
 			_totalScore += (int)(score * _mulCoefficient);
-			GameMessenger.Send(GameMessenger.Messages.ScoreSurvivleChange, _totalScore);
+			GameMessenger.Send(GameMessenger.Messages.ScoreSurvivleChange, new SurvivalHudInfo(_totalScore, 0f));
 
 			if ((int)score != 0)
 			{

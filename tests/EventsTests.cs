@@ -218,8 +218,9 @@ public class EventsTests
 		Assert.Equal(grenades + 3, Singleton.PlayerData.GrenadesAmount); // endless_common.xml: wave 5 gives grenades_3
 	}
 
-	// Job 11: in the arcade level the plane spawner sends planes once play starts; shot-down planes score, and when
-	// the arcade clock runs out the convoy condition fails the stage and the result menu records the high score.
+	// Job 11: in the arcade level the plane spawner sends planes once play starts; shot-down planes score (the HUD shows
+	// the total), and when the arcade clock runs out the convoy condition fails the stage and the result menu records
+	// the high score.
 	[Fact]
 	public void ArcadePlanesScoreAndTimeUpEndsTheMission()
 	{
@@ -230,6 +231,7 @@ public class EventsTests
 		Assert.Equal(planes, GameStatistic.GetValueInt("killed_airplanes"));
 		int score = PlayerRoot.Instance.GetComponent<ArcadeScore>().GetArcadeScore();
 		Assert.True(score > 0);
+		Assert.Equal(score.ToString(), GameObject.Find("HUD/HUD_Common/ScoreSurvival/text").GetComponent<SpriteText>().Text);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu)));
 		EngineLoop.Frames(30 * 120);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu)));
