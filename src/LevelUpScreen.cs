@@ -94,7 +94,7 @@ public class LevelUpScreen : MonoBehaviour
         //Set reward to create the plate
         CurrencyShopItem item = new CurrencyShopItem();
         item.id = "medium_glucredits_pack";
-        item.amount = Singleton.PlayerData.LevelsHCReward.Find(lev => lev.Level == Singleton.PlayerData.Level).HardReward;
+        item.amount = Singleton.PlayerData.LevelsHCReward.Find(lev => lev.Level == _numberOfLevelReward).HardReward;
 
         Transform unlockItemHolder = Utils.FindTransform(transform, "UnlockItem");
         GameObject plateObject = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/LevelUpPlate.prefab");
