@@ -53,9 +53,12 @@ public class CurrencyShopItem : IAPShopConfigItem
 
 	public string LocalizatedName
 	{
-		// The name is a format string that takes the amount, which a prize may set (PopupWinEventPrize).
+		// The name is a format string that takes the amount, which a prize may set (PopupWinEventPrize); with no
+		// amount (the endless prizes' preview sets 0) it reads the plain name, as a crate's win line does.
 		get
 		{
+			if (amount == 0)
+				return Zenmetor.Localization.Strings.GetParticularString("SIMPLE_STRING", nameId);
 			return Zenmetor.Localization.Strings.GetStringFormat(nameId, amount);
 		}
 	}
