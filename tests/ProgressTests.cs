@@ -140,6 +140,7 @@ public class ProgressTests
 		LevelUpScreen screen = UnityEngine.Object.FindObjectOfType(typeof(LevelUpScreen)) as LevelUpScreen;
 		Assert.NotNull(screen);
 		Assert.Equal(hard + player.LevelsHCReward.Find(r => r.Level == 2).HardReward, player.HardCurrency);
+		Assert.Equal("2", Utils.FindTransform(screen.transform, "GoldTextCenter").Find("Text").GetComponent<SpriteText>().Text); // its plate: level 2's gold
 		Assert.True(GUIUtils.ShouldShowLevelUpScreen()); // level 3's screen waits for the map
 		EngineLoop.Frames(60);
 		Assert.Equal(hard + player.LevelsHCReward.Find(r => r.Level == 2).HardReward, player.HardCurrency);
