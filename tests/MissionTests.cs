@@ -59,8 +59,6 @@ public class MissionTests
 		ShooterPlayerWeaponData data = (ShooterPlayerWeaponData)weapon.BaseWeaponData;
 		AIHumanBehaviour_Wrapper ai = (AIHumanBehaviour_Wrapper)AliveEnemies().Find(e => e.gameObject.activeInHierarchy);
 		ai.transform.position = weapon.FireDummy.position + Vector3.right * distance;
-		// The stand-in skeleton keeps every bone at the soldier's origin: the head collider goes above the chest's.
-		Utils.FindTransform(ai.transform, ai.Model.ColliderHeadName).localPosition = Vector3.up * 0.6f;
 		Collider target = Utils.FindTransform(ai.transform, head ? ai.Model.ColliderHeadName : ai.Model.ColliderBodyName).GetComponent<Collider>();
 		Ray ray = new Ray(weapon.FireDummy.position, target.bounds.center - weapon.FireDummy.position);
 		Assert.True(target.Raycast(ray, out RaycastHit hit, float.PositiveInfinity));
