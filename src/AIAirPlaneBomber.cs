@@ -44,7 +44,7 @@ public class AIAirPlaneBomber : AIAirPlaneBase
         // The dive stops after about 1.2 radians of accumulated pitch.
         if (_pitchAngle < 1.2f)
         {
-            transform.RotateAroundLocal(vlok, angle);
+            transform.RotateAround(vlok, angle);
         }
     }
 }
