@@ -55,9 +55,8 @@ public class AIAirPlaneFighter : AIAirPlaneBase
         _updateMove = UpdateIdelFly;
         _updateState = UpdateIdelState;
 
-        // Yaw starts as the angle from world forward; Vector3.Angle is unsigned, so left and right
-        // headings give the same value.
-        _yawAngle = Mathf.Deg2Rad * Vector3.Angle(transform.forward, Vector3.forward);
+        // Yaw starts as the signed horizontal angle from world forward, positive to the right.
+        _yawAngle = Mathf.Atan2(transform.forward.x, transform.forward.z);
 
         _inBattle = false;
         _speedNavigation = new SpeedNavigation();
