@@ -29,7 +29,7 @@ public class AIAirPlaneModel : AIModel
 	
 	public int ShotBarrelCount 
     {
-		get { return _shotBarrels.Count; }
+		get { return _shotBarrels == null ? 0 : _shotBarrels.Count; }
 	}
 	
 	/// <summary>
@@ -38,7 +38,7 @@ public class AIAirPlaneModel : AIModel
 	/// </summary>
 	public Transform ShotBarrel(int index)
     {
-		if(index < 0 || index >= _shotBarrels.Count)
+		if(_shotBarrels == null || index < 0 || index >= _shotBarrels.Count)
 			return transform;
 		
 		return _shotBarrels[index];
@@ -154,8 +154,10 @@ public class AIAirPlaneModel : AIModel
 		
 		// Clears both lists and then refills only propellers, so after destruction ShotBarrelCount
 		// is zero and ShotBarrel falls back to the root transform.
-		_propellers.Clear();
-		_shotBarrels.Clear();
+		if(_propellers != null)
+			_propellers.Clear();
+		if(_shotBarrels != null)
+			_shotBarrels.Clear();
 		
 		AddPropellers();
 	}
