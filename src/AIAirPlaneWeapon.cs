@@ -161,9 +161,9 @@ public class AIAirPlaneWeapon : MonoBehaviour
             
             Vector3 shootDir = maneur.GetShooterPosition(i) - maneur.transform.position;
             
-            // Spread scales with the length of this world-space vector, so it grows with distance
-            // from the origin, not from the target.
-            float normOffset = endPosition.magnitude; 
+            // Spread scales with the length of the offset, so it grows with distance from the
+            // target.
+            float normOffset = offset.magnitude; 
 
             endPosition.y = _aimTarget.y;
        
@@ -173,8 +173,8 @@ public class AIAirPlaneWeapon : MonoBehaviour
             
             Vector3 endShootPos = targetPos + RangeTarget * shootDir;
 
-            endShootPos.x += (UnityEngine.Random.Range(0f, 1f) * Accuracy) * normOffset;
-            endShootPos.z += (UnityEngine.Random.Range(0f, 1f) * Accuracy) * normOffset;
+            endShootPos.x += (UnityEngine.Random.Range(-1f, 1f) * Accuracy) * normOffset;
+            endShootPos.z += (UnityEngine.Random.Range(-1f, 1f) * Accuracy) * normOffset;
 
             endShootPos.y = targetPos.y;
 	
