@@ -1736,6 +1736,12 @@ public class AIAnimatedModel_Human : AIModel
                 destAnim = ShootSitToCoverSit[index];
                 break;
         }
+        if (string.IsNullOrEmpty(destAnim))
+        {
+            transitionTime = 0.0f;
+            onEnd();
+            return;
+        }
         _theAnimation.CrossFade(destAnim);
         _waitAnimation = destAnim;
         // The transition length is read after the crossfade. This assumes the clip exists in the
