@@ -310,7 +310,7 @@ public class AIConfiguration
 			{
 				foreach(AIHumanFirePoint_Base firepoint in firepoints)
 				{
-					if(allSquadSpawners[currentSpawnerID].ReachableFirepoints.Find(fp => fp.Firepoint == firepoint) != null)
+					if(allSquadSpawners[currentSpawnerID].ReachableFirepoints != null && allSquadSpawners[currentSpawnerID].ReachableFirepoints.Find(fp => fp.Firepoint == firepoint) != null)
 					{
 						goodFirepoint = true;
 						firepoints.Remove(firepoint);
