@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Xml;
 using System.Collections.Generic;
@@ -336,15 +337,15 @@ public class AIGroupAirPlaneSpawner : AISpawner
 
                     XmlNode healthNode = planeNode.Attributes.GetNamedItem("health");
                     if (healthNode != null)
-                        groupSameAirPlanes.Health = float.Parse(healthNode.Value);
+                        groupSameAirPlanes.Health = float.Parse(healthNode.Value, CultureInfo.InvariantCulture);
 
                     XmlNode damageNode = planeNode.Attributes.GetNamedItem("damage");
                     if (damageNode != null)
-                        groupSameAirPlanes.Damage = float.Parse(damageNode.Value);
+                        groupSameAirPlanes.Damage = float.Parse(damageNode.Value, CultureInfo.InvariantCulture);
 
                     XmlNode speedNode = planeNode.Attributes.GetNamedItem("speed");
                     if (speedNode != null)
-                        groupSameAirPlanes.Speed = float.Parse(speedNode.Value);
+                        groupSameAirPlanes.Speed = float.Parse(speedNode.Value, CultureInfo.InvariantCulture);
 
                     XmlNode NeedTrage = planeNode.Attributes.GetNamedItem("need_check");
                     if(NeedTrage != null)
