@@ -14,7 +14,7 @@ public class AIHumanFirePoint_Base : DesignDummy
     List<DestructibleCoverDecoration> _nearCovers ;
     public List<AIHumanFirepointPath> _reachableFirepoints;
     public List<AIHumanFirepointPath> _shootingAvailableFirepoints;
-    void Start()
+    protected void Start()
     {
         StageRoot stageRoot = Utils.GetComponentInParent<StageRoot>(this.gameObject);
         // Reachable routes are computed once at start, from the spot's start position and side.

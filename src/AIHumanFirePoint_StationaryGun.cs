@@ -11,8 +11,9 @@ public class AIHumanFirePoint_StationaryGun : AIHumanFirePoint_Base
         get;
         private set;
     }
-    void Start()
+    new void Start()
     {
+        base.Start();
         if (StationaryGunParent != null)
         {
             StationaryGunWhiteBox box = StationaryGunParent.GetComponentInChildren<StationaryGunWhiteBox>();
