@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using Syleren.AIHuman;
 
 /// <summary>
@@ -39,15 +40,15 @@ public class AIHumanHivemind : MonoBehaviour
         public void LoadFromXmlNode(XmlNode node)
         {
             this.Name = node.Attributes["Name"].Value;
-            this.Duration = float.Parse(node.Attributes["Duration"].Value);
+            this.Duration = float.Parse(node.Attributes["Duration"].Value, CultureInfo.InvariantCulture);
             this.ShootingTickets = int.Parse(node.Attributes["ShootingTickets"].Value);
             this.AdvancementTickets = int.Parse(node.Attributes["AdvancementTickets"].Value);
             this.ChargeTickets = int.Parse(node.Attributes["ChargeTickets"].Value);
             this.GrenadeTickets = int.Parse(node.Attributes["GrenadeTickets"].Value);
-            this.MinChargeInterval = float.Parse(node.Attributes["MinChargeInterval"].Value);
-            this.MinGrenadeInterval = float.Parse(node.Attributes["MinGrenadeInterval"].Value);
-            this.GrenadeInactivityTimerRequired = float.Parse(node.Attributes["GrenadeInactivityTimerRequired"].Value);
-            this.DamageMultiplier = float.Parse(node.Attributes["DamageMultiplier"].Value);
+            this.MinChargeInterval = float.Parse(node.Attributes["MinChargeInterval"].Value, CultureInfo.InvariantCulture);
+            this.MinGrenadeInterval = float.Parse(node.Attributes["MinGrenadeInterval"].Value, CultureInfo.InvariantCulture);
+            this.GrenadeInactivityTimerRequired = float.Parse(node.Attributes["GrenadeInactivityTimerRequired"].Value, CultureInfo.InvariantCulture);
+            this.DamageMultiplier = float.Parse(node.Attributes["DamageMultiplier"].Value, CultureInfo.InvariantCulture);
             this.StationaryGunTickets = int.Parse(node.Attributes["StationaryGunTickets"].Value);
         }
     }
@@ -70,7 +71,7 @@ public class AIHumanHivemind : MonoBehaviour
 
     /// <summary>
     /// Throws if _periods is null or empty, so callers must run only after LoadPeriods, which
-    /// always leaves at least one period unless the preset has none.
+    /// always leaves at least one period.
     /// </summary>
     private HivemindPeriod CurrentPeriod
     {
@@ -180,8 +181,7 @@ public class AIHumanHivemind : MonoBehaviour
             foreach (XmlNode presetNode in hivemindList)
             {
                 // Periods are added for every preset node with a matching name, so duplicate names
-                // concatenate. If no preset matches, _periods stays empty and CurrentPeriod will
-                // throw.
+                // concatenate. If no preset matches, a single default period is used.
                 if (presetNode.Attributes["name"].Value == presetName)
                 {
                     var hivemindPeriods = presetNode.SelectNodes("Period");
@@ -197,6 +197,11 @@ public class AIHumanHivemind : MonoBehaviour
         catch
         {
             _periods.Clear();
+            _periods.Add(new HivemindPeriod());
+        }
+
+        if (_periods.Count == 0)
+        {
             _periods.Add(new HivemindPeriod());
         }
 
