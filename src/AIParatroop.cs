@@ -48,7 +48,7 @@ public class AIParatroop : AIBehaviour
 			{
 				_model.name += " - MODEL";
 				_model.transform.parent = transform;
-				_model.transform.position = Vector3.zero;
+				_model.transform.localPosition = Vector3.zero;
 			}
 		}
 		// _model is dereferenced without a null check, so Model must be assigned on the prefab.
