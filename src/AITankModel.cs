@@ -381,9 +381,8 @@ public class AITankModel : AIModel
 	
 	public Vector3 MachinegunDirectionRight
 	{
-		// This multiplies a world-space vector by the matrix again, so the result is not the plain
-		// world right axis.
-		get { return _machinegunVer.localToWorldMatrix * _machinegunVer.right; }
+		// Transform.right is already in world space, so it is returned as it is.
+		get { return _machinegunVer.right; }
 	}
 
     #endregion
