@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Spawner for enemy tanks whose per-tank settings come from an XML file, keyed by tank id.
@@ -249,22 +250,22 @@ public class AITankSpawner : AISpawnObject
                 
                 XmlNode _health = _description.Attributes.GetNamedItem( "health" );
                 if( _health != null )
-                    _initTank._tank.maxHealth = float.Parse( _health.Value );
+                    _initTank._tank.maxHealth = float.Parse( _health.Value, CultureInfo.InvariantCulture );
 				XmlNode _script = _description.Attributes.GetNamedItem( "script" );
                 if( _script != null )
                     _initTank._tank.script = _script.Value;
 				XmlNode _speed = _description.Attributes.GetNamedItem( "speed" );
                 if( _speed != null )
-                    _initTank._tank.speed = float.Parse( _speed.Value );
+                    _initTank._tank.speed = float.Parse( _speed.Value, CultureInfo.InvariantCulture );
 				XmlNode _speedYawMax = _description.Attributes.GetNamedItem( "speed_yaw_max" );
                 if( _speedYawMax != null )
-                    _initTank._tank.speedYawMax = float.Parse( _speedYawMax.Value );
+                    _initTank._tank.speedYawMax = float.Parse( _speedYawMax.Value, CultureInfo.InvariantCulture );
 				XmlNode _speedYaw = _description.Attributes.GetNamedItem( "speed_yaw" );
                 if( _speedYaw != null )
-                    _initTank._tank.speedYaw = float.Parse( _speedYaw.Value );
+                    _initTank._tank.speedYaw = float.Parse( _speedYaw.Value, CultureInfo.InvariantCulture );
 				XmlNode _accelerationYaw = _description.Attributes.GetNamedItem( "acceleration_yaw" );
                 if( _accelerationYaw != null )
-                    _initTank._tank.accelerationYaw = float.Parse( _accelerationYaw.Value );
+                    _initTank._tank.accelerationYaw = float.Parse( _accelerationYaw.Value, CultureInfo.InvariantCulture );
             }
             
             XmlNode _wGun = xNode.SelectSingleNode( "weapon_gun" );
@@ -274,13 +275,13 @@ public class AITankSpawner : AISpawnObject
                 
                 XmlNode _fireRate = _wGun.Attributes.GetNamedItem( "fire_rate" );
                 if( _fireRate != null )
-                    _initTank._gun.fireRate = float.Parse( _fireRate.Value );
+                    _initTank._gun.fireRate = float.Parse( _fireRate.Value, CultureInfo.InvariantCulture );
                 XmlNode _damage = _wGun.Attributes.GetNamedItem( "damage" );
                 if( _damage != null )
-                    _initTank._gun.damage = float.Parse( _damage.Value );
+                    _initTank._gun.damage = float.Parse( _damage.Value, CultureInfo.InvariantCulture );
                 XmlNode _expRadius = _wGun.Attributes.GetNamedItem( "exp_radius" );
                 if( _expRadius != null )
-                    _initTank._gun.expRadius = float.Parse( _expRadius.Value );
+                    _initTank._gun.expRadius = float.Parse( _expRadius.Value, CultureInfo.InvariantCulture );
             }
             
             XmlNode _wMachineGun = xNode.SelectSingleNode( "weapon_machine_gun" );
@@ -290,10 +291,10 @@ public class AITankSpawner : AISpawnObject
                 
                 XmlNode _fireRate = _wMachineGun.Attributes.GetNamedItem( "fire_rate" );
                 if( _fireRate != null )
-                    _initTank._machineGun.fireRate = float.Parse( _fireRate.Value );
+                    _initTank._machineGun.fireRate = float.Parse( _fireRate.Value, CultureInfo.InvariantCulture );
                 XmlNode _damage = _wMachineGun.Attributes.GetNamedItem( "damage" );
                 if( _damage != null )
-                    _initTank._machineGun.damage = float.Parse( _damage.Value );
+                    _initTank._machineGun.damage = float.Parse( _damage.Value, CultureInfo.InvariantCulture );
             }
 			
 			// A missing reward attribute reads as 0.
