@@ -17,13 +17,13 @@ public class ArmorShopItem : ConsumableShopItem {
 
     public override String GetLocalizatedInfo() {
         string infoTxt = string.Empty;
-        // _armor is read directly here, so the Armor getter must have run first or this throws.
+        // Armor is read through its getter here, so it is loaded on first use.
         if (infoText != string.Empty) {
             // Bonuses are multipliers above 1, shown as percent capped at 100, e.g. DamageBonus
             // 1.25 gives 25.
-            int granade = (int)(Mathf.Clamp01(_armor.DamageBonus - 1f) * 100);
-            int points = (int)(Mathf.Clamp01(_armor.ScoringBonus - 1f) * 100);
-            infoTxt = string.Format(Strings.GetParticularString("StoreItem|Info", id), _armor.BonusHealth, granade, points);
+            int granade = (int)(Mathf.Clamp01(Armor.DamageBonus - 1f) * 100);
+            int points = (int)(Mathf.Clamp01(Armor.ScoringBonus - 1f) * 100);
+            infoTxt = string.Format(Strings.GetParticularString("StoreItem|Info", id), Armor.BonusHealth, granade, points);
         }
 
         return infoTxt;
