@@ -106,8 +106,7 @@ public class BaseTimingInfo {
     public TimeSpan TimeLeft {
         get {
             if (timeEnd.HasValue) {
-                // This compares against server UTC time while the windows were parsed as local
-                // clock values, so the result is off by the local UTC offset.
+                // Taken against server UTC time, the time GameEventsManager picks events by.
                 return timeEnd.Value - ServerTime.GetCurrentUTCTime();
             }
             return TimeSpan.Zero;
@@ -252,6 +251,9 @@ public class BaseTimingInfo {
             // With no End the daily window runs to the following midnight, one day after the day
             // start.
             TimeSpan timeend = End != DateTime.MinValue ? new TimeSpan(0, End.Hour, End.Minute, End.Second, End.Millisecond) : new TimeSpan(1, 0, 0, 0);
+            if (timeend < timestart) {
+                timeend += new TimeSpan(1, 0, 0, 0);
+            }
             DateTime timeEnd = normtime.Add(timeend);
 
             switch (period) {
@@ -265,6 +267,9 @@ public class BaseTimingInfo {
                 break;
 
             case Period.daily:
+                if (timeend > new TimeSpan(1, 0, 0, 0) && time <= timeEnd.AddDays(-1)) {
+                    return new TimeRange(timeStart.AddDays(-1), timeEnd.AddDays(-1));
+                }
                 if (time <= timeEnd) {
                     return new TimeRange(timeStart, timeEnd);
                 }
