@@ -310,19 +310,19 @@ public class BorderFrame : MonoBehaviour
 	public void SetInnerWidth(float w)
 	{
 		// The inner width adds the widths of the side pieces. SetInnerHeight and SetInnerSize add
-		// the left and right heights, not the top and bottom heights.
+		// the top and bottom heights.
 		SetSize(w + left.width + right.width, height);
 	}
 
 	public void SetInnerHeight(float h)
 	{
-		SetSize(width, h + left.height + right.height);
+		SetSize(width, h + top.height + bottom.height);
 	}
 
 	public void SetInnerSize(float w, float h)
 	{
 		width = w + left.width + right.width;
-		height = h + left.height + right.height;
+		height = h + top.height + bottom.height;
 		UpdatePieces();
 	}
 	#endregion
