@@ -534,7 +534,6 @@ public class BriefView : MonoBehaviour
 			_elementHE = null;
 		}
 		if (_flow != null) {
-			Destroy(_flow.gameObject);
 			_flow=null;
 		}
 	}
