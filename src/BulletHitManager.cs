@@ -152,6 +152,7 @@ public class BulletHitManager
 			HitType hitType = ModifierHitByPlayerHelmet(fireRate, out addInfo);
 			if (hitType != HitType.None)
 			{
+				Collider[] originalColliders = hitDescr.colliders;
 				FillHitDescriptorByHitType(beh, hitType, damageMultiplier, addInfo, ref hitDescr);
 				changedHitDesr = true;
 				// The cooldown and the pending flag reset only when the hit type is not None, even
@@ -160,7 +161,7 @@ public class BulletHitManager
 				_needSpecialHitApply = false;
 				// The explosion fill already sends OnHit to everything it overlapped, so sending
 				// to colliders[0] again would hit that target twice.
-				if (hitType == HitType.Explosion_Hit) return; // Весь функционал описан в та функция, возвращаемся
+				if (hitType == HitType.Explosion_Hit || hitDescr.colliders != originalColliders) return; // Весь функционал описан в та функция, возвращаемся
 			}
 		}
 		
