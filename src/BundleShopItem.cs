@@ -113,6 +113,9 @@ public class BundleShopItem : InventoryShopItem {
     /// </summary>
     public override bool readyToShow {
         get {
+            if (ItemRefs == null) {
+                return false;
+            }
             if (WeaponList == null) {
                 InitWeapons();
             }
@@ -123,7 +126,7 @@ public class BundleShopItem : InventoryShopItem {
                 InitArmor();
             }
             bool hasWeapon = false;
-            // Throws if ItemRefs was null, since InitWeapons then leaves WeaponList null.
+            // ItemRefs is not null here, so InitWeapons has set WeaponList.
             foreach (WeaponShopItem wsi in WeaponList) {
                 if (wsi.IsPurchaised()) {
                     hasWeapon = true;
