@@ -530,16 +530,16 @@ public class ButtonItem : MonoBehaviour
 		    }
         }
 
-		// Any one condition is enough; each minimum is checked alone, so meeting either the
-		// bazooka or the grenade minimum passes.
+		// Any one condition is enough; each nonzero minimum is checked alone, so meeting either
+		// the bazooka or the grenade minimum passes.
 		if (
 			   // tank tutorial will be shown - let it be valid
 				enforcedTankTutorial == true
 
 				// otherwise valid if no weapons are required, enough weapons are owned or an anti-tank weapon is equipped
 			|| (_levelDescription.levelInfo.MinBazookas == 0 && _levelDescription.levelInfo.MinGrenades == 0)
-			|| isEnoughWeapons >= _levelDescription.levelInfo.MinBazookas*ONE_BAZOOKA_EQUALS_GRENADES
-			|| isEnoughWeapons >= _levelDescription.levelInfo.MinGrenades
+			|| (_levelDescription.levelInfo.MinBazookas > 0 && isEnoughWeapons >= _levelDescription.levelInfo.MinBazookas*ONE_BAZOOKA_EQUALS_GRENADES)
+			|| (_levelDescription.levelInfo.MinGrenades > 0 && isEnoughWeapons >= _levelDescription.levelInfo.MinGrenades)
 			|| Singleton.PlayerData.PrimaryWeapon.DamageType == EDamageType.TANK_HUMAN_DAMAGE
 			|| Singleton.PlayerData.SecondaryWeapon.DamageType == EDamageType.TANK_HUMAN_DAMAGE
 		)
