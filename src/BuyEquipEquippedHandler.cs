@@ -477,6 +477,10 @@ public class BuyEquipEquippedHandler : MonoBehaviour
             {
                 _armorShopItem.RemoveEquipStateChangedDelegate(OnEquipStateChanged);
             }
+            if (_quadzookaShopItem != null)
+            {
+                _quadzookaShopItem.RemoveEquipStateChangedDelegate(OnEquipStateChanged);
+            }
         }
     }
 
