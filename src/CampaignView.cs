@@ -70,9 +70,12 @@ public class CampaignView : MonoBehaviour
             if (hider)
             {
                 _hide.Hide();
-                // This dereferences _allNodes directly, so hiding before anything has read
-                // _allNodesOnCampaign throws here.
-                _allNodes.Clear();
+                // _allNodes stays null until something has read _allNodesOnCampaign, so it is
+                // only cleared when it exists.
+                if (_allNodes != null)
+                {
+                    _allNodes.Clear();
+                }
                 _allNodes = null;
                 _mappingInfo.Clear();
             }
@@ -535,7 +538,7 @@ public class CampaignView : MonoBehaviour
 
     private void SetCurrentPoint(ButtonItem item, bool scroll)
     {
-        if (_listControlledElement != null && _listControlledElement.Count > 0)
+        if (item != null && _listControlledElement != null && _listControlledElement.Count > 0)
         {
             string currentIndex = string.Format("mission{0}", item.MissionNumber);
             StringControlledElement currentElement = _listControlledElement.Find(elm => elm.Index == currentIndex);
