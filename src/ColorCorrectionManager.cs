@@ -232,7 +232,7 @@ public class ColorCorrectionManager : MonoBehaviour
             }
             else
             {
-                PostProcessSettings.Blend2ColorCorrections(_defaultCorrection, _triggerCorrection, 1.0f, ref _postProcessSettings);
+                PostProcessSettings.Blend2ColorCorrections(_defaultCorrection, _triggerCorrection, _colorBlendDirection == ColorCorrectionBlendDirection.Backward ? 0.0f : 1.0f, ref _postProcessSettings);
                 _colorCorrectionBlendTime = 1.0f;
             }
             if (_colorCorrectionBlendTime >= _colorCorrectionMaxBlendTime)
@@ -288,9 +288,9 @@ public class ColorCorrectionManager : MonoBehaviour
         if (Exists)
         {
             _defaultCorrection = colorCorrection;
-            // Unlike the default path, this uses the asset itself, so the Update blends write
-            // straight into it.
-            _postProcessSettings = _defaultCorrection;
+            // Like the default path, this works on a copy, so the Update blends never write into
+            // the asset itself.
+            _postProcessSettings = Instantiate(_defaultCorrection) as PostProcessSettings;
             _blMat.SetTexture("T1", _rampColorTexture);
             // The pass index is -1 for nothing to blend, 0 for one extra texture and 1 for two.
             // The first texture that is present takes the T2/blt1 slots.
