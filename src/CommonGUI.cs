@@ -194,8 +194,8 @@ public class CommonGUI : MonoBehaviour
 		var levelText = Utils.FindComponent<SpriteText>(gameObject, "LevelNumberLabel");
 		levelText.Text = Utils.GetMoneyString(Singleton.PlayerData.Level);
 		// Zero-based rank; e.g. with 10 levels per rank, level 1..10 is 0 and 11 is 1. Max level
-		// is forced to the last rank so rounding cannot push it past MAX_PLAYER_RANK.
-		int rankInterval = (Singleton.PlayerData.Level - 1) / _levelRank;
+		// and the rank are forced to the last rank so rounding cannot push it past MAX_PLAYER_RANK.
+		int rankInterval = Mathf.Min((Singleton.PlayerData.Level - 1) / _levelRank, MAX_PLAYER_RANK - 1);
 		if (Singleton.PlayerData.Level == Singleton.PlayerData.MaxLevel)
 		{
 			rankInterval = MAX_PLAYER_RANK - 1;
