@@ -86,7 +86,7 @@ public class CompareItemsScreen : MonoBehaviour
         }
         
         // With no match, a weapon from an initial primary or secondary group compares with itself.
-        // Any other group leaves the left side null, which Init() then dereferences.
+        // Any other group leaves the left side null, and Init() then shows the tapped weapon alone.
         if (_leftWeapon == null)
         {
             if (tappedWeaponShopGroup.id.Equals(Singleton.PlayerData.InitialPrimaryShopGroup.id)
@@ -116,7 +116,7 @@ public class CompareItemsScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// For weapon data without a shop item; the right plate is then initialised with a null item.
+    /// For weapon data without a shop item; the right plate's item is looked up by the weapon's Id.
     /// </summary>
     public void Init(PlayerWeaponData tappedWeapon)
     {
@@ -125,7 +125,7 @@ public class CompareItemsScreen : MonoBehaviour
         
         var tappedWeaponShopGroup = Singleton.WeaponManager.GetShopGroupByWeaponId(_tappedWeapon.Id);
         
-        _rightWeaponItem  = _tappedWeaponItem;
+        _rightWeaponItem  = Singleton.WeaponManager.GetShopItemByWeaponId(_tappedWeapon.Id);
         _rightWeapon      = _tappedWeapon;
 
         if (tappedWeapon is TurretData)
@@ -156,11 +156,15 @@ public class CompareItemsScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// Expects both left and right weapons to be set. When the two share an Id, only a single plate
-    /// is shown and no comparison or arrow appears.
+    /// Expects the right weapon to be set; a null left weapon falls back to it. When the two share
+    /// an Id, only a single plate is shown and no comparison or arrow appears.
     /// </summary>
     public void Init()
     {
+        if (_leftWeapon == null)
+        {
+            _leftWeapon = _rightWeapon;
+        }
         bool isSameWeaponId = _leftWeapon.Id == _rightWeapon.Id;
         
         // Spawn first left item at position with same parameters
