@@ -106,12 +106,12 @@ public class CompositeFrame : MonoBehaviour
         }
 
         /// <summary>
-        /// Keeps the sprite's current unrotated height. For a piece rotated 90 or 270 degrees,
+        /// Keeps the piece's current on-screen height. For a piece rotated 90 or 270 degrees,
         /// SetSize then swaps the axes.
         /// </summary>
         public void SetWidth(float w)
         {
-            float h = (sprite != null) ? Mathf.Abs(sprite.height) : 0;
+            float h = height;
             SetSize(w, h);
         }
 
@@ -369,7 +369,7 @@ public class CompositeFrame : MonoBehaviour
         {
             uiScale = newUIScale;
 
-            ResetSize();
+            UpdateSizesAndPositions();
         }
     }
 
