@@ -135,9 +135,9 @@ public class CutsceneAnimationCommandInterpreter : UnityEngine.MonoBehaviour
     void CutscenePlayReverseAnimation(string animationName)
     {
         Animation[animationName].speed = -1.0f;
-        // Reverse playback starts from time 1 at speed -1, which covers the whole clip only if it
-        // lasts one second.
-        Animation[animationName].time = 1.0f;
+        // Reverse playback starts from the end of the clip at speed -1, so the whole clip is
+        // covered.
+        Animation[animationName].time = Animation[animationName].length;
         Animation.Play(animationName, UnityEngine.PlayMode.StopAll);
     }
 
