@@ -31,12 +31,12 @@ public class CutsceneCameraActor : UnityEngine.MonoBehaviour
         commandParameters.bindPositionTransform = transform;
         commandParameters.bindTargetTransform = null;
         // The parameter must parse as a float; a bad value throws before the camera is bound.
-        commandParameters.timeInterpolate = float.Parse(interpTime);
+        commandParameters.timeInterpolate = float.Parse(interpTime, System.Globalization.CultureInfo.InvariantCulture);
         commandParameters.bordersBounce = false;
         commandParameters.bordersBounceForced = CameraCollisionModeEnum.Never;
 
         CameraRoot.BindCamera(commandParameters);
 
-        CameraRoot.BindCameraFOV(new CameraRoot.CameraFovParameters { phoneFOV = CameraFov, tabletFOV = CameraFov, timeInterpolate = float.Parse(interpTime) });
+        CameraRoot.BindCameraFOV(new CameraRoot.CameraFovParameters { phoneFOV = CameraFov, tabletFOV = CameraFov, timeInterpolate = float.Parse(interpTime, System.Globalization.CultureInfo.InvariantCulture) });
     }
 }
