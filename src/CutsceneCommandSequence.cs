@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -104,12 +105,12 @@ public class CutsceneCommandSequence
                 }
                 else
                 {
-                    newCommand.startTime = float.Parse(curCommand.Attributes["starttime"].Value);
+                    newCommand.startTime = float.Parse(curCommand.Attributes["starttime"].Value, CultureInfo.InvariantCulture);
                 }
             }
             else
             {
-                newCommand.startTime = (float)float.Parse(curCommand.Attributes["starttime"].Value);
+                newCommand.startTime = (float)float.Parse(curCommand.Attributes["starttime"].Value, CultureInfo.InvariantCulture);
             }
 
             if (curCommand.Attributes.GetNamedItem("parameter_type") != null)
