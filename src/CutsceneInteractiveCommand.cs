@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -59,6 +60,6 @@ public class CutsceneInteractiveCommand : UnityEngine.MonoBehaviour
         }
 
         // "starttime" is required on every interactive command.
-        _startTime = float.Parse(descriptor.Attributes["starttime"].Value);
+        _startTime = float.Parse(descriptor.Attributes["starttime"].Value, CultureInfo.InvariantCulture);
     }
 }
