@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 public class CutsceneMultiTapCommand : CutsceneInteractiveCommand
 {
@@ -30,7 +31,7 @@ public class CutsceneMultiTapCommand : CutsceneInteractiveCommand
         base.Init(descriptor, ownerPlayer);
 
         _tapsCount = int.Parse(descriptor.Attributes["taps_count"].Value);
-        _tapsTime = float.Parse(descriptor.Attributes["taps_time"].Value);
+        _tapsTime = float.Parse(descriptor.Attributes["taps_time"].Value, CultureInfo.InvariantCulture);
     }
 
     protected override void Finish(bool success)
