@@ -90,6 +90,7 @@ public class DailyBonusDayPlate : MonoBehaviour
 		if(_imageGO != null)
 		{
 			Destroy(_imageGO);
+			_imageGO = null;
 		}
 
 		InventoryShopItem invItem = _rewardItem.InventoryShopItem;
