@@ -124,10 +124,14 @@ public class DeliveryBadgeHandler : MonoBehaviour
 
         _timerTextScale.Scale();
 
-        // Any pending delivery also removes this badge and adds one more to the count.
+        // A pending delivery also removes this badge, but only a countdown reaching zero while
+        // none is pending adds one more to the count.
         if(_remainingTimeDelivery.TotalSeconds == 0 || Singleton.PlayerData.DeliveryAmount > 0)
         {
-            Singleton.PlayerData.DeliveryAmount++;
+            if(Singleton.PlayerData.DeliveryAmount <= 0)
+            {
+                Singleton.PlayerData.DeliveryAmount++;
+            }
             DestroyBadge();
         }
     }
