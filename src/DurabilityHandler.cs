@@ -7,6 +7,7 @@ public class DurabilityHandler : MonoBehaviour
 {
     private ArmorShopItem _armorShopItem;
     private float _durability = -1;
+    private float _fullWidth = -1;
 
     public void Init(InventoryShopItem item)
     {
@@ -51,9 +52,13 @@ public class DurabilityHandler : MonoBehaviour
             gameObject.SetActiveRecursively(true);
 
             PackedSprite durability = Utils.FindComponent<PackedSprite>(transform, "Fill");
-            float width = durability.width;
+            if (_fullWidth < 0)
+            {
+                _fullWidth = durability.width;
+            }
+            float width = _fullWidth;
             // The width is multiplied by the durability fraction. For example, 100 wide at 0.5
-            // gives 50. The current width is used, so repeated calls shrink the bar again.
+            // gives 50. The full width is taken on the first call, so repeated calls give the same size.
             durability.SetSize(width * _durability , durability.height);
         }
     }
