@@ -1194,8 +1194,8 @@ public class EndlessView : MonoBehaviour
 			InitWaveList();
 		}
 		
-		ClearList(_usersList, true);
-		ClearList(_eventUsersList, true);
+		ClearList(_usersList, false);
+		ClearList(_eventUsersList, false);
 		ClearList(_challengesList, true);
 		HideMessage();
 		
@@ -1319,7 +1319,7 @@ public class EndlessView : MonoBehaviour
 	void LoginToSocialSuccess()
 	{
 		HideMessage();
-		LoadFriendsScores(_leaderboardID, UnityEngine.SocialPlatforms.TimeScope.AllTime);
+		LoadUserScores(_leaderboardID, _timeScope, _userScope);
 		// Setting the timer to its limit makes the next Update run the event check right after
 		// login.
 		_timeSinceLastEventCheck = MAX_WAITING_TIME_FOR_EVENT;
