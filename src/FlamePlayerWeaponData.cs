@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -117,52 +118,52 @@ public class FlamePlayerWeaponData : PlayerWeaponData
 		switch (param.Name)
 		{
 		case "aoe":
-			_aoe += float.Parse(param.UpgradeableValue);
+			_aoe += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "confuseChance":
-			_confuseChance += float.Parse(param.UpgradeableValue);
+			_confuseChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "confuseDuration":
-			_confuseDuration += float.Parse(param.UpgradeableValue);
+			_confuseDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "immolateChance":
-			_immolateChance += float.Parse(param.UpgradeableValue);
+			_immolateChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "immolateDamage":
-			_immolateDamage += float.Parse(param.UpgradeableValue);
+			_immolateDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "immolateDuration":
-			_immolateDuration += float.Parse(param.UpgradeableValue);
+			_immolateDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "immolatePlagueAOE":
-			_immolatePlagueAOE += float.Parse(param.UpgradeableValue);
+			_immolatePlagueAOE += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "immolatePlagueChance":
-			_immolatePlagueChance += float.Parse(param.UpgradeableValue);
+			_immolatePlagueChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "immolatePlagueDamage":
-			_immolatePlagueDamage += float.Parse(param.UpgradeableValue);
+			_immolatePlagueDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "immolatePlagueDuration":
-			_immolatePlagueDuration += float.Parse(param.UpgradeableValue);
+			_immolatePlagueDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "range1":
-			_range1 += float.Parse(param.UpgradeableValue);
+			_range1 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "range2":
-			_range2 += float.Parse(param.UpgradeableValue);
+			_range2 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "damage1":
-			_damage1 += float.Parse(param.UpgradeableValue);
+			_damage1 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "damage2":
-			_damage2 += float.Parse(param.UpgradeableValue);
+			_damage2 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "damageForTank":
-			_damageForTank += float.Parse(param.UpgradeableValue);
+			_damageForTank += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "headShotCoef":
-			_headShotCoef += float.Parse(param.UpgradeableValue);
+			_headShotCoef += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		}
 	}
