@@ -96,6 +96,8 @@ public class FlamethrowerBullet : Projectile
 				_hitDescriptor.normal = closestHit.normal;
 				_hitDescriptor.weaponId = _launchParameters.weaponData.Id;
 				_hitDescriptor.procMessageId = _launchParameters.weaponData.KilledMessageId;
+				_hitDescriptor.fireImmolate = false;
+				_hitDescriptor.fireConfuse = false;
 				
 				
 				// Status effects are rolled against the directly hit target, while damage goes to
@@ -113,8 +115,7 @@ public class FlamethrowerBullet : Projectile
 				    	target.Shocking ||
 				    	target.Stun)))
 					{
-						// The shared descriptor never clears these flags, so once set they go out
-						// on every later hit.
+						// These flags are cleared before each hit, so they go out on this hit only.
 						_hitDescriptor.fireImmolate = true;
 						_hitDescriptor.fireImmolateDuration = _launchParameters.weaponData.ImmolateDuration;
 						_hitDescriptor.fireImmolateDamage = _launchParameters.weaponData.ImmolateDamage;
@@ -140,8 +141,7 @@ public class FlamethrowerBullet : Projectile
 				_hitDescriptor.hitType = WeaponHitType.FLAMETHROWER;
 				_hitDescriptor.tag = _launchParameters.Tag;
 				
-				// Proc message is shown when immolate or confuse is set, counting flags left from
-				// earlier frames.
+				// Proc message is shown when immolate or confuse is set on this hit.
 				_hitDescriptor.needShowProcMessage = _hitDescriptor.fireImmolate || _hitDescriptor.fireConfuse;
 
 				BulletHitManager.SendHitDescriptor(_launchParameters.GetDamageMultiplier(), _launchParameters.GetFireRate(), _hitDescriptor);
