@@ -119,6 +119,7 @@ public class FlamethrowerWeaponBehaviour : PlayerWeaponBehaviour
                 _faceFlashEffect.FireStart(WeaponOwnerTransform);
             }
         }
+        StopCoroutine("ShootCoroutine");
         StartCoroutine("ShootCoroutine", delayTime);
     }
 
