@@ -112,6 +112,7 @@ public class FreezeWeaponBehaviour : PlayerWeaponBehaviour
                 _faceFlashEffect.FireStart(WeaponOwnerTransform);
             }
         }
+        StopCoroutine("ShootCoroutine");
         StartCoroutine("ShootCoroutine", delayTime);
     }
 
