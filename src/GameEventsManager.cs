@@ -21,7 +21,7 @@ public class GameEventModifier
     float _enemiesHeadSize = 1;
     bool _zombieMode;
 
-    List<WeaponCategoryModifier> _weaponCategoryModifiers;
+    List<WeaponCategoryModifier> _weaponCategoryModifiers = new List<WeaponCategoryModifier>();
     List<SpyModifier> _spyModifiers;
     List<AxisPlanesTable> _axisPlanesTables;
 
@@ -138,7 +138,7 @@ public class GameEventModifier
         }
 
         // This loop expects the list to have been built by Load. If no modifier matched the id,
-        // the list was never created.
+        // the list stays empty.
         foreach (WeaponCategoryModifier weaponCategoryModifier in _weaponCategoryModifiers)
         {
             if (info.LastHitInfo.weaponType != weaponCategoryModifier.WeaponType )
