@@ -173,7 +173,10 @@ public class GameplayRoot : MonoBehaviour
     
     void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
 
     public static bool Exists()
