@@ -68,14 +68,14 @@ public class GlobalRewardPanel : MonoBehaviour
 
         _label1.Text = string.Format("{0}/{1}", stars, _maxAllStars);
         if (data == null) {
-            // With no reward left and every star earned, the next-reward parts are removed. Later
+            // With no reward left and every star earned, the next-reward parts are hidden. Later
             // code still passes them to SetLayerToRenderers, so the fields must stay valid for
             // that path.
             if (stars == _maxAllStars) {
-                Destroy(_label2);
-                Destroy(_star2);
-                Destroy(_label3);
-                Destroy(_icon);
+                _label2.gameObject.SetActive(false);
+                _star2.gameObject.SetActive(false);
+                _label3.gameObject.SetActive(false);
+                _icon.gameObject.SetActive(false);
             }
         } else {
             _label2.Text = string.Format("{0} ", Zenmetor.Localization.Strings.GetString("NEXT_STARS_REWARD"));
