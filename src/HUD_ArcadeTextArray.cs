@@ -113,6 +113,8 @@ public class HUD_ArcadeTextArray : HUD_Element
 			t.startPos = new Vector3(pos.x, pos.y, pos.z);
 
 			t.up = up;
+			t.TimeInUse = 0;
+			t.canMove = true;
 		}
 	}
 
