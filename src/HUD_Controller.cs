@@ -511,6 +511,8 @@ public class HUD_Controller : MonoBehaviour
 								directorCut.SetText(_subtitlesText);
 							}
 						}
+						else
+							SetVisibilityByTutorial(hudElement, EHUDElementState.Hidden);
 						break;
 					case EHUDElementType.PAUSE_BUTTON:
 						SetStateButton(hudElement, NeedHideHUDElement(), false);
