@@ -81,10 +81,11 @@ public class HUD_PopupText : HUD_Element
 			_curTime = _textInfos[0].time + _textInfos[0].popupTime;
 			_score = _textInfos[0].score;
 			_newScoreApplayed = false;
-			// Shifts the whole array left, so the last slot ends up sharing an instance with the
-			// slot before it until it is overwritten.
+			// Shifts the whole array left and moves the consumed instance into the last slot.
+			PopupTextInfo consumed = _textInfos[0];
 			for (int i = 1; i < _textInfos.Length; i++)
 				_textInfos[i-1] = _textInfos[i];
+			_textInfos[_textInfos.Length - 1] = consumed;
 			--_lenghtTextInfo;
 		}
 		_curTime -= Time.deltaTime;
