@@ -129,9 +129,13 @@ public class HUD_SwitchButton : HUD_SimpleButton
 	{
 		base.SetEnable(enable);
 		if (enable)
-			SetState(_curState, false);
+			SetState(_curState, true);
 		else
+		{
+			int state = _curState;
 			DisableStates();
+			_curState = state;
+		}
 	}
 
 	public void SetFirstText(string text)
