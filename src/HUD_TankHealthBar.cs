@@ -82,7 +82,7 @@ public class HUD_TankHealthBar : HUD_Element
 		int rowCount = (int)total / 6;
 		rowCount = rowCount > 1 ? rowCount : 1;
 
-		float startOffset = (rowCount > 1 ? 6f : total);
+		float startOffset = (rowCount > 1 || total > 6f ? 6f : total);
 
 		for(int i = 0; i < _points.Count; ++i)
 		{
