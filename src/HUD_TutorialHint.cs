@@ -50,7 +50,7 @@ public class HUD_TutorialHint : HUD_Text
 	{
 		SetText(message);
 		Visibility = EHUDElementState.Active;
-		// A message without time clears the timer, and only this overload resizes the background.
+		// A message without time clears the timer.
 		_needCheckTime = false;
 		
 		SetBackgroundSize();
@@ -63,6 +63,8 @@ public class HUD_TutorialHint : HUD_Text
 		_needCheckTime = true;
 		SetText(message);
 		Visibility = EHUDElementState.Active;
+		
+		SetBackgroundSize();
 	}
 	
 	public void HideMessage()
