@@ -82,9 +82,9 @@ public class HideMaterialAlpha : MonoBehaviour {
     {
         if (!HalfWay)
         {
-            // Material1 must load; the read is overwritten anyway, but a null material throws here
-            // every frame.
-            float alfa = _material1.GetFloat("_AlphaValue");
+            // Material1 may be unset; the read is overwritten anyway, and a null material is
+            // skipped here.
+            float alfa = _material1 != null ? _material1.GetFloat("_AlphaValue") : HiddenAlpha;
             _delta += Time.deltaTime;
             if (_isHidden)
             {
