@@ -24,8 +24,8 @@ public class InMissionStore : MonoBehaviour
         Init(consumableItems);
 
         // Runs after the base Init, so the offer objects already exist; when the list was empty
-        // they are null and this loop throws.
-        if (!buyAndUse)
+        // they are null and the loop is skipped.
+        if (!buyAndUse && _offersGameObjects != null)
         {
             // Change text to "Buy"
             foreach (GameObject go in _offersGameObjects)
