@@ -243,6 +243,7 @@ public class InventoryStoreFrontItemPlate : StoreFrontItem
         }
 
         _spawnedObjects.Clear();
+        _listControlledElements.Clear();
     }
 
     /// <summary>
