@@ -407,11 +407,13 @@ public class LightningBullet : Projectile
             {
               Ray ray = new Ray(screenCenterRay.origin, vector3);
               raycastHitArray = Physics.RaycastAll(ray);
-              if (raycastHitArray.Length > 0 && Utils.ClosestRayCastHit(ray.origin, raycastHitArray, false, out hitInfo))
+              RaycastHit snapHit;
+              if (raycastHitArray.Length > 0 && Utils.ClosestRayCastHit(ray.origin, raycastHitArray, false, out snapHit))
               {
-                humanBehaviourWrapper = this.EnemyFromCollider(hitInfo.collider);
+                humanBehaviourWrapper = this.EnemyFromCollider(snapHit.collider);
                 if ((UnityEngine.Object) humanBehaviourWrapper != (UnityEngine.Object) null)
                 {
+                  hitInfo = snapHit;
                   // Narrowing the limit to this angle means later candidates must be closer to the
                   // crosshair to win.
                   maxSnapingAngle = num;
