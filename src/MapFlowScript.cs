@@ -545,11 +545,15 @@ public class MapFlowScript : MonoBehaviour {
 					break;
 				case TypeView.Campaign: 
 					if(toType != TypeView.Store) {
+						int campHide;
+						if(param == null || !int.TryParse(param.ToString(), out campHide)) {
+							campHide = Singleton.PlayerData.CurrentCampaign;
+						}
 						if(toType != TypeView.Map) {
-							_campaign.EnableView(false, int.Parse(param.ToString()), false);				
+							_campaign.EnableView(false, campHide, false);				
 						} else {
 							_shadowHE.Hide();
-							_campaign.EnableView(false, int.Parse(param.ToString()), true);				
+							_campaign.EnableView(false, campHide, true);				
 						}					
 						hideElement = null;
 					} 
