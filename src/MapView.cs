@@ -51,6 +51,8 @@ public class MapView : MonoBehaviour
 
 	private static bool _checkPopupUpdate = true;
 
+	private Coroutine _dlcUpdatesCoroutine;
+
 	public float ArrowWidth = 12f;
 
 	public float ArrowHeight = 152f;
@@ -172,9 +174,12 @@ public class MapView : MonoBehaviour
 			}
 			else
 			{
-				// This starts an endless 20-second polling coroutine each time this branch runs
-				// with no popup pending.
-				StartCoroutine(CheckForTheDLCUpdates());
+				// This starts the endless 20-second polling coroutine the first time this branch
+				// runs with no popup pending.
+				if (_dlcUpdatesCoroutine == null)
+				{
+					_dlcUpdatesCoroutine = StartCoroutine(CheckForTheDLCUpdates());
+				}
 				if (ForcedUpdate.NeedToUpdate() && PopupManager.CanShowForcedUpdateRecommendWindow)
 				{
 					popupWindow = PopupManager.CreateForcedUpdateRecommendWindow();
