@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using Zenmetor.RuntimeDataProtection;
 
@@ -155,9 +156,9 @@ public class MisteryBox
         {
             if (nodeInitial.Attributes["maxTimeScrolling"] != null)
             {
-                // float.Parse uses the current culture, so a value such as "7.5" can fail or
-                // misread where the decimal separator is a comma.
-                MaxTimeScrolling = float.Parse(nodeInitial.Attributes["maxTimeScrolling"].Value);
+                // float.Parse uses the invariant culture, so a value such as "7.5" reads the
+                // same whatever the device's decimal separator is.
+                MaxTimeScrolling = float.Parse(nodeInitial.Attributes["maxTimeScrolling"].Value, CultureInfo.InvariantCulture);
             }
         }
 
@@ -201,7 +202,7 @@ public class MisteryBox
             }
             if (nodeSpin.Attributes["price"] != null)
             {
-                Spin.price = float.Parse(nodeSpin.Attributes["price"].Value);
+                Spin.price = float.Parse(nodeSpin.Attributes["price"].Value, CultureInfo.InvariantCulture);
             }
             // As with text, an empty spin node still makes an override replace all three spin
             // values.
@@ -222,7 +223,7 @@ public class MisteryBox
             }
             if (nodeChaseItem.Attributes["chance"] != null)
             {
-                prize.chance = float.Parse(nodeChaseItem.Attributes["chance"].Value);
+                prize.chance = float.Parse(nodeChaseItem.Attributes["chance"].Value, CultureInfo.InvariantCulture);
             }
             if (nodeChaseItem.Attributes["reward"] != null)
             {
@@ -246,7 +247,7 @@ public class MisteryBox
             }
             if (nodePrize.Attributes["chance"] != null)
             {
-                prize.chance = float.Parse(nodePrize.Attributes["chance"].Value);;
+                prize.chance = float.Parse(nodePrize.Attributes["chance"].Value, CultureInfo.InvariantCulture);;
             }
             if (nodePrize.Attributes["reward"] != null)
             {
