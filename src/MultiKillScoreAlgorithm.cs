@@ -42,9 +42,9 @@ public class MultiKillScoreAlgorithm : IScoreAlgorithm
 		bool exam = true;
 		if (curKills > 0)
 		{
-			// Uses fixed time; two kills in the same fixed step have delta 0 and reset the streak.
+			// Uses fixed time; two kills in the same fixed step have delta 0 and continue the streak.
 			float delta = Time.fixedTime - lastTime;
-			if (delta > 0 && delta < maxTime)
+			if (delta >= 0 && delta < maxTime)
 			{
 				exam = false;
 			}
