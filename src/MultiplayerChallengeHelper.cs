@@ -160,8 +160,8 @@ public class MultiplayerChallengeHelper:ScoreChallengeHelper
     }
 
     /// <summary>
-    /// Selecting a challenge resets the local score to 0 and takes the friend's score as the target
-    /// to beat.
+    /// Selecting a challenge resets the local score to 0, unless a reply from the friend was awaited,
+    /// and takes the friend's score as the target to beat.
     /// </summary>
     protected override void OnChallengeSelected(Challenge challenge)
     {
@@ -179,7 +179,10 @@ public class MultiplayerChallengeHelper:ScoreChallengeHelper
                     playerChallengeInfo = new ScoreChallengeInfo(SocialHelper.LocalUser.id, friendName2, scoreChallenge.score.leaderboardID);
                     _playersChallenges.Add(friendName2, playerChallengeInfo);
                 }
-                playerChallengeInfo.PlayerScore = 0;
+                if (!playerChallengeInfo.IsWaitReplyFriend)
+                {
+                    playerChallengeInfo.PlayerScore = 0;
+                }
                 playerChallengeInfo.FriendScore = scoreChallenge.score.value;
                 playerChallengeInfo.ScoreChallenge = scoreChallenge;
                 if (playerChallengeInfo.IsWaitReplyFriend)
