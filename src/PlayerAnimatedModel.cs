@@ -1130,6 +1130,7 @@ public class PlayerAnimatedModel : MonoBehaviour
 		// call in Update.
 		_resetVerticalRotationAngle = 180.0f / (float)Mathf.PI * _verticalRotationAngle;
 		_resetAimingAnglesTimeCoef = 1.0f / time;
+		_resetProgress = 0.0f;
 		_resetAimingAngles = true;
 	}
 	
@@ -1249,8 +1250,8 @@ public class PlayerAnimatedModel : MonoBehaviour
     		// result is turned back to radians to match what LateUpdate applies.
     		_verticalRotationAngle = Mathf.Deg2Rad * Mathf.LerpAngle(_resetVerticalRotationAngle, 0.0f, _resetProgress);
 			
-    		// The reset stops once the angle reaches zero. _resetProgress is not cleared here, so
-    		// a later reset starts from the progress left behind.
+    		// The reset stops once the angle reaches zero. _resetProgress is not cleared here; a
+    		// later reset clears it in ResetAimingAngles.
     		if (Mathf.Approximately(_verticalRotationAngle, 0.0f))
     		{
     			_resetAimingAngles = false;
@@ -2175,11 +2176,12 @@ public class PlayerAnimatedModel : MonoBehaviour
             animName = END_SWITCH_WEAPON;
         }
         _onEndDelegate = onEnd;
+        _theAnimation[animName].speed = 1.0f;
         DoAnimationWrapper(animName, 0.0f, true, true);
         if(fast)
         {
-            // The speed is multiplied after the clip starts, so the factor of 4 stacks on whatever
-            // speed the state already had.
+            // The speed is multiplied after the clip starts, so the factor of 4 applies on top of
+            // the normal speed set above.
             _theAnimation[animName].speed = 4.0f * _theAnimation[animName].speed;
         }
     }
