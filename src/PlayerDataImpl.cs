@@ -598,6 +598,8 @@ public class PlayerDataImpl : PlayerData
     {
         // Weapons are matched by Id, not by reference. The result is -1 when the weapon is in no
         // slot.
+        if (weapon == null)
+            return -1;
         return Array.FindIndex(_playerWeapons, w => w != null && w.Id == weapon.Id);
     }
 
@@ -1723,8 +1725,8 @@ public class PlayerDataImpl : PlayerData
         SetWeaponInternal(FourthWeapon, (int)WeaponSlotIndex.Fourth);
         SetWeaponInternal(FifthWeapon, (int)WeaponSlotIndex.Fifth);
 
-        _primaryTurretId = StorageHelper.ReadInt("Player.PrimaryTurretId", _primaryTurretId);
-        PrimaryTurret = Singleton.WeaponManager.GetTurretById(_primaryTurretId);
+        // A stored ID that resolves to no turret leaves the config's default turret.
+        PrimaryTurret = Singleton.WeaponManager.GetTurretById(StorageHelper.ReadInt("Player.PrimaryTurretId", _primaryTurretId)) ?? Singleton.WeaponManager.GetTurretById(_primaryTurretId);
         if (PrimaryTurret != null && !PrimaryTurret.Purchased)
             PrimaryTurret.Purchase();
 
