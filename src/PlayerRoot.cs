@@ -240,11 +240,26 @@ public class PlayerRoot : MonoBehaviour
             // If armor is installed
             float damageDelta = Instance._armorBehaviour.DoDamage(hitDescriptor);
             // A negative delta is the overflow the armor could not absorb; adding it lowers
-            // health. Unlike the unarmored path, this one does not record a death reason or play
-            // the kill sound.
+            // health. As in the unarmored path, a lethal overflow records the death reason and
+            // plays the kill sound.
             if (damageDelta < 0f)
             {
                 Instance.Health += damageDelta; // if it's huge hit, and armor is broken, then we destroy it without damage on character, but gain the damage to player's health
+
+                if (Mathf.Approximately(_instance.Health, 0f))
+                {
+                    Instance._deathReason = hitDescriptor;
+
+                    if (wasAlive)
+                    {
+                        if (hitDescriptor.projectileOwner == WeaponOwner.EnemyHuman)
+                        {
+                            Singleton.SoundManager.PlaySound(SoundManager.SOUND_ENEMY_KILL_YOU, hitDescriptor.sourcePosition);
+                        }
+
+                        Instance._audioSource.Stop(0);
+                    }
+                }
             }
 
             // Once broken, the helmet is detached and thrown off; the ArmorBehaviour itself stays
