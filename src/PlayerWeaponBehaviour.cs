@@ -358,8 +358,8 @@ public abstract class PlayerWeaponBehaviour : BaseWeaponBehaviour
             shootPosition = ray.origin + ray.direction * CameraRoot.UnityCamera.far;
         }
         
-        // The shot always starts at the muzzle and points at the screen-centre hit point.
-        Ray shotRay = new Ray(FireDummy.position, shootPosition - FireDummy.position);
+        // The camera's centre ray is passed on; SingleShootByRay decides where the shot starts.
+        Ray shotRay = ray;
         SingleShootByRay(shotRay, shootPosition);
     }
 
