@@ -124,9 +124,10 @@ public class PopupDailyBonus : MonoBehaviour
                }
 
                // Analytics assume that either an inventory reward or a currency reward exists; a
-               // non-consumable inventory item falls back to the currency amount.
+               // non-consumable inventory item falls back to the currency amount, or to 1 when
+               // there is no currency reward.
                string itemName = _invetoryItemReward != null ? _invetoryItemReward.NameId : _currencyItemReward.Name;
-               int amount = _invetoryItemReward is ConsumableShopItem ? (_invetoryItemReward as ConsumableShopItem).count : (int)_currencyItemReward.amount;
+               int amount = _invetoryItemReward is ConsumableShopItem ? (_invetoryItemReward as ConsumableShopItem).count : (_currencyItemReward != null ? (int)_currencyItemReward.amount : 1);
 
                GameAnalyticsKontagent.RecievedDailyBonusReward(itemName, amount);
         });
