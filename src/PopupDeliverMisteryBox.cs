@@ -17,8 +17,8 @@ public class PopupDeliverMisteryBox : MonoBehaviour
 	private TimeSpan _timeDelivery = TimeSpan.Zero;
 	
 	/// <summary>
-	/// Starts at MaxValue and is only overwritten while the delivery end is still ahead, so after
-	/// the end passes it keeps its last computed value.
+	/// Starts at MaxValue; Update sets it to the time left while the delivery end is still ahead,
+	/// and to zero once the end has passed.
 	/// </summary>
 	private TimeSpan _remainingTimeDelivery = TimeSpan.MaxValue;
 
@@ -166,10 +166,14 @@ public class PopupDeliverMisteryBox : MonoBehaviour
 			{
 				_remainingTimeDelivery = _endDateTime.Subtract(nowDTime);
 			}
+			else
+			{
+				_remainingTimeDelivery = TimeSpan.Zero;
+			}
 			
-			// Only the Hours component is shown, so a remaining time of one day or more loses the
-			// days. For example, 1 day 2 h 3 min 4 s shows as 02:03:04.
-			_remainingTimeDeliveryStr = string.Format("{0:00}:{1:00}:{2:00}", _remainingTimeDelivery.Hours, _remainingTimeDelivery.Minutes, _remainingTimeDelivery.Seconds);
+			// Total hours are shown, so a remaining time of one day or more keeps the days. For
+			// example, 1 day 2 h 3 min 4 s shows as 26:03:04.
+			_remainingTimeDeliveryStr = string.Format("{0:00}:{1:00}:{2:00}", (int)_remainingTimeDelivery.TotalHours, _remainingTimeDelivery.Minutes, _remainingTimeDelivery.Seconds);
 			_timerText.Text = string.Format(_deliveryTimeLocalized, _remainingTimeDeliveryStr);
 		}
 		else
