@@ -59,8 +59,11 @@ public class PopupEndlessPremissionPrizes : MonoBehaviour
         List<ShopConfigItem> items = new List<ShopConfigItem>();
 
         ShopConfigItem planConfig = Singleton.ShopData.shopConfig.FindItemById("dailybonus_axisplan_pack_1");
+        System.Action restorePlanAmount = null;
         if (planConfig != null)
         {
+            var planAmount = (planConfig as CurrencyShopItem).amount;
+            restorePlanAmount = () => (planConfig as CurrencyShopItem).amount = planAmount;
             (planConfig as CurrencyShopItem).amount = 0;
             items.Add(planConfig);
         }
@@ -114,6 +117,11 @@ public class PopupEndlessPremissionPrizes : MonoBehaviour
             }
 
             itemsIndex--;
+        }
+
+        if (restorePlanAmount != null)
+        {
+            restorePlanAmount();
         }
     }
 
