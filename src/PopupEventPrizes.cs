@@ -85,9 +85,8 @@ public class PopupEventPrizes : MonoBehaviour
         }
 
 
-        // Runs even when curEvent or its prize list is null; the null check above does not cover
-        // this loop.
-        for (int i = 0; i < curEvent.GameEventPrizes.Count; ++i)
+        // Skipped when curEvent or its prize list is null.
+        for (int i = 0; curEvent != null && curEvent.GameEventPrizes != null && i < curEvent.GameEventPrizes.Count; ++i)
         {
             // Prizes beyond the number of PointN children in the layout are skipped.
             Transform pointTr = offsetTr.FindChild("Point" + i);
