@@ -685,7 +685,7 @@ public class PopupGuaranteedRewards : MonoBehaviour
                 {
                     // An owned item is still shown when it is the event prize, since the event
                     // grants it separately.
-                    if (!shopItem.IsPurchaised() || itemId == prizeId)
+                    if (!shopItem.IsPurchaised() || (itemId == prizeId && prizeId != string.Empty))
                     {
                         GameObject itemModel = Utils.LoadAndInstantiateAssetByPath(shopItem.ReducedPrefab);
                         itemModel.transform.parent = iconOffset;
