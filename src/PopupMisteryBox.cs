@@ -616,9 +616,12 @@ public class PopupMisteryBox : MonoBehaviour
                                     PopupManager.CreateMisteryBoxWindow(MisteryBoxPopupState.LOTERY, _currentMisteryBoxSI, this);
 
                                     // storeMisteryBoxItem is set only when some item in the box
-                                    // has a price of 0 or below. Otherwise it stays null and this
-                                    // call throws after the funds have been taken.
-                                    storeMisteryBoxItem.Discover();
+                                    // has a price of 0 or below. Otherwise it stays null and is
+                                    // skipped.
+                                    if (storeMisteryBoxItem != null)
+                                    {
+                                        storeMisteryBoxItem.Discover();
+                                    }
 
                                     if (_currentMisteryBoxSI.CurrencyHard)
                                     {
@@ -670,7 +673,10 @@ public class PopupMisteryBox : MonoBehaviour
                                     FindPrize(true);
                                     PopupManager.CreateMisteryBoxWindow(MisteryBoxPopupState.LOTERY, _currentMisteryBoxSI, this);
 
-                                    storeMisteryBoxItem.Discover();
+                                    if (storeMisteryBoxItem != null)
+                                    {
+                                        storeMisteryBoxItem.Discover();
+                                    }
 
                                     if (_currentMisteryBoxSI.CurrencyHard)
                                     {
@@ -713,7 +719,10 @@ public class PopupMisteryBox : MonoBehaviour
                                     FindPrize(true);
                                     PopupManager.CreateMisteryBoxWindow(MisteryBoxPopupState.LOTERY, _currentMisteryBoxSI, this);
 
-                                    storeMisteryBoxItem.Discover();
+                                    if (storeMisteryBoxItem != null)
+                                    {
+                                        storeMisteryBoxItem.Discover();
+                                    }
 
                                     if (_currentMisteryBoxSI.CurrencyHard)
                                     {
@@ -1629,9 +1638,9 @@ public class PopupMisteryBox : MonoBehaviour
             _mainPrize = null;
         }
 
-        // The fallback loop exits only once the rarest prize is not an owned inventory item. If
-        // the rarest prize is already owned, the loop repeats with the same choice every time.
-        while ((inventoryItem != null && inventoryItem.IsPurchaised()) || _mainPrize == null)
+        // The fallback runs once and keeps the rarest prize, even when it is already an owned
+        // inventory item.
+        if ((inventoryItem != null && inventoryItem.IsPurchaised()) || _mainPrize == null)
         {
             result = false;
             // Prizes must hold at least one entry here, or the index throws.
