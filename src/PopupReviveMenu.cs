@@ -289,6 +289,16 @@ public class PopupReviveMenu : MonoBehaviour
                         }
                     }
                 }
+                else
+                {
+                    for (int i = 0; i <= AIHumanSpawnerEndless.CurrentWaveIndex; ++i)
+                    {
+                        if (Singleton.EndlessManager.SubWaveInfos[i].nextWave == true)
+                        {
+                            waveNumber++;
+                        }
+                    }
+                }
 
                 if (shopItem != null && !shopItem.IsPurchaised())
                 {
