@@ -53,7 +53,10 @@ public class PopupStarsReward : MonoBehaviour
             () =>
             {
                 var globalRewardPanel = FindObjectOfType(typeof(GlobalRewardPanel)) as GlobalRewardPanel;
-                globalRewardPanel.Init(Singleton.LevelProgression.GetStarsCount());
+                if (globalRewardPanel != null)
+                {
+                    globalRewardPanel.Init(Singleton.LevelProgression.GetStarsCount());
+                }
                 mainPopup.Close();
             });
         // Maps controller button A to Continue; a null result means no controller element, so
