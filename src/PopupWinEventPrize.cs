@@ -144,7 +144,7 @@ public class PopupWinEventPrize : MonoBehaviour {
         GameEventInfo info = EndlessEventHelper.GetCurrentEventInfo();
         // The place name stays empty without event info or for positions outside 1 to 3, and the
         // congratulation string is then formatted with an empty place.
-        if (info != null) {
+        if (info != null && _prize != null) {
             switch (_prize.PrizePosition) {
                 case 1:
                     prizePlaceName = Strings.GetString("GRAND PRIZE");
@@ -163,9 +163,9 @@ public class PopupWinEventPrize : MonoBehaviour {
         youEarnedString     = Strings.GetStringFormat("CONGRATULATIONS! YOU'VE EARNED THE", prizePlaceName);
         if (_currencyShopItem != null) {
             description     = _currencyShopItem.LocalizatedName;
-        } else {
-            // With neither a currency nor an inventory item this dereferences null, so Init must
-            // have resolved a known prize.
+        } else if (_inventoryShopItem != null) {
+            // With neither a currency nor an inventory item the description and gun name stay
+            // empty.
             description     = _inventoryShopItem.GetLocalizatedInfo();
             // When the info lookup returns the item id itself, there is no real description, so
             // the name is used as the description and the gun name line stays blank.
