@@ -113,6 +113,7 @@ public class PopupWindow : MonoBehaviour {
         if (_onDestroyDelegate != null) {
             _onDestroyDelegate();
         }
+        Singleton.PlayerData.RemoveCurrencyChangedDelegate(UpdateCurrency);
         _onOKDelegate = null;
         _onCloseDelegate = null;
         _onDestroyDelegate = null;
@@ -146,7 +147,7 @@ public class PopupWindow : MonoBehaviour {
 
         if (Utils.IsInMission) {
             _currency = Utils.FindObject(gameObject, "CurrencyParent");
-            // Registered only in missions; RemoveCurrency must unregister it, which Close does.
+            // Registered only in missions; RemoveCurrency, which Close calls, and OnDestroy unregister it.
             Singleton.PlayerData.AddCurrencyChangedDelegate(UpdateCurrency);
         }
 
