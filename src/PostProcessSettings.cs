@@ -40,8 +40,9 @@ public class PostProcessSettings : ScriptableObject
 	{
         // Each step is one texel column, i runs from 0 to 1 in steps of 1/(width-1). For a
         // 256-wide texture the step is 1/255.
-        for (float i = 0f; i <= 1.0; i += 1.0f / (curveTexture.width - 1))
+        for (int x = 0; x < curveTexture.width; x++)
         {
+            float i = curveTexture.width > 1 ? x / (float)(curveTexture.width - 1) : 0f;
             float c0 = i;
             float c1 = i;
             float c2 = i;
@@ -83,7 +84,7 @@ public class PostProcessSettings : ScriptableObject
             // Every row of a column gets the same colour, so only the horizontal coordinate
             // carries data.
             for (int j = 0; j < curveTexture.height; j++)
-                curveTexture.SetPixel((int)Mathf.Floor(i * (curveTexture.width - 1)), j, color);
+                curveTexture.SetPixel(x, j, color);
         }
         // Uploads all SetPixel writes to the GPU, so it must come after the loop.
         curveTexture.Apply();
