@@ -107,17 +107,20 @@ public class PowerHandler : MonoBehaviour
 				if (_primaryWeaponShopGroup.id.Equals(_currentWeaponShopGroup.id) ||
 					_currentWeaponShopGroup.id.Equals(Singleton.PlayerData.InitialPrimaryShopGroup.id))
 				{
+					Singleton.PlayerData.OnPrimaryWeaponChanged -= OnPrimaryWeaponChanged;
 					Singleton.PlayerData.OnPrimaryWeaponChanged += OnPrimaryWeaponChanged;
 					OnPrimaryWeaponChanged();
 				}
 				else if (_secondaryWeaponShopGroup.id.Equals(_currentWeaponShopGroup.id) ||
 					_currentWeaponShopGroup.id.Equals(Singleton.PlayerData.InitialSecondaryShopGroup.id))
 				{
+					Singleton.PlayerData.OnSecondaryWeaponChanged -= OnSecondaryWeaponChanged;
 					Singleton.PlayerData.OnSecondaryWeaponChanged += OnSecondaryWeaponChanged;
 					OnSecondaryWeaponChanged();
 				}
 				else if (_primaryTurretShopGroup.id.Equals(_currentWeaponShopGroup.id))
 				{
+					Singleton.PlayerData.OnPrimaryTurretChanged -= OnPrimaryTurretChanged;
 					Singleton.PlayerData.OnPrimaryTurretChanged += OnPrimaryTurretChanged;
 					OnPrimaryTurretChanged();
 				}
