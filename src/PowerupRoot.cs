@@ -160,7 +160,11 @@ public class PowerupRoot : MonoBehaviour
         // ActionTime is whole seconds, converted to float.
         yield return new WaitForSeconds(time);
         Type powerupType = typeof(T);
-        Instance._powerupDictionary.Remove(powerupType);
-        GameMessenger.Send(GameMessenger.Messages.PlayerEndUsePowerup, powerup);
+        PowerupBase current;
+        if (Instance._powerupDictionary.TryGetValue(powerupType, out current) && object.ReferenceEquals(current, powerup))
+        {
+            Instance._powerupDictionary.Remove(powerupType);
+            GameMessenger.Send(GameMessenger.Messages.PlayerEndUsePowerup, powerup);
+        }
     }
 }
