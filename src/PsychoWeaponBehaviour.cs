@@ -115,9 +115,10 @@ public class PsychoWeaponBehaviour : PlayerWeaponBehaviour
 
     public override void OnPlayerEndShooting()
     {
-        // Effects are cancelled before the flag is cleared; the coroutine notices the cleared flag
-        // on its next frame and exits without firing again.
+        // Effects are cancelled before the flag is cleared; the coroutine is stopped by name so it
+        // cannot fire again.
         CancelAllEffects();
+        StopCoroutine("ShootCoroutine");
         IsPlayerShooting = false;
     }
 
