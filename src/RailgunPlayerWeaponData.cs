@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -83,10 +84,10 @@ public class RailgunPlayerWeaponData : PlayerWeaponData
         switch (param.Name)
         {
             case "minChargeTime":
-                _minChargeTime += float.Parse(param.UpgradeableValue);
+                _minChargeTime += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "maxChargeTime":
-                _maxChargeTime += float.Parse(param.UpgradeableValue);
+                _maxChargeTime += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "baseChargeEffectModel":                
                 _baseChargeEffect = param.UpgradeableValue;
@@ -98,25 +99,25 @@ public class RailgunPlayerWeaponData : PlayerWeaponData
                 _chargeSound = param.UpgradeableValue;
                 break;
             case "knockbackChance":
-                _knockbackChance += float.Parse(param.UpgradeableValue);
+                _knockbackChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "aoeDamage":
-                _aoeDamage += float.Parse(param.UpgradeableValue);
+                _aoeDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "aoeRadius":
-                _aoeRadius += float.Parse(param.UpgradeableValue);
+                _aoeRadius += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "instaKillChance":
-                _instaKillChance += float.Parse(param.UpgradeableValue);
+                _instaKillChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "maxDamage":
-                _maxDamage += float.Parse(param.UpgradeableValue);
+                _maxDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "minDamage":
-                _minDamage += float.Parse(param.UpgradeableValue);
+                _minDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "damageForTank":
-                _damageForTank += float.Parse(param.UpgradeableValue);
+                _damageForTank += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
         }
     }
