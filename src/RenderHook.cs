@@ -9,6 +9,7 @@ using UnityEngine;
 public class RenderHook : MonoBehaviour
 {
     RenderTexture _screenTexture = null;
+    bool _started = false;
     private static readonly string TEXTURE_NAME = "_SceneTexture";
     
     /// <summary>
@@ -41,9 +42,16 @@ public class RenderHook : MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
+        _started = true;
         if(enabled)
 		    Init();
 	}
+
+    void OnEnable()
+    {
+        if (_started && _screenTexture == null)
+            Init();
+    }
 
     void Init()
     {
