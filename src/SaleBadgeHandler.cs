@@ -132,7 +132,7 @@ public class SaleBadgeHandler : MonoBehaviour
 		_timer = Utils.FindComponent<SpriteText>(transform, "SaleTimer");							
 		
 		// This reads the upgrade data found above; when no branch matched, it is null.
-		if (_upgradeData.overrideEnd == null && timerIcon != null)
+		if ((_upgradeData == null || _upgradeData.overrideEnd == null) && timerIcon != null)
 		{
 			Destroy(timerIcon.gameObject);
 		}		
