@@ -72,8 +72,8 @@ public class SerializableProjectileLaunchParameters : ProjectileLaunchParameters
 
   public override bool GetOverpowered()
   {
-    // Reports overpowered for any positive multiplier, so the default of 1 counts as overpowered.
-    return (double) this.GetDamageMultiplier() > 0.0;
+    // Reports the stored Overpowered flag.
+    return this.Overpowered;
   }
 
   public override VantagePoint GetPlayerVP()
