@@ -276,10 +276,10 @@ public class ShooterPlayerWeaponBehaviour : PlayerWeaponBehaviour
                 float angleCircle = Random.Range(-180, 180);
                 if (WeaponData.BulletsPerShoot > 1)
                 {
-                    // With several bullets the roll angles spread evenly from -180 to 180, both
-                    // ends included. For 3 bullets that gives -180, 0 and 180, so the first and
-                    // last share an axis.
-                    angleCircle = -180f + i * 360f / (WeaponData.BulletsPerShoot - 1);
+                    // With several bullets the roll angles spread evenly over half a turn, since
+                    // the signed tilt below covers both sides of each axis. For 2 bullets that
+                    // gives -180 and -90, so the axes are perpendicular.
+                    angleCircle = -180f + i * 180f / WeaponData.BulletsPerShoot;
                 }
                 Quaternion rot57 = Quaternion.AngleAxis(angleCircle, aim);
                 Matrix4x4 matrix45 = Matrix4x4.TRS(Vector3.zero, rot57, Vector3.one);
