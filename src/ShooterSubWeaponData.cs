@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -174,48 +175,47 @@ public class ShooterSubWeaponData
     switch (param.Name)
     {
       case "range1":
-        // float.Parse follows the current culture, so "0.5" can fail or misread on a device using
-        // a comma decimal separator.
-        this._range1 += float.Parse(param.UpgradeableValue);
+        // Values are parsed with the invariant culture, so "0.5" reads the same on every device.
+        this._range1 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "range2":
-        this._range2 += float.Parse(param.UpgradeableValue);
+        this._range2 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "damage1":
-        this._damage1 += float.Parse(param.UpgradeableValue);
+        this._damage1 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "damage2":
-        this._damage2 += float.Parse(param.UpgradeableValue);
+        this._damage2 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "bulletsPerShoot":
         this._bulletsPerShoot += int.Parse(param.UpgradeableValue);
         break;
       case "damageForTank":
-        this._damageForTank += float.Parse(param.UpgradeableValue);
+        this._damageForTank += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "distortSpeed":
-        this._distortTime += float.Parse(param.UpgradeableValue);
+        this._distortTime += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "headShotCoef":
-        this._headShotCoef += float.Parse(param.UpgradeableValue);
+        this._headShotCoef += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "fireRate":
         this._fireRate += int.Parse(param.UpgradeableValue);
         break;
       case "spreadAngleMax":
-        this.WeaponAccuracy.SpreadAngleMax += float.Parse(param.UpgradeableValue);
+        this.WeaponAccuracy.SpreadAngleMax += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "spreadAngleMin":
-        this.WeaponAccuracy.SpreadAngleMin += float.Parse(param.UpgradeableValue);
+        this.WeaponAccuracy.SpreadAngleMin += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "spreadAngleDeltaShot":
-        this.WeaponAccuracy.SpreadAngleDeltaShot += float.Parse(param.UpgradeableValue);
+        this.WeaponAccuracy.SpreadAngleDeltaShot += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "spreadAngleDeltaMove":
-        this.WeaponAccuracy.SpreadAngleDeltaMove += float.Parse(param.UpgradeableValue);
+        this.WeaponAccuracy.SpreadAngleDeltaMove += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "spreadAngleDeltaIdle":
-        this.WeaponAccuracy.SpreadAngleDeltaIdle += float.Parse(param.UpgradeableValue);
+        this.WeaponAccuracy.SpreadAngleDeltaIdle += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "distortSound":
         this._distortSoundPath = param.UpgradeableValue;
@@ -228,7 +228,7 @@ public class ShooterSubWeaponData
         break;
       case "instaKillChance":
         // Unlike the other numeric stats, this one is overwritten rather than increased.
-        this._instaKillChance = float.Parse(param.UpgradeableValue);
+        this._instaKillChance = float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
     }
   }
