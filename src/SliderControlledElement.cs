@@ -90,7 +90,10 @@ public class SliderControlledElement : BaseControlledElement
 
             curPOINTER_INFO.evt = POINTER_INFO.INPUT_EVENT.PRESS;
             curPOINTER_INFO.targetObj = _knob;
-            _knob.OnInput(ref curPOINTER_INFO);
+            if (_knob != null)
+            {
+                _knob.OnInput(ref curPOINTER_INFO);
+            }
 
             // The knob is sent a press before the value changes and a drag after, so the slider
             // handles the step as a user drag. At 50 fixed steps per second and Speed 0.2, one
@@ -98,7 +101,10 @@ public class SliderControlledElement : BaseControlledElement
             _slider.Value += UnityEngine.Time.fixedDeltaTime * Speed * (increase ? 1f : -1f);
 
             curPOINTER_INFO.evt = POINTER_INFO.INPUT_EVENT.DRAG;
-            _knob.OnInput(ref curPOINTER_INFO);
+            if (_knob != null)
+            {
+                _knob.OnInput(ref curPOINTER_INFO);
+            }
         }
     }
 
