@@ -313,10 +313,9 @@ public class SpyMissionHelper
 		{
 			float random = UnityEngine.Random.value;
 			float maxChance = 0;
-			// The total weight sums only the first _countOfMaps prizes, so at least that many
-			// prize entries must exist. Chances 1, 1 and 2 give cumulative thresholds of 0.25, 0.5
-			// and 1.0.
-			for(int i=0; i<_countOfMaps; i++)
+			// The total weight sums every prize entry. Chances 1, 1 and 2 give cumulative
+			// thresholds of 0.25, 0.5 and 1.0.
+			for(int i=0; i<SpyPrizes.Count; i++)
 			{
 				maxChance += SpyPrizes[i].chance;
 			}

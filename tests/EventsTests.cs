@@ -152,7 +152,7 @@ public class EventsTests
 		KillAll<AIBehaviour>();
 		EngineLoop.Frames(60);
 		Transform spy = ((WinLoseMenu)UnityEngine.Object.FindObjectOfType(typeof(WinLoseMenu))).transform.Find("Offset/Default/Spy");
-		Assert.Equal("Axis SPY Is Down! Next time find that SUPER SPY!", spy.Find("SpyText").GetComponent<SpriteText>().Text);
+		Assert.Equal(WinLoseProcessor.FindSuperSpy ? "Axis Super Spy Is Down! Good Work Solider!" : "Axis SPY Is Down! Next time find that SUPER SPY!", spy.Find("SpyText").GetComponent<SpriteText>().Text);
 		Assert.Equal(reward.ToString(), spy.Find("Rewards/AxText").GetComponent<SpriteText>().Text);
 	}
 
