@@ -123,7 +123,7 @@ public class StationaryGunMaxon : StationaryGun
 
             base.PerformSingleShot(shotRay, damageMultiplier, tag, layerMask);
                         
-            _theAnimation.Play(_shots[_lastShootBarrelIdx].name, PlayMode.StopAll);
+            _theAnimation.Play(_shots[_lastShootBarrelIdx].name, PlayMode.StopSameLayer);
         }
     }
 
