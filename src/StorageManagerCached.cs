@@ -105,9 +105,10 @@ public sealed class StorageManagerCached {
         try {
            // If the file does not parse to this dictionary type, the cast gives null and the next
            // line throws, which is reported as a failed load.
-           _serializedData = StorageManager.ReadXmlFromLocation(Path.Combine(AJavaTools.GameInfo.GetFilesPath(),fileName), typeof(XmlDictionary<string,string>)) as XmlDictionary<string,string>;
+           XmlDictionary<string,string> loadedData = StorageManager.ReadXmlFromLocation(Path.Combine(AJavaTools.GameInfo.GetFilesPath(),fileName), typeof(XmlDictionary<string,string>)) as XmlDictionary<string,string>;
            
-            string fileVersion = _serializedData[SAVE_VERSION_PROPERTY];
+            string fileVersion = loadedData[SAVE_VERSION_PROPERTY];
+            _serializedData = loadedData;
             // A version mismatch empties the data but still reports success, so LoadAll does not
             // fall back to the backups and the game starts empty.
             if( ! fileVersion.Equals(SAVE_VERSION_VALUE) ) {
@@ -135,7 +136,7 @@ public sealed class StorageManagerCached {
 
         if( !Load(SAVE_FILENAME) ) {
             // A negative delta means backup1 was written before backup2, so the newer backup2 is
-            // tried first. If both backups fail, the data from the failed main load is kept as it
+            // tried first. If both backups fail, the data held before loading is kept as it
             // stands.
             if( GetDeltaTimeBetweenFiles(SAVE_BACKUP1_FILENAME, SAVE_BACKUP2_FILENAME).TotalSeconds < 0) {
 		            success = Load(SAVE_BACKUP2_FILENAME) || Load(SAVE_BACKUP1_FILENAME);    // Loads (2,1) if failed
