@@ -42,6 +42,7 @@ namespace Syleren.AIHuman
 		private ERunningMode	_mode;
 		private EStrafeDirections _strafingDir;
 		private EPhase			_phase;
+		private Coroutine		_shootingCoroutine;
 
 		public AIHumanState_AdvanceToFP( AIHumanFirePoint_Base FP, EAdvanceType advanceType)
 		{
@@ -145,6 +146,11 @@ namespace Syleren.AIHuman
 		public override void Exit()
 		{
 			Beh.Hivemind.ReleaseAdvanceTicket(Beh);
+			if (_shootingCoroutine != null)
+			{
+				Beh.StateMachine.StopCoroutine(_shootingCoroutine);
+				_shootingCoroutine = null;
+			}
 			Beh.NavAgent.enabled = false;
 			Beh.Crouching(false);
 		}
@@ -182,9 +188,13 @@ namespace Syleren.AIHuman
 					}
 					Beh.Model.StartShootingLooped(AIHuman_ShootPoseType.PoseStanding);
 					Beh.Model.StartIdle(AIHuman_ShootPoseType.PoseWalk, 0.0f);
-					// Each entry into ShootStrafe starts a new shooting coroutine; it keeps firing
-					// until _mode leaves ShootStrafe, checked after each shot and wait.
-					Beh.StateMachine.StartCoroutine(ShootingLoop());
+					// Each entry into ShootStrafe starts a new shooting coroutine, replacing any previous
+					// one; it keeps firing until _mode leaves ShootStrafe, checked after each shot and wait.
+					if (_shootingCoroutine != null)
+					{
+						Beh.StateMachine.StopCoroutine(_shootingCoroutine);
+					}
+					_shootingCoroutine = Beh.StateMachine.StartCoroutine(ShootingLoop());
 					break;
 			}
 			_mode = new_mode;
