@@ -261,6 +261,7 @@ namespace Syleren.AIHuman
                 // если мы померли
                 if (!Beh.IsAlive)
                 {
+                    _flyDir = FLY_DIRECTION.DEAD;
                     // для нескованных - бахаемся с анимацой
                     if (!Beh.Freezed)
                     {
