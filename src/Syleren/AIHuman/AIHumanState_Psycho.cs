@@ -25,6 +25,7 @@ namespace Syleren.AIHuman
 		private Vector3 _lookAtPoint = Vector3.zero;
         private bool _psychoEnd;
         private string _debugString = "?";
+        private Coroutine _shootingCoroutine;
         #endregion
 
         #region Public and protected members
@@ -45,7 +46,7 @@ namespace Syleren.AIHuman
             Singleton.AchievementsManager.ConfuseEnemy();
             Beh.Model.StartIdle(AIHuman_ShootPoseType.PoseStanding);
 
-            Beh.StateMachine.StartCoroutine(ShootingLoop());
+            _shootingCoroutine = Beh.StateMachine.StartCoroutine(ShootingLoop());
 
             Beh.Model.StartApplyAimAngle();
             Beh.StartPsycho(_shootingDuration);
@@ -147,9 +148,12 @@ namespace Syleren.AIHuman
 
         public override void Exit()
         {
-            // StopCoroutine by name only stops coroutines started by name. ShootingLoop was
-            // started from the IEnumerator, so this call may leave it running.
-            Beh.StateMachine.StopCoroutine("ShootingLoop");
+            // ShootingLoop is stopped through the handle returned when it was started.
+            if (_shootingCoroutine != null)
+            {
+                Beh.StateMachine.StopCoroutine(_shootingCoroutine);
+                _shootingCoroutine = null;
+            }
             Beh.Model.EndApplyAimAngle();
             Beh.Weapon.OnShootingEnd();
             Beh.EndPsycho();
