@@ -33,6 +33,8 @@ namespace Syleren.AIHuman
 
         string _debugString = "?";
 
+        Coroutine _shootingCoroutine;
+
         #endregion
 
         #region Public and protected members
@@ -158,7 +160,7 @@ namespace Syleren.AIHuman
                 _needStartShooting = false;
                 // The coroutine is started from Tick rather than the animation callback, so it
                 // starts on the state machine's next update.
-                Beh.StateMachine.StartCoroutine(ShootingLoop());
+                _shootingCoroutine = Beh.StateMachine.StartCoroutine(ShootingLoop());
             }
 
             if (_coverSitting)
@@ -355,7 +357,8 @@ namespace Syleren.AIHuman
 
         public override void Exit()
         {
-            Beh.StateMachine.StopCoroutine("ShootingLoop");
+            if (_shootingCoroutine != null) Beh.StateMachine.StopCoroutine(_shootingCoroutine);
+            _shootingCoroutine = null;
             // The shooting ticket is released on every exit, including an interrupted burst.
             Beh.Hivemind.ReleaseShootingTicket(Beh);
             Beh.Model.EndApplyAimAngle();
