@@ -33,6 +33,8 @@ namespace Syleren.AIHuman
 
         string _debugString = "?";
 
+        Coroutine _shootingCoroutine;
+
         #endregion
 
         #region Public and protected members
@@ -96,7 +98,7 @@ namespace Syleren.AIHuman
             if (_needStartShooting)
             {
                 _needStartShooting = false;
-                Beh.StateMachine.StartCoroutine(ShootingLoop());
+                _shootingCoroutine = Beh.StateMachine.StartCoroutine(ShootingLoop());
             }
 
             if (_startShooting)
@@ -230,7 +232,7 @@ namespace Syleren.AIHuman
                         _points = GetNewShootingPoints();
                     }
                     _lookAtPoint = _points[0];
-                    yield return PauseWrapper(new WaitForSeconds(1.0f / _stationaryGun.WeaponData.FireRate));
+                    yield return PauseWrapper(new WaitForSeconds(60.0f / _stationaryGun.WeaponData.FireRate));
                 }
                 else
                 {
@@ -393,7 +395,8 @@ namespace Syleren.AIHuman
 
         public override void Exit()
         {
-            Beh.StateMachine.StopCoroutine("ShootingLoop");
+            if (_shootingCoroutine != null) Beh.StateMachine.StopCoroutine(_shootingCoroutine);
+            _shootingCoroutine = null;
             Beh.transform.parent = _lastParent;
 
             Beh.Weapon.SwitchPhysics(false);
