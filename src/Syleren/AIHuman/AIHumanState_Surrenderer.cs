@@ -20,6 +20,7 @@ namespace Syleren.AIHuman {
         /// </summary>
         private float _releaseFirePointTimer = 10.0f;
         private bool _showGlowRed;
+        private Coroutine _surrenderRoutine;
 
 		public AIHumanState_Surrenderer(bool showGlowRed)
 		{
@@ -44,7 +45,7 @@ namespace Syleren.AIHuman {
 
             Beh.Model.DoSurrenderStand( delegate()
                 {
-                    Beh.StateMachine.StartCoroutine( this.Surrending() );
+                    _surrenderRoutine = Beh.StateMachine.StartCoroutine( this.Surrending() );
                 } );
 
 			Singleton.SoundManager.PlaySound(SoundManager.SOUND_ENEMY_SURRENDER, Beh.transform.position);
@@ -171,7 +172,11 @@ namespace Syleren.AIHuman {
 
         public override void Exit()
         {
-            Beh.StateMachine.StopCoroutine( "Surrending" );
+            if (_surrenderRoutine != null)
+            {
+                Beh.StateMachine.StopCoroutine( _surrenderRoutine );
+                _surrenderRoutine = null;
+            }
 
 			if (_showGlowRed)
 				Beh.EndPsycho();
