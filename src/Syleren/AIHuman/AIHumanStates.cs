@@ -23,6 +23,7 @@ namespace Syleren.AIHuman
 		private static int _countBurning = 0;
 		private bool _canMove = true;
 		private bool _lastCanMove;
+		private bool _waitForFirePointStarted = false;
 
 		private AIHumanState_Base.StateTypeAfterEffect _stateTypeAfterEffect;
 
@@ -58,7 +59,7 @@ namespace Syleren.AIHuman
 				fail_find_target = Beh.NavAgent.Raycast(next_target, out hit);
 				res = next_target;
 				if (fail_find_target) {
-					fail_find_target = count > 300;
+					fail_find_target = count <= 300;
 				}
 			}
 			while(fail_find_target);
@@ -200,14 +201,16 @@ namespace Syleren.AIHuman
 			{
 				if (_currentBurningTime <= 0)
 				{
-					// This branch is reached on every Tick after the time runs out, so each Tick
-					// past that point starts another coroutine.
+					// This branch is reached on every Tick after the time runs out; the coroutine
+					// is started only on the first of those Ticks.
 					Beh.NavAgent.Stop();
 					EAdvanceType EAdvanceType = EAdvanceType.AdvanceAny;
 					AIHumanFirePoint_Base newFP = Beh.CurrentFP;
 					if (newFP != null)
 					{
+						if (!_waitForFirePointStarted)
 						{
+							_waitForFirePointStarted = true;
 							Beh.StateMachine.StartCoroutine(WaitAndMoveToFirePoint(1.5f, newFP, EAdvanceType));
 						}
 					}
