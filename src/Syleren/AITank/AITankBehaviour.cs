@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 using UnityEngine;
@@ -142,8 +143,8 @@ public class AITankBehaviour : AIBehaviour
         _needDestroy = false;
         _spawnExplosion = false;
 
-        // Both audio sources are made only when EngineSound is set. StartTreadsSound,
-        // StopTreadsSound and Freeze use them without a null check, so a tank with no engine sound
+        // Both audio sources are made only when EngineSound is set. StartTreadsSound and
+        // StopTreadsSound use them without a null check, so a tank with no engine sound
         // must never reach those calls.
         if (EngineSound != string.Empty)
         {
@@ -343,8 +344,11 @@ public class AITankBehaviour : AIBehaviour
     /// </summary>
     private IEnumerator Freeze(float duration)
     {
-        _engineAudioSource.Stop(1.0f);
-        StopTreadsSound();
+        if (_engineAudioSource != null)
+        {
+            _engineAudioSource.Stop(1.0f);
+            StopTreadsSound();
+        }
 
         Model.StartFreeze();
 
@@ -359,7 +363,10 @@ public class AITankBehaviour : AIBehaviour
 
         _freezed = false;
 
-        Singleton.SoundManager.PlaySound(_engineAudioSource, EngineSound, 1.0f);
+        if (_engineAudioSource != null)
+        {
+            Singleton.SoundManager.PlaySound(_engineAudioSource, EngineSound, 1.0f);
+        }
     }
 
     protected IEnumerator DeactivateScreenCam()
@@ -894,17 +901,17 @@ public class AITankBehaviour : AIBehaviour
             else
             if (xmlAttr.Name == "time")
             {
-                commandParams.time = float.Parse(xmlAttr.Value);
+                commandParams.time = float.Parse(xmlAttr.Value, CultureInfo.InvariantCulture);
             }
             else
             if (xmlAttr.Name == "index_trajectory")
             {
-                commandParams.paramFloat1 = float.Parse(xmlAttr.Value);
+                commandParams.paramFloat1 = float.Parse(xmlAttr.Value, CultureInfo.InvariantCulture);
             }
             else
             if (xmlAttr.Name == "index_point")
             {
-                commandParams.paramFloat2 = float.Parse(xmlAttr.Value);
+                commandParams.paramFloat2 = float.Parse(xmlAttr.Value, CultureInfo.InvariantCulture);
             }
             else
             if (xmlAttr.Name == "forward")
@@ -924,7 +931,7 @@ public class AITankBehaviour : AIBehaviour
             else
             if (xmlAttr.Name == "wait_time")
             {
-                commandParams.paramFloat3 = float.Parse(xmlAttr.Value);
+                commandParams.paramFloat3 = float.Parse(xmlAttr.Value, CultureInfo.InvariantCulture);
             }
             else
             if (xmlAttr.Name == "command_id")
@@ -941,11 +948,11 @@ public class AITankBehaviour : AIBehaviour
             }
             else if (xmlAttr.Name == "pt1_weight")
             {
-                commandParams.paramFloat1 = float.Parse(xmlAttr.Value);
+                commandParams.paramFloat1 = float.Parse(xmlAttr.Value, CultureInfo.InvariantCulture);
             }
             else if (xmlAttr.Name == "pt2_weight")
             {
-                commandParams.paramFloat2 = float.Parse(xmlAttr.Value);
+                commandParams.paramFloat2 = float.Parse(xmlAttr.Value, CultureInfo.InvariantCulture);
             }
             else
             if (xmlAttr.Name == "effect")
@@ -964,7 +971,7 @@ public class AITankBehaviour : AIBehaviour
             else
             if (xmlAttr.Name == "count_point")
             {
-                commandParams.paramFloat1 = float.Parse(xmlAttr.Value);
+                commandParams.paramFloat1 = float.Parse(xmlAttr.Value, CultureInfo.InvariantCulture);
             }
             else
                 if (xmlAttr.Name == "tut_type")
