@@ -44,8 +44,7 @@ namespace Syleren.Player
 			
 			ObstacleTrigger.Reaction reaction = _obstacle.GetObstacleReaction(true);
 			
-			// Reactions not listed play no animation, so _finished is never set and the state
-			// keeps moving forward.
+			// Reactions not listed play no animation, so the preparation finishes at once.
 			switch(reaction)
 			{
 				case ObstacleTrigger.Reaction.Dodge50cm:
@@ -56,6 +55,10 @@ namespace Syleren.Player
 				case ObstacleTrigger.Reaction.Dodge25cm:
 				case ObstacleTrigger.Reaction.Hit25cm:
 					Beh._theModel.DoPrepareJumpSmallWall(_leftHand, animationFactor, delegate{_finished = true;});
+					break;
+
+				default:
+					_finished = true;
 					break;
 			}
 		}
