@@ -61,9 +61,10 @@ namespace Syleren.Player
               Beh.RunningSpeed = Beh.Params.RunningParameters.MinSpeedForward;
             });
       break;
-      // Reactions not listed get no animation, so _finished never becomes true in Enter and the
-      // state keeps moving the player until something else changes it.
+      // Reactions not listed get no animation, so the state finishes at once and the next Tick
+      // moves on to State_RUN.
       default:
+        _finished = true;
         Beh.RunningSpeed = Beh.Params.RunningParameters.MinSpeedForward;
         break;
       }
