@@ -39,9 +39,9 @@ namespace Syleren.Player
         _singleShotFinished = false;
         Beh._theModel.DoSingleShot(Pose == EPose.SCOPE, PlayerWeaponRoot.CurrentWeaponBehaviour.WeaponType, PlayerWeaponRoot.CurrentWeaponBehaviour.RecoilAnimationType, delegate { _singleShotFinished = true; });
       }
-      // The delay is reset after the first shot, which also overwrites the value that was carried
-      // in.
-      _shotDelayTimer = PlayerWeaponRoot.CurrentWeaponBehaviour.ShotDelay();
+      // The delay is reset after the first shot; a carried delay that has not run out is kept.
+      if (_shotDelayTimer <= 0 || !PlayerWeaponRoot.CurrentWeaponBehaviour.IsAutomatic || PlayerWeaponRoot.CurrentWeaponBehaviour.IsLoopedAnimation)
+        _shotDelayTimer = PlayerWeaponRoot.CurrentWeaponBehaviour.ShotDelay();
     }
     public override void Tick()
     {
