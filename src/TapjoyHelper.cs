@@ -10,14 +10,25 @@ public class TapjoyHelper : MonoBehaviour
 {
 
     /// <summary>
-    /// Handlers are added in the constructor, so each constructed instance adds another set to
+    /// Handlers are added in Awake and removed in OnDestroy, so only live instances receive
     /// these events.
     /// </summary>
     public TapjoyHelper()
     {
+    }
+
+    void Awake()
+    {
         VideoAds.VideoAdsAwarded += HandleVideoAdsAward;
         KInvite.RewardsReceived += OnKInviteRewardsReceived;
         SponsorPay.RewardsReceived += OnSponsorPayRewardsReceived;
+    }
+
+    void OnDestroy()
+    {
+        VideoAds.VideoAdsAwarded -= HandleVideoAdsAward;
+        KInvite.RewardsReceived -= OnKInviteRewardsReceived;
+        SponsorPay.RewardsReceived -= OnSponsorPayRewardsReceived;
     }
     
     private void OnSponsorPayRewardsReceived(object sender, RewardsReceivedEventArgs e)
