@@ -101,6 +101,7 @@ public class TeslaCoilWeaponBehaviour : PlayerWeaponBehaviour
     {
         CancelAllEffects();
         IsPlayerShooting = false;
+        StopCoroutine("ShootCoroutine");
     }
 
     IEnumerator ShootCoroutine(float delayTime)
