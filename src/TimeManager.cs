@@ -21,6 +21,9 @@ public class TimeManager : MonoBehaviour {
 			if (!_exists) {
 				// try to find TimeManager instance first
 				if (FindObjectOfType(typeof(TimeManager)) != null) {
+					_instance = (TimeManager)FindObjectOfType(typeof(TimeManager));
+					_exists = true;
+					return _instance;
 				}
 
 				GameObject go = new GameObject(TIME_MANAGER_OBJECT_NAME);
@@ -80,6 +83,8 @@ public class TimeManager : MonoBehaviour {
 	public static void Reset () {
 		Instance._timeScale = 1;
 		Instance._gameplayTimeScale = Instance._timeScale;
+		if (Instance._physicsFixedTimeStep >= 0)
+			Time.fixedDeltaTime = Instance._physicsFixedTimeStep;
 		Instance._physicsFixedTimeStep = -1;
 		Instance._targetTimeLeft = 0;
 		Instance._targetTimeScale = MIN_TIME_SCALE;
