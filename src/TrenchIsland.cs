@@ -36,6 +36,9 @@ public class TrenchIsland : MonoBehaviour
     {
         int intersections = 0;
         Vector3 unreachablePoint = Vector3.zero;
+        Vector3 boxLeftBottom;
+        Vector3 boxRightTop;
+        CalculateBoundingBoxProjectionCorners(ref polygonPoints, out boxLeftBottom, out boxRightTop);
 
         // If the ray passes within 0.001 squared distance (about 0.03 units) of a vertex, the
         // crossing count is unreliable, so another random direction is tried. After 19 attempts
@@ -45,7 +48,7 @@ public class TrenchIsland : MonoBehaviour
         {
             bool hitedEdge = false;
             intersections = 0;
-            unreachablePoint = new Vector3(UnityEngine.Random.Range(0, 1000), 0, UnityEngine.Random.Range(0, 1000));
+            unreachablePoint = new Vector3(boxRightTop.x + UnityEngine.Random.Range(1, 1000), 0, boxRightTop.z + UnityEngine.Random.Range(1, 1000));
 
             for (int i = 0; i < polygonPoints.Length; i++)
             {
@@ -386,7 +389,7 @@ public class TrenchIsland : MonoBehaviour
         // Vertices are built directly from the border point coordinates. The object is put at the
         // origin so the collider lines up with them.
         transform.position = Vector3.zero;
-        transform.localRotation = Quaternion.Inverse(transform.rotation);
+        transform.rotation = Quaternion.identity;
     }
 
     /// <summary>
