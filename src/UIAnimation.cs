@@ -67,7 +67,7 @@ public abstract class UIAnimation : MonoBehaviour
     public UIAnimation RunAnimation()
     {
 		// Calling this on a running animation does nothing, so it never restarts midway.
-		if( enabled || _isEnabled )
+		if( _isEnabled )
 		{
 			return this;
 		}
