@@ -32,7 +32,10 @@ public class UIAnimationTypingText : UIAnimation
 	// Finish and full text
 	public override void Finish()
 	{
-		SetText(_length);
+		if (_text != null)
+		{
+			SetText(_length);
+		}
 		
 		base.Finish();
 	}
