@@ -139,12 +139,12 @@ public class UpgradeStats : MonoBehaviour
                 // x0 + 3.5w.
                 posXline += upgradePointWidth / 2f;
 
-                upgradePrefab = MapFlowScript.Campaign.GetPrefabFromCache(UPGRADE_POINT_PREFAB + point.Type + ".prefab");
+                upgradePrefab = MapFlowScript.Campaign != null ? MapFlowScript.Campaign.GetPrefabFromCache(UPGRADE_POINT_PREFAB + point.Type + ".prefab") : null;
                 GameObject go = null;
                 if (upgradePrefab != null)
                     go = Instantiate(upgradePrefab) as GameObject;
                 else
-                    go = Utils.LoadAndInstantiateAssetByPath(UPGRADE_POINT_PREFAB);
+                    go = Utils.LoadAndInstantiateAssetByPath(UPGRADE_POINT_PREFAB + point.Type + ".prefab");
 
                 Utils.SetLayerToRenderers(go, Const.GUILayer);
                 // The first and last points of the row are kept so the connecting line can be
