@@ -75,7 +75,8 @@ public class UpgradeTree : MonoBehaviour
 		for (int i = 0; i < upgrade.UpgradePoints.Count; i++)
 		{
 			UpgradePoint upgradePoint = upgrade.UpgradePoints[i];
-			point = MapFlowScript.Campaign.GetPrefabFromCache(UPGRADE_POINT_PREFAB + upgradePoint.Type + ".prefab");
+			if (MapFlowScript.Campaign != null)
+				point = MapFlowScript.Campaign.GetPrefabFromCache(UPGRADE_POINT_PREFAB + upgradePoint.Type + ".prefab");
 
 			GameObject pointGO = null;
 			if (point != null)
