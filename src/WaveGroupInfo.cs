@@ -184,11 +184,11 @@ public class WaveGroupInfo  : MonoBehaviour
     }
 
     /// <summary>
-    /// isChecked is ignored: the title and score always get the checked colour.
+    /// isChecked selects the checked or unchecked colour for the title and score.
     /// </summary>
     public void WaveGroupChecked(bool isChecked)
     {
-        var color = GroupNameCheckedColor;
+        var color = isChecked ? GroupNameCheckedColor : GroupNameUncheckedColor;
 
         Utils.InitSpriteTextColor(
             _titleOffset,
