@@ -686,7 +686,7 @@ public class WeaponManager
     /// </summary>
     private void SetForWeaponUpgradedParametersById(int id, List<string> upgradedPoints)
     {
-        PlayerWeaponData weapon = GetWeaponById(id);
+        PlayerWeaponData weapon = GetWeaponById(id) ?? GetTurretById(id);
         UpgradeData upgrade = GetItemUpgradeById(id);
         if (upgrade != null && upgradedPoints != null && upgradedPoints.Count > 0)
         {
@@ -700,7 +700,7 @@ public class WeaponManager
 
     private void SetForWeaponUpgradedParametersById(int id, string upgradedPoint)
     {
-        PlayerWeaponData weapon = GetWeaponById(id);
+        PlayerWeaponData weapon = GetWeaponById(id) ?? GetTurretById(id);
         UpgradeData upgrade = GetItemUpgradeById(id);
         if (upgrade != null)
         {
@@ -846,8 +846,13 @@ public class WeaponManager
                     int j = 1;
                     for (; j < maxWeight.Length; j++)
                     {
+                        if (weight < maxWeight[j])
+                        {
+                            maxWeight[j - 1] = weight;
+                            break;
+                        }
                         maxWeight[j - 1] = maxWeight[j];
-                        if (weight < maxWeight[j] || j == maxWeight.Length - 1)
+                        if (j == maxWeight.Length - 1)
                         {
                             maxWeight[j] = weight;
                             break;
@@ -911,8 +916,13 @@ public class WeaponManager
                     int j = 1;
                     for (; j < minWeight.Length; j++)
                     {
+                        if (weight > minWeight[j])
+                        {
+                            minWeight[j - 1] = weight;
+                            break;
+                        }
                         minWeight[j - 1] = minWeight[j];
-                        if (weight > minWeight[j] || j == minWeight.Length - 1)
+                        if (j == minWeight.Length - 1)
                         {
                             minWeight[j] = weight;
                             break;
