@@ -2,17 +2,22 @@ using UnityEngine;
 
 public class WeaponParametersTemp : IWeaponParameters
 {
+    private static Transform offsetAppliedDummy;
+
     public Transform FireDummy
     {
         get
         {
-            // Every read moves the shared hand dummy by -0.5 in x and +0.2 in z, so the offset
-            // builds up with each access.
+            // The shared hand dummy is moved by -0.5 in x and +0.2 in z once per dummy instance.
             Transform tr = Utils.FindTransform(PlayerRoot.Instance.transform, "dummy_assault_right_hand");
-            Vector3 pos = tr.localPosition;
-            pos.x -= 0.5f;
-            pos.z += 0.2f;
-            tr.localPosition = pos;
+            if (tr != offsetAppliedDummy)
+            {
+                Vector3 pos = tr.localPosition;
+                pos.x -= 0.5f;
+                pos.z += 0.2f;
+                tr.localPosition = pos;
+                offsetAppliedDummy = tr;
+            }
 
             return tr;
         }
