@@ -118,6 +118,7 @@ public class WinLoseProcessor : MonoBehaviour
 					RewardXP = 0;
 					RewardSoftCurrency = 0;
 					RewardGrenades = 0;
+					RewardMedkits = 0;
 
 					LastLevelProgression = new LevelProgressionInformation();
 				
