@@ -160,7 +160,7 @@ public class XRayPlayerWeaponData : PlayerWeaponData
   public override BaseWeaponBehaviour InitWeapon(GameObject weaponModel)
   {
     XRayWeaponBehaviour weaponBehaviour = weaponModel.AddComponent<XRayWeaponBehaviour>();
-    weaponBehaviour.Init((PlayerWeaponData) this);
+    weaponBehaviour.Init(this);
     return (BaseWeaponBehaviour) weaponBehaviour;
   }
 
