@@ -34,7 +34,7 @@ public class Zeus : MonoBehaviour
 	{
 		get
 		{
-			return _instance.DebugAlwaysMainSettings;
+			return (_instance == null) ? false : _instance.DebugAlwaysMainSettings;
 		}
 	}
 	
@@ -42,7 +42,7 @@ public class Zeus : MonoBehaviour
 	{
 		get
 		{
-			return _instance.DebugAlwaysSecondSettings;
+			return (_instance == null) ? false : _instance.DebugAlwaysSecondSettings;
 		}
 	}
 	
@@ -50,7 +50,7 @@ public class Zeus : MonoBehaviour
 	{
 		get
 		{
-			return _instance.DebugAlwaysMaxThunder;
+			return (_instance == null) ? false : _instance.DebugAlwaysMaxThunder;
 		}
 	}
 	
@@ -73,7 +73,7 @@ public class Zeus : MonoBehaviour
 	private void Awake()
 	{
 		// On quality settings without rain the object removes itself before _instance is set, so
-		// the static debug getters would dereference null.
+		// the static debug getters return false when it is null.
 		if( !SylerenQualityRenderSettings.UseRain )
 		{
 			Destroy( gameObject );
