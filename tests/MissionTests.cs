@@ -201,6 +201,26 @@ public class MissionTests
 		Assert.Equal(FlowTypes.ShootingFlow, PlayerRoot.CurrentFlowType);
 	}
 
+	/// <summary>The same start cutscene on a device whose locale writes decimals with a comma: its start times
+	/// (cutscenes_descr.xml, "0.1" and "1.9") are read as written, so it plays and then play begins.</summary>
+	[Fact]
+	public void StartCutscenePlaysOnACommaDecimalLocale()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+		try
+		{
+			TestWorld.LoadMission("mission102", 10);
+			Assert.Equal(FlowTypes.CutsceneFlow, PlayerRoot.CurrentFlowType);
+			EngineLoop.Frames(90);
+			Assert.Equal(FlowTypes.ShootingFlow, PlayerRoot.CurrentFlowType);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
 	/// <summary>mission102's first stage sends a plane that drops two paratroops (ackack_descr.xml: paratroop_drop);
 	/// only those shot as they fall count as killed, not those that land; the stage completes only with half of the
 	/// plane and its paratroops shot down (unshot, they land while the plane flies off).</summary>
