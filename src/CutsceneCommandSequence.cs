@@ -196,8 +196,8 @@ public class CutsceneCommandSequence
 
                     if (curCommand.commandName == "Slomo")
                     {
-                        TimeManager.RunSlomoEffectImmediately(float.Parse(curCommand.parameter));
-                        GameMessenger.Send(GameMessenger.Messages.SlomoRun, float.Parse(curCommand.parameter));
+                        TimeManager.RunSlomoEffectImmediately(float.Parse(curCommand.parameter, CultureInfo.InvariantCulture));
+                        GameMessenger.Send(GameMessenger.Messages.SlomoRun, float.Parse(curCommand.parameter, CultureInfo.InvariantCulture));
                     }
                 }
                 else
