@@ -67,7 +67,7 @@ public class CutsceneAnimationCommandInterpreter : UnityEngine.MonoBehaviour
         if (target != null)
         {
             float transitionTime = 1.0f;
-            bool result = float.TryParse(time, out transitionTime);
+            bool result = float.TryParse(time, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out transitionTime);
             if (!result)
                 transitionTime = 1f;
 
