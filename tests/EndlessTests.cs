@@ -143,6 +143,21 @@ public class EndlessTests
 		Assert.Equal(factor, algorithm.Calculate(1f, source, calc), 3);
 	}
 
+	// Two planes downed in the same physics step (one explosion) are a multi-kill: the second scores x(1 + 0.5 * 2).
+	[Fact]
+	public void ArcadeMultiKillCountsKillsInTheSameStep()
+	{
+		TestWorld.Fresh();
+		MultiKillScoreAlgorithm algorithm = new MultiKillScoreAlgorithm();
+		algorithm.Init(Config("ScoreAlgorithms.xml", "ScoreAlgorithms/ScoreAlgorithm[@id='MultiKillFactor']"));
+		SourceInfo source = new SourceInfo();
+		source.Set(Vector3.zero, "Bomber", 0);
+		CalculatorInfo calc = new CalculatorInfo();
+		calc.Set(Vector3.zero, 0);
+		Assert.Equal(1f, algorithm.Calculate(1f, source, calc), 3);
+		Assert.Equal(2f, algorithm.Calculate(1f, source, calc), 3);
+	}
+
 	// Job 19: timed windows (BaseTimingInfo) by period.
 	[Theory]
 	[InlineData("once", "", "01/10/2014 00:00:00", "01/17/2014 00:00:00", "2014-01-12 10:00", true)]
