@@ -31,6 +31,19 @@ public class CoreTests
 		Assert.Equal(coins + 150, Singleton.PlayerData.SoftCurrency);
 	}
 
+	// A saved turret ID that names no turret of Weapons.xml still loads, with the config's default turret.
+	[Fact]
+	public void SavedTurretThatNoLongerExistsLoadsTheDefaultTurret()
+	{
+		TestWorld.Start(5);
+		int turret = Singleton.PlayerData.PrimaryTurret.Id;
+		StorageManagerCached.WriteCached("Player.PrimaryTurretId", 999);
+		StorageManagerCached.Flush();
+
+		Relaunch();
+		Assert.Equal(turret, Singleton.PlayerData.PrimaryTurret.Id);
+	}
+
 	[Fact]
 	public void SaveOfAnotherVersionIsCleared()
 	{
