@@ -1730,8 +1730,7 @@ public class PlayerDataImpl : PlayerData
         if (PrimaryTurret != null && !PrimaryTurret.Purchased)
             PrimaryTurret.Purchase();
 
-        _secondaryTurretId = StorageHelper.ReadInt("Player.SecondaryTurretId", _secondaryTurretId);
-        SecondaryTurret = Singleton.WeaponManager.GetTurretById(_secondaryTurretId);
+        SecondaryTurret = Singleton.WeaponManager.GetTurretById(StorageHelper.ReadInt("Player.SecondaryTurretId", _secondaryTurretId)) ?? Singleton.WeaponManager.GetTurretById(_secondaryTurretId);
         if (SecondaryTurret != null && !SecondaryTurret.Purchased)
             SecondaryTurret.Purchase();
 
