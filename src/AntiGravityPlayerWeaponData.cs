@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -57,7 +58,7 @@ public class AntiGravityPlayerWeaponData : ShooterPlayerWeaponData
 
 	/// <summary>
 	/// Numeric upgrades add to the current value rather than replacing it: a floatChance of 0.2
-	/// upgraded by "0.1" becomes 0.3. float.Parse uses the current culture and throws on text it
+	/// upgraded by "0.1" becomes 0.3. float.Parse uses the invariant culture and throws on text it
 	/// can't read.
 	/// </summary>
 	public override void Upgrade(UpgradePoint.UpgradeableParams param)
@@ -66,25 +67,25 @@ public class AntiGravityPlayerWeaponData : ShooterPlayerWeaponData
 		switch (param.Name)
 		{
 		case "damageBuff":
-			_damageBuff += float.Parse(param.UpgradeableValue);
+			_damageBuff += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "aoe":
-			_aoe += float.Parse(param.UpgradeableValue);
+			_aoe += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "secondShotDamage":
-			_secondShotDamage += float.Parse(param.UpgradeableValue);
+			_secondShotDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "floatDuration":
-			_floatDuration += float.Parse(param.UpgradeableValue);
+			_floatDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "floatChance":
-			_floatChance += float.Parse(param.UpgradeableValue);
+			_floatChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "landingDamage":
-			_landingDamage += float.Parse(param.UpgradeableValue);
+			_landingDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "hitDamage":
-			_hitDamage += float.Parse(param.UpgradeableValue);
+			_hitDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		}
 	}
