@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -78,37 +79,37 @@ public class PsychoPlayerWeaponData : PlayerWeaponData
         switch (param.Name)
         {
             case "confuseChance":
-                _confuseChance += float.Parse(param.UpgradeableValue);
+                _confuseChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "aoe":
-                _aoe += float.Parse(param.UpgradeableValue);
+                _aoe += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "confuseDuration":
-                _confuseDuration += float.Parse(param.UpgradeableValue);
+                _confuseDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "grenadeDropChance":
-                _grenadeDropChance += float.Parse(param.UpgradeableValue);
+                _grenadeDropChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "grenadeDropDamage":
-                _grenadeDropDamage += float.Parse(param.UpgradeableValue);
+                _grenadeDropDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "surrenderChance":
-                _surrenderChance += float.Parse(param.UpgradeableValue);
+                _surrenderChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "isLoopedAnimation":
                 _isLoopedAnimation = bool.Parse(param.UpgradeableValue);
                 break;
             case "damage1":
-                _damage1 += float.Parse(param.UpgradeableValue);
+                _damage1 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "damage2":
-                _damage2 += float.Parse(param.UpgradeableValue);
+                _damage2 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "range1":
-                _range1 += float.Parse(param.UpgradeableValue);
+                _range1 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "range2":
-                _range2 += float.Parse(param.UpgradeableValue);
+                _range2 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
         }
     }
