@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -84,22 +85,22 @@ public class FreezePlayerWeaponData : PlayerWeaponData
 		switch (param.Name)
 		{
 		case "freezeTankChance":
-			_freezeTankChance += float.Parse(param.UpgradeableValue);
+			_freezeTankChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "freezeChance":
-			_freezeChance += float.Parse(param.UpgradeableValue);
+			_freezeChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "aoe":
-			_aoe += float.Parse(param.UpgradeableValue);
+			_aoe += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "freezeDuration":
-			_freezeDuration += float.Parse(param.UpgradeableValue);
+			_freezeDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "damageForTank":
-			_damageForTank += float.Parse(param.UpgradeableValue);
+			_damageForTank += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "headShotCoef":
-			_headShotCoef += float.Parse(param.UpgradeableValue);
+			_headShotCoef += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		// The only upgrade that replaces a value; bool.Parse accepts only "true" or "false",
 		// ignoring case.
@@ -107,16 +108,16 @@ public class FreezePlayerWeaponData : PlayerWeaponData
 			_isLoopedAnimation = bool.Parse(param.UpgradeableValue);
 			break;
 		case "damage1":
-			_damage1 += float.Parse(param.UpgradeableValue);
+			_damage1 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "damage2":
-			_damage2 += float.Parse(param.UpgradeableValue);
+			_damage2 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "range1":
-			_range1 += float.Parse(param.UpgradeableValue);
+			_range1 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		case "range2":
-			_range2 += float.Parse(param.UpgradeableValue);
+			_range2 += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
 			break;
 		}
 	}
