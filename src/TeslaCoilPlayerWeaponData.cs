@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -214,56 +215,56 @@ public class TeslaCoilPlayerWeaponData : PlayerWeaponData
         this._maxBounceTargets += int.Parse(param.UpgradeableValue);
         break;
       case "stunChance":
-        this._stunChance += float.Parse(param.UpgradeableValue);
+        this._stunChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "stunDamage":
-        this._stunDamage += float.Parse(param.UpgradeableValue);
+        this._stunDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "stunDuration":
-        this._stunDuration += float.Parse(param.UpgradeableValue);
+        this._stunDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "bounceRadius":
-        this._bounceRadius += float.Parse(param.UpgradeableValue);
+        this._bounceRadius += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "damageMaxHoldTime":
-        this._damageMaxHoldTime += float.Parse(param.UpgradeableValue);
+        this._damageMaxHoldTime += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "lockdown":
         this._lockdown = bool.Parse(param.UpgradeableValue);
         break;
       case "explosionChance":
-        this._explosionChance += float.Parse(param.UpgradeableValue);
+        this._explosionChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "explosionDamage":
-        this._explosionDamage += float.Parse(param.UpgradeableValue);
+        this._explosionDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "explosionRadius":
-        this._explosionRadius += float.Parse(param.UpgradeableValue);
+        this._explosionRadius += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "bounceSpawnChance":
-        this._bounceSpawnChance += float.Parse(param.UpgradeableValue);
+        this._bounceSpawnChance += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "damage":
-        this._damage += float.Parse(param.UpgradeableValue);
+        this._damage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "headShotCoef":
-        this._headShotCoef += float.Parse(param.UpgradeableValue);
+        this._headShotCoef += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "isLoopedAnimation":
         this._isLoopedAnimation = bool.Parse(param.UpgradeableValue);
         break;
       // From here on, the values are replaced rather than added, unlike the stats above.
       case "bounceDamagePercent":
-        this._bounceDamagePercent = float.Parse(param.UpgradeableValue);
+        this._bounceDamagePercent = float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "bounceStun":
         this._bounceStun = bool.Parse(param.UpgradeableValue);
         break;
       case "maxTimeChain":
-        this._maxTimeChain = float.Parse(param.UpgradeableValue);
+        this._maxTimeChain = float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "timeOutChain":
-        this._timeOutChain = float.Parse(param.UpgradeableValue);
+        this._timeOutChain = float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
     }
   }
