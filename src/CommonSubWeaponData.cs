@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -199,22 +200,22 @@ public class CommonSubWeaponData
         {
             // Changing ClipSize by a delta also refills the magazine to the new size.
             case "TimeDischarging":
-                _weaponClip.ClipSize +=float.Parse(param.UpgradeableValue);
+                _weaponClip.ClipSize +=float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "clipSize":
-                _weaponClip.ClipSize += float.Parse(param.UpgradeableValue);
+                _weaponClip.ClipSize += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "phoneFOVInScope":
-                _phoneFOVInScope += float.Parse(param.UpgradeableValue);
+                _phoneFOVInScope += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "tabletFOVInScope":
-                _tabletFOVInScope += float.Parse(param.UpgradeableValue);
+                _tabletFOVInScope += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "spawnProjectileFromCamera":
                 _spawnProjectileFromCamera = bool.Parse(param.UpgradeableValue);
                 break;
             case "reloadSpeed":
-                _reloadTime += float.Parse(param.UpgradeableValue);
+                _reloadTime += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "projectileModel":
                 _projectileModel = param.UpgradeableValue;
@@ -229,22 +230,22 @@ public class CommonSubWeaponData
                 _crosshairModel = param.UpgradeableValue;
                 break;
             case "sideEffectLength":
-                _sideEffectLength += float.Parse(param.UpgradeableValue);
+                _sideEffectLength += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "sideEffectRate":
-                _sideEffectRate += float.Parse(param.UpgradeableValue);
+                _sideEffectRate += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "firstEffectRate":
-                _firstEffectRate += float.Parse(param.UpgradeableValue);
+                _firstEffectRate += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "decreaseDamageWhileUnderEffect":
-                _decreaseDamageWhileUnderEffect += float.Parse(param.UpgradeableValue);
+                _decreaseDamageWhileUnderEffect += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "muzzleFlashModel":
                 _muzzleFlashModelName = param.UpgradeableValue;
                 break;
             case "muzzleFlashScale":
-                _muzzleFlashScale = float.Parse(param.UpgradeableValue);
+                _muzzleFlashScale = float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
             case "specialShootingEffectModel":
                 _specialShootingEffectModel = param.UpgradeableValue;
@@ -286,7 +287,7 @@ public class CommonSubWeaponData
                 SetDamageType(param.UpgradeableValue);
                 break;
             case "delayAfterStopShooting":
-                _delayAfterStopShooting += float.Parse(param.UpgradeableValue);
+                _delayAfterStopShooting += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
                 break;
         }
 
