@@ -75,6 +75,7 @@ namespace Syleren.AIHuman
         private HitDescriptor _deathReason;
         private float _gravityFieldLifetime = 4;
         private AIHumanState_Base.StateTypeAfterEffect _stateTypeAfterEffect;
+        private Coroutine _waitWhileFreezeCoroutine;
 
 
         public AIHumanState_GravityFly(HitDescriptor hitDescriptor, StateTypeAfterEffect stateTypeAfterEffect)
@@ -93,7 +94,7 @@ namespace Syleren.AIHuman
         {
             // Если в замороженном состоянии происходит вход в антигравитационное поле ото активируем корутину ожидания
             // во время заморозки.
-            Beh.StateMachine.StartCoroutine(WaitWhileFreeze());
+            _waitWhileFreezeCoroutine = Beh.StateMachine.StartCoroutine(WaitWhileFreeze());
 
             // если заморожены - то размораживаем аниматор, но не запускаем аниацию полёта - потому что он сам запустится
             if (Beh.Freezed)
@@ -305,9 +306,9 @@ namespace Syleren.AIHuman
             Beh.DamageBuff = 0;
             Beh.Flying = false;
             Beh.StunFlying = false;
-            // Stopping by name only matches coroutines started by name; the one here was started
-            // from an IEnumerator.
-            Beh.StateMachine.StopCoroutine("WaitWhileFreeze");
+            // Stopped through the handle returned when it was started.
+            if (_waitWhileFreezeCoroutine != null)
+                Beh.StateMachine.StopCoroutine(_waitWhileFreezeCoroutine);
         }
 
         public override string DebugString()
