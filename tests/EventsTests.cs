@@ -171,6 +171,19 @@ public class EventsTests
 		Assert.Equal(5, SpyMissionHelper.SpyInfo.RewardCount);
 	}
 
+	// Without an informant the reward is a weighted roll over all of spyMissionsConfig.xml's prizes (chances 0.5,
+	// 0.3 and 0.2), though it lists more prizes (3) than maps (2): the top one, 5 plans, comes too, and then stays.
+	[Fact]
+	public void SpyRewardRollCanWinTheTopPrize()
+	{
+		OpenMapWithBureau();
+		Assert.False(SpyMissionHelper.SpyInfo.MaxChance);
+		for (int i = 0; i < 100 && SpyMissionHelper.SpyInfo.RewardCount != 5; i++)
+			SpyMissionHelper.CalculateSpyReward();
+		Assert.Equal(5, SpyMissionHelper.SpyInfo.RewardCount);
+		Assert.True(SpyMissionHelper.SpyInfo.MaxChance);
+	}
+
 	static void LoadLevel(string name)
 	{
 		TestWorld.Start(30);
