@@ -85,7 +85,7 @@ public class UpgradeTree : MonoBehaviour
 			}
 			else
 			{
-				pointGO = Utils.LoadAndInstantiateAssetByPath(UPGRADE_POINT_PREFAB);
+				pointGO = Utils.LoadAndInstantiateAssetByPath(UPGRADE_POINT_PREFAB + upgradePoint.Type + ".prefab");
 			}
 			Utils.SetLayerToRenderers(pointGO, Const.GUILayer);
 
