@@ -274,7 +274,7 @@ public class TeslaCoilPlayerWeaponData : PlayerWeaponData
     // A new behaviour component is added on every call, so calling this twice on one model leaves
     // two behaviours attached.
     TeslaCoilWeaponBehaviour weaponBehaviour = weaponModel.AddComponent<TeslaCoilWeaponBehaviour>();
-    weaponBehaviour.Init((PlayerWeaponData) this);
+    weaponBehaviour.Init(this);
     return (BaseWeaponBehaviour) weaponBehaviour;
   }
 
