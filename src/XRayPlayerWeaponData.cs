@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -123,25 +124,25 @@ public class XRayPlayerWeaponData : PlayerWeaponData
     switch (param.Name)
     {
       case "aoeDuration":
-        this._aoeDuration += float.Parse(param.UpgradeableValue);
+        this._aoeDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "aoeRadius":
-        this._aoeRadius += float.Parse(param.UpgradeableValue);
+        this._aoeRadius += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "healthTransfer":
-        this._healthTransfer += float.Parse(param.UpgradeableValue);
+        this._healthTransfer += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "xrayDamage":
-        this._xrayDamage += float.Parse(param.UpgradeableValue);
+        this._xrayDamage += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "xrayDebuff":
-        this._xrayDebuff += float.Parse(param.UpgradeableValue);
+        this._xrayDebuff += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "xrayDuration":
-        this._xrayDuration += float.Parse(param.UpgradeableValue);
+        this._xrayDuration += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "fireRate":
-        this._fireRate += float.Parse(param.UpgradeableValue);
+        this._fireRate += float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "isAutomatic":
         this._isAutomatic = bool.Parse(param.UpgradeableValue);
@@ -149,10 +150,10 @@ public class XRayPlayerWeaponData : PlayerWeaponData
       // The area-damage percent and the damage are replaced outright. The other numeric values are
       // added as deltas.
       case "xrayAOEDamagePercent":
-        this._xrayAOEDamagePercent = float.Parse(param.UpgradeableValue);
+        this._xrayAOEDamagePercent = float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
       case "damage":
-        this._damage = float.Parse(param.UpgradeableValue);
+        this._damage = float.Parse(param.UpgradeableValue, CultureInfo.InvariantCulture);
         break;
     }
   }
