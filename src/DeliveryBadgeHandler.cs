@@ -110,9 +110,9 @@ public class DeliveryBadgeHandler : MonoBehaviour
                 _remainingTimeDelivery = TimeSpan.Zero;
             }
 
-            // Only Hours, Minutes and Seconds are shown, so whole days drop out. For example, 1
-            // day 2 h 3 m 4 s displays as 02:03:04.
-            _remainingTimeDeliveryStr = String.Format("{0:00}:{1:00}:{2:00}", _remainingTimeDelivery.Hours,
+            // Total hours are shown, so a remaining time of one day or more keeps the days. For
+            // example, 1 day 2 h 3 m 4 s displays as 26:03:04.
+            _remainingTimeDeliveryStr = String.Format("{0:00}:{1:00}:{2:00}", (int)_remainingTimeDelivery.TotalHours,
                                                                               _remainingTimeDelivery.Minutes,
                                                                               _remainingTimeDelivery.Seconds);
             _timerText.Text = String.Format(_deliveryTimeLocalized, _remainingTimeDeliveryStr);
