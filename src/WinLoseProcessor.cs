@@ -119,6 +119,8 @@ public class WinLoseProcessor : MonoBehaviour
 					RewardSoftCurrency = 0;
 					RewardGrenades = 0;
 					RewardMedkits = 0;
+					RewardAxisCurrency = 0;
+					RewardHardCurrency = 0;
 
 					LastLevelProgression = new LevelProgressionInformation();
 				
