@@ -298,6 +298,7 @@ namespace Syleren.AIHuman
 		}
 		
 		private AIHumanHivemind.ChargeInfo _info;
+		private Coroutine _shootingCoroutine;
 		
 		private EPhase _currentPhase;
 		private EAction _currentAction;
@@ -449,6 +450,7 @@ namespace Syleren.AIHuman
 			GameMessenger.Unsubscribe(GameMessenger.Messages.PlayerRevive, this);
 			Beh.Hivemind.ReleaseChargeTicket(Beh);
 			Beh.NavAgent.enabled = false;
+			if (_shootingCoroutine != null) Beh.StateMachine.StopCoroutine(_shootingCoroutine);
 		}
 		
 		/// <summary>
@@ -549,7 +551,7 @@ namespace Syleren.AIHuman
 						_shootPoints.Add(enemyHead.position);
 				}
 				
-				Beh.StateMachine.StartCoroutine(ShootingLoop());
+				_shootingCoroutine = Beh.StateMachine.StartCoroutine(ShootingLoop());
 				
 				break;
 			
