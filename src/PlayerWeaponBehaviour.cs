@@ -431,7 +431,7 @@ public abstract class PlayerWeaponBehaviour : BaseWeaponBehaviour
         
         IsPlayerShooting = false;
         CancelAllEffects();
-        StartCoroutine(StopAnimation(CommonSubWeaponData.DelayAfterStopShooting));
+        StartCoroutine("StopAnimation", CommonSubWeaponData.DelayAfterStopShooting);
     }
 
     /// <summary>
