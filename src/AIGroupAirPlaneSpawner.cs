@@ -435,15 +435,15 @@ public class AIGroupAirPlaneSpawner : AISpawner
 
                                 XmlNode weightNode = bonusNode.Attributes.GetNamedItem("weight");
                                 if (weightNode != null)
-                                    crate.Weight = float.Parse(weightNode.Value);
+                                    crate.Weight = float.Parse(weightNode.Value, CultureInfo.InvariantCulture);
 
                                 XmlNode param1Node = bonusNode.Attributes.GetNamedItem("param1");
                                 if (param1Node != null)
-                                    crate.Param1 = float.Parse(param1Node.Value);
+                                    crate.Param1 = float.Parse(param1Node.Value, CultureInfo.InvariantCulture);
 
                                 XmlNode param2Node = bonusNode.Attributes.GetNamedItem("param2");
                                 if (param2Node != null)
-                                    crate.Param2 = float.Parse(param2Node.Value);
+                                    crate.Param2 = float.Parse(param2Node.Value, CultureInfo.InvariantCulture);
 
                                 groupSameAirPlanes.CratesWithBonuses.Add(crate);
                             }
