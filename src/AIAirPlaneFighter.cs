@@ -319,8 +319,8 @@ public class AIAirPlaneFighter : AIAirPlaneBase
         // Rebuilt from identity each frame, so the stored yaw, pitch and roll fully set the
         // orientation.
         transform.RotateAroundLocal(transform.up, _yawAngle);
-        transform.RotateAroundLocal(transform.right, _pitchAngle);
-        transform.RotateAroundLocal(transform.forward, _rollAngle);
+        transform.RotateAround(transform.right, _pitchAngle);
+        transform.RotateAround(transform.forward, _rollAngle);
 
         transform.position += transform.forward * dt * _speed;
     }
