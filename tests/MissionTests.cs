@@ -314,6 +314,25 @@ public class MissionTests
 		Assert.NotEmpty(AliveEnemies().FindAll(ai => ai.transform.position == GameObject.Find("Stage1/Hivemind/FirePoint").transform.position));
 	}
 
+	/// <summary>Hivemind.xml is read the same on a device whose culture writes decimals with a comma: mission103's
+	/// hivemind (level3) multiplies its soldiers' damage by 1.3, not by 13.</summary>
+	[Fact]
+	public void HivemindReadsItsDecimalsOnACommaDecimalDevice()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			TestWorld.LoadMission("mission103");
+			AIHumanHivemind hivemind = (AIHumanHivemind)Object.FindObjectOfType(typeof(AIHumanHivemind));
+			Assert.Equal(1.3f, hivemind.CurrentDamageMultiplier, 3);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
 	/// <summary>mission102's first stage fails by its own condition, not a death: its plane flies off with too few of
 	/// its paratroops shot. The mission ends on the result screen's MISSION FAILED, also when a hit as the stage fails
 	/// would leave the player a fifth of his health (until its result the first play keeps its tutorial: the health
