@@ -55,9 +55,8 @@ public class AIAirPlaneFighter : AIAirPlaneBase
         _updateMove = UpdateIdelFly;
         _updateState = UpdateIdelState;
 
-        // Yaw starts as the angle from world forward; Vector3.Angle is unsigned, so left and right
-        // headings give the same value.
-        _yawAngle = Mathf.Deg2Rad * Vector3.Angle(transform.forward, Vector3.forward);
+        // Yaw starts as the signed horizontal angle from world forward, positive to the right.
+        _yawAngle = Mathf.Atan2(transform.forward.x, transform.forward.z);
 
         _inBattle = false;
         _speedNavigation = new SpeedNavigation();
@@ -320,8 +319,8 @@ public class AIAirPlaneFighter : AIAirPlaneBase
         // Rebuilt from identity each frame, so the stored yaw, pitch and roll fully set the
         // orientation.
         transform.RotateAroundLocal(transform.up, _yawAngle);
-        transform.RotateAroundLocal(transform.right, _pitchAngle);
-        transform.RotateAroundLocal(transform.forward, _rollAngle);
+        transform.RotateAround(transform.right, _pitchAngle);
+        transform.RotateAround(transform.forward, _rollAngle);
 
         transform.position += transform.forward * dt * _speed;
     }

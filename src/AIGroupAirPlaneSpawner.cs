@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Xml;
 using System.Collections.Generic;
@@ -336,15 +337,15 @@ public class AIGroupAirPlaneSpawner : AISpawner
 
                     XmlNode healthNode = planeNode.Attributes.GetNamedItem("health");
                     if (healthNode != null)
-                        groupSameAirPlanes.Health = float.Parse(healthNode.Value);
+                        groupSameAirPlanes.Health = float.Parse(healthNode.Value, CultureInfo.InvariantCulture);
 
                     XmlNode damageNode = planeNode.Attributes.GetNamedItem("damage");
                     if (damageNode != null)
-                        groupSameAirPlanes.Damage = float.Parse(damageNode.Value);
+                        groupSameAirPlanes.Damage = float.Parse(damageNode.Value, CultureInfo.InvariantCulture);
 
                     XmlNode speedNode = planeNode.Attributes.GetNamedItem("speed");
                     if (speedNode != null)
-                        groupSameAirPlanes.Speed = float.Parse(speedNode.Value);
+                        groupSameAirPlanes.Speed = float.Parse(speedNode.Value, CultureInfo.InvariantCulture);
 
                     XmlNode NeedTrage = planeNode.Attributes.GetNamedItem("need_check");
                     if(NeedTrage != null)
@@ -434,15 +435,15 @@ public class AIGroupAirPlaneSpawner : AISpawner
 
                                 XmlNode weightNode = bonusNode.Attributes.GetNamedItem("weight");
                                 if (weightNode != null)
-                                    crate.Weight = float.Parse(weightNode.Value);
+                                    crate.Weight = float.Parse(weightNode.Value, CultureInfo.InvariantCulture);
 
                                 XmlNode param1Node = bonusNode.Attributes.GetNamedItem("param1");
                                 if (param1Node != null)
-                                    crate.Param1 = float.Parse(param1Node.Value);
+                                    crate.Param1 = float.Parse(param1Node.Value, CultureInfo.InvariantCulture);
 
                                 XmlNode param2Node = bonusNode.Attributes.GetNamedItem("param2");
                                 if (param2Node != null)
-                                    crate.Param2 = float.Parse(param2Node.Value);
+                                    crate.Param2 = float.Parse(param2Node.Value, CultureInfo.InvariantCulture);
 
                                 groupSameAirPlanes.CratesWithBonuses.Add(crate);
                             }

@@ -110,9 +110,9 @@ public class DeliveryBadgeHandler : MonoBehaviour
                 _remainingTimeDelivery = TimeSpan.Zero;
             }
 
-            // Only Hours, Minutes and Seconds are shown, so whole days drop out. For example, 1
-            // day 2 h 3 m 4 s displays as 02:03:04.
-            _remainingTimeDeliveryStr = String.Format("{0:00}:{1:00}:{2:00}", _remainingTimeDelivery.Hours,
+            // Total hours are shown, so a remaining time of one day or more keeps the days. For
+            // example, 1 day 2 h 3 m 4 s displays as 26:03:04.
+            _remainingTimeDeliveryStr = String.Format("{0:00}:{1:00}:{2:00}", (int)_remainingTimeDelivery.TotalHours,
                                                                               _remainingTimeDelivery.Minutes,
                                                                               _remainingTimeDelivery.Seconds);
             _timerText.Text = String.Format(_deliveryTimeLocalized, _remainingTimeDeliveryStr);
@@ -124,10 +124,14 @@ public class DeliveryBadgeHandler : MonoBehaviour
 
         _timerTextScale.Scale();
 
-        // Any pending delivery also removes this badge and adds one more to the count.
+        // A pending delivery also removes this badge, but only a countdown reaching zero while
+        // none is pending adds one more to the count.
         if(_remainingTimeDelivery.TotalSeconds == 0 || Singleton.PlayerData.DeliveryAmount > 0)
         {
-            Singleton.PlayerData.DeliveryAmount++;
+            if(Singleton.PlayerData.DeliveryAmount <= 0)
+            {
+                Singleton.PlayerData.DeliveryAmount++;
+            }
             DestroyBadge();
         }
     }

@@ -201,6 +201,26 @@ public class MissionTests
 		Assert.Equal(FlowTypes.ShootingFlow, PlayerRoot.CurrentFlowType);
 	}
 
+	/// <summary>The same start cutscene on a device whose locale writes decimals with a comma: its start times
+	/// (cutscenes_descr.xml, "0.1" and "1.9") are read as written, so it plays and then play begins.</summary>
+	[Fact]
+	public void StartCutscenePlaysOnACommaDecimalLocale()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+		try
+		{
+			TestWorld.LoadMission("mission102", 10);
+			Assert.Equal(FlowTypes.CutsceneFlow, PlayerRoot.CurrentFlowType);
+			EngineLoop.Frames(90);
+			Assert.Equal(FlowTypes.ShootingFlow, PlayerRoot.CurrentFlowType);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
 	/// <summary>mission102's first stage sends a plane that drops two paratroops (ackack_descr.xml: paratroop_drop);
 	/// only those shot as they fall count as killed, not those that land; the stage completes only with half of the
 	/// plane and its paratroops shot down (unshot, they land while the plane flies off).</summary>
@@ -292,6 +312,25 @@ public class MissionTests
 		Assert.DoesNotContain("Exception", log);
 		Assert.True(grenade == null);
 		Assert.NotEmpty(AliveEnemies().FindAll(ai => ai.transform.position == GameObject.Find("Stage1/Hivemind/FirePoint").transform.position));
+	}
+
+	/// <summary>Hivemind.xml is read the same on a device whose culture writes decimals with a comma: mission103's
+	/// hivemind (level3) multiplies its soldiers' damage by 1.3, not by 13.</summary>
+	[Fact]
+	public void HivemindReadsItsDecimalsOnACommaDecimalDevice()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			TestWorld.LoadMission("mission103");
+			AIHumanHivemind hivemind = (AIHumanHivemind)Object.FindObjectOfType(typeof(AIHumanHivemind));
+			Assert.Equal(1.3f, hivemind.CurrentDamageMultiplier, 3);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	/// <summary>mission102's first stage fails by its own condition, not a death: its plane flies off with too few of
