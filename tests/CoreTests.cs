@@ -5,7 +5,7 @@ using Xunit;
 using Zenmetor.Localization;
 using PGS = Zenmetor.Plugins.ASocial.PlayGameServices;
 
-/// <summary>The infrastructure the jobs rest on: save and load, messages, sound, strings, analytics, effects, debug menu.</summary>
+/// <summary>The infrastructure the game rests on: save and load, messages, sound, strings, analytics, effects, debug menu.</summary>
 public class CoreTests
 {
 	static string SavePath(string name) { return Path.Combine(Application.persistentDataPath, name); }
@@ -16,7 +16,7 @@ public class CoreTests
 		TestWorld.Start(5, keepSave: true);
 	}
 
-	// Job 24: progress made in the game is saved and comes back on the next launch.
+	// Progress made in the game is saved and comes back on the next launch.
 	[Fact]
 	public void ProgressSurvivesRelaunch()
 	{
@@ -164,7 +164,7 @@ public class CoreTests
 		Assert.DoesNotContain("STAGE_COMPLETE", TestWorld.Log(() => GameMessenger.Send(GameMessenger.Messages.StageComplete)));
 	}
 
-	// Job 26: the tracker started at boot adds this run's time to the saved play time (899 s) and sends the 15-minute
+	// The tracker started at boot adds this run's time to the saved play time (899 s) and sends the 15-minute
 	// event, not the 30-minute one; a win that makes two passed levels reports the tutorial complete on the maps.
 	[Fact]
 	public void MobileAppTrackingSendsPlayedTimeAndTutorialComplete()
@@ -190,7 +190,7 @@ public class CoreTests
 		Assert.Contains("[MobileAppTracking] tutorial_complete", log);
 	}
 
-	// Job 23: music is found by id and played with its settings, at the player's music volume.
+	// Music is found by id and played with its settings, at the player's music volume.
 	[Fact]
 	public void MusicPlaysWithItsSettingsAndFollowsTheMusicSetting()
 	{
@@ -209,7 +209,7 @@ public class CoreTests
 		SoundManager.MusicVolume = 1f;
 	}
 
-	// Job 25: the en table's strings, plain, with a context and with arguments, shown by the component.
+	// The en table's strings, plain, with a context and with arguments, shown by the component.
 	[Fact]
 	public void LocalizationComponentShowsTheTableString()
 	{
@@ -223,7 +223,7 @@ public class CoreTests
 		Assert.Equal("NOT IN TABLE", Strings.GetString("NOT IN TABLE"));
 	}
 
-	// Job 30: the camera's post effects set up per the device's quality (1024x768: simplified, so no
+	// The camera's post effects set up per the device's quality (1024x768: simplified, so no
 	// distortions and no hit blur) and play a contusion.
 	[Fact]
 	public void PostEffectsSetUpOnTheCameraPerQuality()
@@ -245,7 +245,7 @@ public class CoreTests
 		EngineLoop.Frames(3);
 	}
 
-	// Job 30: mission102's light names its dynamic weather: 3 s clear, a 2 s blend to rain (the level's color
+	// mission102's light names its dynamic weather: 3 s clear, a 2 s blend to rain (the level's color
 	// correction takes the rain's rain amount, the rain sound starts), 10 s of rain in which the thunder flashes crack,
 	// and a 2 s blend back to clear.
 	[Fact]
@@ -272,7 +272,7 @@ public class CoreTests
 		Assert.False(rain.Playing(SoundManager.SOUND_AMBIENT_RAIN));
 	}
 
-	// Job 30: a rifle bullet that hits a soldier at his fire point shows the blood hit effect at the hit.
+	// A rifle bullet that hits a soldier at his fire point shows the blood hit effect at the hit.
 	[Fact]
 	public void BulletHitShowsTheHitEffectAtTheHit()
 	{
@@ -288,7 +288,7 @@ public class CoreTests
 		Assert.Equal(hit.point, blood.transform.position);
 	}
 
-	// Job 33: the debug menu opens as a popup and its button toggles god mode.
+	// The debug menu opens as a popup and its button toggles god mode.
 	[Fact]
 	public void DebugMenuTogglesGodMode()
 	{
@@ -302,7 +302,7 @@ public class CoreTests
 		DebugRoot.GodMode = before;
 	}
 
-	// Job 24: the starting gold moves into the wallet once; a second launch leaves it as it was.
+	// The starting gold moves into the wallet once; a second launch leaves it as it was.
 	[Fact]
 	public void StartingGoldIsCarriedIntoTheWalletOnce()
 	{
@@ -312,7 +312,7 @@ public class CoreTests
 		Assert.Equal(gold, Singleton.PlayerData.HardCurrency);
 	}
 
-	// Job 23: a pause that is continued within its one-second fade-out keeps the mission's music playing.
+	// A pause that is continued within its one-second fade-out keeps the mission's music playing.
 	[Fact]
 	public void ShortPauseInAMissionKeepsTheMusic()
 	{

@@ -3,7 +3,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Endless and arcade modes, timed events and spy missions (jobs 10, 11, 19, 20).</summary>
+/// <summary>Endless and arcade modes, timed events and spy missions.</summary>
 public class EndlessTests
 {
 	static XmlNode Node(string xml)
@@ -18,7 +18,7 @@ public class EndlessTests
 		return Utils.LoadXMLConfig("Assets/Configs/XML/" + file).SelectSingleNode(path);
 	}
 
-	// Job 10: the endless view's Play button loads the endless map, where the player scores with SurvivalScore.
+	// The endless view's Play button loads the endless map, where the player scores with SurvivalScore.
 	[Fact]
 	public void EndlessViewPlayLoadsTheEndlessMap()
 	{
@@ -30,7 +30,7 @@ public class EndlessTests
 		Assert.NotNull(PlayerRoot.Instance.GetComponent<SurvivalScore>());
 	}
 
-	// Job 10: the first visit to the endless view shows the wave prizes (grenades_3 from wave 5 in the first slot)
+	// The first visit to the endless view shows the wave prizes (grenades_3 from wave 5 in the first slot)
 	// once; its Play button loads the endless map.
 	[Fact]
 	public void EndlessFirstVisitShowsThePrizesAndPlays()
@@ -48,7 +48,7 @@ public class EndlessTests
 		Assert.Equal("mapEndless", Application.loadedLevelName);
 	}
 
-	// Job 10: a wave's best score is saved and read back after a restart; only the gain counts.
+	// A wave's best score is saved and read back after a restart; only the gain counts.
 	[Fact]
 	public void EndlessHighScoresAreSavedAndReadBack()
 	{
@@ -71,7 +71,7 @@ public class EndlessTests
 		Assert.False(reread.IsWaveUnlocked(3));
 	}
 
-	// Job 10: the next sub-wave follows goto_id, else the next one; anything out of range wraps to 0.
+	// The next sub-wave follows goto_id, else the next one; anything out of range wraps to 0.
 	[Theory]
 	[InlineData(0, 1)]
 	[InlineData(38, 39)]
@@ -84,7 +84,7 @@ public class EndlessTests
 		Assert.Equal(next, Singleton.EndlessManager.GetNextSubWaveIndex(index));
 	}
 
-	// Job 11: the arcade level loads as the program loads a mission, and the player scores with ArcadeScore.
+	// The arcade level loads as the program loads a mission, and the player scores with ArcadeScore.
 	[Fact]
 	public void ArcadeLevelLoadsWithArcadeScore()
 	{
@@ -95,7 +95,7 @@ public class EndlessTests
 		Assert.NotNull(PlayerRoot.Instance.GetComponent<ArcadeScore>());
 	}
 
-	// Job 11: added arcade time flows in as the clock runs, and the end fires when it reaches zero.
+	// Added arcade time flows in as the clock runs, and the end fires when it reaches zero.
 	[Theory]
 	[InlineData(2f, 0f, 2f)]
 	[InlineData(2f, 1f, 3f)]
@@ -118,7 +118,7 @@ public class EndlessTests
 		Assert.Equal(end, elapsed, 1);
 	}
 
-	// Job 11: the arcade score pipeline, each ScoreAlgorithms.xml algorithm on its own.
+	// The arcade score pipeline, each ScoreAlgorithms.xml algorithm on its own.
 	[Theory]
 	[InlineData("KillFactor", "Bomber", 0, 0f, 100f)]
 	[InlineData("KillFactor", "Tank", 0, 0f, 0f)]
@@ -158,7 +158,7 @@ public class EndlessTests
 		Assert.Equal(2f, algorithm.Calculate(1f, source, calc), 3);
 	}
 
-	// Job 19: timed windows (BaseTimingInfo) by period.
+	// Timed windows (BaseTimingInfo) by period.
 	[Theory]
 	[InlineData("once", "", "01/10/2014 00:00:00", "01/17/2014 00:00:00", "2014-01-12 10:00", true)]
 	[InlineData("once", "", "01/10/2014 00:00:00", "01/17/2014 00:00:00", "2014-01-18 10:00", false)]
@@ -176,7 +176,7 @@ public class EndlessTests
 		Assert.Equal(inside, timing.IsInTimingRange(DateTime.Parse(at, System.Globalization.CultureInfo.InvariantCulture)));
 	}
 
-	// Job 19: events from GameEvents.xml, their prizes in position order and their modifiers.
+	// Events from GameEvents.xml, their prizes in position order and their modifiers.
 	[Fact]
 	public void GameEventsCarryPrizesAndModifiers()
 	{
@@ -191,7 +191,7 @@ public class EndlessTests
 		Assert.Null(zombies.GameEventModifier.GetSpyInfoByIndexWave(40));
 	}
 
-	// Job 19: the zombie event's modifier swaps the shared materials to the zombie look and restores them when it goes.
+	// The zombie event's modifier swaps the shared materials to the zombie look and restores them when it goes.
 	[Fact]
 	public void ZombieModifierSwapsAndRestoresMaterials()
 	{
@@ -209,7 +209,7 @@ public class EndlessTests
 		Assert.Equal("Soldier", soldier.shader.name);
 	}
 
-	// Job 10: with nobody signed in, a leaderboard tab shows the spinner while signing in, and the sign-in's failure,
+	// With nobody signed in, a leaderboard tab shows the spinner while signing in, and the sign-in's failure,
 	// answered on a later frame, hides it again.
 	[Fact]
 	public void FailedSignInHidesTheLeaderboardSpinner()
@@ -223,7 +223,7 @@ public class EndlessTests
 		Assert.False(spinner.activeSelf);
 	}
 
-	// Job 19: the network time picks the timed event: on the zombies event's dates, that event is the current one.
+	// The network time picks the timed event: on the zombies event's dates, that event is the current one.
 	[Fact]
 	public void NetworkTimeOnTheZombiesEventsDatesMakesItCurrent()
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using PGS = Zenmetor.Plugins.ASocial.PlayGameServices;
 
-/// <summary>Timed events and their prizes (job 19), spy missions (job 20), endless waves and arcade planes (jobs 10, 11).</summary>
+/// <summary>Timed events and their prizes, spy missions, endless waves and arcade planes.</summary>
 public class EventsTests
 {
 	/// <summary>Starts the program with a signed-in player online, as the event screens need.</summary>
@@ -21,7 +21,7 @@ public class EventsTests
 		PGS.SignIn();
 	}
 
-	// Job 19: the endless screen shows the current event's prizes and starts the event; a beaten prize wave is
+	// The endless screen shows the current event's prizes and starts the event; a beaten prize wave is
 	// paid by the win popup the next time the screen checks the event.
 	[Fact]
 	public void EndlessScreenStartsTheEventAndPaysAWonPrize()
@@ -49,7 +49,7 @@ public class EventsTests
 		}
 	}
 
-	// Job 19: a wave prize needs exactly its wave, a score prize at least its score; a leader prize never comes
+	// A wave prize needs exactly its wave, a score prize at least its score; a leader prize never comes
 	// from either, and nothing is won before the event is started.
 	[Theory]
 	[InlineData(true, "wave", 5, "1")]
@@ -101,7 +101,7 @@ public class EventsTests
 		EngineLoop.Frames(300);
 	}
 
-	// Job 20: with no saved spy the map offers a sighting of countOfMaps missions; trying one loads it as a spy
+	// With no saved spy the map offers a sighting of countOfMaps missions; trying one loads it as a spy
 	// mission and counts today's try.
 	[Fact]
 	public void SpySightingOnTheMapLoadsTheSpyMission()
@@ -117,7 +117,7 @@ public class EventsTests
 		Assert.Equal(1, StorageHelper.ReadXml<int>("Spy.CountToday", 0));
 	}
 
-	// Job 20: in the spy mission (mission101) the first stage's spawner marks a soldier as the spy; the HUD's spy
+	// In the spy mission (mission101) the first stage's spawner marks a soldier as the spy; the HUD's spy
 	// marker blinks over him until he is killed, and the won mission pays the spy reward in axis plans.
 	[Fact]
 	public void SpyIsMarkedOnTheHudAndTheWonSpyMissionPaysTheReward()
@@ -141,7 +141,7 @@ public class EventsTests
 		Assert.Equal(axis + reward, Singleton.PlayerData.AxisCurrency);
 	}
 
-	// Job 20: the won spy mission's result shows the spy's message and the axis plans won, in place of its stars.
+	// The won spy mission's result shows the spy's message and the axis plans won, in place of its stars.
 	[Fact]
 	public void WonSpyMissionsResultShowsTheSpyMessageAndThePlansWon()
 	{
@@ -156,7 +156,7 @@ public class EventsTests
 		Assert.Equal(reward.ToString(), spy.Find("Rewards/AxText").GetComponent<SpriteText>().Text);
 	}
 
-	// Job 20: an informant marks the mission whose middle stage has the lowest hivemind level as the super spy's,
+	// An informant marks the mission whose middle stage has the lowest hivemind level as the super spy's,
 	// and from then on the reward is the top one.
 	[Theory]
 	[InlineData(1, 2, 0)]
@@ -200,7 +200,7 @@ public class EventsTests
 		EngineLoop.Frames(30);
 	}
 
-	// Job 10: in the endless level the first wave's enemy set is spawned once play starts; clearing it raises the
+	// In the endless level the first wave's enemy set is spawned once play starts; clearing it raises the
 	// wave number and, after the wave's delay, the next sub-wave becomes current and its set comes.
 	[Fact]
 	public void EndlessClearedWaveStartsTheNext()
@@ -214,7 +214,7 @@ public class EventsTests
 		Assert.Contains((AIBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(AIHumanBehaviour_Wrapper)), ai => ai.IsAlive);
 	}
 
-	// Job 10: a run from the first wave counts each cleared wave as beaten, so wave 5's rewards popup reads 5 waves beaten
+	// A run from the first wave counts each cleared wave as beaten, so wave 5's rewards popup reads 5 waves beaten
 	// and gives that wave's item.
 	[Fact]
 	public void RewardsPopupReadsTheWavesBeatenAndGivesTheWavesItem()
@@ -231,7 +231,7 @@ public class EventsTests
 		Assert.Equal(grenades + 3, Singleton.PlayerData.GrenadesAmount); // endless_common.xml: wave 5 gives grenades_3
 	}
 
-	// Job 11: in the arcade level the plane spawner sends planes once play starts; shot-down planes score (the HUD shows
+	// In the arcade level the plane spawner sends planes once play starts; shot-down planes score (the HUD shows
 	// the total), and when the arcade clock runs out the convoy condition fails the stage and the result menu records
 	// the high score.
 	[Fact]
@@ -251,7 +251,7 @@ public class EventsTests
 		Assert.Equal(score, Singleton.PlayerData.ArcadeScore);
 	}
 
-	// Job 11 from job 19: during the arcade event (event_4, 1 to 8 February 2030 by the network time) the endless
+	// During the arcade event (event_4, 1 to 8 February 2030 by the network time) the endless
 	// screen's Play loads arcade1; the run ends on time with the recap headed by ArcadeScore's score.
 	[Fact]
 	public void ArcadeEventsRunEndsWithTheRecapOfItsArcadeScore()
@@ -272,7 +272,7 @@ public class EventsTests
 		});
 	}
 
-	// Job 10 from job 19: clearing wave 5, the wave that shows its reward (endless_common.xml show_reward), opens the
+	// Clearing wave 5, the wave that shows its reward (endless_common.xml show_reward), opens the
 	// rewards popup; the started event's wave prize (condition_complete_wave 5) is then paid by the win popup.
 	[Fact]
 	public void FifthWaveClearedShowsTheRewardsAndPaysTheEventsWavePrize()

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Zenmetor.Plugins.AInAppPurchase;
 
-/// <summary>The store (issue 6; jobs 12, 13, 14, 16, 27): what is bought, what it costs and what is given.</summary>
+/// <summary>The store: what is bought, what it costs and what is given.</summary>
 public class StoreTests
 {
 	static int Balance(string currency)
@@ -92,7 +92,7 @@ public class StoreTests
 		return Utils.FindComponent<UIButton>(under, name);
 	}
 
-	/// <summary>Job 12: the main menu's store button opens the store; a plate's buy button buys its item.</summary>
+	/// <summary>The main menu's store button opens the store; a plate's buy button buys its item.</summary>
 	[Fact]
 	public void StoreFromMainMenuBuysAWeapon()
 	{
@@ -116,7 +116,7 @@ public class StoreTests
 		Assert.True(Singleton.ShopData.FindShopItemById("smg1").IsPurchaised());
 	}
 
-	/// <summary>Job 27: offer-wall gold arrives only when sent, and is credited once on the next resume.</summary>
+	/// <summary>Offer-wall gold arrives only when sent, and is credited once on the next resume.</summary>
 	[Fact]
 	public void TapjoyPointsAreCreditedOnceWhenSent()
 	{
@@ -131,7 +131,7 @@ public class StoreTests
 		Assert.Equal(hard + 20, Singleton.PlayerData.HardCurrency);
 	}
 
-	/// <summary>Job 16: a crate with a delivery time is not charged but waits in the delivery popup; paying for the delivery takes its price.</summary>
+	/// <summary>A crate with a delivery time is not charged but waits in the delivery popup; paying for the delivery takes its price.</summary>
 	[Fact]
 	public void CrateWaitsForDeliveryUntilDeliveryIsBought()
 	{
@@ -162,7 +162,7 @@ public class StoreTests
 		return Array.Find(plates, p => p.GetItemId() == id);
 	}
 
-	/// <summary>Job 12: the starter bundle's buy button takes its price, gives and equips its weapon, and the bundle leaves the store.</summary>
+	/// <summary>The starter bundle's buy button takes its price, gives and equips its weapon, and the bundle leaves the store.</summary>
 	[Fact]
 	public void BundlePurchaseEquipsItsWeaponAndLeavesTheStore()
 	{
@@ -179,7 +179,7 @@ public class StoreTests
 		Assert.Null(Plate("starter_bundle", ((Component)UnityEngine.Object.FindObjectOfType(typeof(CK2StoreFrontItemContainer))).transform));
 	}
 
-	/// <summary>Job 13: a weapon's stats button opens the compare screen beside the equipped weapon of its group; its Back closes it.</summary>
+	/// <summary>A weapon's stats button opens the compare screen beside the equipped weapon of its group; its Back closes it.</summary>
 	[Fact]
 	public void StatsButtonComparesWithTheEquippedWeapon()
 	{
@@ -199,7 +199,7 @@ public class StoreTests
 		Assert.Equal(Vector3.down * 1000f, ((StoreFlowScript)UnityEngine.Object.FindObjectOfType(typeof(StoreFlowScript))).transform.localPosition);
 	}
 
-	/// <summary>Job 13: with the bureau open a bought weapon asks for its slot; an owned slot takes it (kept in the save), a slot for sale can't be picked.</summary>
+	/// <summary>With the bureau open a bought weapon asks for its slot; an owned slot takes it (kept in the save), a slot for sale can't be picked.</summary>
 	[Theory]
 	[InlineData("Slot4", 3)]
 	[InlineData("Slot5", 2)] // for sale: the first free slot stays picked
@@ -238,7 +238,7 @@ public class StoreTests
 		EngineLoop.Frames(1);
 	}
 
-	/// <summary>Job 14: a bought weapon's upgrade button opens its tree; a point is bought only after its parent, for its price, and raises the weapon's power.</summary>
+	/// <summary>A bought weapon's upgrade button opens its tree; a point is bought only after its parent, for its price, and raises the weapon's power.</summary>
 	[Theory]
 	[InlineData(new[] { "2_1", "3_2" }, 15, 3)]
 	[InlineData(new[] { "3_2" }, 0, 0)] // its parent, the start, isn't bought: no buy button
@@ -253,7 +253,7 @@ public class StoreTests
 		Assert.Equal(before + power, smg.Weapon.GUIPower);
 	}
 
-	/// <summary>Job 14: a breakthrough is paid for up front and succeeds when the draw falls within its chance (0.3 with no extra plans): then it is saved and its reward given.</summary>
+	/// <summary>A breakthrough is paid for up front and succeeds when the draw falls within its chance (0.3 with no extra plans): then it is saved and its reward given.</summary>
 	[Theory]
 	[InlineData(5, true)] // draws 0.28 (the click sound takes the first number)
 	[InlineData(29, false)] // draws 0.33
@@ -277,7 +277,7 @@ public class StoreTests
 		return Array.Find((PopupMisteryBox[])UnityEngine.Object.FindObjectsOfType(typeof(PopupMisteryBox)), p => p.MBPopupState == state);
 	}
 
-	/// <summary>Job 16: opening a crate takes its price and draws one prize by mistery_box.xml's weights (grenades 0.4, medkits 0.3, cash 0.15, gold 0.05, bazookas 0.1, revive 0.05, medkits pack 0.05, plans 0.1, jackpot 0.02, then the chase smg2 0.1, of 1.32); the prize is given once, on GET IT.</summary>
+	/// <summary>Opening a crate takes its price and draws one prize by mistery_box.xml's weights (grenades 0.4, medkits 0.3, cash 0.15, gold 0.05, bazookas 0.1, revive 0.05, medkits pack 0.05, plans 0.1, jackpot 0.02, then the chase smg2 0.1, of 1.32); the prize is given once, on GET IT.</summary>
 	[Theory]
 	[InlineData(1, "grenades_3")] // draws 0.11 (the click sound takes the first number)
 	[InlineData(2, "medkits_3")] // draws 0.40
@@ -305,7 +305,7 @@ public class StoreTests
 		Assert.Null(PopupMisteryBox.GetLostItem()); // nothing left to give again
 	}
 
-	/// <summary>Job 27: a watched video's award is credited once and the free-credits screen tells of it; nothing arrives unless one is sent.</summary>
+	/// <summary>A watched video's award is credited once and the free-credits screen tells of it; nothing arrives unless one is sent.</summary>
 	[Fact]
 	public void VideoAwardIsCreditedOnceAndShown()
 	{
@@ -319,7 +319,7 @@ public class StoreTests
 		Assert.Equal("You received 5 Gold", Utils.FindComponent<SpriteText>(screen.transform, "FreeCreditsText").Text);
 	}
 
-	/// <summary>Job 27: an offer wall's reward is credited once: once confirmed it is not handed out again on the next query.</summary>
+	/// <summary>An offer wall's reward is credited once: once confirmed it is not handed out again on the next query.</summary>
 	[Fact]
 	public void SponsorPayRewardIsCreditedOnce()
 	{
@@ -332,7 +332,7 @@ public class StoreTests
 		Assert.Equal(hard + 50, Singleton.PlayerData.HardCurrency);
 	}
 
-	/// <summary>Job 12: a consumable's store plate bought with too little gold takes nothing and shows the shortfall popup with the pack's picture.</summary>
+	/// <summary>A consumable's store plate bought with too little gold takes nothing and shows the shortfall popup with the pack's picture.</summary>
 	[Fact]
 	public void ConsumableWithTooLittleShowsInsufficientFundsWithItsPicture()
 	{
@@ -350,7 +350,7 @@ public class StoreTests
 		Assert.NotNull(Utils.FindTransform(popup.transform, "Bazookas(Clone)"));
 	}
 
-	/// <summary>Job 12: a grenade pack is named with its count, as the store and the prizes show it.</summary>
+	/// <summary>A grenade pack is named with its count, as the store and the prizes show it.</summary>
 	[Fact]
 	public void GrenadePackIsNamedWithItsCount()
 	{
