@@ -522,8 +522,7 @@ public class InventoryShopItem : ShopConfigItem, IDiscoverItem, ISaleItem
 	/// </summary>
 	public void Purchase()
 	{
-		bool flag = this.WithdrawFunds();
-		if (flag)
+		if (this.WithdrawFunds())
 		{
 			Singleton.SoundManager.PlaySound(SoundManager.SOUND_STORE_PURCHASE_COMPLETE);
 			this.Discover();

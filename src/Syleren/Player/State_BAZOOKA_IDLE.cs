@@ -78,8 +78,7 @@ namespace Syleren.Player
 			{
 				return;
 			}
-			bool needToRun = GameplayRoot.NeedToRun;
-			if (needToRun)
+			if (GameplayRoot.NeedToRun)
 			{
 				base.Beh.ChangeState<State_BAZOOKA_OUT>(EPose.NORMAL, new BazookaOutParam(EExitType.RUN, true, false));
 			}
@@ -124,8 +123,7 @@ namespace Syleren.Player
 						return;
 					}
 				}
-				bool flag2 = this.CommonCheck_Scope<State_BAZOOKA_IDLE>(this.Pose);
-				if (!flag2)
+				if (!this.CommonCheck_Scope<State_BAZOOKA_IDLE>(this.Pose))
 				{
 					// Firing is suppressed while aiming at a friend; FriendlyFire is recomputed
 					// every frame that the scope check does not take over.
@@ -136,27 +134,23 @@ namespace Syleren.Player
 						// A bazooka shot always costs one from BazookasAmount; a quadzooka shot
 						// only does so when its clip is already empty, otherwise it counts as a
 						// quadzooka consumable use.
-						bool flag3 = this.IsUsedQuadzooka();
-						bool flag4 = !flag3 || PlayerWeaponRoot.IsClipEmptyCurWeapon();
-						if (flag4)
+						bool usedQuadzooka = this.IsUsedQuadzooka();
+						if (!usedQuadzooka || PlayerWeaponRoot.IsClipEmptyCurWeapon())
 						{
 							PlayerData playerData = Singleton.PlayerData;
 							playerData.BazookasAmount--;
 							// In the first mission the stock is topped up by 3 whenever it reaches
 							// zero, so the tutorial never runs out of rockets.
-							bool isFirstMission = TutorialHelper.IsFirstMission;
-							if (isFirstMission)
+							if (TutorialHelper.IsFirstMission)
 							{
 								GameStatistic.AddValue("tut_bazooka_shots", 1);
-								bool flag5 = Singleton.PlayerData.BazookasAmount <= 0;
-								if (flag5)
+								if (Singleton.PlayerData.BazookasAmount <= 0)
 								{
 									Singleton.PlayerData.BazookasAmount += 3;
 								}
 								// The tutorial step fires only when the shot counter equals 1,
 								// i.e. on the first tutorial shot.
-								bool flag6 = GameStatistic.GetValueInt("tut_bazooka_shots") == 1;
-								if (flag6)
+								if (GameStatistic.GetValueInt("tut_bazooka_shots") == 1)
 								{
 									GameAnalytics.TutorialStepT("Fire_the_Bazooka");
 									GameAnalyticsKontagent.ToutorialStepCompleted("Fire_the_Bazooka");
@@ -181,21 +175,17 @@ namespace Syleren.Player
 					}
 					else
 					{
-						bool flag7 = !this._shoot;
-						if (flag7)
+						if (!this._shoot)
 						{
 							// The special idle countdown runs only outside scope and while no
 							// special idle is playing.
-							bool flag8 = this.Pose != EPose.SCOPE && !this._idelSpecial;
-							if (flag8)
+							if (this.Pose != EPose.SCOPE && !this._idelSpecial)
 							{
 								this._randomIdleTime -= UnityEngine.Time.deltaTime;
-								bool flag9 = this._randomIdleTime < 0f;
-								if (flag9)
+								if (this._randomIdleTime < 0f)
 								{
 									PlayerAnimatedModel.ESpecialIdleType specialIdleType = this.GetSpecialIdleType();
-									bool flag10 = specialIdleType != PlayerAnimatedModel.ESpecialIdleType.NONE;
-									if (flag10)
+									if (specialIdleType != PlayerAnimatedModel.ESpecialIdleType.NONE)
 									{
 										this._idelSpecial = true;
 										base.Beh._theModel.DoSpecialIdle(specialIdleType, delegate
@@ -210,8 +200,7 @@ namespace Syleren.Player
 								// Reached in scope or during a special idle; only the special
 								// idle's end callback clears it and restores the normal bazooka
 								// idle.
-								bool idelSpecialStoped = this._idelSpecialStoped;
-								if (idelSpecialStoped)
+								if (this._idelSpecialStoped)
 								{
 									this._idelSpecial = false;
 									this._idelSpecialStoped = false;
@@ -231,8 +220,7 @@ namespace Syleren.Player
 		/// </summary>
 		public override void Exit()
 		{
-			bool shoot = this._shoot;
-			if (shoot)
+			if (this._shoot)
 			{
 				GameMessenger.Send(GameMessenger.Messages.PlayerEndShooting);
 			}
@@ -240,9 +228,8 @@ namespace Syleren.Player
 
 		private bool Check_Death()
 		{
-			bool flag = !PlayerRoot.IsAlive;
 			bool result;
-			if (flag)
+			if (!PlayerRoot.IsAlive)
 			{
 				base.Beh.ChangeState<State_BAZOOKA_DEATH>(this.Pose);
 				result = true;
@@ -256,9 +243,8 @@ namespace Syleren.Player
 
 		private bool Check_Bazooka()
 		{
-			bool flag = GameInput.GetButtonUp(GameInput.Buttons.Bazooka);
 			bool result;
-			if (flag)
+			if (GameInput.GetButtonUp(GameInput.Buttons.Bazooka))
 			{
 				base.Beh.ChangeState<State_BAZOOKA_OUT>(EPose.NORMAL, new BazookaOutParam(EExitType.IDLE, true, false));
 				result = true;
@@ -272,9 +258,8 @@ namespace Syleren.Player
 
 		private bool Check_Cover()
 		{
-			bool flag = GameInput.GetButtonDown(GameInput.Buttons.Cover);
 			bool result;
-			if (flag)
+			if (GameInput.GetButtonDown(GameInput.Buttons.Cover))
 			{
 				base.Beh.ChangeState<State_BAZOOKA_OUT>(EPose.NORMAL, new BazookaOutParam(EExitType.COVER, true, false));
 				result = true;
@@ -292,12 +277,10 @@ namespace Syleren.Player
 		/// </summary>
 		private bool Check_Grenade()
 		{
-			bool flag = GameInput.GetButtonUp(GameInput.Buttons.ThrowGrenade);
 			bool result;
-			if (flag)
+			if (GameInput.GetButtonUp(GameInput.Buttons.ThrowGrenade))
 			{
-				bool flag2 = this.CanPlayerUseGrenade();
-				if (flag2)
+				if (this.CanPlayerUseGrenade())
 				{
 					this.UseGrenade();
 					result = true;
@@ -321,9 +304,8 @@ namespace Syleren.Player
 
 		private bool Check_Stationary()
 		{
-			bool flag = GameInput.GetButtonDown(GameInput.Buttons.StationaryGun) || GameplayRoot.NeedToStationary;
 			bool result;
-			if (flag)
+			if (GameInput.GetButtonDown(GameInput.Buttons.StationaryGun) || GameplayRoot.NeedToStationary)
 			{
 				base.Beh.ChangeState<State_BAZOOKA_OUT>(EPose.NORMAL, new BazookaOutParam(EExitType.STATIONARY, true, false));
 				result = true;
@@ -337,9 +319,8 @@ namespace Syleren.Player
 
 		private bool Check_SwitchWeapon()
 		{
-			bool flag = GameInput.GetButtonDown(GameInput.Buttons.WeaponSlot);
 			bool result;
-			if (flag)
+			if (GameInput.GetButtonDown(GameInput.Buttons.WeaponSlot))
 			{
 				base.Beh.ChangeState<State_BAZOOKA_OUT>(EPose.NORMAL, new BazookaOutParam(EExitType.IDLE, true, false));
 				result = true;
@@ -358,8 +339,7 @@ namespace Syleren.Player
 
 		private void TryUseGrenade()
 		{
-			bool flag = this.CanPlayerUseGrenade();
-			if (flag)
+			if (this.CanPlayerUseGrenade())
 			{
 				this.UseGrenade();
 			}

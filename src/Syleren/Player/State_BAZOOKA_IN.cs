@@ -49,13 +49,11 @@ namespace Syleren.Player
 			// Counted on every entry, including re-entries after a drop.
 			GameStatistic.AddValue("tut_bazooka_enabled_this_stage", 1);
 			BazookaInParam bazookaInParam = base.Param as BazookaInParam;
-			bool flag = bazookaInParam == null;
 			// With no BazookaInParam no first animation is started, so the callbacks never fire
 			// and the state stays until movement or death.
-			if (!flag)
+			if (bazookaInParam != null)
 			{
-				bool drop = bazookaInParam.drop;
-				if (drop)
+				if (bazookaInParam.drop)
 				{
 					// _haveBaszooka is set before the throw so that movement during the throw
 					// exits through the bazooka-idle move path.
@@ -83,30 +81,26 @@ namespace Syleren.Player
 			this.UpdateModelLookByAiming();
 			if (!this._haveBaszooka)
 			{
-				bool flag = base.CommonCheck_Move();
-				if (flag)
+				if (base.CommonCheck_Move())
 				{
 					return;
 				}
 			}
 			else
 			{
-				bool flag2 = base.CommonCheck_Move(EChangeVPExitType.BAZOOKA_IDLE);
-				if (flag2)
+				if (base.CommonCheck_Move(EChangeVPExitType.BAZOOKA_IDLE))
 				{
 					return;
 				}
 			}
-			bool animFirstSequenceEnded = this._animFirstSequenceEnded;
-			if (animFirstSequenceEnded)
+			if (this._animFirstSequenceEnded)
 			{
 				// The flag is cleared at once so the weapon is created and installed only once per
 				// first-sequence callback.
 				this._animFirstSequenceEnded = false;
 				// The quadzooka wins when one is owned or on trial and its clip is not empty;
 				// otherwise the plain bazooka weapon is built.
-				bool flag3 = (Singleton.PlayerData.QuadzookasAmount > 0 || PlayerWeaponRoot.IsUsingTrialWeaponQuadzooka) && !Singleton.PlayerData.QuadzookaWeapon.WeaponClip.IsClipEmpty;
-				if (flag3)
+				if ((Singleton.PlayerData.QuadzookasAmount > 0 || PlayerWeaponRoot.IsUsingTrialWeaponQuadzooka) && !Singleton.PlayerData.QuadzookaWeapon.WeaponClip.IsClipEmpty)
 				{
 					this.weapon = (WeaponFactory.Create(Singleton.PlayerData.QuadzookaWeapon) as ShooterPlayerWeaponBehaviour);
 				}
@@ -116,8 +110,7 @@ namespace Syleren.Player
 				}
 				// Uses Unity's object bool conversion; a null from the factory or cast leaves the
 				// current weapon installed.
-				bool flag4 = this.weapon;
-				if (flag4)
+				if (this.weapon)
 				{
 					PlayerWeaponRoot.InstallAdditionalWeapon(this.weapon, true);
 					this._haveBaszooka = true;
@@ -128,8 +121,7 @@ namespace Syleren.Player
 					this._animSecondSequenceEnded = true;
 				});
 			}
-			bool animSecondSequenceEnded = this._animSecondSequenceEnded;
-			if (animSecondSequenceEnded)
+			if (this._animSecondSequenceEnded)
 			{
 				base.Beh.ChangeState<State_BAZOOKA_IDLE>(EPose.NORMAL);
 			}

@@ -61,11 +61,9 @@ namespace Syleren.Player
 		public override void Enter()
 		{
 			BazookaOutParam bazookaOutParam = base.Param as BazookaOutParam;
-			bool flag = bazookaOutParam == null;
-			if (!flag)
+			if (bazookaOutParam != null)
 			{
-				bool drop = bazookaOutParam.drop;
-				if (drop)
+				if (bazookaOutParam.drop)
 				{
 					// drop takes priority over firstSequenceEnded; the throw replaces the put-away
 					// animation.
@@ -77,8 +75,7 @@ namespace Syleren.Player
 				}
 				else
 				{
-					bool firstSequenceEnded = bazookaOutParam.firstSequenceEnded;
-					if (firstSequenceEnded)
+					if (bazookaOutParam.firstSequenceEnded)
 					{
 						this._unequipBazookaAnimationEnded = false;
 						base.Beh._theModel.DoStartSwitchBazooka(delegate
@@ -104,22 +101,18 @@ namespace Syleren.Player
 			{
 				return;
 			}
-			bool unequipBazookaAnimationEnded = this._unequipBazookaAnimationEnded;
-			if (unequipBazookaAnimationEnded)
+			if (this._unequipBazookaAnimationEnded)
 			{
 				// Cleared before equipping so the default weapon is installed once.
 				this._unequipBazookaAnimationEnded = false;
 				this.EquipDefaultWeapon(false);
 			}
-			bool animSequenceEnded = this._animSequenceEnded;
-			if (animSequenceEnded)
+			if (this._animSequenceEnded)
 			{
-				bool flag = base.Param == null || !(base.Param is BazookaOutParam);
-				if (!flag)
+				if (!(base.Param == null || !(base.Param is BazookaOutParam)))
 				{
 					BazookaOutParam bazookaOutParam = base.Param as BazookaOutParam;
-					bool flag2 = bazookaOutParam == null;
-					if (!flag2)
+					if (bazookaOutParam != null)
 					{
 						switch (bazookaOutParam.type)
 						{
@@ -160,9 +153,8 @@ namespace Syleren.Player
 
 		private bool Check_Death()
 		{
-			bool flag = !PlayerRoot.IsAlive;
 			bool result;
-			if (flag)
+			if (!PlayerRoot.IsAlive)
 			{
 				base.Beh.ChangeState<State_BAZOOKA_DEATH>(this.Pose);
 				result = true;

@@ -112,8 +112,7 @@ namespace Syleren.Player
 			base.Beh.BindCamera(base.Beh.Params.ChangeVPCameraBinding, base.Beh.CameraBorderBounce(this.Pose == EPose.COVER && base.Beh.CurrentVP.CameraBorderBounce));
 			base.Beh.FriendlyFire = false;
 			ChangeVPParam changeVPParam = base.Param as ChangeVPParam;
-			bool flag = changeVPParam != null;
-			if (flag)
+			if (changeVPParam != null)
 			{
 				// Without a ChangeVPParam the previous _isLeft is reused.
 				this._isLeft = changeVPParam.left;
@@ -142,8 +141,7 @@ namespace Syleren.Player
 			// length 5 gives 2 segments, so speed is 3.75*5/4 = 4.6875; length 1.5 is clamped to 1
 			// segment, so speed is 3.75*1.5/2 = 2.8125.
 			float segments = Mathf.FloorToInt(this._length / this._baseLength);
-			bool flag2 = segments < 1f;
-			if (flag2)
+			if (segments < 1f)
 			{
 				segments = 1f;
 			}
@@ -163,11 +161,9 @@ namespace Syleren.Player
 			// Facings within about 45 degrees count as roughly parallel covers, giving a sideways
 			// crouch-run facing the averaged forward; otherwise the run faces straight at the
 			// target point.
-			bool flag = Mathf.Abs(forwardDot) > 0.7f;
-			if (flag)
+			if (Mathf.Abs(forwardDot) > 0.7f)
 			{
-				bool isLeft = this._isLeft;
-				if (isLeft)
+				if (this._isLeft)
 				{
 					this._moveType = State_CHANGE_VP.MoveType.RUN_CROUCH_LEFT;
 					this._rotationTarget = Quaternion.LookRotation(base.Beh.CurrentVP.transform.forward + this._targetVP.transform.forward);
@@ -184,8 +180,7 @@ namespace Syleren.Player
 				this._rotationTarget = Quaternion.LookRotation(this._targetVP.transform.position - base.Beh.CurrentVP.transform.position);
 			}
 			State_CHANGE_VP.BeginTransitionType beginTransitionType = State_CHANGE_VP.BeginTransitionType.NONE;
-			bool flag2 = this.Pose == EPose.COVER;
-			if (flag2)
+			if (this.Pose == EPose.COVER)
 			{
 				switch (base.Beh.CurrentVP.CoverType)
 				{
@@ -194,24 +189,20 @@ namespace Syleren.Player
 					// sideDot sign tells whether the target lies to the right (positive) or left
 					// (negative) of the current cover; a begin turn plays only when it agrees with
 					// the run direction.
-					bool flag3 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_RIGHT && sideDot > 0f;
-					if (flag3)
+					if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_RIGHT && sideDot > 0f)
 					{
 						beginTransitionType = State_CHANGE_VP.BeginTransitionType.ROTATION_FROM_SIT_COVER_TO_RUN_CROUCH_RIGHT;
 					}
-					bool flag4 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_LEFT;
-					if (flag4)
+					if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_LEFT)
 					{
-						bool flag5 = sideDot < 0f;
-						if (flag5)
+						if (sideDot < 0f)
 						{
 							beginTransitionType = State_CHANGE_VP.BeginTransitionType.ROTATION_FROM_SIT_COVER_TO_RUN_CROUCH_LEFT;
 						}
 					}
 					else
 					{
-						bool flag6 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_FORWARD;
-						if (flag6)
+						if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_FORWARD)
 						{
 							beginTransitionType = State_CHANGE_VP.BeginTransitionType.ROTATION_FROM_SIT_COVER_TO_RUN_CROUCH;
 						}
@@ -220,11 +211,9 @@ namespace Syleren.Player
 				}
 				case VantagePoint.CoverTypeEnum.CoverStandingLeft:
 				{
-					bool flag7 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_LEFT;
-					if (flag7)
+					if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_LEFT)
 					{
-						bool flag8 = sideDot < 0f;
-						if (flag8)
+						if (sideDot < 0f)
 						{
 							beginTransitionType = State_CHANGE_VP.BeginTransitionType.ROTATION_FROM_LEFT_COVER_TO_RUN_CROUCH_LEFT;
 						}
@@ -233,19 +222,16 @@ namespace Syleren.Player
 				}
 				case VantagePoint.CoverTypeEnum.CoverStandingRight:
 				{
-					bool flag9 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_RIGHT;
-					if (flag9)
+					if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_RIGHT)
 					{
-						bool flag10 = sideDot > 0f;
-						if (flag10)
+						if (sideDot > 0f)
 						{
 							beginTransitionType = State_CHANGE_VP.BeginTransitionType.ROTATION_FROM_RIGHT_COVER_TO_RUN_CROUCH_RIGHT;
 						}
 					}
 					else
 					{
-						bool flag11 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_FORWARD;
-						if (flag11)
+						if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_FORWARD)
 						{
 							beginTransitionType = State_CHANGE_VP.BeginTransitionType.ROTATION_FROM_RIGHT_COVER_TO_RUN_CROUCH;
 						}
@@ -339,8 +325,7 @@ namespace Syleren.Player
 			Vector3 toFinish = this._finishPos - base.Beh.transform.position;
 			// The end transition may start once the begin turn is done and the player is within 1
 			// unit of the target, only in cover pose, and only once per move.
-			bool flag = this._finishedPreMove && !this._startFinishing && toFinish.sqrMagnitude < 1f && this.Pose == EPose.COVER;
-			if (flag)
+			if (this._finishedPreMove && !this._startFinishing && toFinish.sqrMagnitude < 1f && this.Pose == EPose.COVER)
 			{
 				switch (this._targetVP.CoverType)
 				{
@@ -348,8 +333,7 @@ namespace Syleren.Player
 				// cases finish when the position reaches the target.
 				case VantagePoint.CoverTypeEnum.CoverStandingLeft:
 				{
-					bool flag2 = this._enterType == ETypeDirectionEnter.ENTER_ROTATION_180;
-					if (flag2)
+					if (this._enterType == ETypeDirectionEnter.ENTER_ROTATION_180)
 					{
 						base.Beh._theModel.DoTransitionRunCrouchLeftCoverLeft(delegate
 						{
@@ -361,8 +345,7 @@ namespace Syleren.Player
 				}
 				case VantagePoint.CoverTypeEnum.CoverStandingRight:
 				{
-					bool flag3 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_FORWARD;
-					if (flag3)
+					if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_FORWARD)
 					{
 						base.Beh._theModel.DoTransitionRunCrouchCoverRight(delegate
 						{
@@ -372,8 +355,7 @@ namespace Syleren.Player
 					}
 					else
 					{
-						bool flag4 = this._enterType == ETypeDirectionEnter.ENTER_ROTATION_180;
-						if (flag4)
+						if (this._enterType == ETypeDirectionEnter.ENTER_ROTATION_180)
 						{
 							base.Beh._theModel.DoTransitionRunCrouchRightCoverRight(delegate
 							{
@@ -386,8 +368,7 @@ namespace Syleren.Player
 				}
 				case VantagePoint.CoverTypeEnum.CoverSitting:
 				{
-					bool flag5 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_FORWARD;
-					if (flag5)
+					if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_FORWARD)
 					{
 						base.Beh._theModel.DoTransitionRunCrouchCoverSit(delegate
 						{
@@ -397,8 +378,7 @@ namespace Syleren.Player
 					}
 					else
 					{
-						bool flag6 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_LEFT;
-						if (flag6)
+						if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_LEFT)
 						{
 							base.Beh._theModel.DoTransitionRunCrouchLeftCoverSit(delegate
 							{
@@ -408,8 +388,7 @@ namespace Syleren.Player
 						}
 						else
 						{
-							bool flag7 = this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_RIGHT;
-							if (flag7)
+							if (this._moveType == State_CHANGE_VP.MoveType.RUN_CROUCH_RIGHT)
 							{
 								base.Beh._theModel.DoTransitionRunCrouchRightCoverSit(delegate
 								{
@@ -426,8 +405,7 @@ namespace Syleren.Player
 				// was started in the switch.
 				this._rotationStart = base.Beh.transform.rotation;
 				this._rotationTarget = this._targetVP.transform.rotation;
-				bool flag8 = this._targetVP != null;
-				if (flag8)
+				if (this._targetVP != null)
 				{
 					float transitionEndAnimationLength = base.Beh._theModel.TransitionEndAnimationLength;
 					base.Beh.UpdateModelLookDirection(this._targetVP.transform.forward, 100f * transitionEndAnimationLength);
@@ -435,11 +413,9 @@ namespace Syleren.Player
 			}
 			float step = this._speed * Time.deltaTime;
 			float progress = base.Beh._theModel.VantagePointAnimationProgress;
-			bool flag9 = !this._startFinishing;
-			if (flag9)
+			if (!this._startFinishing)
 			{
-				bool flag10 = !this._finishedPreMove;
-				if (flag10)
+				if (!this._finishedPreMove)
 				{
 					// During the begin transition the position follows root-motion offset
 					// magnitude along the move line instead of the speed step.
@@ -450,8 +426,7 @@ namespace Syleren.Player
 				{
 					// Snaps to the target when one step would overshoot, so the exact equality
 					// check below can succeed.
-					bool flag11 = (base.Beh.transform.position - this._finishPos).sqrMagnitude < step * step;
-					if (flag11)
+					if ((base.Beh.transform.position - this._finishPos).sqrMagnitude < step * step)
 					{
 						base.Beh.transform.position = this._finishPos;
 					}
@@ -473,25 +448,21 @@ namespace Syleren.Player
 			}
 			// Without an end transition the move finishes on reaching the target exactly, which
 			// the snap above guarantees.
-			bool flag12 = this._finishedPreMove && !this._startFinishing && base.Beh.transform.position == this._finishPos;
-			if (flag12)
+			if (this._finishedPreMove && !this._startFinishing && base.Beh.transform.position == this._finishPos)
 			{
 				this._finished = true;
 			}
-			bool finished = this._finished;
-			if (finished)
+			if (this._finished)
 			{
 				EPose pose = this.Pose;
 				// Arriving in cover at a standing-left point exits in normal pose instead of
 				// cover.
-				bool flag13 = this.Pose == EPose.COVER && this._targetVP.CoverType == VantagePoint.CoverTypeEnum.CoverStandingLeft;
-				if (flag13)
+				if (this.Pose == EPose.COVER && this._targetVP.CoverType == VantagePoint.CoverTypeEnum.CoverStandingLeft)
 				{
 					pose = EPose.NORMAL;
 				}
 				ChangeVPParam changeVPParam = base.Param as ChangeVPParam;
-				bool flag14 = changeVPParam != null;
-				if (flag14)
+				if (changeVPParam != null)
 				{
 					EChangeVPExitType type = changeVPParam.type;
 					// Exit types other than IDLE and BAZOOKA_IDLE trigger no transition, so the
