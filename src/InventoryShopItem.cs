@@ -705,8 +705,8 @@ public class InventoryShopItem : ShopConfigItem, IDiscoverItem, ISaleItem
 			}
 		}
 		PopupWindow popupWindow = PopupManager.CreateOKPopupWindow(this.LocalizatedName, text, null, false);
-		string text2 = (!Utils.IsInMission) ? "Regular" : "InMission";
-		Transform transform = Utils.FindTransform(Utils.FindTransform(popupWindow.transform, text2), "CustomText");
+		string blockName = (!Utils.IsInMission) ? "Regular" : "InMission";
+		Transform transform = Utils.FindTransform(Utils.FindTransform(popupWindow.transform, blockName), "CustomText");
 		GameObject gameObject = Utils.LoadAndInstantiateAssetByPath(this.prefab);
 		InventoryStoreFrontItemPlate componentInChildren = gameObject.GetComponentInChildren<InventoryStoreFrontItemPlate>();
 		componentInChildren.Init(this, false, false);

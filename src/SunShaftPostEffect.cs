@@ -97,11 +97,11 @@ public class SunShaftPostEffect : PostEffect
     {
         Vector3 sunShaftVector = ColorCorrectionManager.SunShaftVector;
         // Radius is scaled by 768/8 = 96, so a SunShaftBlurRadius of 1 gives 96.
-        float num = colorCorrection.SunShaftBlurRadius * 768f / 8f;
+        float radius = colorCorrection.SunShaftBlurRadius * 768f / 8f;
         // 0.0013020834 is 1/768, so radius 1 gives 96/768 = 0.125, and the second component is
         // 0.375.
-        float num2 = num * 0.0013020834f;
-        RadialBlurMaterial.SetVector("_BlurRadius4", new Vector4(num2, num2 * 3f, 0f, 0f));
+        float uvRadius = radius * 0.0013020834f;
+        RadialBlurMaterial.SetVector("_BlurRadius4", new Vector4(uvRadius, uvRadius * 3f, 0f, 0f));
         RadialBlurMaterial.SetVector("_SunPosition", new Vector4(sunShaftVector.x, sunShaftVector.y, sunShaftVector.z, colorCorrection.SunShaftMaxRadius));
         RenderTextureManager.Blit(source, destination, RadialBlurMaterial, 1);
     }
@@ -109,11 +109,11 @@ public class SunShaftPostEffect : PostEffect
     private void RadialBlurStep2(IRenderTextureWrapperInterface source, IRenderTextureWrapperInterface destination, PostProcessSettings colorCorrection)
     {
         Vector3 sunShaftVector = ColorCorrectionManager.SunShaftVector;
-        float num = colorCorrection.SunShaftBlurRadius * 768f / 8f;
+        float radius = colorCorrection.SunShaftBlurRadius * 768f / 8f;
         // Six times wider than step 1: radius 1 gives 96*6/768 = 0.75, and the second component is
         // 2.25.
-        float num2 = num * 6f / 768f;
-        RadialBlurMaterial.SetVector("_BlurRadius4", new Vector4(num2, num2 * 3f, 0f, 0f));
+        float uvRadius = radius * 6f / 768f;
+        RadialBlurMaterial.SetVector("_BlurRadius4", new Vector4(uvRadius, uvRadius * 3f, 0f, 0f));
         RadialBlurMaterial.SetVector("_SunPosition", new Vector4(sunShaftVector.x, sunShaftVector.y, sunShaftVector.z, colorCorrection.SunShaftMaxRadius));
         RenderTextureManager.Blit(source, destination, RadialBlurMaterial, 1);
     }

@@ -97,15 +97,15 @@ public class ThunderManager : ScriptableObject
         {
             // The base multiplier is 1, and flash values add on top; with no active curves the
             // lighting stays at 1.
-            float num = 1f;
-            float num2 = 1f;
-            float num3 = 1f;
-            Vector3 vector = FindCurrentThunderValue(withThunderBolt);
-            num += vector.x;
-            num2 += vector.y;
-            num3 += vector.z;
+            float red = 1f;
+            float green = 1f;
+            float blue = 1f;
+            Vector3 thunder = FindCurrentThunderValue(withThunderBolt);
+            red += thunder.x;
+            green += thunder.y;
+            blue += thunder.z;
             // w is fixed at 2 in both branches.
-            Shader.SetGlobalVector("_LightingMultiplying", new Vector4(num, num2, num3, 2f));
+            Shader.SetGlobalVector("_LightingMultiplying", new Vector4(red, green, blue, 2f));
         }
         else
         {
@@ -115,10 +115,10 @@ public class ThunderManager : ScriptableObject
 
     private Vector3 FindCurrentThunderValue(bool withThunderBolt)
     {
-        float num = 0f;
-        float num2 = 0f;
-        float num3 = 0f;
-        float num4 = 0f;
+        float red = 0f;
+        float green = 0f;
+        float blue = 0f;
+        float boltHeight = 0f;
         foreach (ThunderValues managment in ThunderManagments)
         {
             // Each curve alternates between two phases. While idle, it waits a random time in
@@ -143,33 +143,33 @@ public class ThunderManager : ScriptableObject
                 managment.ThunderSoundPlayed = true;
                 Singleton.SoundManager.PlaySound(SoundManager.SOUND_THUNDER_CRACK);
             }
-            float num5 = 0f;
+            float curveValue = 0f;
             if (managment.StateStart)
             {
-                num5 = managment.CurveSettings.Curve.Evaluate(managment.TimeLength - managment.TimeBefore);
+                curveValue = managment.CurveSettings.Curve.Evaluate(managment.TimeLength - managment.TimeBefore);
                 if (managment.ThunderSoundPlayed)
                 {
                     // After the crack, bolt height is overwritten with the decayed value instead
                     // of summed, so the last such curve in the list wins.
-                    num4 = ThunderBoltDecreaseCoefficient * num5 * managment.ThunderPower;
+                    boltHeight = ThunderBoltDecreaseCoefficient * curveValue * managment.ThunderPower;
                 }
                 else
                 {
-                    num4 += num5 * managment.ThunderPower;
+                    boltHeight += curveValue * managment.ThunderPower;
                 }
             }
             // An idle curve contributes 0, so only active flashes tint the light. Example: value
             // 0.5, red 1, power 2 adds 1 to red, giving a multiplier of 2.
-            num += num5 * managment.CurveSettings.ThunderColor.r * managment.ThunderPower;
-            num2 += num5 * managment.CurveSettings.ThunderColor.g * managment.ThunderPower;
-            num3 += num5 * managment.CurveSettings.ThunderColor.b * managment.ThunderPower;
+            red += curveValue * managment.CurveSettings.ThunderColor.r * managment.ThunderPower;
+            green += curveValue * managment.CurveSettings.ThunderColor.g * managment.ThunderPower;
+            blue += curveValue * managment.CurveSettings.ThunderColor.b * managment.ThunderPower;
         }
         if (_bolt != null && EnabledThunderBolt)
         {
             // The second argument is true only on the first frame that bolt height rises above
             // zero after being zero.
-            _bolt.SetThunderBoltHeight(num4, _lastThunderZero && num4 > 0f, withThunderBolt);
-            if (num4 > 0f)
+            _bolt.SetThunderBoltHeight(boltHeight, _lastThunderZero && boltHeight > 0f, withThunderBolt);
+            if (boltHeight > 0f)
             {
                 _lastThunderZero = false;
             }
@@ -178,7 +178,7 @@ public class ThunderManager : ScriptableObject
                 _lastThunderZero = true;
             }
         }
-        return new Vector3(num, num2, num3);
+        return new Vector3(red, green, blue);
     }
 
     /// <summary>
@@ -190,13 +190,13 @@ public class ThunderManager : ScriptableObject
         float result = -1f;
         if (curve != null && curve.keys.Length > 0)
         {
-            float num = 0f;
+            float maxValue = 0f;
             Keyframe[] keys = curve.keys;
             foreach (Keyframe keyframe in keys)
             {
-                if (keyframe.value > num)
+                if (keyframe.value > maxValue)
                 {
-                    num = keyframe.value;
+                    maxValue = keyframe.value;
                     result = keyframe.time;
                 }
             }
