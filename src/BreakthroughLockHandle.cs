@@ -36,8 +36,8 @@ public class BreakthroughLockHandle : MonoBehaviour
 		_item = item;
 		// Picks the reduced overlay when the parent has a "Reduced" child.
 		bool flag = base.transform.parent.FindChild("Reduced") != null;
-		((Component)_full).gameObject.SetActive(!flag);
-		((Component)_reduced).gameObject.SetActive(flag);
+		_full.gameObject.SetActive(!flag);
+		_reduced.gameObject.SetActive(flag);
 		SpriteText spriteText = Utils.FindComponent<SpriteText>(base.transform, "Text");
 		if (spriteText != null)
 		{

@@ -45,7 +45,7 @@ public class BundleDataImpl : BundleData
 	public override void Discover()
 	{
 		_isDiscover = true;
-		StorageManagerCached.WriteCached("Bundle" + Id + ".Discovered", (object)_isDiscover);
+		StorageManagerCached.WriteCached("Bundle" + Id + ".Discovered", _isDiscover);
 		StorageManagerCached.Flush();
 	}
 

@@ -110,7 +110,7 @@ public class ButtonControlledElement : BaseControlledElement
 		foreach(Renderer rend in arrRenderers)
 		{
 			// Any disabled child renderer other than the button's own counts as hidden.
-			if (rend.enabled == false && rend != (_button.renderer as Renderer))
+			if (rend.enabled == false && rend != _button.renderer)
 				return false;
 		}
 		
@@ -186,7 +186,7 @@ public class ButtonControlledElement : BaseControlledElement
 					ptr.evt = POINTER_INFO.INPUT_EVENT.RELEASE;
 				}
 				
-				ptr.targetObj = _button as UIButton;
+				ptr.targetObj = _button;
 				// The state is forced to ACTIVE before the input is dispatched.
 				_button.SetControlState( UIButton.CONTROL_STATE.ACTIVE );
 				_button.OnInput( ref ptr );

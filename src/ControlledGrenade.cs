@@ -70,7 +70,7 @@ public class ControlledGrenade : Projectile
 		_totalTime = length / GroundSpeed;
 		
 		// Detach from the hand so the arc is followed in world space.
-		BindTo((Transform)null);
+		BindTo(null);
 		
 		_debugPoints = new List<Vector3>();
 		for (int i = 0; i <= 100; ++i)

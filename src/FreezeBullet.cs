@@ -84,7 +84,7 @@ public class FreezeBullet :	BulletBase
                 List<AIHumanBehaviour_Wrapper> enemiesTargeted = new List<AIHumanBehaviour_Wrapper>();
                 Collider[] collides = Physics.OverlapSphere(hit.point, _launchParameters.weaponData.AOE);
                 foreach (Collider collider in collides) {
-                    RootResponder rootResponder = collider.GetComponent<RootResponder>() as RootResponder;
+                    RootResponder rootResponder = collider.GetComponent<RootResponder>();
                     if (rootResponder == null || rootResponder.RootObject == null)
                         continue;
                     AIHumanBehaviour_Wrapper humanBehaviour = rootResponder.RootObject.GetComponent<AIHumanBehaviour_Wrapper>();

@@ -71,7 +71,7 @@ public class GravityBullet : Projectile
     {
         List<AIHumanBehaviour_Wrapper> enemiesTargeted = new List<AIHumanBehaviour_Wrapper>();
         foreach (RaycastHit hitInfo in hitInfos) {
-            RootResponder rootResponder = hitInfo.collider.GetComponent<RootResponder>() as RootResponder;
+            RootResponder rootResponder = hitInfo.collider.GetComponent<RootResponder>();
             if (rootResponder == null || rootResponder.RootObject == null)
                 continue;
             AIHumanBehaviour_Wrapper hitPlayer = rootResponder.RootObject.GetComponent<AIHumanBehaviour_Wrapper>();

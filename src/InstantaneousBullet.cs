@@ -42,7 +42,7 @@ public class InstantaneousBullet : BulletBase
 				hitDesc.tanksBreaker			= true;
 			}
 			hitDesc.instaKill	 				= instaKillTest;
-			hitDesc.headShotKoef 				= (float)launchParameters.GetHeadShotCoef();
+			hitDesc.headShotKoef 				= launchParameters.GetHeadShotCoef();
 			hitDesc.position					= hit.point;
             hitDesc.normal						= hit.normal;
             

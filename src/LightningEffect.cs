@@ -10,7 +10,7 @@ public class LightningEffect : MonoBehaviour
   {
     this._lifeTime = 0.0f;
     // Random phase offset so several beams do not pulse in step.
-    this._startLifeTime = (float) Random.Range(0, 18);
+    this._startLifeTime = Random.Range(0, 18);
     this.transform.RotateAroundLocal(this.transform.up, 3.141593f);
   }
 

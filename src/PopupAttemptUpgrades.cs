@@ -73,7 +73,7 @@ public class PopupAttemptUpgrades : MonoBehaviour {
 		Transform attempt = offset.FindChild("Attempt");
 		Transform attemptResult = offset.FindChild("GetItOrTryAgain");
 		//buy/upgrade button texts part
-		SpriteText title = ((Component)offset.FindChild("TitleMain")).GetComponent<SpriteText>();
+		SpriteText title = offset.FindChild("TitleMain").GetComponent<SpriteText>();
 		
 		List<StringControlledElement> topElements = new List<StringControlledElement>();
 		
@@ -93,7 +93,7 @@ public class PopupAttemptUpgrades : MonoBehaviour {
 		// content share one position.
 		this.transform.position = _mainPopup.transform.position;
 		
-		UIButton close = ((Component)offset.FindChild("Offer/CloseButton")).GetComponent<UIButton>();
+		UIButton close = offset.FindChild("Offer/CloseButton").GetComponent<UIButton>();
 		GUIUtils.HookButton(close, new GUIUtils.ButtonDelegate(ClosePopup));
 		topElements.Add(new StringControlledElement(close.name, close));
 		
@@ -217,7 +217,7 @@ public class PopupAttemptUpgrades : MonoBehaviour {
 			
 			if(getItOrTryAgainButton!=null)
 			{
-				UIButton getItOrTryAgain = ((Component)getItOrTryAgainButton).GetComponent<UIButton>();
+				UIButton getItOrTryAgain = getItOrTryAgainButton.GetComponent<UIButton>();
 				GUIUtils.HookButton(getItOrTryAgain,new GUIUtils.ButtonDelegate(() => 
 				{
 					if(popupState != AttemptPopupState.SUCCESS)
@@ -513,8 +513,8 @@ public class PopupAttemptUpgrades : MonoBehaviour {
 		
 		if( title != null )
 		{
-			var titleScaleText = ((Component)title).GetComponent<TextScale>();
-			PackedSprite sprite = ((Component)title).GetComponentInChildren<PackedSprite>();
+			var titleScaleText = title.GetComponent<TextScale>();
+			PackedSprite sprite = title.GetComponentInChildren<PackedSprite>();
 			
 			// A "{0}" in the header marks where the title's icon is placed, using the same
 			// space-padding layout as the reward text. Without it the icon is destroyed.

@@ -9,7 +9,7 @@ public class PsychoEffect : MonoBehaviour
   private void Start()
   {
     this._lifeTime = 0.0f;
-    this._startLifeTime = (float) Random.Range(0, 18);
+    this._startLifeTime = Random.Range(0, 18);
   }
 
   private void Update()

@@ -67,7 +67,7 @@ public class RailgunBullet : BulletBase
           hitDescriptor.weaponId = launchParameters.weaponData.Id;
           hitDescriptor.killedMessageId = launchParameters.weaponData.KilledMessageId;
           // A small tolerance lets a charge within 0.001 of max count as full.
-          if ((double) launchParameters.ChargeTime >= (double) launchParameters.weaponData.MaxChargeTime - 0.00100000004749745)
+          if (launchParameters.ChargeTime >= (double) launchParameters.weaponData.MaxChargeTime - 0.00100000004749745)
             hitDescriptor.fullCharge = true;
           if ((double) Random.value < (double) launchParameters.weaponData.KnockbackChance)
             hitDescriptor.knockback = true;
@@ -80,7 +80,7 @@ public class RailgunBullet : BulletBase
         hitInfo1 = new RaycastHit();
         // Area blast centres on the hit closest to the start point.
         Utils.ClosestRayCastHit(launchParameters.StartPosition, raycastHitArray, false, out hitInfo1);
-        Object.Instantiate((Object) this.AOEExplosion, hitInfo1.point, Quaternion.identity);
+        Object.Instantiate(this.AOEExplosion, hitInfo1.point, Quaternion.identity);
         Collider[] colliderArray = Physics.OverlapSphere(hitInfo1.point, launchParameters.weaponData.AOERadius);
         HitDescriptor hitDescriptor = new HitDescriptor();
         hitDescriptor.colliders = colliderArray;
@@ -100,7 +100,7 @@ public class RailgunBullet : BulletBase
         Utils.RailGunDeliverOnHitMessage(launchParameters.GetDamageMultiplier(), launchParameters.GetFireRate(), hitDescriptor.colliders, hitDescriptor);
         Singleton.SoundManager.PlaySound(SoundManager.SOUND_RAILGUN_AOE, hitInfo1.point);
       }
-      if ((UnityEngine.Object) this.RailTrail != (UnityEngine.Object) null)
+      if (this.RailTrail != null)
       {
         // Trail points from the start position to a point 20 units along the camera ray, following
         // the crosshair and not the hit point.
@@ -108,15 +108,15 @@ public class RailgunBullet : BulletBase
         GameObject gameObject;
         if (flag)
         {
-          gameObject = UnityEngine.Object.Instantiate((UnityEngine.Object) this.InstaKillRailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
+          gameObject = UnityEngine.Object.Instantiate(this.InstaKillRailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
         }
         else
         {
-          gameObject = UnityEngine.Object.Instantiate((UnityEngine.Object) this.RailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
+          gameObject = UnityEngine.Object.Instantiate(this.RailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
         }
-        if ((bool) ((UnityEngine.Object) gameObject))
+        if (gameObject)
         {
-          using (System.Collections.Generic.List<ParticleSystem>.Enumerator enumerator = new System.Collections.Generic.List<ParticleSystem>((System.Collections.Generic.IEnumerable<ParticleSystem>) gameObject.GetComponentsInChildren<ParticleSystem>()).GetEnumerator())
+          using (System.Collections.Generic.List<ParticleSystem>.Enumerator enumerator = new System.Collections.Generic.List<ParticleSystem>(gameObject.GetComponentsInChildren<ParticleSystem>()).GetEnumerator())
           {
             while (enumerator.MoveNext())
               enumerator.Current.Play();

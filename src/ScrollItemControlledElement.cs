@@ -13,7 +13,7 @@ public class ScrollItemControlledElement : BaseControlledElement
 		_itemContainer = itemContainer;
 		if (_itemContainer != null)
 		{
-            _scrollList = _itemContainer.GetScrollList() as UIScrollList;
+            _scrollList = _itemContainer.GetScrollList();
 		}
         Actions = new System.Collections.Generic.List<ControlledActions>();		
 	}

@@ -119,7 +119,7 @@ public class ShopSubWeaponData
     this._isPurchased = true;
     // The key is built as "Weapon{Id}.Purchased" and must match LoadSave, or the purchase is lost
     // on the next launch.
-    StorageManagerCached.WriteCached("Weapon" + (object) Id + ".Purchased", (object) this._isPurchased);
+    StorageManagerCached.WriteCached("Weapon" + Id + ".Purchased", this._isPurchased);
     // Flushing at once makes the purchase persist even if the app is killed straight after.
     StorageManagerCached.Flush();
   }
@@ -159,14 +159,14 @@ public class ShopSubWeaponData
   public void Discover(int Id)
   {
     this._isDiscover = true;
-    StorageManagerCached.WriteCached("Weapon" + (object) Id + ".Discovered", (object) this._isDiscover);
+    StorageManagerCached.WriteCached("Weapon" + Id + ".Discovered", this._isDiscover);
     StorageManagerCached.Flush();
   }
 
   private void LoadSave(int Id)
   {
-    this._isPurchased = StorageHelper.ReadBool("Weapon" + (object) Id + ".Purchased", false);
-    this._isDiscover = StorageHelper.ReadBool("Weapon" + (object) Id + ".Discovered", false);
+    this._isPurchased = StorageHelper.ReadBool("Weapon" + Id + ".Purchased", false);
+    this._isDiscover = StorageHelper.ReadBool("Weapon" + Id + ".Discovered", false);
   }
 
   /// <summary>

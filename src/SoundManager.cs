@@ -231,7 +231,7 @@ public class SoundManager : MonoBehaviour
 		// Random.value * 10 rounds to 0..10 before the modulo, so choice is not uniform: with 3
 		// variants the indices 0,1,2 come up 4,4,3 times in 11. A missing id throws
 		// KeyNotFoundException.
-		int index = (int)( Mathf.RoundToInt( Random.value * 10 ) % _soundClipsCache[id].Count );
+		int index = Mathf.RoundToInt( Random.value * 10 ) % _soundClipsCache[id].Count;
 		return _soundClipsCache[id][index];
 	}
 

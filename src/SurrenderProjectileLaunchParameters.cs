@@ -22,7 +22,7 @@ public class SurrenderProjectileLaunchParameters
   public bool GetOverpowered()
   {
     // Only a multiplier strictly above 1 counts as overpowered.
-    return (double) this.DamageMultiplier > 1.0;
+    return this.DamageMultiplier > 1.0;
   }
 
   public float GetDamageMultiplier()

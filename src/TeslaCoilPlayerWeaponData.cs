@@ -34,7 +34,7 @@ public class TeslaCoilPlayerWeaponData : PlayerWeaponData
   {
     get
     {
-      return (float) this._maxBounceTargets;
+      return this._maxBounceTargets;
     }
   }
 
@@ -275,7 +275,7 @@ public class TeslaCoilPlayerWeaponData : PlayerWeaponData
     // two behaviours attached.
     TeslaCoilWeaponBehaviour weaponBehaviour = weaponModel.AddComponent<TeslaCoilWeaponBehaviour>();
     weaponBehaviour.Init(this);
-    return (BaseWeaponBehaviour) weaponBehaviour;
+    return weaponBehaviour;
   }
 
   public override bool IsBureau()

@@ -94,12 +94,12 @@ public class TurretData : ShooterPlayerWeaponData
     {
       StationaryGunMaxon stationaryGunMaxon = weaponModel.AddComponent<StationaryGunMaxon>();
       stationaryGunMaxon.Init(this);
-      return (BaseWeaponBehaviour) stationaryGunMaxon;
+      return stationaryGunMaxon;
     }
     if (this.Type != WeaponType.STATIONARY_BROWING && this.Type != WeaponType.ENEMY_STATIONARY)
-      return (BaseWeaponBehaviour) null;
+      return null;
     StationaryGunBrauning stationaryGunBrauning = weaponModel.AddComponent<StationaryGunBrauning>();
     stationaryGunBrauning.Init(this);
-    return (BaseWeaponBehaviour) stationaryGunBrauning;
+    return stationaryGunBrauning;
   }
 }

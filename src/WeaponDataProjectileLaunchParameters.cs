@@ -58,7 +58,7 @@ public class WeaponDataProjectileLaunchParameters : ProjectileLaunchParameters
   public override bool GetOverpowered()
   {
     // Overpowered only when the multiplier is strictly above 1.
-    return (double) this.DamageMultiplier > 1.0;
+    return this.DamageMultiplier > 1.0;
   }
 
   public override float GetInstaKillChance()
@@ -74,6 +74,6 @@ public class WeaponDataProjectileLaunchParameters : ProjectileLaunchParameters
   public override float GetFireRate()
   {
     // FireRate is divided by 60, so a FireRate of 600 gives 10 per second.
-    return (float) this.weaponData.FireRate / 60f;
+    return this.weaponData.FireRate / 60f;
   }
 }

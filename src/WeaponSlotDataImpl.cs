@@ -61,7 +61,7 @@ public class WeaponSlotDataImpl : WeaponSlotData
   public override void Discover()
   {
     this._isDiscover = true;
-    StorageManagerCached.WriteCached("WeaponSlot" + this.Id + ".Discovered", (object) this._isDiscover);
+    StorageManagerCached.WriteCached("WeaponSlot" + this.Id + ".Discovered", this._isDiscover);
     StorageManagerCached.Flush();
   }
 
@@ -75,7 +75,7 @@ public class WeaponSlotDataImpl : WeaponSlotData
     this._isPurchased = true;
     // The player-side unlock runs before the flag is saved.
     Singleton.PlayerData.UnlockWeaponSlot();
-    StorageManagerCached.WriteCached("WeaponSlot" + this.Id + ".Purchased", (object) this._isPurchased);
+    StorageManagerCached.WriteCached("WeaponSlot" + this.Id + ".Purchased", this._isPurchased);
     StorageManagerCached.Flush();
   }
 

@@ -21,7 +21,7 @@ public class XRayProjectileLaunchParameters
 
   public bool GetOverpowered()
   {
-    return (double) this.DamageMultiplier > 1.0;
+    return this.DamageMultiplier > 1.0;
   }
 
   public float GetFireRate()

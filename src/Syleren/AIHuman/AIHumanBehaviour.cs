@@ -103,7 +103,7 @@ namespace Syleren.AIHuman
             // The agent is added disabled; Freeze and UnFreeze only pause or resume it while it is
             // enabled.
             this._navAgent.enabled = false;
-            this._stateMachine = (base.gameObject.AddComponent<AIHumanStateMachine_Wrapper>() as AIHumanStateMachine);
+            this._stateMachine = base.gameObject.AddComponent<AIHumanStateMachine_Wrapper>();
             this.ResetSpeechTiming();
         }
 
