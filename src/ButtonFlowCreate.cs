@@ -30,8 +30,8 @@ public class ButtonFlowCreate : MonoBehaviour {
 	private const string NewBadgeNormalPrefabPath = "Assets/Resources/GUI/Prefabs/Store/ItemPlates/Parts/NewBadgeButtonNormal.prefab";
 	private const string NewBadgeSmallPrefabPath = "Assets/Resources/GUI/Prefabs/Store/ItemPlates/Parts/NewBadgeButtonSmall.prefab";
 
-	private MapFlowScript _fff 			   = null;
-	private MapsScreen_HideableElement _mmm	   = null;
+	private MapFlowScript _mapFlow 			   = null;
+	private MapsScreen_HideableElement _mapElement	   = null;
 	private GameObject _buttonBackPrefab 	   = null;
 	private GameObject _buttonMainMenuPrefab   = null;
 	private GameObject _moreGamesButtonPrefab  = null;
@@ -73,12 +73,12 @@ public class ButtonFlowCreate : MonoBehaviour {
 	{
 		get
 		{
-			if( _fff == null )
+			if( _mapFlow == null )
 			{
 				// The map flow is looked up lazily on first use, then cached.
-				_fff = MapFlowScript.MapFlow;
+				_mapFlow = MapFlowScript.MapFlow;
 			}
-			return _fff;
+			return _mapFlow;
 		}
 	}
 	
@@ -86,13 +86,13 @@ public class ButtonFlowCreate : MonoBehaviour {
 	{
 		get
 		{
-			if(_mmm == null)
+			if(_mapElement == null)
 			{
 				// Finds the MapView in the scene on first use and takes the hideable element from
 				// its parent. It assumes a MapView exists at that point.
-				_mmm = (FindObjectOfType(typeof(MapView)) as MapView).transform.parent.GetComponent<MapsScreen_HideableElement>();
+				_mapElement = (FindObjectOfType(typeof(MapView)) as MapView).transform.parent.GetComponent<MapsScreen_HideableElement>();
 			}
-			return _mmm;
+			return _mapElement;
 		}
 	}
 	
@@ -147,19 +147,19 @@ public class ButtonFlowCreate : MonoBehaviour {
 		_buttonRewardPrefab.transform.localPosition = Vector3.zero;
 		
 		GlobalRewardPanel obj 		   = Utils.FindTransform (this._buttonRewardPrefab.transform, "RewardPanel").GetComponent<GlobalRewardPanel> ();
-		MapsScreen_HideableElement hhh = obj.transform.GetComponent<MapsScreen_HideableElement> ();
-		if(hhh == null)
+		MapsScreen_HideableElement rewardElement = obj.transform.GetComponent<MapsScreen_HideableElement> ();
+		if(rewardElement == null)
 		{
-			hhh = obj.gameObject.AddComponent<MapsScreen_HideableElement> ();
+			rewardElement = obj.gameObject.AddComponent<MapsScreen_HideableElement> ();
 		}
 		// Every hideable element hides by moving POSITION_MULTIPLIER units up. Speed and IsInstant
 		// make the move happen at once rather than as a slow slide.
-		hhh.HiddenPosition		= POSITION_MULTIPLIER * Vector3.up;
-		hhh.Speed				= SPEED_MULTIPLIER;
+		rewardElement.HiddenPosition		= POSITION_MULTIPLIER * Vector3.up;
+		rewardElement.Speed				= SPEED_MULTIPLIER;
 		// The visible position is read after the prefab has been parented and placed, so it is the
 		// button's resting local position.
-		hhh.VisiblePosition		= hhh.transform.localPosition;
-		hhh.IsInstant			= true;
+		rewardElement.VisiblePosition		= rewardElement.transform.localPosition;
+		rewardElement.IsInstant			= true;
 		
 		_buttonBackPrefab = Utils.LoadAndInstantiateAssetByPath(ButtonBackPrefabPath);
 		_buttonBackPrefab.transform.parent 			= this.transform;
