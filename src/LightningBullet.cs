@@ -32,10 +32,10 @@ public class LightningBullet : Projectile
   {
     // Subscribing lets OnPlayerEndShooting end the beam when the player releases fire.
     GameMessenger.Subscribe(GameMessenger.Messages.PlayerEndShooting, this);
-    this._noHitEffect = Object.Instantiate((Object) this.NoHitEffect, Vector3.zero, Quaternion.identity) as GameObject;
+    this._noHitEffect = Object.Instantiate(this.NoHitEffect, Vector3.zero, Quaternion.identity) as GameObject;
     this._noHitEffect.transform.parent = this.transform;
     this.PlayNoHitEffect();
-    this._shootingFinishDelegate = (LightningBullet.ShootingFinishDelegate) null;
+    this._shootingFinishDelegate = null;
     // Beam audio lives on its own object, created with the component attached.
     this._beamSound = new GameObject("TeslaBeam", new System.Type[1]
     {
@@ -46,18 +46,18 @@ public class LightningBullet : Projectile
 
   private void PlayNoHitEffect()
   {
-    if ((Object) this._noHitEffect != (Object) null)
+    if (this._noHitEffect != null)
       this._noHitEffect.particleSystem.Play();
-    if (!((Object) this._weaponBeam != (Object) null))
+    if (this._weaponBeam == null)
       return;
     this._weaponBeam.renderer.enabled = false;
   }
 
   private void StopNoHitEffect()
   {
-    if ((Object) this._noHitEffect != (Object) null)
+    if (this._noHitEffect != null)
       this._noHitEffect.particleSystem.Stop();
-    if (!((Object) this._weaponBeam != (Object) null))
+    if (this._weaponBeam == null)
       return;
     this._weaponBeam.renderer.enabled = true;
   }
@@ -79,7 +79,7 @@ public class LightningBullet : Projectile
       // While at least one enemy is held, the hold timer counts down and the beam cancels itself
       // when it passes zero.
       this._holdTimer -= Time.deltaTime;
-      if ((double) this._holdTimer < 0.0)
+      if (this._holdTimer < 0.0)
       {
         this.Cancel();
         return;
@@ -93,7 +93,7 @@ public class LightningBullet : Projectile
       // uses it up.
       this._holdTimer = this._launchParameters.weaponData.DamageMaxHoldTime;
     }
-    if (!((Object) this._noHitEffect != (Object) null))
+    if (this._noHitEffect == null)
       return;
     this._noHitEffect.transform.position = this.transform.position;
     this._noHitEffect.transform.rotation = this.transform.rotation;
@@ -106,7 +106,7 @@ public class LightningBullet : Projectile
       using (List<LightningEffect>.Enumerator enumerator = this._secondWaveLightnings.GetEnumerator())
       {
         while (enumerator.MoveNext())
-          Object.Destroy((Object) enumerator.Current.gameObject);
+          Object.Destroy(enumerator.Current.gameObject);
       }
       this._secondWaveLightnings.Clear();
     }
@@ -128,15 +128,15 @@ public class LightningBullet : Projectile
     this._beamSound.Stop(0.0f);
     if (this._shootingFinishDelegate != null)
       this._shootingFinishDelegate();
-    if ((Object) this._weaponBeam != (Object) null)
+    if (this._weaponBeam != null)
     {
-      Object.Destroy((Object) this._weaponBeam.gameObject);
-      this._weaponBeam = (LightningEffect) null;
+      Object.Destroy(this._weaponBeam.gameObject);
+      this._weaponBeam = null;
     }
-    if ((Object) this._noHitEffect != (Object) null)
+    if (this._noHitEffect != null)
     {
-      Object.Destroy((Object) this._noHitEffect.gameObject);
-      this._noHitEffect = (GameObject) null;
+      Object.Destroy(this._noHitEffect.gameObject);
+      this._noHitEffect = null;
     }
     this.CleanSecondWave();
     this.Kill();
@@ -166,10 +166,10 @@ public class LightningBullet : Projectile
   {
     // A running chain expires after MaxTimeChain; then it is cleared and the cooldown starts
     // again.
-    if ((double) this._secondWaveTime > 0.0)
+    if (this._secondWaveTime > 0.0)
     {
       this._secondWaveTime -= Time.deltaTime;
-      if ((double) this._secondWaveTime <= 0.0)
+      if (this._secondWaveTime <= 0.0)
       {
         this.CleanSecondWave();
         this._timeOutSecondWave = this._launchParameters.weaponData.TimeOutChain;
@@ -180,9 +180,9 @@ public class LightningBullet : Projectile
     {
       // The beam object and the capture lists are created lazily on the first hit, so they stay
       // null until something is hit.
-      if ((UnityEngine.Object) this._weaponBeam == (UnityEngine.Object) null)
+      if (this._weaponBeam == null)
       {
-        this._weaponBeam = UnityEngine.Object.Instantiate((UnityEngine.Object) this.WeaponBeam, this._launchParameters.FireTransform.position, Quaternion.identity) as LightningEffect;
+        this._weaponBeam = UnityEngine.Object.Instantiate(this.WeaponBeam, this._launchParameters.FireTransform.position, Quaternion.identity) as LightningEffect;
         this._secondWaveSpawned = false;
         this._secondWaveLightnings = new List<LightningEffect>();
         this._capturedEnemies = new List<AIHumanBehaviour_Wrapper>();
@@ -209,7 +209,7 @@ public class LightningBullet : Projectile
       this.RecalculateOrientation(this._weaponBeam, this.transform.position, hitInfo.point);
       this.HitMainBeam(hitInfo, this._launchParameters);
       AIHumanBehaviour_Wrapper targetBehaviour = Utils.GetTargetBehaviour(this._hitDescriptor.colliders[0]);
-      if ((UnityEngine.Object) targetBehaviour != (UnityEngine.Object) null && targetBehaviour.CanApplyAffector(WeaponHitType.TESLA))
+      if (targetBehaviour != null && targetBehaviour.CanApplyAffector(WeaponHitType.TESLA))
       {
         // A chain may start only after cooldown, when none is active and an enemy is already held.
         if (this._timeOutSecondWave <= 0.0 && !this._secondWaveSpawned && this._capturedEnemies.Count > 0)
@@ -238,7 +238,7 @@ public class LightningBullet : Projectile
           this._hitDescriptor.needShowProcMessage = false;
           // Stun occurs by random chance or when the aimed target is already under one of the
           // listed states; targets after the first are only stunned when BounceStun is set.
-          if (((double) UnityEngine.Random.value < (double) this._launchParameters.weaponData.StunChance * (double) Time.deltaTime || (UnityEngine.Object) Utils.GetTargetBehaviour(hitInfo.collider) != (UnityEngine.Object) null && (Utils.GetTargetBehaviour(hitInfo.collider).Firing || Utils.GetTargetBehaviour(hitInfo.collider).FireConfusing || Utils.GetTargetBehaviour(hitInfo.collider).Flying || Utils.GetTargetBehaviour(hitInfo.collider).Freezed || Utils.GetTargetBehaviour(hitInfo.collider).Poisoned || Utils.GetTargetBehaviour(hitInfo.collider).Psychosis)) && (index == 0 || this._launchParameters.weaponData.BounceStun))
+          if (((double) UnityEngine.Random.value < (double) this._launchParameters.weaponData.StunChance * (double) Time.deltaTime || Utils.GetTargetBehaviour(hitInfo.collider) != null && (Utils.GetTargetBehaviour(hitInfo.collider).Firing || Utils.GetTargetBehaviour(hitInfo.collider).FireConfusing || Utils.GetTargetBehaviour(hitInfo.collider).Flying || Utils.GetTargetBehaviour(hitInfo.collider).Freezed || Utils.GetTargetBehaviour(hitInfo.collider).Poisoned || Utils.GetTargetBehaviour(hitInfo.collider).Psychosis)) && (index == 0 || this._launchParameters.weaponData.BounceStun))
           {
             this._hitDescriptor.stun = true;
             this._hitDescriptor.stunDuration = this._launchParameters.weaponData.StunDuration;
@@ -266,7 +266,7 @@ public class LightningBullet : Projectile
     }
     else
       this.CleanSecondWave();
-    if ((double) this._timeOutSecondWave > 0.0)
+    if (this._timeOutSecondWave > 0.0)
       this._timeOutSecondWave -= Time.deltaTime;
     return true;
   }
@@ -274,12 +274,12 @@ public class LightningBullet : Projectile
   private void Explode()
   {
     // Requires at least one captured enemy; the callers check that before calling.
-    GameObject gameObject = UnityEngine.Object.Instantiate((UnityEngine.Object) this.TeslaExplosion, this._capturedEnemies[0].Model.GetAimingBoneLocation(), Quaternion.identity) as GameObject;
+    GameObject gameObject = UnityEngine.Object.Instantiate(this.TeslaExplosion, this._capturedEnemies[0].Model.GetAimingBoneLocation(), Quaternion.identity) as GameObject;
     gameObject.AddComponent<DestroyerParticleSystem>();
     // Player and ally shots hit only the enemy layer; others hit ally and player layers.
     int layerMask = this._launchParameters.Owner == WeaponOwner.Player || this._launchParameters.Owner == WeaponOwner.Ally ? 1 << Const.EnemyLayer : 1 << Const.AllyLayer | 1 << Const.PlayerLayer;
     this._colliders.Clear();
-    this._colliders.AddRange((IEnumerable<Collider>) Physics.OverlapSphere(this._hitDescriptor.position, this._launchParameters.weaponData.ExplosionRadius, layerMask));
+    this._colliders.AddRange(Physics.OverlapSphere(this._hitDescriptor.position, this._launchParameters.weaponData.ExplosionRadius, layerMask));
     if (this._colliders.Count > 0)
     {
       // Runs backwards so RemoveAt does not skip entries; the beam's own target is excluded so it
@@ -288,7 +288,7 @@ public class LightningBullet : Projectile
       {
         for (int index2 = 0; index2 < this._hitDescriptor.colliders.Length; ++index2)
         {
-          if ((UnityEngine.Object) this._colliders[index1] == (UnityEngine.Object) this._hitDescriptor.colliders[index2])
+          if (this._colliders[index1] == this._hitDescriptor.colliders[index2])
             this._colliders.RemoveAt(index1);
         }
       }
@@ -309,7 +309,7 @@ public class LightningBullet : Projectile
     this._hitDescriptor.teslaExplosion = true;
     // The captured target gets the beam descriptor flagged as a tesla explosion instead of the
     // area hit.
-    this._capturedEnemies[0].transform.SendMessageUpwards("OnHit", (object) this._hitDescriptor, SendMessageOptions.DontRequireReceiver);
+    this._capturedEnemies[0].transform.SendMessageUpwards("OnHit", this._hitDescriptor, SendMessageOptions.DontRequireReceiver);
   }
 
   private void FireSecondWave(LightningProjectileLaunchParameters launchParameters, RaycastHit firstBeamHitInfo)
@@ -323,12 +323,12 @@ public class LightningBullet : Projectile
       if (overlap.gameObject.layer == Const.EnemyLayer)
       {
         AIHumanBehaviour_Wrapper enemy = this.EnemyFromCollider(overlap);
-        if (!((UnityEngine.Object) enemy == (UnityEngine.Object) null) && !this._capturedEnemies.Contains(enemy))
+        if (enemy != null && !this._capturedEnemies.Contains(enemy))
         {
           this._capturedEnemies.Add(enemy);
           this._hitDescriptor.position = enemy.Model.AimingBonePosition;
           EffectsRoot.SpawnHitEffect("Tesla", this._hitDescriptor);
-          LightningEffect lightning = Object.Instantiate((Object) this.SecondWaveLightning, firstBeamHitInfo.point, Quaternion.identity) as LightningEffect;
+          LightningEffect lightning = Object.Instantiate(this.SecondWaveLightning, firstBeamHitInfo.point, Quaternion.identity) as LightningEffect;
           this.RecalculateOrientation(lightning, firstBeamHitInfo.point, overlap.transform.position);
           this._secondWaveLightnings.Add(lightning);
           if (this._capturedEnemies.Count > launchParameters.weaponData.MaxBounceTargets)
@@ -342,14 +342,14 @@ public class LightningBullet : Projectile
   {
     AIHumanBehaviour_Wrapper enemy = this.EnemyFromCollider(hitInfo.collider);
     // A new enemy under the main beam is captured once, with hit effect and idle beam sound.
-    if ((bool) ((UnityEngine.Object) enemy) && !this._capturedEnemies.Contains(enemy))
+    if (enemy && !this._capturedEnemies.Contains(enemy))
     {
       this._capturedEnemies.Add(enemy);
       this._hitDescriptor.position = enemy.Model.AimingBonePosition;
       EffectsRoot.SpawnHitEffect("Tesla", this._hitDescriptor);
       Singleton.SoundManager.PlaySound(this._beamSound, SoundManager.SOUND_TESLA_IDLE, 0.0f);
     }
-    if ((bool) ((UnityEngine.Object) enemy))
+    if (enemy)
       return;
     // Aiming off an enemy drops all captured targets and the chain.
     this.CleanSecondWave();
@@ -361,7 +361,7 @@ public class LightningBullet : Projectile
   private AIHumanBehaviour_Wrapper EnemyFromCollider(Collider coll)
   {
     AIHumanBehaviour_Wrapper humanBehaviourWrapper = coll.GetComponent<AIHumanBehaviour_Wrapper>();
-    if ((UnityEngine.Object) humanBehaviourWrapper == (UnityEngine.Object) null)
+    if (humanBehaviourWrapper == null)
       humanBehaviourWrapper = Utils.GetComponentInParent<AIHumanBehaviour_Wrapper>(coll.gameObject);
     return humanBehaviourWrapper;
   }
@@ -393,13 +393,13 @@ public class LightningBullet : Projectile
     if (raycastHitArray.Length > 0 && Utils.ClosestRayCastHit(screenCenterRay.origin, raycastHitArray, false, out hitInfo))
     {
       AIHumanBehaviour_Wrapper humanBehaviourWrapper = this.EnemyFromCollider(hitInfo.collider);
-      if ((UnityEngine.Object) humanBehaviourWrapper == (UnityEngine.Object) null)
+      if (humanBehaviourWrapper == null)
       {
         float maxSnapingAngle = this.MaxSnapingAngle;
         foreach (Collider overlap in Physics.OverlapSphere(hitInfo.point, 20f, (int) layerMask))
         {
           humanBehaviourWrapper = this.EnemyFromCollider(overlap);
-          if ((UnityEngine.Object) humanBehaviourWrapper != (UnityEngine.Object) null && !humanBehaviourWrapperList.Contains(humanBehaviourWrapper))
+          if (humanBehaviourWrapper != null && !humanBehaviourWrapperList.Contains(humanBehaviourWrapper))
           {
             Vector3 vector3 = Vector3.Normalize(humanBehaviourWrapper.Model.AimingBonePosition - screenCenterRay.origin);
             float num = Vector3.Angle(screenCenterRay.direction.normalized, vector3);
@@ -411,7 +411,7 @@ public class LightningBullet : Projectile
               if (raycastHitArray.Length > 0 && Utils.ClosestRayCastHit(ray.origin, raycastHitArray, false, out snapHit))
               {
                 humanBehaviourWrapper = this.EnemyFromCollider(snapHit.collider);
-                if ((UnityEngine.Object) humanBehaviourWrapper != (UnityEngine.Object) null)
+                if (humanBehaviourWrapper != null)
                 {
                   hitInfo = snapHit;
                   // Narrowing the limit to this angle means later candidates must be closer to the
