@@ -595,7 +595,7 @@ public class AIAnimatedModel_Human : AIModel
         // above the ground so that overlapping shadows do not flicker.
         if (!SylerenQualityRenderSettings.UseDynamicShadows)
         {
-            var shadow = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/Prefabs/BlobShadow.prefab") as UnityEngine.GameObject;
+            var shadow = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/Prefabs/BlobShadow.prefab");
             shadow.transform.parent = transform;
             shadow.transform.localPosition = new UnityEngine.Vector3(0, UnityEngine.Random.value * 0.02f + 0.001f, 0);
             shadow.transform.localScale = new UnityEngine.Vector3(0.1f, 0.1f, 0.1f);
@@ -614,15 +614,15 @@ public class AIAnimatedModel_Human : AIModel
         _spine = Utils.FindTransformRecursive(transform, AimingBoneName);
             
             
-        _iceBig = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/Prefabs/ice.prefab") as UnityEngine.GameObject;
+        _iceBig = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/Prefabs/ice.prefab");
         _iceBig.transform.parent = transform;
         _iceBig.gameObject.SetActive(false);
 
-        _iceSmall = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/Prefabs/ice_small.prefab") as UnityEngine.GameObject;
+        _iceSmall = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/Prefabs/ice_small.prefab");
         _iceSmall.transform.parent = transform;
         _iceSmall.gameObject.SetActive(false);
 
-        _iceAir = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/Prefabs/ice_air.prefab") as UnityEngine.GameObject;
+        _iceAir = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/Prefabs/ice_air.prefab");
         _iceAir.transform.parent = transform;
         _iceAir.gameObject.SetActive(false);
         NeedDetachHead = false;

@@ -100,7 +100,7 @@ public class AIGroupAirPlaneSpawner : AISpawner
             Vector3 Direction = Quaternion.AngleAxis(YawSpawn, Vector3.up) * transform.forward;
 
             Vector3 Position = Direction * UnityEngine.Random.Range(MinDistanceSpawn, MaxDistanceSpawn) +
-                               Vector3.up * UnityEngine.Random.Range((float) group.MinHeightSpawn, (float) group.MaxHeightSpawn);
+                               Vector3.up * UnityEngine.Random.Range(group.MinHeightSpawn, group.MaxHeightSpawn);
 
             Quaternion Rotation = Quaternion.identity;
 
@@ -113,8 +113,8 @@ public class AIGroupAirPlaneSpawner : AISpawner
 
             // Both step vectors have length PlaneInterval. "horizontal" is scaled by verticalIndex
             // and "vertical" by horizontalIndex, so the names are swapped relative to their use.
-            Vector3 horizontal = Quaternion.AngleAxis(-90.0f, Vector3.up) * Rotation * transform.forward * (float)group.PlaneInterval;
-            Vector3 vertical = Quaternion.AngleAxis(150.0f, Vector3.up) * Rotation * transform.forward * (float)group.PlaneInterval;
+            Vector3 horizontal = Quaternion.AngleAxis(-90.0f, Vector3.up) * Rotation * transform.forward * group.PlaneInterval;
+            Vector3 vertical = Quaternion.AngleAxis(150.0f, Vector3.up) * Rotation * transform.forward * group.PlaneInterval;
 
             int horizontalIndex = 0;
             int verticalIndex = 0;

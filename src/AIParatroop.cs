@@ -52,7 +52,7 @@ public class AIParatroop : AIBehaviour
 			}
 		}
 		// _model is dereferenced without a null check, so Model must be assigned on the prefab.
-		_anim = _model.GetComponent<Animation>() as Animation;
+		_anim = _model.GetComponent<Animation>();
 		MaxHealth = _health = 100.0f;
 		// The parachute dummy gets a sphere collider and the lower dummy gets a box collider;
 		// OnHit tells a parachute hit from a body hit by this collider type.

@@ -542,12 +542,12 @@ public class AITankModel : AIModel
 			MeshRenderer meshRenderer = wheel.GetComponent<MeshRenderer>();
 			if (meshRenderer != null)
 			{
-				materials = (meshRenderer as Renderer).materials;
+				materials = meshRenderer.materials;
 			}
 			SkinnedMeshRenderer skinRenderer = wheel.GetComponent<SkinnedMeshRenderer>();
 			if (skinRenderer != null)
 			{
-				materials = (skinRenderer as Renderer).materials;
+				materials = skinRenderer.materials;
 			}
 			if (materials != null)
 			{

@@ -110,7 +110,7 @@ public class CutsceneCommandSequence
             }
             else
             {
-                newCommand.startTime = (float)float.Parse(curCommand.Attributes["starttime"].Value, CultureInfo.InvariantCulture);
+                newCommand.startTime = float.Parse(curCommand.Attributes["starttime"].Value, CultureInfo.InvariantCulture);
             }
 
             if (curCommand.Attributes.GetNamedItem("parameter_type") != null)

@@ -1039,7 +1039,7 @@ public class InventoryStoreFrontItemPlate : StoreFrontItem
                     space += " ";
                 }
 
-                axisSpriteText.Text = " + {0} " + string.Format("RGBA(0.27,0.5,1,1){0}[#]", (int)_currencyShopItem.bonusAxis);
+                axisSpriteText.Text = " + {0} " + string.Format("RGBA(0.27,0.5,1,1){0}[#]", _currencyShopItem.bonusAxis);
                 // The index of the placeholder is read before the spaces are substituted, so it
                 // marks where the gap starts.
                 int imagePosition = axisSpriteText.DisplayString.IndexOf("{0}");

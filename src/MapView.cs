@@ -707,9 +707,9 @@ public class MapView : MonoBehaviour
 			if (packedSprite != null)
 			{
 				float lockOffset = 0f;
-				lockOffset += (float)packedSprite.width / 2f;
+				lockOffset += packedSprite.width / 2f;
 				packedSprite.transform.localPosition = new Vector3(lockOffset, packedSprite.transform.localPosition.y, packedSprite.transform.localPosition.z);
-				lockOffset += (float)packedSprite.width / 2f;
+				lockOffset += packedSprite.width / 2f;
 				lockOffset += 1f;
 				lockOffset += (float)spriteText.TotalWidth / 2f;
 				spriteText.transform.localPosition = new Vector3(lockOffset, spriteText.transform.localPosition.y, spriteText.transform.localPosition.z);
@@ -851,9 +851,9 @@ public class MapView : MonoBehaviour
 				float width = 0f;
 				if (progression.star != null)
 				{
-					width += (float)progression.star.width / 2f;
+					width += progression.star.width / 2f;
 					progression.star.transform.localPosition = Vector3.right * width;
-					width += (float)progression.star.width / 2f + 1f;
+					width += progression.star.width / 2f + 1f;
 				}
 				width += (float)progression.stext.TotalWidth / 2f;
 				progression.stext.transform.localPosition = Vector3.right * width;
@@ -876,9 +876,9 @@ public class MapView : MonoBehaviour
 			float width2 = 0f;
 			if (progression.star != null)
 			{
-				width2 += (float)progression.star.width / 2f;
+				width2 += progression.star.width / 2f;
 				progression.star.transform.localPosition = Vector3.right * width2;
-				width2 += (float)progression.star.width / 2f;
+				width2 += progression.star.width / 2f;
 			}
 			width2 += (float)progression.stext.TotalWidth / 2f;
 			progression.stext.transform.localPosition = Vector3.right * width2;

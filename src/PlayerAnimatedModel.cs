@@ -1108,7 +1108,7 @@ public class PlayerAnimatedModel : MonoBehaviour
         transform.eulerAngles = new Vector3(0.0f, horAngle, 0.0f);
         // eulerAngles.x lies in the range 0 to 360, so looking slightly up gives a value near 2π
         // rather than a small negative angle.
-        _verticalRotationAngle = rotation.eulerAngles.x * (float)Mathf.PI / 180.0f;
+        _verticalRotationAngle = rotation.eulerAngles.x * Mathf.PI / 180.0f;
     }
 
 	public void LookAiming(float hor_angle, float vert_angle)
@@ -1116,7 +1116,7 @@ public class PlayerAnimatedModel : MonoBehaviour
         transform.eulerAngles = new Vector3(0, hor_angle, 0.0f);
         // vert_angle is in degrees and is stored in radians. For example, 30 degrees becomes about
         // 0.524.
-        _verticalRotationAngle = vert_angle * (float)Mathf.PI / 180.0f;
+        _verticalRotationAngle = vert_angle * Mathf.PI / 180.0f;
     }
 
 	public void ResetAimingAngles(float time)
@@ -1128,7 +1128,7 @@ public class PlayerAnimatedModel : MonoBehaviour
 		
 		// The stored vertical angle is in radians. It is kept in degrees here for the LerpAngle
 		// call in Update.
-		_resetVerticalRotationAngle = 180.0f / (float)Mathf.PI * _verticalRotationAngle;
+		_resetVerticalRotationAngle = 180.0f / Mathf.PI * _verticalRotationAngle;
 		_resetAimingAnglesTimeCoef = 1.0f / time;
 		_resetProgress = 0.0f;
 		_resetAimingAngles = true;

@@ -1103,7 +1103,7 @@ public class PlayerDataImpl : PlayerData
         rewardXP += killedEnemiesByExploision * (int)_killHumanExplosiveXP;
         XP += killedEnemiesByExploision * _killHumanExplosiveXP * coeff;
 
-        rewardXP += (int)(killedTanks * (int)_killTankXP);
+        rewardXP += killedTanks * (int)_killTankXP;
         XP += killedTanks * _killTankXP * coeff;
 
         rewardXP += killedAirplanes * (int)_killAirplaneXP;
@@ -1157,13 +1157,13 @@ public class PlayerDataImpl : PlayerData
         {
             // Analytics gets the requested change before the floor at zero, so an oversized
             // decrease reports more grenades used than were held.
-            int delta = (int)value - _grenadesCount;
+            int delta = value - _grenadesCount;
             if (delta > 0)
                 GameAnalyticsKontagent.RecievedGrenades(delta);
             else if (delta < 0)
                 GameAnalyticsKontagent.UsedGrenades(-delta);
 
-            _grenadesCount = (int)value;
+            _grenadesCount = value;
             if (_grenadesCount < 0)
                 _grenadesCount = 0;
 
@@ -1178,7 +1178,7 @@ public class PlayerDataImpl : PlayerData
         get { return _bazookasCount; }
         set
         {
-            _bazookasCount = (int)value;
+            _bazookasCount = value;
             if (_bazookasCount < 0)
                 _bazookasCount = 0;
             if (_onBazookasAmountChanged != null)
@@ -1192,7 +1192,7 @@ public class PlayerDataImpl : PlayerData
         get { return _quadzookasAmount; }
         set
         {
-            _quadzookasAmount = (int)value;
+            _quadzookasAmount = value;
             if (_quadzookasAmount < 0)
                 _quadzookasAmount = 0;
             if (_onQuadzookasAmountChanged != null)
@@ -1219,7 +1219,7 @@ public class PlayerDataImpl : PlayerData
         get { return _medkitsCount; }
         set
         {
-            _medkitsCount = (int)value;
+            _medkitsCount = value;
             if (_medkitsCount < 0)
                 _medkitsCount = 0;
             StorageManagerCached.WriteCachedNoDirty("Player.MedkitsAmount", (int)_medkitsCount);
@@ -1354,7 +1354,7 @@ public class PlayerDataImpl : PlayerData
         get { return _revivesAmount; }
         set
         {
-            _revivesAmount = (int)value;
+            _revivesAmount = value;
             if (_revivesAmount < 0)
                 _revivesAmount = 0;
             StorageManagerCached.WriteCachedNoDirty("Player.RevivesAmount", (int)_revivesAmount);
@@ -1368,7 +1368,7 @@ public class PlayerDataImpl : PlayerData
         get { return _informantAmount; }
         set
         {
-            _informantAmount = (int)value;
+            _informantAmount = value;
             if (_informantAmount < 0)
                 _informantAmount = 0;
             StorageManagerCached.WriteCached("Player.InformantAmount", (int)_informantAmount);
@@ -1383,7 +1383,7 @@ public class PlayerDataImpl : PlayerData
         set
         {
             // Deliveries are kept between 0 and the config default.
-            _deliveryAmount = (int)Mathf.Clamp(value, 0, _deliveryAmountDefault);
+            _deliveryAmount = Mathf.Clamp(value, 0, _deliveryAmountDefault);
             StorageManagerCached.WriteCached("Player.DeliveryAmount", (int)_deliveryAmount);
             if (_onDeliveryAmountChanged != null)
                 _onDeliveryAmountChanged();
@@ -1394,7 +1394,7 @@ public class PlayerDataImpl : PlayerData
         get { return _campaignsUnlock; }
         set
         {
-            _campaignsUnlock = (int)value;
+            _campaignsUnlock = value;
             if (_campaignsUnlock < 0)
                 _campaignsUnlock = 0;
             StorageManagerCached.WriteCached("Player.UnlockCampaignForMoneyAmount", (int)_campaignsUnlock);

@@ -37,7 +37,7 @@ public class SaleBadgeHandler : MonoBehaviour
 			}
 			else if (_inventoryShopItem is QuadzookaShopItem)
 			{
-				((InventoryShopItem)_inventoryShopItem).AddOnPurchaseDelegate(OnPurchase);
+				_inventoryShopItem.AddOnPurchaseDelegate(OnPurchase);
 				
 				foreach (ShopConfigGroup group in Singleton.ShopData.shopConfig.groups)
 				{					
@@ -149,7 +149,7 @@ public class SaleBadgeHandler : MonoBehaviour
 			}
 			else if (_inventoryShopItem is QuadzookaShopItem)
 			{
-				((InventoryShopItem)_inventoryShopItem).RemoveOnPurchaseDelegate(OnPurchase);
+				_inventoryShopItem.RemoveOnPurchaseDelegate(OnPurchase);
 				
 				foreach (ShopConfigGroup group in Singleton.ShopData.shopConfig.groups)
 				{

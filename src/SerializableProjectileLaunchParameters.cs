@@ -22,7 +22,7 @@ public class SerializableProjectileLaunchParameters : ProjectileLaunchParameters
   {
     // When Range2 does not exceed Range1 the curve is flat, which also avoids dividing by zero
     // below.
-    if ((double) this.Range2 <= (double) this.Range1)
+    if (this.Range2 <= this.Range1)
       return this.Damage1;
     // Range is clamped into [Range1, Range2] and mapped to 0..1; with Range1 10, Range2 30 and
     // range 20, t is 0.5.

@@ -108,7 +108,7 @@ public class SpyMissionHelper
 			// true).
 			if(timeOfDay - _timeLose >= 0)
 			{
-				StorageManagerCached.WriteCached("Spy.CountToday", (object)32);
+				StorageManagerCached.WriteCached("Spy.CountToday", 32);
 				//end go newday
 				SetCheckedMission(false, true);
 			}
@@ -371,7 +371,7 @@ public class SpyMissionHelper
 			}
 			else
 			{
-				PopupSpySightings pw = (PopupSpySightings)(UnityEngine.Object.FindObjectOfType(typeof(PopupSpySightings)) as PopupSpySightings);
+				PopupSpySightings pw = UnityEngine.Object.FindObjectOfType(typeof(PopupSpySightings)) as PopupSpySightings;
 				if (pw == null)
 				{
 					drop = true;

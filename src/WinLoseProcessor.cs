@@ -241,7 +241,7 @@ public class WinLoseProcessor : MonoBehaviour
 
 						// A null progression means the level was never passed, so every star
 						// counts as new.
-						if (levelProgess == null || !(bool) levelProgess.FstStar)
+						if (levelProgess == null || !levelProgess.FstStar)
 						{
 							// Each star not yet owned pays XPSCPerStar in XP and currency, plus
 							// one grenade. Example: with XPSCPerStar 50 on a first pass that earns
@@ -253,7 +253,7 @@ public class WinLoseProcessor : MonoBehaviour
 							RewardGrenades++;
 						}
 
-						if (levelProgess == null || !(bool) levelProgess.SndStar)
+						if (levelProgess == null || !levelProgess.SndStar)
 						{
 							if (allowAchievement)
 							{
@@ -266,7 +266,7 @@ public class WinLoseProcessor : MonoBehaviour
 
 						if (GameplayRoot.GameplayTime <= levelInfo.MaxTimeForThirdStar)
 						{
-							if (levelProgess == null || !(bool) levelProgess.TrdStar)
+							if (levelProgess == null || !levelProgess.TrdStar)
 							{
 								RewardXP += levelInfo.XPSCPerStar * complianceLevel;
 								RewardSoftCurrency += (int) levelInfo.XPSCPerStar * complianceLevel;

@@ -162,7 +162,7 @@ public class XRayPlayerWeaponData : PlayerWeaponData
   {
     XRayWeaponBehaviour weaponBehaviour = weaponModel.AddComponent<XRayWeaponBehaviour>();
     weaponBehaviour.Init(this);
-    return (BaseWeaponBehaviour) weaponBehaviour;
+    return weaponBehaviour;
   }
 
   public override bool IsBureau()

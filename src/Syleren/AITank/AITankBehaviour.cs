@@ -106,14 +106,14 @@ public class AITankBehaviour : AIBehaviour
     {
         _commandList = new List<TankScriptCommand>();
 
-        _theModel = (AITankModel)GetComponent<AITankModel>();
+        _theModel = GetComponent<AITankModel>();
 
-        _barrelWeaponBehaviour       = (GunTankWeaponBehaviour)GetComponent<GunTankWeaponBehaviour>();
-        _machinegunWeaponBehaviour   = (MachineGunTankWeaponBehaviour)GetComponent<MachineGunTankWeaponBehaviour>();
+        _barrelWeaponBehaviour       = GetComponent<GunTankWeaponBehaviour>();
+        _machinegunWeaponBehaviour   = GetComponent<MachineGunTankWeaponBehaviour>();
 
         // The state machine is added at runtime, so each instance gets its own. The cast assumes
         // the wrapper derives from AITankStateMachine.
-        _stateMachine = (AITankStateMachine)gameObject.AddComponent<AITankStateMachine_Wrapper>();
+        _stateMachine = gameObject.AddComponent<AITankStateMachine_Wrapper>();
         _explosionDummy = Utils.FindTransformRecursive(transform, ExplosionDummyTransformName);
 
         // Loading here needs _commandList to exist first, because LoadScriptAITank returns early
