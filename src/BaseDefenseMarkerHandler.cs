@@ -8,32 +8,32 @@ public class BaseDefenseMarkerHandler : MonoBehaviour
 {
 	public void Init(InventoryShopItem item)
 	{
-		string text = string.Empty;
-		bool flag = false;
-		int num = 0;
+		string waveLabel = string.Empty;
+		bool rewarded = false;
+		int waveNumber = 0;
 		foreach (EndlessManager.SubWaveInfo subWaveInfo in Singleton.EndlessManager.SubWaveInfos)
 		{
 			if (subWaveInfo.nextWave)
 			{
 				// Wave numbers count only sub-waves flagged nextWave, so the first matching
 				// sub-wave before any flag gives wave 0.
-				num++;
+				waveNumber++;
 			}
 			if (subWaveInfo.itemRewardId == item.id)
 			{
-				text = Strings.GetStringFormat("WAVE NUM", num);
-				flag = true;
+				waveLabel = Strings.GetStringFormat("WAVE NUM", waveNumber);
+				rewarded = true;
 				// Only the first sub-wave that rewards the item is shown.
 				break;
 			}
 		}
-		if (!flag)
+		if (!rewarded)
 		{
 			Object.Destroy(base.gameObject);
 		}
 		else
 		{
-			SetText(text);
+			SetText(waveLabel);
 		}
 	}
 

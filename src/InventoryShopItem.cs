@@ -678,14 +678,14 @@ public class InventoryShopItem : ShopConfigItem, IDiscoverItem, ISaleItem
 	{
 		this.Discover();
 		EndlessManager.SubWaveInfo subWaveInfo = Singleton.EndlessManager.SubWaveInfos.Find((EndlessManager.SubWaveInfo wave) => wave.itemRewardId == this.id);
-		int num = 0;
-		// The loop repeats the search above and stops at the first rewarding wave, so num counts
+		int waveNumber = 0;
+		// The loop repeats the search above and stops at the first rewarding wave, so waveNumber counts
 		// only waves up to and including it.
 		foreach (EndlessManager.SubWaveInfo subWaveInfo2 in Singleton.EndlessManager.SubWaveInfos)
 		{
 			if (subWaveInfo2.nextWave)
 			{
-				num++;
+				waveNumber++;
 			}
 			if (subWaveInfo2.itemRewardId == this.id)
 			{
@@ -693,69 +693,69 @@ public class InventoryShopItem : ShopConfigItem, IDiscoverItem, ISaleItem
 				break;
 			}
 		}
-		string text = string.Empty;
+		string infoText = string.Empty;
 		if (this.infoWinOnLabText != string.Empty && subWaveInfo != null)
 		{
-			text = global::Zenmetor.Localization.Strings.GetParticularString("StoreItem|InfoWinOnLab", this.id);
+			infoText = global::Zenmetor.Localization.Strings.GetParticularString("StoreItem|InfoWinOnLab", this.id);
 			// The count is inserted only when the text has a placeholder, so texts without one are
 			// shown unchanged.
-			if (text.Contains("{0}"))
+			if (infoText.Contains("{0}"))
 			{
-				text = string.Format(text, num);
+				infoText = string.Format(infoText, waveNumber);
 			}
 		}
-		PopupWindow popupWindow = PopupManager.CreateOKPopupWindow(this.LocalizatedName, text, null, false);
+		PopupWindow popupWindow = PopupManager.CreateOKPopupWindow(this.LocalizatedName, infoText, null, false);
 		string blockName = (!Utils.IsInMission) ? "Regular" : "InMission";
-		Transform transform = Utils.FindTransform(Utils.FindTransform(popupWindow.transform, blockName), "CustomText");
-		GameObject gameObject = Utils.LoadAndInstantiateAssetByPath(this.prefab);
-		InventoryStoreFrontItemPlate componentInChildren = gameObject.GetComponentInChildren<InventoryStoreFrontItemPlate>();
-		componentInChildren.Init(this, false, false);
+		Transform customText = Utils.FindTransform(Utils.FindTransform(popupWindow.transform, blockName), "CustomText");
+		GameObject plate = Utils.LoadAndInstantiateAssetByPath(this.prefab);
+		InventoryStoreFrontItemPlate itemPlate = plate.GetComponentInChildren<InventoryStoreFrontItemPlate>();
+		itemPlate.Init(this, false, false);
 		// Buy, stats, equip, upgrade and sale parts are removed so the plate shows only the item
 		// picture.
-		Transform transform2 = Utils.FindTransform(gameObject.transform, "BuyButtonOffset");
-		if (transform2 != null)
+		Transform buyButtonOffset = Utils.FindTransform(plate.transform, "BuyButtonOffset");
+		if (buyButtonOffset != null)
 		{
-			UnityEngine.Object.Destroy(transform2.gameObject);
+			UnityEngine.Object.Destroy(buyButtonOffset.gameObject);
 		}
-		Transform transform3 = Utils.FindTransform(gameObject.transform, "StatsButtonOffset");
-		if (transform3 != null)
+		Transform statsButtonOffset = Utils.FindTransform(plate.transform, "StatsButtonOffset");
+		if (statsButtonOffset != null)
 		{
-			UnityEngine.Object.Destroy(transform3.gameObject);
+			UnityEngine.Object.Destroy(statsButtonOffset.gameObject);
 		}
-		Transform transform4 = Utils.FindTransform(gameObject.transform, "EquipButtonOffset");
-		if (transform4 != null)
+		Transform equipButtonOffset = Utils.FindTransform(plate.transform, "EquipButtonOffset");
+		if (equipButtonOffset != null)
 		{
-			UnityEngine.Object.Destroy(transform4.gameObject);
+			UnityEngine.Object.Destroy(equipButtonOffset.gameObject);
 		}
-		Transform transform5 = Utils.FindTransform(gameObject.transform, "EquippedOffset");
-		if (transform5 != null)
+		Transform equippedOffset = Utils.FindTransform(plate.transform, "EquippedOffset");
+		if (equippedOffset != null)
 		{
-			UnityEngine.Object.Destroy(transform5.gameObject);
+			UnityEngine.Object.Destroy(equippedOffset.gameObject);
 		}
-		Transform transform6 = Utils.FindTransform(gameObject.transform, "UpgradeButtonOffset");
-		if (transform6 != null)
+		Transform upgradeButtonOffset = Utils.FindTransform(plate.transform, "UpgradeButtonOffset");
+		if (upgradeButtonOffset != null)
 		{
-			UnityEngine.Object.Destroy(transform6.gameObject);
+			UnityEngine.Object.Destroy(upgradeButtonOffset.gameObject);
 		}
-		Transform transform7 = Utils.FindTransform(gameObject.transform, "SaleBadgeOffset");
-		if (transform7 != null)
+		Transform saleBadgeOffset = Utils.FindTransform(plate.transform, "SaleBadgeOffset");
+		if (saleBadgeOffset != null)
 		{
-			UnityEngine.Object.Destroy(transform7.gameObject);
+			UnityEngine.Object.Destroy(saleBadgeOffset.gameObject);
 		}
-		SpriteText component = transform.GetComponent<SpriteText>();
-		CompositeFrame component2 = Utils.FindTransform(gameObject.transform, "Background").GetComponent<CompositeFrame>();
-		float height = component2.height;
-		float d = 2f;
-		gameObject.transform.parent = transform;
+		SpriteText customTextSprite = customText.GetComponent<SpriteText>();
+		CompositeFrame background = Utils.FindTransform(plate.transform, "Background").GetComponent<CompositeFrame>();
+		float height = background.height;
+		float gap = 2f;
+		plate.transform.parent = customText;
 		// Places the plate above the text, offset by plate height, a 2-unit gap and half the text
 		// block, and shifts it left by half the plate width to centre it.
-		gameObject.transform.localPosition = Vector3.up * (height + d + component.LineSpan * (float)component.GetDisplayLineCount() / 2f) + Vector3.left * component2.width / 2f;
-		Utils.SetLayerToRenderers(gameObject, Const.GUILayer);
-		transform.localPosition += Vector3.down * (height + d - 8f) / 2f;
-		Transform transform8 = Utils.FindTransform(popupWindow.transform, "OKButton");
-		if (transform8 != null)
+		plate.transform.localPosition = Vector3.up * (height + gap + customTextSprite.LineSpan * (float)customTextSprite.GetDisplayLineCount() / 2f) + Vector3.left * background.width / 2f;
+		Utils.SetLayerToRenderers(plate, Const.GUILayer);
+		customText.localPosition += Vector3.down * (height + gap - 8f) / 2f;
+		Transform okButton = Utils.FindTransform(popupWindow.transform, "OKButton");
+		if (okButton != null)
 		{
-			LocalizationComponent[] componentsInChildren = transform8.GetComponentsInChildren<LocalizationComponent>();
+			LocalizationComponent[] componentsInChildren = okButton.GetComponentsInChildren<LocalizationComponent>();
 			foreach (LocalizationComponent localizationComponent in componentsInChildren)
 			{
 				localizationComponent.SetString("PLAY");

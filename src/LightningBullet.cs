@@ -190,9 +190,9 @@ public class LightningBullet : Projectile
       }
       // Damage scales with frame time, so Damage is per second; at 50 damage and 0.02 s a frame
       // this hit deals 1 before the multiplier.
-      float num1 = this._launchParameters.weaponData.Damage * Time.deltaTime;
+      float frameDamage = this._launchParameters.weaponData.Damage * Time.deltaTime;
       this._hitDescriptor.colliders = new Collider[1]{ hitInfo.collider };
-      this._hitDescriptor.damage = num1 * this._launchParameters.DamageMultiplier;
+      this._hitDescriptor.damage = frameDamage * this._launchParameters.DamageMultiplier;
       this._hitDescriptor.damageForTank = 0.0f;
       this._hitDescriptor.headShotKoef = this._launchParameters.weaponData.HeadShotCoef;
       this._hitDescriptor.decreaseDamageWhileUnderEffect = this._launchParameters.weaponData.DecreaseDamageWhileUnderEffect;
@@ -389,7 +389,7 @@ public class LightningBullet : Projectile
         value = ~(1 << enemyLayer)
       };
     }
-    bool flag = false;
+    bool hit = false;
     if (raycastHitArray.Length > 0 && Utils.ClosestRayCastHit(screenCenterRay.origin, raycastHitArray, false, out hitInfo))
     {
       AIHumanBehaviour_Wrapper humanBehaviourWrapper = this.EnemyFromCollider(hitInfo.collider);
@@ -401,11 +401,11 @@ public class LightningBullet : Projectile
           humanBehaviourWrapper = this.EnemyFromCollider(overlap);
           if (humanBehaviourWrapper != null && !humanBehaviourWrapperList.Contains(humanBehaviourWrapper))
           {
-            Vector3 vector3 = Vector3.Normalize(humanBehaviourWrapper.Model.AimingBonePosition - screenCenterRay.origin);
-            float num = Vector3.Angle(screenCenterRay.direction.normalized, vector3);
-            if ((double) num < (double) maxSnapingAngle)
+            Vector3 enemyDirection = Vector3.Normalize(humanBehaviourWrapper.Model.AimingBonePosition - screenCenterRay.origin);
+            float angle = Vector3.Angle(screenCenterRay.direction.normalized, enemyDirection);
+            if ((double) angle < (double) maxSnapingAngle)
             {
-              Ray ray = new Ray(screenCenterRay.origin, vector3);
+              Ray ray = new Ray(screenCenterRay.origin, enemyDirection);
               raycastHitArray = Physics.RaycastAll(ray);
               RaycastHit snapHit;
               if (raycastHitArray.Length > 0 && Utils.ClosestRayCastHit(ray.origin, raycastHitArray, false, out snapHit))
@@ -416,8 +416,8 @@ public class LightningBullet : Projectile
                   hitInfo = snapHit;
                   // Narrowing the limit to this angle means later candidates must be closer to the
                   // crosshair to win.
-                  maxSnapingAngle = num;
-                  flag = true;
+                  maxSnapingAngle = angle;
+                  hit = true;
                 }
               }
             }
@@ -425,9 +425,9 @@ public class LightningBullet : Projectile
         }
       }
       else
-        flag = true;
+        hit = true;
     }
-    return flag;
+    return hit;
   }
 
   /// <summary>

@@ -21,23 +21,23 @@ public class RailgunBullet : BulletBase
       this._timeLife = this.TimeLife;
       Vector3 zero = Vector3.zero;
       int layerMask = launchParameters.LayerMask;
-      int num;
+      int ownerMask;
       if (launchParameters.Owner == WeaponOwner.Player || launchParameters.Owner == WeaponOwner.Ally)
       {
-        num = ~(1 << Const.PlayerLayer) & ~(1 << Const.AllyLayer);
+        ownerMask = ~(1 << Const.PlayerLayer) & ~(1 << Const.AllyLayer);
       }
       else
       {
         int enemyLayer = Const.EnemyLayer;
-        num = ~(1 << enemyLayer);
+        ownerMask = ~(1 << enemyLayer);
       }
       // Capsule sweep of radius 0.1 along the whole line; the owner-based masks computed above are
       // not passed to it, so every layer is hit.
       RaycastHit[] raycastHitArray = Physics.CapsuleCastAll(launchParameters.StartPosition, launchParameters.EndPosition, 0.1f, launchParameters.EndPosition - launchParameters.StartPosition);
-      bool flag = false;
+      bool instaKill = false;
       // Insta-kill chance is scaled by the current game event bonus for this weapon type.
       if ((double) Random.value < (double) launchParameters.weaponData.InstaKillChance * (double) Singleton.GameEventsManager.GetInstaKillIncrease(launchParameters.WeaponType))
-        flag = true;
+        instaKill = true;
       System.Collections.Generic.List<Collider> collidersList = new System.Collections.Generic.List<Collider>();
       foreach (RaycastHit raycastHit in raycastHitArray)
         collidersList.Add(raycastHit.collider);
@@ -45,10 +45,10 @@ public class RailgunBullet : BulletBase
       {
         // Charge maps to 0..1 between min and max charge; with min 0.5, max 1.5 and charge 1 the
         // damage is halfway between MinDamage and MaxDamage.
-        float a = Mathf.Clamp01((launchParameters.ChargeTime - launchParameters.weaponData.MinChargeTime) / (launchParameters.weaponData.MaxChargeTime - launchParameters.weaponData.MinChargeTime));
-        float damage = Mathf.Lerp(launchParameters.weaponData.MinDamage, launchParameters.weaponData.MaxDamage, a);
+        float chargeShare = Mathf.Clamp01((launchParameters.ChargeTime - launchParameters.weaponData.MinChargeTime) / (launchParameters.weaponData.MaxChargeTime - launchParameters.weaponData.MinChargeTime));
+        float damage = Mathf.Lerp(launchParameters.weaponData.MinDamage, launchParameters.weaponData.MaxDamage, chargeShare);
         // Insta-kill replaces charge damage with a fixed 100000 before the multiplier.
-        if (flag)
+        if (instaKill)
           damage = 100000f;
         if ((double) damage > 0.0)
         {
@@ -106,7 +106,7 @@ public class RailgunBullet : BulletBase
         // the crosshair and not the hit point.
         Vector3 normalized = (CameraRoot.ScreenCenterRay.origin + CameraRoot.ScreenCenterRay.direction * 20f - launchParameters.StartPosition).normalized;
         GameObject gameObject;
-        if (flag)
+        if (instaKill)
         {
           gameObject = UnityEngine.Object.Instantiate(this.InstaKillRailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
         }
