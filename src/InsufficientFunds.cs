@@ -307,28 +307,28 @@ public class InsufficientFunds : MonoBehaviour
 	/// </summary>
 	private void InitOffer(Transform offer, CurrencyShopItem item)
 	{
-		SpriteText spriteText = Utils.FindComponent<SpriteText>(offer, "NCurrency");
-		int num = Mathf.RoundToInt((float)item.amount);
+		SpriteText amountText = Utils.FindComponent<SpriteText>(offer, "NCurrency");
+		int amount = Mathf.RoundToInt((float)item.amount);
 		if (Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.IsSupported(Zenmetor.Plugins.AInAppPurchase.StoreCapability.AllowsReRequestingProductData))
 		{
-			spriteText.Text = this._localizedCurrency;
+			amountText.Text = this._localizedCurrency;
 		}
 		else
 		{
-			spriteText.Text = string.Format("{0} {1}", Utils.GetMoneyString(num), this._localizedCurrency);
+			amountText.Text = string.Format("{0} {1}", Utils.GetMoneyString(amount), this._localizedCurrency);
 		}
-		SpriteText spriteText2 = Utils.FindComponent<SpriteText>(offer, "Bonus");
-		if (spriteText2 != null)
+		SpriteText bonusText = Utils.FindComponent<SpriteText>(offer, "Bonus");
+		if (bonusText != null)
 		{
 			if (!string.IsNullOrEmpty(item.saleDescription))
 			{
-				spriteText2.Text = global::Zenmetor.Localization.Strings.GetString(item.saleDescription);
+				bonusText.Text = global::Zenmetor.Localization.Strings.GetString(item.saleDescription);
 			}
 			else
 			{
 				// Without a sale caption the YES label and amount move up one row to close the gap
 				// left by the hidden caption.
-				spriteText2.gameObject.SetActive(false);
+				bonusText.gameObject.SetActive(false);
 
 				Transform yesTransform = offer.FindChild("YES");
 				Transform currencyTransform = offer.FindChild("NCurrency");
@@ -341,22 +341,22 @@ public class InsufficientFunds : MonoBehaviour
 				}
 			}
 		}
-		Transform transform = this.SpawnPart(offer, "BuyButton");
+		Transform buyButton = this.SpawnPart(offer, "BuyButton");
 		if (Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.IsSupported(Zenmetor.Plugins.AInAppPurchase.StoreCapability.AllowsReRequestingProductData))
 		{
-			transform.localPosition += new Vector3(-18f, 0f, 0f);
+			buyButton.localPosition += new Vector3(-18f, 0f, 0f);
 		}
-		BuyEquipEquippedHandler component = transform.GetComponent<BuyEquipEquippedHandler>();
-		component.Init(item);
+		BuyEquipEquippedHandler buyHandler = buyButton.GetComponent<BuyEquipEquippedHandler>();
+		buyHandler.Init(item);
 		// Subscribed for every shown slot, including a fallback pack outside _offers; OnDestroy
 		// unsubscribes only packs in _offers.
 		item.AddOnPurchaseDelegate(new CurrencyShopItem.OnPurchaseDelegate(this.OnItemPurchased));
 		if (Utils.IsInMission || this._storeItem.GetType() == typeof(CampaignShopItem) || this._storeItem.GetType() == typeof(MisteryBoxShopItem) || this._storeItem.GetType() == typeof(InformantShopItem))
 		{
 			CurrencyData currencyData = Singleton.MiscellaneousManager.FindCurrencyData(item.id);
-			GameObject gameObject = Utils.LoadAndInstantiateAssetByPath(currencyData.FullPrefab);
-			gameObject.transform.parent = Utils.FindTransform(offer, "IconOffset");
-			gameObject.transform.localPosition = Vector3.zero;
+			GameObject currencyIcon = Utils.LoadAndInstantiateAssetByPath(currencyData.FullPrefab);
+			currencyIcon.transform.parent = Utils.FindTransform(offer, "IconOffset");
+			currencyIcon.transform.localPosition = Vector3.zero;
 		}
 		Utils.SetLayerToRenderers(base.gameObject, Const.GUILayer);
 	}
@@ -367,18 +367,18 @@ public class InsufficientFunds : MonoBehaviour
 	/// </summary>
 	private Transform SpawnPart(Transform parent, string name)
 	{
-		Transform transform = parent.FindChild(name + "Offset");
-		Transform transform2 = null;
-		if (transform != null)
+		Transform offset = parent.FindChild(name + "Offset");
+		Transform part = null;
+		if (offset != null)
 		{
-			GameObject gameObject = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/Parts/" + name + ".prefab");
-			Utils.SetLayerToRenderers(gameObject, Const.GUILayer);
-			transform2 = gameObject.transform;
-			transform2.name = name;
-			transform2.parent = transform;
-			transform2.localPosition = Vector3.zero;
+			GameObject spawned = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/Parts/" + name + ".prefab");
+			Utils.SetLayerToRenderers(spawned, Const.GUILayer);
+			part = spawned.transform;
+			part.name = name;
+			part.parent = offset;
+			part.localPosition = Vector3.zero;
 		}
-		return transform2;
+		return part;
 	}
 
 	/// <summary>
