@@ -45,14 +45,14 @@ public class BaseDefenseMarkerHandler : MonoBehaviour
 
 	private void SetText(string text)
 	{
-		SpriteText componentInChildren = base.transform.GetComponentInChildren<SpriteText>();
-		if (componentInChildren != null)
+		SpriteText label = base.transform.GetComponentInChildren<SpriteText>();
+		if (label != null)
 		{
-			componentInChildren.Text = text;
-			TextScale component = componentInChildren.GetComponent<TextScale>();
-			if (component != null)
+			label.Text = text;
+			TextScale textScale = label.GetComponent<TextScale>();
+			if (textScale != null)
 			{
-				component.Scale();
+				textScale.Scale();
 			}
 		}
 	}

@@ -35,18 +35,18 @@ public class BreakthroughLockHandle : MonoBehaviour
 	{
 		_item = item;
 		// Picks the reduced overlay when the parent has a "Reduced" child.
-		bool flag = base.transform.parent.FindChild("Reduced") != null;
-		_full.gameObject.SetActive(!flag);
-		_reduced.gameObject.SetActive(flag);
+		bool useReduced = base.transform.parent.FindChild("Reduced") != null;
+		_full.gameObject.SetActive(!useReduced);
+		_reduced.gameObject.SetActive(useReduced);
 		SpriteText spriteText = Utils.FindComponent<SpriteText>(base.transform, "Text");
 		if (spriteText != null)
 		{
 			// Remaining nodes, e.g. unlockBreakthrough 5 and 3 passed shows 2.
 			spriteText.Text = Strings.GetStringFormat("COMPLETE MORE BREAKTHROUGH NODES TO UNLOCK THIS WEAPON", _item.unlockBreakthrough - Singleton.PlayerData.PassedBreakthrough);
-			TextScale component = spriteText.GetComponent<TextScale>();
-			if (component != null)
+			TextScale textScale = spriteText.GetComponent<TextScale>();
+			if (textScale != null)
 			{
-				component.Scale();
+				textScale.Scale();
 			}
 		}
 		Singleton.PlayerData.AddBreakthroughChangedDelegate(BreakthroughChanges);
@@ -67,10 +67,10 @@ public class BreakthroughLockHandle : MonoBehaviour
 			if (spriteText != null)
 			{
 				spriteText.Text = Strings.GetStringFormat("COMPLETE MORE BREAKTHROUGH NODES TO UNLOCK THIS WEAPON", _item.unlockBreakthrough - count);
-				TextScale component = spriteText.GetComponent<TextScale>();
-				if (component != null)
+				TextScale textScale = spriteText.GetComponent<TextScale>();
+				if (textScale != null)
 				{
-					component.Scale();
+					textScale.Scale();
 				}
 			}
 		}

@@ -121,29 +121,29 @@ public class InsufficientFunds : MonoBehaviour
 		if (!Utils.IsInMission && !(this._storeItem.GetType() == typeof(CampaignShopItem)) && !(this._storeItem.GetType() == typeof(MisteryBoxShopItem)) && !(this._storeItem.GetType() == typeof(InformantShopItem)))
 		{
 			Utils.FindTransform(base.transform, "InMission").gameObject.SetActive(false);
-			Transform transform = base.transform.FindChild("Offset/InStore/IconOffset");
-			GameObject gameObject = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/ItemFromBundlePlate.prefab");
-			InventoryStoreFrontItemPlate component = gameObject.GetComponent<InventoryStoreFrontItemPlate>();
-			component.Init(this._storeItem, false, false);
-			gameObject.transform.parent = transform;
-			gameObject.transform.localPosition = Vector3.zero;
+			Transform iconOffset = base.transform.FindChild("Offset/InStore/IconOffset");
+			GameObject plate = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/ItemFromBundlePlate.prefab");
+			InventoryStoreFrontItemPlate itemPlate = plate.GetComponent<InventoryStoreFrontItemPlate>();
+			itemPlate.Init(this._storeItem, false, false);
+			plate.transform.parent = iconOffset;
+			plate.transform.localPosition = Vector3.zero;
 		}
 		else
 		{
 			Utils.FindTransform(base.transform, "InStore").gameObject.SetActive(false);
-			SpriteText spriteText = Utils.FindComponent<SpriteText>(base.transform, "YouNeed");
-			spriteText.Text = this._youNeed;
+			SpriteText youNeedText = Utils.FindComponent<SpriteText>(base.transform, "YouNeed");
+			youNeedText.Text = this._youNeed;
 		}
 		// ShowOffers adds to this list, so it must exist before the call.
 		this._offers = new List<CurrencyShopItem>();
 		this.ShowOffers();
-		Transform transform2 = base.transform.FindChild("Offset/GetFreeButton/ButtonOffset/Button");
-		if (transform2 != null)
+		Transform getFreeButton = base.transform.FindChild("Offset/GetFreeButton/ButtonOffset/Button");
+		if (getFreeButton != null)
 		{
-			UIButton component2 = transform2.GetComponent<UIButton>();
-			if (component2 != null)
+			UIButton button = getFreeButton.GetComponent<UIButton>();
+			if (button != null)
 			{
-				GUIUtils.HookButton(component2, delegate
+				GUIUtils.HookButton(button, delegate
 				{
 					if (Utils.IsNetworkReachable())
 					{
@@ -242,12 +242,12 @@ public class InsufficientFunds : MonoBehaviour
 		{
 			this._offers.RemoveRange(3, this._offers.Count - 3);
 		}
-		Transform transform = Utils.FindTransform(base.transform, "Offer");
-		Transform transform2 = Utils.FindTransform(base.transform, "Offer1");
-		Transform transform3 = Utils.FindTransform(base.transform, "Offer2");
-		Vector3 localPosition = transform.localPosition;
-		Vector3 localPosition2 = transform2.localPosition;
-		Vector3 localPosition3 = transform3.localPosition;
+		Transform offer = Utils.FindTransform(base.transform, "Offer");
+		Transform offer1 = Utils.FindTransform(base.transform, "Offer1");
+		Transform offer2 = Utils.FindTransform(base.transform, "Offer2");
+		Vector3 offerPosition = offer.localPosition;
+		Vector3 offer1Position = offer1.localPosition;
+		Vector3 offer2Position = offer2.localPosition;
 		// When no pack covers the shortfall the largest pack is still offered, so the first slot
 		// is never empty as long as any pack of this currency exists.
 		this._nearestOffer = ((this._offers.Count <= 0) ? currencyShopItem : this._offers.First<CurrencyShopItem>());
@@ -275,7 +275,7 @@ public class InsufficientFunds : MonoBehaviour
 				this._localizedCurrency
 			});
 		}
-		this.InitOffer(transform, this._nearestOffer);
+		this.InitOffer(offer, this._nearestOffer);
 		// Slot layout: one offer sits where Offer1 was and hides the other slots; two offers are
 		// placed at the midpoints between the three slots; three use the prefab positions.
 		switch (this._offers.Count)
@@ -283,20 +283,20 @@ public class InsufficientFunds : MonoBehaviour
 		case 0:
 		case 1:
 			// Only the local copy is changed here, so this assignment has no effect on the slot.
-			localPosition.x = 0f;
-			transform.localPosition = localPosition2;
-			transform2.gameObject.SetActive(false);
-			transform3.gameObject.SetActive(false);
+			offerPosition.x = 0f;
+			offer.localPosition = offer1Position;
+			offer1.gameObject.SetActive(false);
+			offer2.gameObject.SetActive(false);
 			break;
 		case 2:
-			this.InitOffer(transform2, this._offers[1]);
-			transform.localPosition = (localPosition + localPosition2) / 2f;
-			transform2.localPosition = (localPosition2 + localPosition3) / 2f;
-			transform3.gameObject.SetActive(false);
+			this.InitOffer(offer1, this._offers[1]);
+			offer.localPosition = (offerPosition + offer1Position) / 2f;
+			offer1.localPosition = (offer1Position + offer2Position) / 2f;
+			offer2.gameObject.SetActive(false);
 			break;
 		case 3:
-			this.InitOffer(transform2, this._offers[1]);
-			this.InitOffer(transform3, this._offers[2]);
+			this.InitOffer(offer1, this._offers[1]);
+			this.InitOffer(offer2, this._offers[2]);
 			break;
 		}
 	}
