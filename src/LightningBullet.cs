@@ -403,7 +403,7 @@ public class LightningBullet : Projectile
           {
             Vector3 enemyDirection = Vector3.Normalize(humanBehaviourWrapper.Model.AimingBonePosition - screenCenterRay.origin);
             float angle = Vector3.Angle(screenCenterRay.direction.normalized, enemyDirection);
-            if ((double) angle < (double) maxSnapingAngle)
+            if (angle < maxSnapingAngle)
             {
               Ray ray = new Ray(screenCenterRay.origin, enemyDirection);
               raycastHitArray = Physics.RaycastAll(ray);

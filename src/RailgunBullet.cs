@@ -50,7 +50,7 @@ public class RailgunBullet : BulletBase
         // Insta-kill replaces charge damage with a fixed 100000 before the multiplier.
         if (instaKill)
           damage = 100000f;
-        if ((double) damage > 0.0)
+        if (damage > 0.0)
         {
           HitDescriptor hitDescriptor = new HitDescriptor();
           hitDescriptor.colliders = collidersList.ToArray();
@@ -67,14 +67,14 @@ public class RailgunBullet : BulletBase
           hitDescriptor.weaponId = launchParameters.weaponData.Id;
           hitDescriptor.killedMessageId = launchParameters.weaponData.KilledMessageId;
           // A small tolerance lets a charge within 0.001 of max count as full.
-          if (launchParameters.ChargeTime >= (double) launchParameters.weaponData.MaxChargeTime - 0.00100000004749745)
+          if (launchParameters.ChargeTime >= launchParameters.weaponData.MaxChargeTime - 0.00100000004749745)
             hitDescriptor.fullCharge = true;
-          if ((double) Random.value < (double) launchParameters.weaponData.KnockbackChance)
+          if (Random.value < launchParameters.weaponData.KnockbackChance)
             hitDescriptor.knockback = true;
           Utils.RailGunDeliverOnHitMessage(launchParameters.GetDamageMultiplier(), launchParameters.GetFireRate(), hitDescriptor.colliders, hitDescriptor);
         }
       }
-      if (raycastHitArray.Length > 0 && (double) launchParameters.weaponData.AOEDamage > 0.0)
+      if (raycastHitArray.Length > 0 && launchParameters.weaponData.AOEDamage > 0.0)
       {
         RaycastHit hitInfo1;
         hitInfo1 = new RaycastHit();
