@@ -274,8 +274,8 @@ public class LightningBullet : Projectile
   private void Explode()
   {
     // Requires at least one captured enemy; the callers check that before calling.
-    GameObject gameObject = UnityEngine.Object.Instantiate(this.TeslaExplosion, this._capturedEnemies[0].Model.GetAimingBoneLocation(), Quaternion.identity) as GameObject;
-    gameObject.AddComponent<DestroyerParticleSystem>();
+    GameObject explosion = UnityEngine.Object.Instantiate(this.TeslaExplosion, this._capturedEnemies[0].Model.GetAimingBoneLocation(), Quaternion.identity) as GameObject;
+    explosion.AddComponent<DestroyerParticleSystem>();
     // Player and ally shots hit only the enemy layer; others hit ally and player layers.
     int layerMask = this._launchParameters.Owner == WeaponOwner.Player || this._launchParameters.Owner == WeaponOwner.Ally ? 1 << Const.EnemyLayer : 1 << Const.AllyLayer | 1 << Const.PlayerLayer;
     this._colliders.Clear();

@@ -979,8 +979,8 @@ public class MapView : MonoBehaviour
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP && _enable)
 		{
 			Singleton.SoundManager.PlaySound(SoundManager.SOUND_PROCEED_BUTTON_CLICK);
-			UIButton uIButton = (UIButton)ptr.targetObj;
-			UnlockPressedButton(uIButton.transform);
+			UIButton button = (UIButton)ptr.targetObj;
+			UnlockPressedButton(button.transform);
 		}
 	}
 
@@ -1011,25 +1011,25 @@ public class MapView : MonoBehaviour
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
 		{
 			Singleton.SoundManager.PlaySound(SoundManager.SOUND_PROCEED_BUTTON_CLICK);
-			UIButton uIButton = (UIButton)ptr.targetObj;
+			UIButton button = (UIButton)ptr.targetObj;
 			// The tapped button's own name is used only if it is already the top-level chapter
 			// button. Otherwise the loop replaces the text with the chapter button's name.
-			string text = uIButton.name.TrimStart(MAP_BUTTON_PREFIX.ToCharArray());
-			Transform transform = uIButton.transform;
-			while (!transform.parent.parent.GetComponent<MapView>())
+			string numberText = button.name.TrimStart(MAP_BUTTON_PREFIX.ToCharArray());
+			Transform current = button.transform;
+			while (!current.parent.parent.GetComponent<MapView>())
 			{
-				transform = transform.parent;
-				if (transform.parent.parent.GetComponent<MapView>() != null)
+				current = current.parent;
+				if (current.parent.parent.GetComponent<MapView>() != null)
 				{
-					text = transform.name.TrimStart(MAP_BUTTON_PREFIX.ToCharArray());
+					numberText = current.name.TrimStart(MAP_BUTTON_PREFIX.ToCharArray());
 				}
 			}
-			int campaignNumber = int.Parse(text);
+			int campaignNumber = int.Parse(numberText);
 			_campaignView.ShowCampaign(campaignNumber);
 			SetCurrentCampaign(campaignNumber);
 			// The campaign view opens for every tap, but navigation only happens for an ACTIVE
 			// button.
-			if ((bool)uIButton && uIButton.controlState == UIButton.CONTROL_STATE.ACTIVE)
+			if ((bool)button && button.controlState == UIButton.CONTROL_STATE.ACTIVE)
 			{
 				if (campaignNumber >= 0)
 				{
