@@ -8,32 +8,32 @@ public class BaseDefenseMarkerHandler : MonoBehaviour
 {
 	public void Init(InventoryShopItem item)
 	{
-		string text = string.Empty;
-		bool flag = false;
-		int num = 0;
+		string waveLabel = string.Empty;
+		bool rewarded = false;
+		int waveNumber = 0;
 		foreach (EndlessManager.SubWaveInfo subWaveInfo in Singleton.EndlessManager.SubWaveInfos)
 		{
 			if (subWaveInfo.nextWave)
 			{
 				// Wave numbers count only sub-waves flagged nextWave, so the first matching
 				// sub-wave before any flag gives wave 0.
-				num++;
+				waveNumber++;
 			}
 			if (subWaveInfo.itemRewardId == item.id)
 			{
-				text = Strings.GetStringFormat("WAVE NUM", num);
-				flag = true;
+				waveLabel = Strings.GetStringFormat("WAVE NUM", waveNumber);
+				rewarded = true;
 				// Only the first sub-wave that rewards the item is shown.
 				break;
 			}
 		}
-		if (!flag)
+		if (!rewarded)
 		{
 			Object.Destroy(base.gameObject);
 		}
 		else
 		{
-			SetText(text);
+			SetText(waveLabel);
 		}
 	}
 
@@ -45,14 +45,14 @@ public class BaseDefenseMarkerHandler : MonoBehaviour
 
 	private void SetText(string text)
 	{
-		SpriteText componentInChildren = base.transform.GetComponentInChildren<SpriteText>();
-		if (componentInChildren != null)
+		SpriteText label = base.transform.GetComponentInChildren<SpriteText>();
+		if (label != null)
 		{
-			componentInChildren.Text = text;
-			TextScale component = componentInChildren.GetComponent<TextScale>();
-			if (component != null)
+			label.Text = text;
+			TextScale textScale = label.GetComponent<TextScale>();
+			if (textScale != null)
 			{
-				component.Scale();
+				textScale.Scale();
 			}
 		}
 	}

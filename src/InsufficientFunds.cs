@@ -121,29 +121,29 @@ public class InsufficientFunds : MonoBehaviour
 		if (!Utils.IsInMission && !(this._storeItem.GetType() == typeof(CampaignShopItem)) && !(this._storeItem.GetType() == typeof(MisteryBoxShopItem)) && !(this._storeItem.GetType() == typeof(InformantShopItem)))
 		{
 			Utils.FindTransform(base.transform, "InMission").gameObject.SetActive(false);
-			Transform transform = base.transform.FindChild("Offset/InStore/IconOffset");
-			GameObject gameObject = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/ItemFromBundlePlate.prefab");
-			InventoryStoreFrontItemPlate component = gameObject.GetComponent<InventoryStoreFrontItemPlate>();
-			component.Init(this._storeItem, false, false);
-			gameObject.transform.parent = transform;
-			gameObject.transform.localPosition = Vector3.zero;
+			Transform iconOffset = base.transform.FindChild("Offset/InStore/IconOffset");
+			GameObject plate = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/ItemFromBundlePlate.prefab");
+			InventoryStoreFrontItemPlate itemPlate = plate.GetComponent<InventoryStoreFrontItemPlate>();
+			itemPlate.Init(this._storeItem, false, false);
+			plate.transform.parent = iconOffset;
+			plate.transform.localPosition = Vector3.zero;
 		}
 		else
 		{
 			Utils.FindTransform(base.transform, "InStore").gameObject.SetActive(false);
-			SpriteText spriteText = Utils.FindComponent<SpriteText>(base.transform, "YouNeed");
-			spriteText.Text = this._youNeed;
+			SpriteText youNeedText = Utils.FindComponent<SpriteText>(base.transform, "YouNeed");
+			youNeedText.Text = this._youNeed;
 		}
 		// ShowOffers adds to this list, so it must exist before the call.
 		this._offers = new List<CurrencyShopItem>();
 		this.ShowOffers();
-		Transform transform2 = base.transform.FindChild("Offset/GetFreeButton/ButtonOffset/Button");
-		if (transform2 != null)
+		Transform getFreeButton = base.transform.FindChild("Offset/GetFreeButton/ButtonOffset/Button");
+		if (getFreeButton != null)
 		{
-			UIButton component2 = transform2.GetComponent<UIButton>();
-			if (component2 != null)
+			UIButton button = getFreeButton.GetComponent<UIButton>();
+			if (button != null)
 			{
-				GUIUtils.HookButton(component2, delegate
+				GUIUtils.HookButton(button, delegate
 				{
 					if (Utils.IsNetworkReachable())
 					{
@@ -242,12 +242,12 @@ public class InsufficientFunds : MonoBehaviour
 		{
 			this._offers.RemoveRange(3, this._offers.Count - 3);
 		}
-		Transform transform = Utils.FindTransform(base.transform, "Offer");
-		Transform transform2 = Utils.FindTransform(base.transform, "Offer1");
-		Transform transform3 = Utils.FindTransform(base.transform, "Offer2");
-		Vector3 localPosition = transform.localPosition;
-		Vector3 localPosition2 = transform2.localPosition;
-		Vector3 localPosition3 = transform3.localPosition;
+		Transform offer = Utils.FindTransform(base.transform, "Offer");
+		Transform offer1 = Utils.FindTransform(base.transform, "Offer1");
+		Transform offer2 = Utils.FindTransform(base.transform, "Offer2");
+		Vector3 offerPosition = offer.localPosition;
+		Vector3 offer1Position = offer1.localPosition;
+		Vector3 offer2Position = offer2.localPosition;
 		// When no pack covers the shortfall the largest pack is still offered, so the first slot
 		// is never empty as long as any pack of this currency exists.
 		this._nearestOffer = ((this._offers.Count <= 0) ? currencyShopItem : this._offers.First<CurrencyShopItem>());
@@ -275,7 +275,7 @@ public class InsufficientFunds : MonoBehaviour
 				this._localizedCurrency
 			});
 		}
-		this.InitOffer(transform, this._nearestOffer);
+		this.InitOffer(offer, this._nearestOffer);
 		// Slot layout: one offer sits where Offer1 was and hides the other slots; two offers are
 		// placed at the midpoints between the three slots; three use the prefab positions.
 		switch (this._offers.Count)
@@ -283,20 +283,20 @@ public class InsufficientFunds : MonoBehaviour
 		case 0:
 		case 1:
 			// Only the local copy is changed here, so this assignment has no effect on the slot.
-			localPosition.x = 0f;
-			transform.localPosition = localPosition2;
-			transform2.gameObject.SetActive(false);
-			transform3.gameObject.SetActive(false);
+			offerPosition.x = 0f;
+			offer.localPosition = offer1Position;
+			offer1.gameObject.SetActive(false);
+			offer2.gameObject.SetActive(false);
 			break;
 		case 2:
-			this.InitOffer(transform2, this._offers[1]);
-			transform.localPosition = (localPosition + localPosition2) / 2f;
-			transform2.localPosition = (localPosition2 + localPosition3) / 2f;
-			transform3.gameObject.SetActive(false);
+			this.InitOffer(offer1, this._offers[1]);
+			offer.localPosition = (offerPosition + offer1Position) / 2f;
+			offer1.localPosition = (offer1Position + offer2Position) / 2f;
+			offer2.gameObject.SetActive(false);
 			break;
 		case 3:
-			this.InitOffer(transform2, this._offers[1]);
-			this.InitOffer(transform3, this._offers[2]);
+			this.InitOffer(offer1, this._offers[1]);
+			this.InitOffer(offer2, this._offers[2]);
 			break;
 		}
 	}
@@ -307,28 +307,28 @@ public class InsufficientFunds : MonoBehaviour
 	/// </summary>
 	private void InitOffer(Transform offer, CurrencyShopItem item)
 	{
-		SpriteText spriteText = Utils.FindComponent<SpriteText>(offer, "NCurrency");
-		int num = Mathf.RoundToInt((float)item.amount);
+		SpriteText amountText = Utils.FindComponent<SpriteText>(offer, "NCurrency");
+		int amount = Mathf.RoundToInt((float)item.amount);
 		if (Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.IsSupported(Zenmetor.Plugins.AInAppPurchase.StoreCapability.AllowsReRequestingProductData))
 		{
-			spriteText.Text = this._localizedCurrency;
+			amountText.Text = this._localizedCurrency;
 		}
 		else
 		{
-			spriteText.Text = string.Format("{0} {1}", Utils.GetMoneyString(num), this._localizedCurrency);
+			amountText.Text = string.Format("{0} {1}", Utils.GetMoneyString(amount), this._localizedCurrency);
 		}
-		SpriteText spriteText2 = Utils.FindComponent<SpriteText>(offer, "Bonus");
-		if (spriteText2 != null)
+		SpriteText bonusText = Utils.FindComponent<SpriteText>(offer, "Bonus");
+		if (bonusText != null)
 		{
 			if (!string.IsNullOrEmpty(item.saleDescription))
 			{
-				spriteText2.Text = global::Zenmetor.Localization.Strings.GetString(item.saleDescription);
+				bonusText.Text = global::Zenmetor.Localization.Strings.GetString(item.saleDescription);
 			}
 			else
 			{
 				// Without a sale caption the YES label and amount move up one row to close the gap
 				// left by the hidden caption.
-				spriteText2.gameObject.SetActive(false);
+				bonusText.gameObject.SetActive(false);
 
 				Transform yesTransform = offer.FindChild("YES");
 				Transform currencyTransform = offer.FindChild("NCurrency");
@@ -341,22 +341,22 @@ public class InsufficientFunds : MonoBehaviour
 				}
 			}
 		}
-		Transform transform = this.SpawnPart(offer, "BuyButton");
+		Transform buyButton = this.SpawnPart(offer, "BuyButton");
 		if (Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.IsSupported(Zenmetor.Plugins.AInAppPurchase.StoreCapability.AllowsReRequestingProductData))
 		{
-			transform.localPosition += new Vector3(-18f, 0f, 0f);
+			buyButton.localPosition += new Vector3(-18f, 0f, 0f);
 		}
-		BuyEquipEquippedHandler component = transform.GetComponent<BuyEquipEquippedHandler>();
-		component.Init(item);
+		BuyEquipEquippedHandler buyHandler = buyButton.GetComponent<BuyEquipEquippedHandler>();
+		buyHandler.Init(item);
 		// Subscribed for every shown slot, including a fallback pack outside _offers; OnDestroy
 		// unsubscribes only packs in _offers.
 		item.AddOnPurchaseDelegate(new CurrencyShopItem.OnPurchaseDelegate(this.OnItemPurchased));
 		if (Utils.IsInMission || this._storeItem.GetType() == typeof(CampaignShopItem) || this._storeItem.GetType() == typeof(MisteryBoxShopItem) || this._storeItem.GetType() == typeof(InformantShopItem))
 		{
 			CurrencyData currencyData = Singleton.MiscellaneousManager.FindCurrencyData(item.id);
-			GameObject gameObject = Utils.LoadAndInstantiateAssetByPath(currencyData.FullPrefab);
-			gameObject.transform.parent = Utils.FindTransform(offer, "IconOffset");
-			gameObject.transform.localPosition = Vector3.zero;
+			GameObject currencyIcon = Utils.LoadAndInstantiateAssetByPath(currencyData.FullPrefab);
+			currencyIcon.transform.parent = Utils.FindTransform(offer, "IconOffset");
+			currencyIcon.transform.localPosition = Vector3.zero;
 		}
 		Utils.SetLayerToRenderers(base.gameObject, Const.GUILayer);
 	}
@@ -367,18 +367,18 @@ public class InsufficientFunds : MonoBehaviour
 	/// </summary>
 	private Transform SpawnPart(Transform parent, string name)
 	{
-		Transform transform = parent.FindChild(name + "Offset");
-		Transform transform2 = null;
-		if (transform != null)
+		Transform offset = parent.FindChild(name + "Offset");
+		Transform part = null;
+		if (offset != null)
 		{
-			GameObject gameObject = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/Parts/" + name + ".prefab");
-			Utils.SetLayerToRenderers(gameObject, Const.GUILayer);
-			transform2 = gameObject.transform;
-			transform2.name = name;
-			transform2.parent = transform;
-			transform2.localPosition = Vector3.zero;
+			GameObject spawned = Utils.LoadAndInstantiateAssetByPath("Assets/Resources/GUI/Prefabs/Store/ItemPlates/Parts/" + name + ".prefab");
+			Utils.SetLayerToRenderers(spawned, Const.GUILayer);
+			part = spawned.transform;
+			part.name = name;
+			part.parent = offset;
+			part.localPosition = Vector3.zero;
 		}
-		return transform2;
+		return part;
 	}
 
 	/// <summary>

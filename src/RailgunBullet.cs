@@ -21,23 +21,23 @@ public class RailgunBullet : BulletBase
       this._timeLife = this.TimeLife;
       Vector3 zero = Vector3.zero;
       int layerMask = launchParameters.LayerMask;
-      int num;
+      int ownerMask;
       if (launchParameters.Owner == WeaponOwner.Player || launchParameters.Owner == WeaponOwner.Ally)
       {
-        num = ~(1 << Const.PlayerLayer) & ~(1 << Const.AllyLayer);
+        ownerMask = ~(1 << Const.PlayerLayer) & ~(1 << Const.AllyLayer);
       }
       else
       {
         int enemyLayer = Const.EnemyLayer;
-        num = ~(1 << enemyLayer);
+        ownerMask = ~(1 << enemyLayer);
       }
       // Capsule sweep of radius 0.1 along the whole line; the owner-based masks computed above are
       // not passed to it, so every layer is hit.
       RaycastHit[] raycastHitArray = Physics.CapsuleCastAll(launchParameters.StartPosition, launchParameters.EndPosition, 0.1f, launchParameters.EndPosition - launchParameters.StartPosition);
-      bool flag = false;
+      bool instaKill = false;
       // Insta-kill chance is scaled by the current game event bonus for this weapon type.
       if ((double) Random.value < (double) launchParameters.weaponData.InstaKillChance * (double) Singleton.GameEventsManager.GetInstaKillIncrease(launchParameters.WeaponType))
-        flag = true;
+        instaKill = true;
       System.Collections.Generic.List<Collider> collidersList = new System.Collections.Generic.List<Collider>();
       foreach (RaycastHit raycastHit in raycastHitArray)
         collidersList.Add(raycastHit.collider);
@@ -45,12 +45,12 @@ public class RailgunBullet : BulletBase
       {
         // Charge maps to 0..1 between min and max charge; with min 0.5, max 1.5 and charge 1 the
         // damage is halfway between MinDamage and MaxDamage.
-        float a = Mathf.Clamp01((launchParameters.ChargeTime - launchParameters.weaponData.MinChargeTime) / (launchParameters.weaponData.MaxChargeTime - launchParameters.weaponData.MinChargeTime));
-        float damage = Mathf.Lerp(launchParameters.weaponData.MinDamage, launchParameters.weaponData.MaxDamage, a);
+        float chargeShare = Mathf.Clamp01((launchParameters.ChargeTime - launchParameters.weaponData.MinChargeTime) / (launchParameters.weaponData.MaxChargeTime - launchParameters.weaponData.MinChargeTime));
+        float damage = Mathf.Lerp(launchParameters.weaponData.MinDamage, launchParameters.weaponData.MaxDamage, chargeShare);
         // Insta-kill replaces charge damage with a fixed 100000 before the multiplier.
-        if (flag)
+        if (instaKill)
           damage = 100000f;
-        if ((double) damage > 0.0)
+        if (damage > 0.0)
         {
           HitDescriptor hitDescriptor = new HitDescriptor();
           hitDescriptor.colliders = collidersList.ToArray();
@@ -67,20 +67,20 @@ public class RailgunBullet : BulletBase
           hitDescriptor.weaponId = launchParameters.weaponData.Id;
           hitDescriptor.killedMessageId = launchParameters.weaponData.KilledMessageId;
           // A small tolerance lets a charge within 0.001 of max count as full.
-          if ((double) launchParameters.ChargeTime >= (double) launchParameters.weaponData.MaxChargeTime - 0.00100000004749745)
+          if (launchParameters.ChargeTime >= launchParameters.weaponData.MaxChargeTime - 0.00100000004749745)
             hitDescriptor.fullCharge = true;
-          if ((double) Random.value < (double) launchParameters.weaponData.KnockbackChance)
+          if (Random.value < launchParameters.weaponData.KnockbackChance)
             hitDescriptor.knockback = true;
           Utils.RailGunDeliverOnHitMessage(launchParameters.GetDamageMultiplier(), launchParameters.GetFireRate(), hitDescriptor.colliders, hitDescriptor);
         }
       }
-      if (raycastHitArray.Length > 0 && (double) launchParameters.weaponData.AOEDamage > 0.0)
+      if (raycastHitArray.Length > 0 && launchParameters.weaponData.AOEDamage > 0.0)
       {
         RaycastHit hitInfo1;
         hitInfo1 = new RaycastHit();
         // Area blast centres on the hit closest to the start point.
         Utils.ClosestRayCastHit(launchParameters.StartPosition, raycastHitArray, false, out hitInfo1);
-        Object.Instantiate((Object) this.AOEExplosion, hitInfo1.point, Quaternion.identity);
+        Object.Instantiate(this.AOEExplosion, hitInfo1.point, Quaternion.identity);
         Collider[] colliderArray = Physics.OverlapSphere(hitInfo1.point, launchParameters.weaponData.AOERadius);
         HitDescriptor hitDescriptor = new HitDescriptor();
         hitDescriptor.colliders = colliderArray;
@@ -100,23 +100,23 @@ public class RailgunBullet : BulletBase
         Utils.RailGunDeliverOnHitMessage(launchParameters.GetDamageMultiplier(), launchParameters.GetFireRate(), hitDescriptor.colliders, hitDescriptor);
         Singleton.SoundManager.PlaySound(SoundManager.SOUND_RAILGUN_AOE, hitInfo1.point);
       }
-      if ((UnityEngine.Object) this.RailTrail != (UnityEngine.Object) null)
+      if (this.RailTrail != null)
       {
         // Trail points from the start position to a point 20 units along the camera ray, following
         // the crosshair and not the hit point.
         Vector3 normalized = (CameraRoot.ScreenCenterRay.origin + CameraRoot.ScreenCenterRay.direction * 20f - launchParameters.StartPosition).normalized;
         GameObject gameObject;
-        if (flag)
+        if (instaKill)
         {
-          gameObject = UnityEngine.Object.Instantiate((UnityEngine.Object) this.InstaKillRailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
+          gameObject = UnityEngine.Object.Instantiate(this.InstaKillRailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
         }
         else
         {
-          gameObject = UnityEngine.Object.Instantiate((UnityEngine.Object) this.RailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
+          gameObject = UnityEngine.Object.Instantiate(this.RailTrail, launchParameters.FirePosition, Quaternion.LookRotation(normalized)) as GameObject;
         }
-        if ((bool) ((UnityEngine.Object) gameObject))
+        if (gameObject)
         {
-          using (System.Collections.Generic.List<ParticleSystem>.Enumerator enumerator = new System.Collections.Generic.List<ParticleSystem>((System.Collections.Generic.IEnumerable<ParticleSystem>) gameObject.GetComponentsInChildren<ParticleSystem>()).GetEnumerator())
+          using (System.Collections.Generic.List<ParticleSystem>.Enumerator enumerator = new System.Collections.Generic.List<ParticleSystem>(gameObject.GetComponentsInChildren<ParticleSystem>()).GetEnumerator())
           {
             while (enumerator.MoveNext())
               enumerator.Current.Play();
