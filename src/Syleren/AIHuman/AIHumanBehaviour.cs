@@ -240,9 +240,9 @@ namespace Syleren.AIHuman
             this._weapon.BindTo(Utils.FindTransform(this._model.transform.root, "Dummy_weap"));
             if (this._armor != null)
             {
-                Transform transform = Utils.FindTransform(this._model.transform.root, "Dummy_helmet");
-                transform.localRotation = Quaternion.Euler(8f, -90f, -180f);
-                this._armor.BindTo(transform);
+                Transform helmetDummy = Utils.FindTransform(this._model.transform.root, "Dummy_helmet");
+                helmetDummy.localRotation = Quaternion.Euler(8f, -90f, -180f);
+                this._armor.BindTo(helmetDummy);
             }
             this.ApplyLayer();
             this.InitSelfHitProjectiles();
@@ -802,11 +802,10 @@ namespace Syleren.AIHuman
         /// </summary>
         public override Vector3 GetPositionHealthBar(float healthBarUp)
         {
-            Transform transform = Utils.FindTransform(base.transform, this.Model.ColliderHeadName);
-            Vector3 position = transform.position;
-            Vector3 position2 = CameraRoot.UnityCamera.WorldToScreenPoint(position);
-            Vector3 position3 = Singleton.UI.UICamera.ScreenToWorldPoint(position2);
-            return position3 + Vector3.up * healthBarUp;
+            Transform head = Utils.FindTransform(base.transform, this.Model.ColliderHeadName);
+            Vector3 screenPosition = CameraRoot.UnityCamera.WorldToScreenPoint(head.position);
+            Vector3 uiPosition = Singleton.UI.UICamera.ScreenToWorldPoint(screenPosition);
+            return uiPosition + Vector3.up * healthBarUp;
         }
     }
 }
