@@ -217,23 +217,7 @@ public class PlayerRoot : MonoBehaviour
             float afterArmor = hitDescriptor.damage * (1 - Singleton.PlayerData.DamageReduction / 100f);
             Instance.Health -= afterArmor > 0 ? afterArmor : 0; // if damage reduction is huge, and damage is small, health can't become greater than it is... strange
 
-            // Compared approximately because the setter clamps at exactly zero, while tutorial
-            // floors keep health above it.
-            if (Mathf.Approximately(_instance.Health, 0f))
-            {
-                Instance._deathReason = hitDescriptor;
-
-                if (wasAlive)
-                {
-                    // player die by enemy shoot!
-                    if (hitDescriptor.projectileOwner == WeaponOwner.EnemyHuman)
-                    {
-                        Singleton.SoundManager.PlaySound(SoundManager.SOUND_ENEMY_KILL_YOU, hitDescriptor.sourcePosition);
-                    }
-
-                    Instance._audioSource.Stop(0);
-                }
-            }
+            RecordDeath(hitDescriptor, wasAlive);
         }
         else
         {
@@ -245,21 +229,7 @@ public class PlayerRoot : MonoBehaviour
             if (damageDelta < 0f)
             {
                 Instance.Health += damageDelta; // if it's huge hit, and armor is broken, then we destroy it without damage on character, but gain the damage to player's health
-
-                if (Mathf.Approximately(_instance.Health, 0f))
-                {
-                    Instance._deathReason = hitDescriptor;
-
-                    if (wasAlive)
-                    {
-                        if (hitDescriptor.projectileOwner == WeaponOwner.EnemyHuman)
-                        {
-                            Singleton.SoundManager.PlaySound(SoundManager.SOUND_ENEMY_KILL_YOU, hitDescriptor.sourcePosition);
-                        }
-
-                        Instance._audioSource.Stop(0);
-                    }
-                }
+                RecordDeath(hitDescriptor, wasAlive);
             }
 
             // Once broken, the helmet is detached and thrown off; the ArmorBehaviour itself stays
@@ -270,6 +240,31 @@ public class PlayerRoot : MonoBehaviour
                 Instance._armorBehaviour.DoHelmetFlyOff(Vector3.zero);
             }
         }                
+    }
+
+    /// <summary>
+    /// A hit that leaves no health records the death reason; the hit that kills also plays the
+    /// kill sound and stops the player's audio.
+    /// </summary>
+    static void RecordDeath(HitDescriptor hitDescriptor, bool wasAlive)
+    {
+        // Compared approximately because the setter clamps at exactly zero, while tutorial
+        // floors keep health above it.
+        if (Mathf.Approximately(_instance.Health, 0f))
+        {
+            Instance._deathReason = hitDescriptor;
+
+            if (wasAlive)
+            {
+                // player die by enemy shoot!
+                if (hitDescriptor.projectileOwner == WeaponOwner.EnemyHuman)
+                {
+                    Singleton.SoundManager.PlaySound(SoundManager.SOUND_ENEMY_KILL_YOU, hitDescriptor.sourcePosition);
+                }
+
+                Instance._audioSource.Stop(0);
+            }
+        }
     }
 
     public static bool Exist
