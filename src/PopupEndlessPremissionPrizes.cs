@@ -59,11 +59,10 @@ public class PopupEndlessPremissionPrizes : MonoBehaviour
         List<ShopConfigItem> items = new List<ShopConfigItem>();
 
         ShopConfigItem planConfig = Singleton.ShopData.shopConfig.FindItemById("dailybonus_axisplan_pack_1");
-        System.Action restorePlanAmount = null;
+        double planAmount = 0;
         if (planConfig != null)
         {
-            var planAmount = (planConfig as CurrencyShopItem).amount;
-            restorePlanAmount = () => (planConfig as CurrencyShopItem).amount = planAmount;
+            planAmount = (planConfig as CurrencyShopItem).amount;
             (planConfig as CurrencyShopItem).amount = 0;
             items.Add(planConfig);
         }
@@ -119,9 +118,9 @@ public class PopupEndlessPremissionPrizes : MonoBehaviour
             itemsIndex--;
         }
 
-        if (restorePlanAmount != null)
+        if (planConfig != null)
         {
-            restorePlanAmount();
+            (planConfig as CurrencyShopItem).amount = planAmount;
         }
     }
 
