@@ -191,6 +191,7 @@ public class HUD_ArcadeTextArray : HUD_Element
 					SetEnable(false);
 					break;
 			}
+			SaveVisibleState(value);
 		}
 	}
 

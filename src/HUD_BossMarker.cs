@@ -214,6 +214,7 @@ public class HUD_BossMarker : HUD_Element
     				SetEnable(false);
     				break;
     		}
+    		SaveVisibleState(value);
     	}
     }
 }

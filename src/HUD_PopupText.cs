@@ -132,6 +132,7 @@ public class HUD_PopupText : HUD_Element
 					break;
 				}
 			}
+			SaveVisibleState(value);
 		}
 	}	
 }

@@ -106,6 +106,7 @@ public class HUD_SpyMarker : HUD_Element
 				break;
 			}
 			}
+			SaveVisibleState(value);
 		}
 	}
 }

@@ -62,6 +62,7 @@ public class HUD_Text : HUD_Element
 				break;
 			}
 			}
+			SaveVisibleState(value);
 		}
 	}
 }

@@ -28,6 +28,8 @@ public class EndlessTests
 		EngineLoop.Frames(200);
 		Assert.Equal("mapEndless", Application.loadedLevelName);
 		Assert.NotNull(PlayerRoot.Instance.GetComponent<SurvivalScore>());
+		// The wave counter, a plain HUD text, reports the state it was last set to.
+		Assert.True(HUD_Controller.IsActiveHUDElement(EHUDElementType.WAVE_COUNTER));
 	}
 
 	// The first visit to the endless view shows the wave prizes (grenades_3 from wave 5 in the first slot)
