@@ -125,6 +125,9 @@ namespace Syleren.AIHuman
         
         void RunPhase(EPhase phase)
         {
+            // Set before the phase starts, so a callback that runs the next phase at once is not
+            // overwritten.
+            _phase = phase;
             switch (phase)
             {
                 case EPhase.StandUp:
@@ -198,11 +201,6 @@ namespace Syleren.AIHuman
                         
                     break;
             }
-
-            // _phase is set after the phase starts. StandUp's callback may run DelayBeforeThrow
-            // first, and this assignment would then overwrite it with StandUp; Tick only advances
-            // from the delay phases.
-            _phase = phase;
         }
 
         public override void Tick()
