@@ -449,7 +449,7 @@ public class BuyEquipEquippedHandler : MonoBehaviour
                 GUIUtils.HookButton(_equipButton, ()=>
                                     {
                     Singleton.SoundManager.PlaySound(SoundManager.SOUND_STORE_ITEM_EQUIPED);
-                    _inventoryShopItem.Equip();
+                    (_inventoryShopItem ?? Singleton.WeaponManager.GetShopItemByWeaponId(_weapon.Id)).Equip();
                 });
                 _listControlledStrings.Add(new StringControlledElement("EquipButton", _equipButton));
             }
