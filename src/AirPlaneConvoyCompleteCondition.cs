@@ -96,7 +96,7 @@ public class AirPlaneConvoyCompleteCondition : StageCompleteFailedCondition
             }
         }
         AIParatroop par = spawned as AIParatroop;
-        if (par != null)
+        if (par != null && par.MajorUnit)
         {
             _countSpwnedPlane++;
             _countAlivePlane++;
